@@ -1,0 +1,22 @@
+namespace ASSIST_Plus.Simulation.Instructions
+{
+    /// <summary>
+    /// Gibt den Typ der Operation des Pipettierroboters an.
+    /// </summary>
+    public enum InstructionType
+    {
+        /// <summary>
+        /// Default when an instruction has no robot operation.
+        /// </summary>
+        None,
+        Aspirate,
+        Dispense,
+        Move,
+        Mix,
+        TipTouch,
+        EjectTip,
+        LoadTip,
+        Message,
+        Delay,
+    }
+}

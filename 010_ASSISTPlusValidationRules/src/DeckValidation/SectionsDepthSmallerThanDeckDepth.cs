@@ -1,0 +1,20 @@
+using System.Linq;
+using ASSIST_Plus.Library;
+using ASSIST_Plus.Library.Labware.Deck;
+using ASSIST_Plus.Validation.Rules.Result;
+using DotNetRuleEngine.Core;
+using DotNetRuleEngine.Core.Interface;
+
+namespace ASSIST_Plus.Validation.Rules.DeckValidation
+{
+    public sealed class SectionsDepthSmallerThanDeckDepth : Rule<Deck>
+    {
+        public override IRuleResult Invoke()
+        {
+            // Strictly greater: a section as deep as the deck fails. Max throws on an empty
+            // section list.
+            return new RuleResult(this.Model.Depth > this.Model.Sections.Max(s => s.Depth),
+                "Validation_Deck_DepthMustBeGreaterThanSectionDepth");
+        }
+    }
+}

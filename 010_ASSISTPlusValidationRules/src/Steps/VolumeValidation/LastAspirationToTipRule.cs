@@ -1,0 +1,40 @@
+using ASSIST_Plus.Library.Steps.Enums;
+using ASSIST_Plus.Validation.Rules.Result;
+using DotNetRuleEngine.Core;
+using DotNetRuleEngine.Core.Interface;
+
+namespace ASSIST_Plus.Validation.Rules.Steps.VolumeValidation
+{
+    /// <summary>
+    /// For transfer steps whose volume unit is "Tip", the tip-to-source change option must be
+    /// anything other than TipChange_Never.
+    /// </summary>
+    public class LastAspirationToTipRule : Rule<Library.Steps.Step>
+    {
+        private StepAttributeGroupTypes _group;
+
+        public LastAspirationToTipRule(StepAttributeGroupTypes group)
+        {
+            this._group = group;
+        }
+
+        public override IRuleResult Invoke()
+        {
+            if (this.Model.Type == StepTypes.Transfer)
+            {
+                var unit = this.Model.GetValueGroup(StepAttributeGroupTypes.VolumeParameter).GetValue<string>(StepAttributeValueTypes.VolumeUnit);
+
+                if (!string.IsNullOrWhiteSpace(unit) && (unit == "Tip"))
+                {
+                    var tipSourceChange = this.Model.GetValueGroup(StepAttributeGroupTypes.Options).GetValue<string>(StepAttributeValueTypes.TipToSourceChangeOption);
+
+                    // A missing option also passes, since only the exact TipChange_Never string
+                    // fails.
+                    return new RuleResult(tipSourceChange != "TipChange_Never", "Validation_Step_Volume_LastAspirationToTip");
+                }
+            }
+
+            return new RuleResult(true, "");
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System.Windows;
+using System.Windows.Input;
+using ASSIST_Plus.ViewModels.Dialogs;
+using Telerik.Windows.Controls;
+using ASSIST_Plus.Utility;
+
+namespace ASSIST_Plus.Views.Dialogs
+{
+    /// <summary>
+    /// Interaction logic for ReservoirConfigurationWindow.xaml
+    /// </summary>
+    public partial class ReservoirConfigurationWindow : RadWindow
+    {
+        #region Constructor
+
+        public ReservoirConfigurationWindow()
+        {
+            // Init
+            InitializeComponent();
+
+            Closed += this.ReservoirConfigurationWindow_Closed;
+        }
+        #endregion
+
+        #region Eventhandler
+
+        /// <summary>
+        /// Closed fires on every close path, so edit mode always ends. A DataContext of another
+        /// type is skipped.
+        /// </summary>
+        private void ReservoirConfigurationWindow_Closed(object sender, WindowClosedEventArgs e)
+        {
+            if (this.DataContext is ReservoirConfigurationWindowViewModel viewModel)
+            {
+                viewModel.EndEditMode();
+            }
+        }
+
+        /// <summary>
+        /// Escape closes only while CanClose allows it; other keys are ignored.
+        /// </summary>
+        private void Dialog_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Escape && this.CanClose)
+            {
+                this.Close();
+            }
+        }
+
+        #endregion
+    }
+}
