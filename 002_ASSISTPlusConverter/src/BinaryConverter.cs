@@ -51,7 +51,7 @@ namespace ASSIST_Plus.Converter
 
         public BinaryConverter(AssistConfig config, string filePath, Action<string, TimeSpan?> notify)
         {
-            Logger.Write(LogLevel.Trace, LogMessage.BinaryConverterCtorCall, args: new[] { config?.FilePath?.FullPath, filePath });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_Initialized, formatParameter: new[] { config?.FilePath?.FullPath, filePath });
             _notify = notify;
             _filePath = filePath;
             _config = config;
@@ -81,7 +81,7 @@ namespace ASSIST_Plus.Converter
         /// </summary>
         public void WriteBinaryFile()
         {
-            Logger.Write(LogLevel.Trace, LogMessage.BinaryConverterWriteBinaryfile);
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_StartWrite);
 
             // File Header
             WriteHeader();
@@ -101,7 +101,7 @@ namespace ASSIST_Plus.Converter
             // Marker für Steps
             WriteSteps();
 
-            Logger.Write(LogLevel.Trace, LogMessage.BinaryConverterWriteBinaryfileSuccess);
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_EndWrite);
         }
 
         public void Dispose()
@@ -115,7 +115,7 @@ namespace ASSIST_Plus.Converter
 
         private void WriteHeader()
         {
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterBeginWriteHeader);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_StartHeader);
 
             //File Version
             WriteUShort(BINSPECVERSION, "u16 File Version");
@@ -148,25 +148,25 @@ namespace ASSIST_Plus.Converter
             // Reserve
             WriteBytes(new byte[20], "Reserve");
 
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteHeaderSuccess);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_EndHeader);
         }
 
         private void WriteSettings()
         {
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteSettings);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_StartSettings);
 
             // tipEjectAdter
             WriteByte(1, "u16  TipEject am Schluss");
 
             // Reserve
             WriteBytes(new byte[20], "Reserve");
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteSettingsSuccess);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_EndSettings);
         }
 
         private void WriteDeck()
         {
             // Deck
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterBeginWriteDeck);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_StartDeck);
 
             // Without a deck nothing is written, not even a zero count. The debugger stops only
             // when one is attached.
@@ -205,13 +205,13 @@ namespace ASSIST_Plus.Converter
                 WriteByte(section.Name.ToCharArray().FirstOrDefault(), "Section");
             }
 
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteDeckSuccess);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_EndDeck);
         }
 
         private void WriteReservoirs()
         {
             // Reservoir
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterBeginWriteReservoirs);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_StartReservoir);
             if (_config.Deck == null)
             {
                 if (Debugger.IsAttached)
@@ -312,13 +312,13 @@ namespace ASSIST_Plus.Converter
                 WriteBytes(new byte[20], "Reserve");
             }
 
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteReservoirsSuccess);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_EndReservoir);
         }
 
         private void WritePlates()
         {
             // Platten
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterBeginWritePlates);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_StartPlates);
 
             if (_config.Deck == null)
             {
@@ -395,7 +395,7 @@ namespace ASSIST_Plus.Converter
                     WriteBytes(new byte[20], "Reserve");
                 }
             }
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWritePlatesSuccess);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_EndPlates);
         }
 
         private void WriteSteps()
@@ -406,7 +406,7 @@ namespace ASSIST_Plus.Converter
 
         private void WriteStepTable()
         {
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterBeginWriteStepTable);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_StartStepTable);
 
             // 1. Anzahl Steps (Loops mit drin)
             WriteUShort(_config.Steps.Where(s => s.Type < StepTypes.ExternalStepMarker || s.Type == StepTypes.LegacyMarker).Count(), "u16 Anzahl Steps");
@@ -428,14 +428,14 @@ namespace ASSIST_Plus.Converter
                 }
             }
 
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteStepTableSuccess);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_EndStepTable);
         }
 
         private void WriteStepData()
         {
             foreach (var step in _config.Steps)
             {
-                Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteStepData, args: new[] { step.Type.ToString() });
+                Logger.Write(LogLevel.Info, LogMessage.CONVERTER_WriteStepData, formatParameter: new[] { step.Type.ToString() });
                 // Only transfer-like, Delay and Message steps get a data block. Any other step
                 // type appears in the step table alone.
                 switch (step.Type)
@@ -464,7 +464,7 @@ namespace ASSIST_Plus.Converter
         private void WriteTransferStepData(Step step)
         {
             // 6.2.1.1. PIPETTIEREN: source Quell-Wells im Format BYTE;BYTE –1/xx
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteTransferStepData);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_StartTransferData);
 
             var sourceGroup = step.GetValueGroup(StepAttributeGroupTypes.Source);
             var sourceSelectionElement = sourceGroup?.GetValue<SelectionElement>(StepAttributeValueTypes.SourceWells) ?? new SelectionElement();
@@ -531,42 +531,42 @@ namespace ASSIST_Plus.Converter
                 targetMixGroup = null;
             }
 
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteTransferPipettingData);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_PipettingData);
             WriteTransferPipettingData(step.Type, pipettingGroup, aspSettingsGroup, dispSettingsGroup, sourceSelectionElement, targetSelectionElement, wasteSelectionElement, sampleCount);
 
             // Source
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteTransferSourceData);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_SourceData);
             WriteTransferSourceTargetData(sourceGroup, aspSettingsGroup, sampleCount);
 
             // Target
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteTransferTargetData);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_TargetData);
             WriteTransferSourceTargetData(transferGroup, dispSettingsGroup, sampleCount);
 
             // Waste
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteTransferWasteData);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_WasteData);
             WriteTransferWasteData(wasteGroup, pipettingGroup);
 
             // Tip
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteTransferTipChangeData);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_TipChangeData);
             WriteTransferTipChangeData(tipChangeGroup);
 
             // SourceMix
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteTransferSourceMixData);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_SourceMixData);
             WriteTransferMixData(sourceMixGroup, step, sampleCount);
 
             // TargetMix
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteTransferTargetMixData);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_TargetMixData);
             WriteTransferMixData(targetMixGroup, step, sampleCount);
 
             // TipTouch
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteTransferTipTouchData);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_TargetTipTouchData);
             WriteTransferTipTouchData(tipTouchGroup);
             // VariousData
 
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteTransferVariousData);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_VariousData);
             WriteTransferVariousData(variousGroup);
 
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteTransferStepDataSuccess);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_EndTransferData);
         }
 
         private void WriteTransferPipettingData(StepTypes stepType, StepAttributeGroup pipetteGroup, StepAttributeGroup aspGroup, StepAttributeGroup dispGroup, SelectionElement sourceSelectionElement, SelectionElement targetSelectionElement, SelectionElement wasteSelectionElement, int sampleCount)
@@ -1133,7 +1133,7 @@ namespace ASSIST_Plus.Converter
         private void WriteDelayData(Step step)
         {
             // Delay
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterBeginWriteDelayData);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_StartDelayData);
             var delayGroup = step.GetValueGroup(StepAttributeGroupTypes.Delay);
 
             // 1. Time in s
@@ -1148,13 +1148,13 @@ namespace ASSIST_Plus.Converter
             // Reserve
             WriteBytes(new byte[20], "Reserve");
 
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteDelayDataSuccess);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_EndDelayData);
         }
 
         private void WriteMessageData(Step step)
         {
             // Message
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterBeginWriteMessageData);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_StartMessageData);
 
             var messageGroup = step.GetValueGroup(StepAttributeGroupTypes.Message);
 
@@ -1181,12 +1181,12 @@ namespace ASSIST_Plus.Converter
             // Reserve
             WriteBytes(new byte[20], "Reserve");
 
-            Logger.Write(LogLevel.Info, LogMessage.BinaryConverterWriteMessageDataSuccess);
+            Logger.Write(LogLevel.Info, LogMessage.CONVERTER_EndMessageData);
         }
 
         private void WriteVolumeValue(int volume, string valueName)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteVolume, args: new[] { valueName, volume.ToString() });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteVolumeValue, formatParameter: new[] { valueName, volume.ToString() });
             int act = volume;
             // Pipettes with a default volume above 5000 store volumes in tenfold units. The
             // integer division drops the remainder, so 12345 becomes 1234. The result has to fit
@@ -1206,14 +1206,14 @@ namespace ASSIST_Plus.Converter
         /// </summary>
         private void WriteShortLength(int? length, string valueName, int faktor = 0)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteUshortLength, args: new[] { valueName, length.ToString(), faktor == 0 ? "1/100mm" : "1/10mm" });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteLengthValue, formatParameter: new[] { valueName, length.ToString(), faktor == 0 ? "1/100mm" : "1/10mm" });
             int val = (int)((length ?? 0) / Math.Pow(10, faktor));
             WriteShort((short)val);
         }
 
         private void WriteShortLength(int length, string valueName, int faktor = 0)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteUshortLength, args: new[] { valueName, length.ToString(), faktor == 0 ? "1/100mm" : "1/10mm" });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteLengthValue, formatParameter: new[] { valueName, length.ToString(), faktor == 0 ? "1/100mm" : "1/10mm" });
             int val = (int)(length / Math.Pow(10, faktor));
             WriteShort((short)val);
         }
@@ -1224,14 +1224,14 @@ namespace ASSIST_Plus.Converter
         /// </summary>
         private void WriteUShortLength(int? length, string valueName, int faktor = 0)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteUshortLength, args: new[] { valueName, length.ToString(), faktor == 0 ? "1/100mm" : "1/10mm" });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteLengthValue, formatParameter: new[] { valueName, length.ToString(), faktor == 0 ? "1/100mm" : "1/10mm" });
             int val = (int)((length ?? 0) / Math.Pow(10, faktor));
             WriteUShort((ushort)val);
         }
 
         private void WriteUShortLength(int length, string valueName, int faktor = 0)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteUshortLength, args: new[] { valueName, length.ToString(), faktor == 0 ? "1/100mm" : "1/10mm" });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteLengthValue, formatParameter: new[] { valueName, length.ToString(), faktor == 0 ? "1/100mm" : "1/10mm" });
             int val = (int)(length / Math.Pow(10, faktor));
             WriteUShort((ushort)val);
         }
@@ -1241,21 +1241,21 @@ namespace ASSIST_Plus.Converter
         /// </summary>
         private void WriteIntLength(int? length, string valueName, int faktor = 0)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteUshortLength, args: new[] { valueName, length?.ToString() ?? "0", faktor == 0 ? "1/100mm" : "1/10mm" });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteLengthValue, formatParameter: new[] { valueName, length?.ToString() ?? "0", faktor == 0 ? "1/100mm" : "1/10mm" });
             int val = (int)((length ?? 0) / Math.Pow(10, faktor));
             WriteInt(val);
         }
 
         private void WriteIntLength(int length, string valueName, int faktor = 0)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteUshortLength, args: new[] { valueName, length.ToString(), faktor == 0 ? "1/100mm" : "1/10mm" });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteLengthValue, formatParameter: new[] { valueName, length.ToString(), faktor == 0 ? "1/100mm" : "1/10mm" });
             int val = (int)(length / Math.Pow(10, faktor));
             WriteInt(val);
         }
 
         private void WriteBool(bool value, string valueName)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteBool, args: new[] { valueName, value.ToString() });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteBoolValue, formatParameter: new[] { valueName, value.ToString() });
             WriteByte((byte)(value ? 1 : 0));
         }
 
@@ -1264,7 +1264,7 @@ namespace ASSIST_Plus.Converter
         /// </summary>
         private void WriteString(string value, string valueName, int length = 0)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteString, args: new[] { valueName, value, length.ToString() });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteStringValue, formatParameter: new[] { valueName, value, length.ToString() });
             for (int i = 0; i < value.Length; i++)
             {
                 _writer.Write(value[i]);
@@ -1281,7 +1281,7 @@ namespace ASSIST_Plus.Converter
 
         private void WriteBytes(byte[] values, string valueName)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteBytes, args: new[] { valueName, string.Join(";", values) });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteByteArrayValue, formatParameter: new[] { valueName, string.Join(";", values) });
             foreach (byte val in values)
             {
                 WriteByte(val);
@@ -1295,13 +1295,13 @@ namespace ASSIST_Plus.Converter
 
         private void WriteByte(int? value, string valueName)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteByte, args: new[] { valueName, value?.ToString() ?? "0" });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteByteValue, formatParameter: new[] { valueName, value?.ToString() ?? "0" });
             WriteByte((byte)(value ?? 0));
         }
 
         private void WriteByte(int value, string valueName)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteByte, args: new[] { valueName, value.ToString() });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteByteValue, formatParameter: new[] { valueName, value.ToString() });
             WriteByte((byte)value);
         }
 
@@ -1325,13 +1325,13 @@ namespace ASSIST_Plus.Converter
 
         private void WriteUShort(int value, string valueName)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteUshort, args: new[] { valueName, value.ToString() });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteShortValue, formatParameter: new[] { valueName, value.ToString() });
             WriteUShort((ushort)value);
         }
 
         private void WriteInt(int value, string valueName)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteInt, args: new[] { valueName, value.ToString() });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteIntValue, formatParameter: new[] { valueName, value.ToString() });
             _writer.Write(value);
         }
 
@@ -1342,7 +1342,7 @@ namespace ASSIST_Plus.Converter
 
         private void WriteUInt(uint value, string valueName)
         {
-            Logger.Write(LogLevel.Verbose, LogMessage.BinaryConverterWriteInt, args: new[] { valueName, value.ToString() });
+            Logger.Write(LogLevel.Trace, LogMessage.CONVERTER_WriteIntValue, formatParameter: new[] { valueName, value.ToString() });
             _writer.Write(value);
         }
 

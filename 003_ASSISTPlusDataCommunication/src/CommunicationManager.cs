@@ -41,7 +41,7 @@ namespace ASSIST_Plus.Data.Communication
         //singleton pattern - implementation
         private CommunicationManager()
         {
-            Logger.Write(LogLevel.DEBUG, LogMessage.GENERAL_SINGLETON, ".ctor", SourceFilePath, 66);
+            Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_Initialized, ".ctor", SourceFilePath, 66);
         }
 
         //events - raise
@@ -57,9 +57,9 @@ namespace ASSIST_Plus.Data.Communication
         /// <summary>
         /// Are the actions set up?
         /// </summary>
-        public bool ActionsInitialized => _listAction_Add == null ||
-                                        _listAction_Remove == null ||
-                                        _listAction_RemoveAt == null;
+        public bool ActionsInitialized => _listAction_Add != null &&
+                                        _listAction_Remove != null &&
+                                        _listAction_RemoveAt != null;
 
         /// <summary>
         /// A list of all available Serial devices
@@ -141,7 +141,7 @@ namespace ASSIST_Plus.Data.Communication
             }
             catch (Exception ex)
             {
-                Logger.Exception(ex, LogMessage.COMM_GET_PORTNAMES_FAIL);
+                Logger.Exception(ex, LogMessage.COMMUNICATION_PortRequestError);
                 return new List<Port>();
             }
         }
@@ -156,14 +156,14 @@ namespace ASSIST_Plus.Data.Communication
             if (IsRefreshing || IsSleepMode)
                 return;
 
-            Logger.Write(LogLevel.DEBUG, LogMessage.COMM_REFRESH_CONNECTIONS, nameof(RefreshConnections), SourceFilePath, 235);
+            Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_RefreshingConnections, nameof(RefreshConnections), SourceFilePath, 235);
 
             //lock old calls
             IsRefreshing = true;
 
             if (initialRefresh)
             {
-                SetBusyTextAction(nameof(Strings.Transfer_Busy_InitializingTransfer), new string[0]);
+                SetBusyTextAction?.Invoke(nameof(Strings.Transfer_Busy_InitializingTransfer), new string[0]);
             }
 
             //init status variable
@@ -196,7 +196,7 @@ namespace ASSIST_Plus.Data.Communication
                                                                                             d.ConnectionState != ConnectionState.Error);
                 if (connectedPort == null)
                 {
-                    Logger.Write(LogLevel.DEBUG, LogMessage.COMM_FOUND_ALL_PORTS, nameof(RefreshConnections), SourceFilePath, 263,
+                    Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_PortsConnectedCount, nameof(RefreshConnections), SourceFilePath, 263,
                                         (availablePorts?.Count ?? 0).ToString()); //this is NOT the port count, because usually non-transferable USB-Serial devices are detected too
 
                     //start task
@@ -227,10 +227,10 @@ namespace ASSIST_Plus.Data.Communication
             }
 
             //fire event
-            Logger.Write(LogLevel.DEBUG, LogMessage.COMM_REFRESH_COMPLETE, nameof(RefreshConnections), SourceFilePath, 288);
+            Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_RefreshComplete, nameof(RefreshConnections), SourceFilePath, 288);
 
             //hide the notification
-            SetBusyTextAction(null, null);
+            SetBusyTextAction?.Invoke(null, null);
 
             //fire event
             OnConnectionRefresh?.Invoke(this);
@@ -250,7 +250,7 @@ namespace ASSIST_Plus.Data.Communication
         {
             bool globalError = false;
 
-            Logger.Write(LogLevel.DEBUG, LogMessage.COMM_FOUND_ALL_PORTS, nameof(RefreshLastUsedPort), SourceFilePath, 309, LastUsedPort);
+            Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_PortsConnectedCount, nameof(RefreshLastUsedPort), SourceFilePath, 309, LastUsedPort);
 
             //get the port from the port list
             Port lastPort = availablePorts.FirstOrDefault(p => p.LongPortName == LastUsedPort);
@@ -259,7 +259,7 @@ namespace ASSIST_Plus.Data.Communication
                 //update nitification
                 if (initialRefresh)
                 {
-                    SetBusyTextAction(nameof(Strings.Transfer_Busy_InitializingCOMPorts), new[] { lastPort.LongPortName, currentPortCount.ToString(), availablePortCount.ToString() });
+                    SetBusyTextAction?.Invoke(nameof(Strings.Transfer_Busy_InitializingCOMPorts), new[] { lastPort.LongPortName, currentPortCount.ToString(), availablePortCount.ToString() });
                     // The last used port takes the first progress slot, so the following scans
                     // continue counting from 2 of the same total.
                     currentPortCount++;
@@ -278,7 +278,7 @@ namespace ASSIST_Plus.Data.Communication
                         availablePorts.Remove(lastPort);
 
                         //other ports -> wait til first QDI returned
-                        if (device.Port.Type != Port.PortType.Serial)
+                        if (device.Port.Type != Port.PortType.Bluetooth)
                         {
                             // The wait ends as soon as a QDI answer or QDI error sets
                             // InitialConnectingDone. Otherwise the counter runs from 1 to 11 with
@@ -312,7 +312,7 @@ namespace ASSIST_Plus.Data.Communication
                         }
                     }
                 }
-                else if (device.Port.Type == Port.PortType.Serial)//serial device, but error when connecting                    
+                else if (device.Port.Type == Port.PortType.Bluetooth)//serial device, but error when connecting                    
                 {
                     //remove from list
                     availablePorts.Remove(lastPort);
@@ -335,7 +335,7 @@ namespace ASSIST_Plus.Data.Communication
                 //update nitification
                 if (initialRefresh)
                 {
-                    SetBusyTextAction(nameof(Strings.Transfer_Busy_InitializingCOMPorts), new[] { port.LongPortName, currentPortCount.ToString(), availablePortCount.ToString() });
+                    SetBusyTextAction?.Invoke(nameof(Strings.Transfer_Busy_InitializingCOMPorts), new[] { port.LongPortName, currentPortCount.ToString(), availablePortCount.ToString() });
                     currentPortCount++;
                 }
 
@@ -377,7 +377,7 @@ namespace ASSIST_Plus.Data.Communication
                 }
                 if (!isDeviceOk)
                 {
-                    Logger.Write(LogLevel.WARNING, LogMessage.COMM_CONNECT_COM_PORT_FAIL, nameof(RefreshUSBPorts), SourceFilePath, 432, port.ToString());
+                    Logger.Write(LogLevel.Warning, LogMessage.COMMUNICATION_ConnectionCouldNotBeOpened, nameof(RefreshUSBPorts), SourceFilePath, 432, port.ToString());
                     // Routing the failure through the internal handler retires the device for this
                     // port and fires OnConnectionRefresh before OnErrorDetected is forwarded.
                     OnErrorDetected_Internal(this, new Events.OnErrorDetectedEventArgs(ErrorCode.LOST_CONNECTION, port, null, "Connection with COM port lost.", false));
@@ -406,7 +406,7 @@ namespace ASSIST_Plus.Data.Communication
                 //update nitification
                 if (initialRefresh)
                 {
-                    SetBusyTextAction(nameof(Strings.Transfer_Busy_InitializingCOMPorts), new[] { port.LongPortName, currentPortCount.ToString(), availablePortCount.ToString() });
+                    SetBusyTextAction?.Invoke(nameof(Strings.Transfer_Busy_InitializingCOMPorts), new[] { port.LongPortName, currentPortCount.ToString(), availablePortCount.ToString() });
                     currentPortCount++;
                 }
 
@@ -446,7 +446,7 @@ namespace ASSIST_Plus.Data.Communication
                         isDeviceOk = true;
 
                         //stop only serial devices
-                        if (device.Port.Type == Port.PortType.Serial)
+                        if (device.Port.Type == Port.PortType.Bluetooth)
                         {
                             // Only a serial port ends the scan after a successful info request.
                             // Other non-USB ports keep the loop going.
@@ -456,7 +456,7 @@ namespace ASSIST_Plus.Data.Communication
                 }
                 if (!isDeviceOk)
                 {
-                    Logger.Write(LogLevel.WARNING, LogMessage.COMM_CONNECT_COM_PORT_FAIL, nameof(RefreshOtherPorts), SourceFilePath, 514, port.ToString());
+                    Logger.Write(LogLevel.Warning, LogMessage.COMMUNICATION_ConnectionCouldNotBeOpened, nameof(RefreshOtherPorts), SourceFilePath, 514, port.ToString());
                     OnErrorDetected_Internal(this, new Events.OnErrorDetectedEventArgs(ErrorCode.LOST_CONNECTION, port, null, "Connection with COM port lost.", false));
                 }
             }
@@ -474,7 +474,7 @@ namespace ASSIST_Plus.Data.Communication
             if (initialRefresh)
             {
                 // Only this one device is handled here, so the progress text always shows 1 of 1.
-                SetBusyTextAction(nameof(Strings.Transfer_Busy_InitializingCOMPorts), new[] { connectedPort.Portname, 1.ToString(), 1.ToString() });
+                SetBusyTextAction?.Invoke(nameof(Strings.Transfer_Busy_InitializingCOMPorts), new[] { connectedPort.Portname, 1.ToString(), 1.ToString() });
             }
 
             //doublecheck if the port can be loaded. Important for example, when the mobile phone is connected and the PTU gets loaded through USB
@@ -494,7 +494,7 @@ namespace ASSIST_Plus.Data.Communication
             }
             if (!isDeviceOk)
             {
-                Logger.Write(LogLevel.WARNING, LogMessage.COMM_CONNECT_COM_PORT_FAIL, nameof(RefreshConnectedPort), SourceFilePath, 560, (connectedPort.Portname ?? ""));
+                Logger.Write(LogLevel.Warning, LogMessage.COMMUNICATION_ConnectionCouldNotBeOpened, nameof(RefreshConnectedPort), SourceFilePath, 560, (connectedPort.Portname ?? ""));
                 OnErrorDetected_Internal(this, new Events.OnErrorDetectedEventArgs(ErrorCode.LOST_CONNECTION, connectedPort.Port, null, "Connection with COM port lost.", false));
             }
         }
@@ -506,12 +506,12 @@ namespace ASSIST_Plus.Data.Communication
             Stopwatch sw = new Stopwatch();
             sw.Start();
 
-            Logger.Write(LogLevel.DEBUG, LogMessage.COMM_PROGRESS_PUT_TO_SLEEP, nameof(PutConnectionsToSleep), SourceFilePath, 576, _availableDevices.Count.ToString());
+            Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_ConnectionsToSleep, nameof(PutConnectionsToSleep), SourceFilePath, 576, _availableDevices.Count.ToString());
 
             //abort, if we're already asleep
             if (IsSleepMode == true)
             {
-                Logger.Write(LogLevel.WARNING, LogMessage.COMM_ABORTED_PUT_TO_SLEEP, nameof(PutConnectionsToSleep), SourceFilePath, 580);
+                Logger.Write(LogLevel.Warning, LogMessage.COMMUNICATION_ConnectionAlreadyAsleep, nameof(PutConnectionsToSleep), SourceFilePath, 580);
                 return;
             }
 
@@ -530,28 +530,28 @@ namespace ASSIST_Plus.Data.Communication
                 //null check
                 if (device.Value != null)
                 {
-                    Logger.Write(LogLevel.DEVELOP, LogMessage.DUMMY, nameof(PutConnectionsToSleep), SourceFilePath, 595, device.Key.LongPortName, device.Value.ConnectionState.ToString());
+                    Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_PortCurrentCommunicationState, nameof(PutConnectionsToSleep), SourceFilePath, 595, device.Key.LongPortName, device.Value.ConnectionState.ToString());
                     device.Value.PutConnectionToSleep();
                 }
                 else
                 {
-                    Logger.Write(LogLevel.WARNING, LogMessage.COMM_DEVICE_NULL, nameof(PutConnectionsToSleep), SourceFilePath, 600);
+                    Logger.Write(LogLevel.Warning, LogMessage.COMMUNICATION_DeviceIsNull, nameof(PutConnectionsToSleep), SourceFilePath, 600);
                 }
             }
 
             if (forceWait)
             {
-                Logger.Write(LogLevel.DEBUG, LogMessage.COMM_PROGRESS_FORCED_WAIT, nameof(PutConnectionsToSleep), SourceFilePath, 606);
+                Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_WaitForShutdown, nameof(PutConnectionsToSleep), SourceFilePath, 606);
 
                 int tries = 0;
-                // Each cycle asks every device that is not yet Free to sleep again and then waits
+                // Each cycle asks every device that is not yet closed (NotConnected) to sleep again and then waits
                 // 100 ms. tries runs from 0 to 100, so there are at most 101 cycles, about 10
                 // seconds, before the method returns even if devices are still busy.
                 do
                 {
                     //check which ports are not ready
-                    List<KeyValuePair<Port, SerialDevice>> busyDevices = _availableDevices.Where(d => d.Value.ConnectionState != ConnectionState.Free).ToList() ?? new List<KeyValuePair<Port, SerialDevice>>();
-                    Logger.Write(LogLevel.DEBUG, LogMessage.COMM_PROGRESS_PUT_TO_SLEEP, nameof(PutConnectionsToSleep), SourceFilePath, 613, busyDevices.Count.ToString());
+                    List<KeyValuePair<Port, SerialDevice>> busyDevices = _availableDevices.Where(d => d.Value.ConnectionState != ConnectionState.NotConnected).ToList() ?? new List<KeyValuePair<Port, SerialDevice>>();
+                    Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_ConnectionsToSleep, nameof(PutConnectionsToSleep), SourceFilePath, 613, busyDevices.Count.ToString());
 
                     //abort here
                     if ((busyDevices == null || busyDevices.Count() == 0))
@@ -565,29 +565,29 @@ namespace ASSIST_Plus.Data.Communication
                         //null check
                         if (device.Value != null)
                         {
-                            Logger.Write(LogLevel.DEVELOP, LogMessage.DUMMY, nameof(PutConnectionsToSleep), SourceFilePath, 625, device.Key.LongPortName, device.Value.ConnectionState.ToString());
+                            Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_PortCurrentCommunicationState, nameof(PutConnectionsToSleep), SourceFilePath, 625, device.Key.LongPortName, device.Value.ConnectionState.ToString());
                             device.Value.PutConnectionToSleep();
                         }
                         else
                         {
-                            Logger.Write(LogLevel.WARNING, LogMessage.COMM_DEVICE_NULL, nameof(PutConnectionsToSleep), SourceFilePath, 630);
+                            Logger.Write(LogLevel.Warning, LogMessage.COMMUNICATION_DeviceIsNull, nameof(PutConnectionsToSleep), SourceFilePath, 630);
                         }
                     }
 
                     //no break before 2nd cycle
-                    Logger.Write(LogLevel.WARNING, LogMessage.COMM_DELAY_PUT_THREAD_TO_SLEEP, nameof(PutConnectionsToSleep), SourceFilePath, 635);
+                    Logger.Write(LogLevel.Warning, LogMessage.COMMUNICATION_WaitingForShutdown, nameof(PutConnectionsToSleep), SourceFilePath, 635);
                     Task.Delay(100).Wait();
                 } while (++tries <= 100);
             }
 
-            Logger.Write(LogLevel.DEBUG, LogMessage.COMM_FINISHED, nameof(PutConnectionsToSleep), SourceFilePath, 643, sw.Elapsed.TotalMilliseconds.ToString());
+            Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_PortsPutToSleep, nameof(PutConnectionsToSleep), SourceFilePath, 643, sw.Elapsed.TotalMilliseconds.ToString());
         }
         /// <summary>
         /// Wakups the connection to all available Com-Ports
         /// </summary>
         public void WakeupConnections()
         {
-            Logger.Write(LogLevel.DEBUG, LogMessage.COMM_STOPPED_PUT_TO_SLEEP, nameof(WakeupConnections), SourceFilePath, 648);
+            Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_WakeupConnections, nameof(WakeupConnections), SourceFilePath, 648);
 
             //lock calls
             IsSleepMode = false;
@@ -647,7 +647,7 @@ namespace ASSIST_Plus.Data.Communication
                 }
             }
 
-            Logger.Write(LogLevel.WARNING, LogMessage.COMM_ERROR_CHECK, nameof(OnErrorDetected_Internal), SourceFilePath, 717);
+            Logger.Write(LogLevel.Warning, LogMessage.COMMUNICATION_OnErrorDetected, nameof(OnErrorDetected_Internal), SourceFilePath, 717);
 
             switch (args.ErrorCode)
             {
@@ -670,7 +670,7 @@ namespace ASSIST_Plus.Data.Communication
         }
         private void OnErrorDetectedPreview_Internal(object sender, Events.OnErrorDetectedPreviewEventArgs args)
         {
-            Logger.Write(LogLevel.WARNING, LogMessage.COMM_ERROR_PRECHECK, nameof(OnErrorDetectedPreview_Internal), SourceFilePath, 748);
+            Logger.Write(LogLevel.Warning, LogMessage.COMMUNICATION_OnErrorDetectedPreview, nameof(OnErrorDetectedPreview_Internal), SourceFilePath, 748);
 
             OnErrorDetectedPreview?.Invoke(sender, args);
         }
@@ -678,7 +678,7 @@ namespace ASSIST_Plus.Data.Communication
         //methods - dispose
         public void Dispose()
         {
-            Logger.Write(LogLevel.WARNING, LogMessage.GENERAL_DISPOSE, nameof(Dispose), SourceFilePath, 755);
+            Logger.Write(LogLevel.Warning, LogMessage.COMMUNICATION_DisposingManager, nameof(Dispose), SourceFilePath, 755);
 
             //dispose system objects
             foreach (var device in _availableDevices)

@@ -15,20 +15,20 @@ namespace ASSIST_Plus.Data.Communication
         public Boolean Loaded { get; private set; }
 
 		/// <summary>
-		/// Rejects fewer than 46 bytes even though only bytes 0 to 25 are read; BitConverter reads
-		/// in the host byte order.
+		/// Rejects fewer than 46 bytes even though only bytes 0 to 25 are read; the numbers are
+		/// big-endian, as the file is written.
 		/// </summary>
 		public FileHeader(Byte[] data)
 		{
 			if (data.Length < 46)
 			{
-				Logger.Write(LogLevel.ERROR, LogMessage.EXCEPTION_FILEHEADER_TOOSHORT);
+				Logger.Write(LogLevel.Error, LogMessage.COMMUNICATION_ErrorReadingHeader);
 				throw new Exception($"Bytearray too short for Header! Needs to be at least 46 byte. Length: {data.Length}");
 			}
-			FileVersion = BitConverter.ToInt16(data, 0);
-			VialabVersion = BitConverter.ToInt16(data, 2);
-			VialabRevision = BitConverter.ToInt16(data, 4);
-			VialabSubrevision = BitConverter.ToInt16(data, 6);
+			FileVersion = (Int16)(data[0] << 8 | data[1]);
+			VialabVersion = (Int16)(data[2] << 8 | data[3]);
+			VialabRevision = (Int16)(data[4] << 8 | data[5]);
+			VialabSubrevision = (Int16)(data[6] << 8 | data[7]);
 
             Byte[] uuid = new byte[16];
             for (int i = 0; i < uuid.Length; i++)

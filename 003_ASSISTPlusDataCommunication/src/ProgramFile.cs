@@ -15,13 +15,13 @@ namespace ASSIST_Plus.Data.Communication
         public byte[] Data { get; private set; }
         /// <summary>
         /// Removes the last 9 characters of the name; a name shorter than 9 throws, and a null
-        /// MetaData throws when the state is not NONE.
+        /// MetaData throws when the state is not NotLoaded.
         /// </summary>
         public string ProgramName
         {
             get
             {
-                if (LoadedState != LoadedState.NONE)
+                if (LoadedState != LoadedState.NotLoaded)
                 {
                     var n = MetaData.name.Length - 9;
                     return MetaData.name.Remove(n);

@@ -17,7 +17,6 @@ using ASSIST_Plus.Library.Steps.Enums;
 using System.Runtime.CompilerServices;
 using ASSIST_Plus.Utility.BuisnessObjects;
 using ASSIST_Plus.Logging;
-using ASSIST_Plus.Library.Labware.Deck.DeckLocationProperties;
 using ASSIST_Plus.Library.Config.FileManagement;
 using ASSIST_Plus.Library.ConfigMigration;
 using ASSIST_Plus.Utility;
@@ -283,7 +282,7 @@ namespace ASSIST_Plus.Library
             ret.DisplayNameOnPipette = string.Empty;
 
             ret.ResetChangeTracker();
-            ret.CurrentStatus = Logic.Enums.ChangeStatus.Created;
+            ret.CurrentStatus = Logic.Enums.ChangeStatus.New;
 
             return ret;
         }
@@ -297,14 +296,14 @@ namespace ASSIST_Plus.Library
                 //if the version of the config file is a later one than the current version, it cannot be loaded
                 if (config.ConfigVersion > CURRENT_VERSION)
                 {
-                    return LoadConfigResult.ToNewFileVersion;
+                    return LoadConfigResult.VersionIncompatible;
                 }
 
                 // Older config versions are returned for a separate upgrade and are not migrated
                 // here.
                 if (config.ConfigVersion < CURRENT_VERSION)
                 {
-                    return LoadConfigResult.ConfigNeedsUpgrade;
+                    return LoadConfigResult.VersionNeedsToBeMigrated;
                 }
 
                 // The tracker is reset before data migration, so changes made by the migration
@@ -319,7 +318,7 @@ namespace ASSIST_Plus.Library
 
                     if (result != LoadConfigResult.Success)
                     {
-                        return LoadConfigResult.ErrorWhileLoading;
+                        return LoadConfigResult.Failed;
                     }
                 }
 
@@ -334,7 +333,7 @@ namespace ASSIST_Plus.Library
                 return LoadConfigResult.Success;
             }
 
-            return LoadConfigResult.ErrorWhileLoading;
+            return LoadConfigResult.Failed;
         }
 
         public static bool LoadConfig(Stream stream, out AssistConfig config)
@@ -449,7 +448,7 @@ namespace ASSIST_Plus.Library
             config.FilePath = null;
             config.ResetChangeTracker();
             //Set current status so that when previewing a step of a cloned config behaves exactly the same as before
-            config.CurrentStatus = Logic.Enums.ChangeStatus.Created;
+            config.CurrentStatus = Logic.Enums.ChangeStatus.New;
 
             return config.Clone();
         }

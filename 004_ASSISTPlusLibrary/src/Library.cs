@@ -159,6 +159,9 @@ namespace ASSIST_Plus.Library
 				case Tubeholder t:
 					result = this.ExchangeComponent(pathFunc.Invoke(), t, this.Tubeholders, item.IsFavorite, item.IsIxveren);
 					break;
+				case Pipette t:
+					result = this.ExchangeComponent(pathFunc.Invoke(), t, this.Pipettes, item.IsFavorite, item.IsIxveren);
+					break;
 				default:
 					throw new NotImplementedException("Neuer Komponententyp?!?");
 			}
@@ -203,7 +206,7 @@ namespace ASSIST_Plus.Library
 
 			if (!this.CheckName(component))
 			{
-				Logger.Write(LogLevel.Warn, LogMessage.Library0, nameof(SaveLabware), SOURCE_PATH, 290, component.Name, component.GetType().Name);
+				Logger.Write(LogLevel.Warning, LogMessage.CONFIG_MATERIAL_CouldNotbeSaved_InvalidName, nameof(SaveLabware), SOURCE_PATH, 290, component.Name, component.GetType().Name);
 				ErrorOccured?.Invoke(this, new ErrorKeyEventArgs(nameInvalidKey, true, true, false));
 				return false;
 			}
@@ -211,7 +214,7 @@ namespace ASSIST_Plus.Library
 			// itself.
 			if (storage.Except(component).Any(d => string.Compare(d.Name, component.Name, true) == 0))
 			{
-				Logger.Write(LogLevel.Warn, LogMessage.Library1, nameof(SaveLabware), SOURCE_PATH, 296, component.Name, component.GetType().Name);
+				Logger.Write(LogLevel.Warning, LogMessage.CONFIG_MATERIAL_CouldNotbeSaved_NameAlreadyExists, nameof(SaveLabware), SOURCE_PATH, 296, component.Name, component.GetType().Name);
 				ErrorOccured?.Invoke(this, new ErrorKeyEventArgs(nameExistsKey, true, true, false));
 				return false;
 			}
@@ -222,7 +225,7 @@ namespace ASSIST_Plus.Library
 
 			if (DataAccess.WriteXml(component, path, null))
 			{
-				Logger.Write(LogLevel.Debug, LogMessage.Library2, nameof(SaveLabware), SOURCE_PATH, 305, component.Name, component.GetType().Name);
+				Logger.Write(LogLevel.Debug, LogMessage.CONFIG_MATERIAL_Saved, nameof(SaveLabware), SOURCE_PATH, 305, component.Name, component.GetType().Name);
 				if (!storage.Contains(component))
 				{
 					storage.Add(component);
@@ -237,11 +240,11 @@ namespace ASSIST_Plus.Library
 						string oldFilePath = CreateFilePathAlternativeName(component, labware.NameOriginally);
 						if (DataAccess.DeleteXml(oldFilePath))
 						{
-							Logger.Write(LogLevel.Info, LogMessage.Library3, nameof(SaveLabware), SOURCE_PATH, 323, oldFilePath);
+							Logger.Write(LogLevel.Info, LogMessage.CONFIG_Componente_OldFileDelete_Succeeded, nameof(SaveLabware), SOURCE_PATH, 323, oldFilePath);
 						}
 						else
 						{
-							Logger.Write(LogLevel.Warn, LogMessage.Library4, nameof(SaveLabware), SOURCE_PATH, 327, oldFilePath);
+							Logger.Write(LogLevel.Warning, LogMessage.CONFIG_Componente_OldFileDelete_Failed, nameof(SaveLabware), SOURCE_PATH, 327, oldFilePath);
 						}
 
 					}
@@ -255,17 +258,15 @@ namespace ASSIST_Plus.Library
 				(component as LabwareBase).ResetChangeTracker();
 				return true;
 			}
-			Logger.Write(LogLevel.Warn, LogMessage.Library5, nameof(SaveLabware), SOURCE_PATH, 342, component.Name, component.GetType().Name);
+			Logger.Write(LogLevel.Warning, LogMessage.CONFIG_MATERIAL_CouldNotbeSaved_DueToUnknownError, nameof(SaveLabware), SOURCE_PATH, 342, component.Name, component.GetType().Name);
 			ErrorOccured?.Invoke(this, new ErrorKeyEventArgs(writeXMLKey, false, true, false));
 			return false;
 		}
 
 		private void DeleteLabware<T>(T component, ObservableCollection<T> storage) where T : class, ILabwareComponent
 		{
-			// The key is formatted from the component object itself, not its type name as in
-			// SaveLabware.
-			string deleteForbiddenKey = string.Format("Alert_{0}_DeleteForbidden", component);
-			string deleteFailedKey = string.Format("Alert_{0}_Failed", component);
+			string deleteForbiddenKey = string.Format("Alert_{0}_DeleteForbidden", component.GetType().Name);
+			string deleteFailedKey = string.Format("Alert_{0}_Failed", component.GetType().Name);
 
 
 			// Vendor entries can never be deleted from the library.
@@ -307,14 +308,14 @@ namespace ASSIST_Plus.Library
 
 		private void InitLabwareComponent<T>(string folder, ObservableCollection<T> collection, Enums.LibType libType, List<LabwareFavoriteItem> favorites) where T : class, ILabwareComponent
 		{
-			Logger.Write(LogLevel.Debug, LogMessage.Msg1, nameof(InitLabwareComponent), SOURCE_PATH, 405, "Load Labware " + typeof(T).Name);
+			Logger.Write(LogLevel.Debug, LogMessage.DEBUG_Complete, nameof(InitLabwareComponent), SOURCE_PATH, 405, "Load Labware " + typeof(T).Name);
 			bool error = false;
 			foreach (string itemFile in Directory.GetFiles(folder))
 			{
 				T component;
 				if (LabwareBase.LoadItem(itemFile, out component))
 				{
-					Logger.Write(LogLevel.Trace, LogMessage.Msg1, nameof(InitLabwareComponent), SOURCE_PATH, 411, "Read File " + itemFile);
+					Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, nameof(InitLabwareComponent), SOURCE_PATH, 411, "Read File " + itemFile);
 					// Vendor status is not kept in the file; it comes from the folder the file was
 					// read from.
 					if (libType == Enums.LibType.Ixveren)
@@ -334,28 +335,28 @@ namespace ASSIST_Plus.Library
 				}
 				else
 				{
-					Logger.Write(LogLevel.Info, LogMessage.Msg1, nameof(InitLabwareComponent), SOURCE_PATH, 428, "Read Labaware " + typeof(T).Name + " File: " + itemFile + " failed");
+					Logger.Write(LogLevel.Info, LogMessage.DEBUG_Complete, nameof(InitLabwareComponent), SOURCE_PATH, 428, "Read Labaware " + typeof(T).Name + " File: " + itemFile + " failed");
 					// A bad file is skipped and loading goes on; one notification per kind is
 					// raised at the end.
 					error = true;
 				}
 			}
 
-			Logger.Write(LogLevel.Debug, LogMessage.Msg1, nameof(InitLabwareComponent), SOURCE_PATH, 433, $"Labware {typeof(T).Name} Count: {collection.Count}");
+			Logger.Write(LogLevel.Debug, LogMessage.DEBUG_Complete, nameof(InitLabwareComponent), SOURCE_PATH, 433, $"Labware {typeof(T).Name} Count: {collection.Count}");
 			try
 			{
 				collection.Sort(new LabwareComparer());
 			}
 			catch (Exception ex)
 			{
-				Logger.Exception(ex, LogMessage.Exception0);
+				Logger.Exception(ex, LogMessage.COMMON_Error);
 				error = true;
 			}
 
 			if (error)
 			{
 				ErrorOccured?.Invoke(this,
-					new ErrorKeyEventArgs($"Notify_Error_{typeof(T).Name}_Load", isAlert: false, isError: false, isNotify: true));
+					new ErrorKeyEventArgs($"Notify_Error_{typeof(T).Name}_Load", showCustomErrorMessage: false, showAlertWindow: false, showNotification: true));
 			}
 		}
 

@@ -85,6 +85,16 @@ namespace ASSIST_Plus.Logging
         [String("Angegebene Konfigurationsdatei konnte nicht gelöscht werden. (Pfad: '{0}')")]
         CONFIG_CouldNotBeDeleted,
         /// <summary>
+        /// Fehler wenn der Wert eines Schrittattributs nicht gelesen werden kann.
+        /// </summary>
+        [String("Der Wert eines Schrittattributs konnte nicht gelesen werden.")]
+        CONFIG_StepValue_ParseFailed,
+        /// <summary>
+        /// Fehler wenn die Beispielanwendungen nicht gelesen werden können.
+        /// </summary>
+        [String("Die Beispielanwendungen konnten nicht eingelesen werden.")]
+        CONFIG_SampleApplications_ReadFailed,
+        /// <summary>
         /// Die Komponente wurde erfolgreich gespeichert.
         /// </summary>
         [String("Die Komponente '{0}' vom Typ '{1}' wurde erfolgreich gespeichert.")]
@@ -154,6 +164,11 @@ namespace ASSIST_Plus.Logging
         /// </summary>
         [String("Das Gesamtvolumen eines einzelnen Transfer ist groß für die Pipette. Sicherheitsfallback angewendet.")]
         INSTRUCTION_VolumeToHigh,
+        /// <summary>
+        /// Das Volumen eines Ziels passt zusammen mit dem ersten und letzten Dispense nicht in die Spitze.
+        /// </summary>
+        [String("Das Volumen des Ziels passt zusammen mit dem ersten und letzten Dispense-Volumen nicht in die Spitze.")]
+        INSTRUCTION_RepeatDispense_VolumeExceedsTip,
         /// <summary>
         /// Beim parsen des String-Items ist ein Fehler aufgetreten.
         /// </summary>
@@ -650,6 +665,11 @@ namespace ASSIST_Plus.Logging
         [String("Datei {0} kann nicht an Port {1} gesendet. Verbindung bereits geschlossen.")]
         COMMUNICATION_SendingFilePortClosed,
         /// <summary>
+        /// Das Programm konnte nicht an die Pipette gesendet werden.
+        /// </summary>
+        [String("Das Programm konnte nicht an die Pipette gesendet werden.")]
+        COMMUNICATION_SendingFileFailed,
+        /// <summary>
         /// Eine Antwort wurde von einem Port empfangen.
         /// </summary>
         [String("Antwort von Port {0} empfangen. Command: {1}")]
@@ -744,6 +764,16 @@ namespace ASSIST_Plus.Logging
         /// </summary>
         [String("Report ist bereits offen. Pfad: {0}.")]
         REPORT_ReportAlreadyOpen,
+        /// <summary>
+        /// Die Erstellung des Reports für eine Config wird gestartet.
+        /// </summary>
+        [String("Report für die Config {0} wird erstellt. Pfad: {1}.")]
+        REPORT_RenderStarting,
+        /// <summary>
+        /// Der Report für eine Config konnte nicht gespeichert werden.
+        /// </summary>
+        [String("Report für die Config {0} konnte nicht gespeichert werden. Pfad: {1}.")]
+        REPORT_ErrorWrite,
         /// <summary>
         /// Bei der Generierung des Report ist ein Fehler aufgetreten.
         /// </summary>

@@ -18,7 +18,8 @@ namespace ASSIST_Plus.Logging
         Info = 2,
         Warning = 3,
         Error = 4,
-        Fatal = 5
+        Fatal = 5,
+        Off = 6
     }
 
     public sealed class Logger
@@ -129,6 +130,8 @@ namespace ASSIST_Plus.Logging
                     return NLog.LogLevel.Error;
                 case LogLevel.Fatal:
                     return NLog.LogLevel.Fatal;
+                case LogLevel.Off:
+                    return NLog.LogLevel.Off;
             }
 
             // Reached for any enum value without a case here, e.g. a cast integer such as

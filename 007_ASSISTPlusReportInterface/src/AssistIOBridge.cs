@@ -20,7 +20,7 @@ namespace ASSIST_Plus.ReportInterface
             System.Console.WriteLine(msg);
             // The console gets the raw message and the logger gets it trimmed. The caller
             // attributes are filled in by the compiler at the call site.
-            Logger.Write(logLevel, LogMessage.None, methodName, filePath, lineNumber, msg.Trim());
+            Logger.Write(logLevel, LogMessage.DEBUG_Complete, methodName, filePath, lineNumber, msg.Trim());
         }
         
         /// <summary>

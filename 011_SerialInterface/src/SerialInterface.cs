@@ -110,7 +110,7 @@ namespace SerialInterface
         private void StartWork()
         {
             //Asynchron call of method and ignore return value...
-            Thread sendThread = new Thread(delegate () { try { Work(); } catch (Exception err) { Console.Write(err.Message, "Error Send Command"); } });
+            Thread sendThread = new Thread(delegate () { try { Work(); } catch (Exception err) { Console.WriteLine("Error Send Command: " + err.Message); } });
             sendThread.Start();
         }
 
@@ -135,9 +135,9 @@ namespace SerialInterface
 
                 if (InWork != null)
                 {
-                    // A command is sent only while its state is OK_Data and the port is open;
+                    // A command is sent only while its state is Request and the port is open;
                     // otherwise it stays in InWork until a response, timeout or error clears it.
-                    if (InWork.State == Commands.CommandState.OK_Data && SerialPort.IsOpen)
+                    if (InWork.State == Commands.CommandState.Request && SerialPort.IsOpen)
                     {
                         var packet = InWork.GetMessageData();
                         var request = ProtocolObject.GetRequest(packet);
@@ -233,10 +233,10 @@ namespace SerialInterface
                     lock (m_lock)
                     {
                         InWork.DeserializeData(response);
-                        // States other than Successfull, ErrorMessageData and ErrorUnknownDevice
+                        // States other than Response, ErrorMessageData and ErrorUnknownDevice
                         // leave InWork set, so the next Work call may resend it if its state is
-                        // OK_Data.
-                        if (InWork.State == Commands.CommandState.Successfull)
+                        // Request.
+                        if (InWork.State == Commands.CommandState.Response)
                         {
                             ReceivedAnswer?.Invoke("SerialInterface", InWork);
                             InWork = null;
@@ -319,7 +319,7 @@ namespace SerialInterface
                 // repeatedly.
                 if (!SerialPort.IsOpen)
                 {
-                    Logger.Write(LogLevel.DEBUG, LogMessage.OPEN, SerialPort.PortName);
+                    Logger.Write(LogLevel.Debug, LogMessage.SERIALINTERFACE_OpenPort, formatParameter: SerialPort.PortName);
                     // now open serial port
                     lock (m_lock)
                     {
@@ -389,7 +389,7 @@ namespace SerialInterface
         /// </summary>
         public void Dispose()
         {
-            Logger.Write(LogLevel.DEBUG, LogMessage.DISPOSE, SerialPort.PortName);
+            Logger.Write(LogLevel.Debug, LogMessage.SERIALINTERFACE_DisposeInterface, formatParameter: SerialPort.PortName);
             // dispose timeout timer
             if (TimeoutTimer != null)
             {

@@ -66,7 +66,7 @@ namespace ASSIST_Plus.ReportProcessor
                     break;
             }
 
-            Logger.Write(ParameterContainer.C_DebugLogLevel, LogMessage.DEBUG, $"IPC Client -> Debug mode: {ParameterContainer.DebugMode}");
+            Logger.Write(ParameterContainer.C_DebugLogLevel, LogMessage.DEBUG_Complete, formatParameter: $"IPC Client -> Debug mode: {ParameterContainer.DebugMode}");
             if (ParameterContainer.DebugMode == ReportDebugMode.Advanced || ParameterContainer.DebugMode == ReportDebugMode.FullDebugging)
             {
                 DPIUtility.DPICheck().Log(ParameterContainer.C_DebugLogLevel, "Initial DPI-Settings");
@@ -75,12 +75,12 @@ namespace ASSIST_Plus.ReportProcessor
                 {
                     try
                     {
-                        Logger.Write(ParameterContainer.C_DebugLogLevel, LogMessage.DEBUG, "ProcessDPIAwarness Set to PROCESS_DPI_UNAWARE");
+                        Logger.Write(ParameterContainer.C_DebugLogLevel, LogMessage.DEBUG_Complete, formatParameter: "ProcessDPIAwarness Set to PROCESS_DPI_UNAWARE");
                         DPIUtility.ProcessDPIAwareness = DPIUtilityCore.PROCESS_DPI_AWARENESS.PROCESS_DPI_UNAWARE;
                     }
                     catch (Exception ex)
                     {
-                        Logger.Exception(ex, LogMessage.DEBUG, "Fehler beim Setzten der ProcessDPIAwarness");
+                        Logger.Exception(ex, LogMessage.SINGLELOGMESSAGE_Exception, "Fehler beim Setzten der ProcessDPIAwarness");
                     }
                 }
             }
@@ -120,7 +120,7 @@ namespace ASSIST_Plus.ReportProcessor
                 _parameterContainer = ParameterContainer.FromArgumentString(StartupArguments["container"]);
                 Console.WriteLine("\t\t]");
 
-                Logger.Write(ParameterContainer.C_DebugLogLevel, LogMessage.DEBUG, "ParameterContainer received: " + StartupArguments["container"]);
+                Logger.Write(ParameterContainer.C_DebugLogLevel, LogMessage.DEBUG_Complete, formatParameter: "ParameterContainer received: " + StartupArguments["container"]);
 
                 PipeClient.DEBUG_LOGLEVEL = ParameterContainer.C_DebugLogLevel;
                 PipeClient.DEBUG_MODE = ParameterContainer.DebugMode;

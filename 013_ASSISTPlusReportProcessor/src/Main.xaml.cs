@@ -89,26 +89,26 @@ namespace ASSIST_Plus.ReportProcessor
 				switch (data.Command)
 				{
 					case IPCCommand.SetDataInfo: // Info command received.
-						Logger.Write(LogLevel.Debug, LogMessage.LogMessage154, data.Data.Length.ToString());
+						Logger.Write(LogLevel.Debug, LogMessage.REPORTPROCESSOR_ClientReceivedInfo, formatParameter: data.Data.Length.ToString());
 						Console.WriteLine("IPC Client -> Received Info: {0}", data.Data.Length);
 						if (_reportGenerator.SetInfo(data.Data))
 						{
-							Logger.Write(LogLevel.Trace, LogMessage.LogMessage155);
+							Logger.Write(LogLevel.Trace, LogMessage.REPORTPROCESSOR_ClientInfoRead);
 							// Reply.
 							_interfaceClient.SendMessage(IPCCommand.DataInfoLoaded);
 						}
 						else
 						{
-							Logger.Write(LogLevel.Trace, LogMessage.LogMessage156);
+							Logger.Write(LogLevel.Trace, LogMessage.REPORTPROCESSOR_ClientInfoFailed);
 							Console.WriteLine("IPC Client -> Receiving Info failed: {0}", data.Data.Length);
 							_interfaceClient.SendMessage(IPCCommand.DataInfoLoadFailed);
 						}
 						break;
 					case IPCCommand.SetConfig: // Config command received.
-						Logger.Write(LogLevel.Debug, LogMessage.LogMessage157, data.Data.Length.ToString());
+						Logger.Write(LogLevel.Debug, LogMessage.REPORTPROCESSOR_ClientReceivedConfig, formatParameter: data.Data.Length.ToString());
 						if (_reportGenerator.SetConfig(data.Data))
 						{
-							Logger.Write(LogLevel.Trace, LogMessage.LogMessage158);
+							Logger.Write(LogLevel.Trace, LogMessage.REPORTPROCESSOR_ClientConfigRead);
 							Console.WriteLine("IPC Client -> Received Config: {0}", data.Data.Length);
 
 							// Reply.
@@ -119,7 +119,7 @@ namespace ASSIST_Plus.ReportProcessor
 						}
 						else
 						{
-							Logger.Write(LogLevel.Error, LogMessage.LogMessage159);
+							Logger.Write(LogLevel.Error, LogMessage.REPORTPROCESSOR_ClientConfigFailed);
 							Console.WriteLine("IPC Client -> Receiving Config failed: {0}", data.Data.Length);
 							_interfaceClient.SendMessage(IPCCommand.ConfigLoadFailed);
 						}
@@ -129,7 +129,7 @@ namespace ASSIST_Plus.ReportProcessor
 						// opened.
 						Application.Current.Dispatcher.Invoke(() =>
 						{
-							Logger.Write(LogLevel.Debug, LogMessage.LogMessage171);
+							Logger.Write(LogLevel.Debug, LogMessage.REPORTPROCESSOR_ClientShuttingDown);
 							Close();
 						});
                         break;

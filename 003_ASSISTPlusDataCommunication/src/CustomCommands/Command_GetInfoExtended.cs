@@ -43,6 +43,13 @@ namespace ASSIST_Plus.Data.Communication.CustomCommands
 
         public override void DeserializeData(SerialInterface.SerialInterface.RequestResponsedata response)
         {
+            // An error answer, or one too short to hold the model number, can't be read.
+            if (response.errorcode != 0 || response.data == null || response.data.Length < 106)
+            {
+                State = CommandState.ErrorMessageData;
+                return;
+            }
+
             // Owner takes bytes 0 to 11 and SerialNr bytes 12 to 21 of the reply; bytes 22 to 25
             // are not read.
             Owner = HelperClass.ParseStringValue(response.data, 0, 12);
@@ -55,7 +62,7 @@ namespace ASSIST_Plus.Data.Communication.CustomCommands
                 Volume = vol;
 
             // Byte 105 of the reply holds the model number as one raw byte, so ModelNr ranges 0 to
-            // 255; a reply shorter than 106 bytes throws here.
+            // 255.
             ModelNr = response.data[105];
 
             // Marking the command as Response must come after all fields are set, so readers of

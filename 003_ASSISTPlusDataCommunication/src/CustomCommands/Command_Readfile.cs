@@ -1,3 +1,4 @@
+using System.Text;
 using SerialInterface;
 using SerialInterface.Commands;
 namespace ASSIST_Plus.Data.Communication.CustomCommands
@@ -15,6 +16,11 @@ namespace ASSIST_Plus.Data.Communication.CustomCommands
         public string Filename { get; set; }
 
         /// <summary>
+        /// the file as read from the device (null until answered)
+        /// </summary>
+        public byte[] Data => _rawdata;
+
+        /// <summary>
         /// Filename includes the drive prefix and the path on the device.
         /// </summary>
         public Command_Readfile(string filename) : base(CommandTyp.FileReadCommand)
@@ -27,7 +33,8 @@ namespace ASSIST_Plus.Data.Communication.CustomCommands
             // The reply buffer is kept as is, without parsing; callers read the file contents from
             // it.
             _rawdata = response.data;
-            State = CommandState.Response;
+            // an error answer (e.g. no such file) holds no file
+            State = response.errorcode == 0 ? CommandState.Response : CommandState.ErrorMessageData;
         }
 
         public override SerialInterface.SerialInterface.RequestResponsedata GetMessageData()
@@ -37,9 +44,9 @@ namespace ASSIST_Plus.Data.Communication.CustomCommands
             if (State == CommandState.Request)
             {
                 State = CommandState.Message;
-                // Expects 514 bytes of data and waits up to 5000 ms, longer than the info request
-                // because a file transfer takes more time.
-                return new SerialInterface.SerialInterface.RequestResponsedata(514, null,
+                // Message type 514 (0x0202, file read) carries the file name in ASCII and waits up
+                // to 5000 ms, longer than the info request because a file transfer takes more time.
+                return new SerialInterface.SerialInterface.RequestResponsedata(514, Encoding.ASCII.GetBytes(Filename),
                     5000);
             }
 

@@ -177,7 +177,7 @@ namespace ASSIST_Plus.Library.Config
             }
             catch (IOException ioe)
             {
-                Logger.Exception(ioe, LogMessage.SampleApplicationsReadError);
+                Logger.Exception(ioe, LogMessage.CONFIG_SampleApplications_ReadFailed);
             }
 
             (SampleFiles ?? (SampleFiles = new ObservableCollection<ConfigFileItem>())).Clear();

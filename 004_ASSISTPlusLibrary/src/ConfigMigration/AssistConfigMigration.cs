@@ -9,7 +9,7 @@ namespace ASSIST_Plus.Library.ConfigMigration
     public static class AssistConfigMigration
     {
         /// <summary>
-        /// Upgrades the config version first, then the data version; returns CFG_MigrationFAILED on
+        /// Upgrades the config version first, then the data version; returns VersionMigrationFailed on
         /// any failed step or exception rather than throwing.
         /// </summary>
         public static LoadConfigResult Migrate(this AssistConfig config)
@@ -23,33 +23,33 @@ namespace ASSIST_Plus.Library.ConfigMigration
                     switch (config.ConfigVersion)
                     {
                         case 0:
-                            if (config.MigrateToV1() == LoadConfigResult.CFG_SUCCESS)
+                            if (config.MigrateToV1() == LoadConfigResult.Success)
                                 continue;
-                            return LoadConfigResult.CFG_MigrationFAILED;
+                            return LoadConfigResult.VersionMigrationFailed;
                         default:
-                            { return LoadConfigResult.CFG_MigrationFAILED; }
+                            { return LoadConfigResult.VersionMigrationFailed; }
                     }
                 }
 
-                if (config.MigrateData() != LoadConfigResult.CFG_SUCCESS)
-                    return LoadConfigResult.CFG_MigrationFAILED;
+                if (config.MigrateData() != LoadConfigResult.Success)
+                    return LoadConfigResult.VersionMigrationFailed;
 
                 // Clears tracked changes so that a config that was only migrated on load does not
                 // count as edited.
                 config.ResetChangeTracker();
-                return LoadConfigResult.CFG_SUCCESS;
+                return LoadConfigResult.Success;
             }
             catch (System.Exception e)
             {
-                Logger.Exception(e, LogMessage.Config_Migrate_Exception);
-                return LoadConfigResult.CFG_MigrationFAILED;
+                Logger.Exception(e, LogMessage.CONFIG_MigrationFailed);
+                return LoadConfigResult.VersionMigrationFailed;
             }
         }
 
         private static LoadConfigResult MigrateToV1(this AssistConfig config)
         {
             config.ConfigVersion = 1;
-            return LoadConfigResult.CFG_SUCCESS;
+            return LoadConfigResult.Success;
         }
 
         /// <summary>
@@ -67,32 +67,32 @@ namespace ASSIST_Plus.Library.ConfigMigration
                     switch (config.DataVersion)
                     {
                         case 0:
-                            if (config.MigrateDataToV1() != LoadConfigResult.CFG_SUCCESS)
-                                return LoadConfigResult.CFG_MigrationFAILED;
+                            if (config.MigrateDataToV1() != LoadConfigResult.Success)
+                                return LoadConfigResult.VersionMigrationFailed;
                             break;
                         case 1:
-                            if (config.MigrateDataToV2() != LoadConfigResult.CFG_SUCCESS)
-                                return LoadConfigResult.CFG_MigrationFAILED;
+                            if (config.MigrateDataToV2() != LoadConfigResult.Success)
+                                return LoadConfigResult.VersionMigrationFailed;
                             break;
                         default:
-                            return LoadConfigResult.CFG_MigrationFAILED;
+                            return LoadConfigResult.VersionMigrationFailed;
                     }
                 }
 
                 config.ResetChangeTracker();
-                return LoadConfigResult.CFG_SUCCESS;
+                return LoadConfigResult.Success;
             }
             catch (System.Exception e)
             {
-                Logger.Exception(e, LogMessage.Config_Migrate_Data_Exception);
-                return LoadConfigResult.CFG_MigrationFAILED;
+                Logger.Exception(e, LogMessage.CONFIG_DataMigrationFailed);
+                return LoadConfigResult.VersionMigrationFailed;
             }
         }
 
         private static LoadConfigResult MigrateDataToV1(this AssistConfig config)
         {
             config.DataVersion = 1;
-            return LoadConfigResult.CFG_SUCCESS;
+            return LoadConfigResult.Success;
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace ASSIST_Plus.Library.ConfigMigration
                     // Dispense-type steps take their wells from Target, while MultiAspirate takes
                     // them from Source; any other step type keeps a null selection and is left
                     // unchanged.
-                    if (step.Type == Library.Steps.Enums.StepTypes.RepeatDispense || step.Type == Steps.Enums.StepTypes.Dilute || step.Type == Steps.Enums.StepTypes.Dispense)
+                    if (step.Type == Steps.Enums.StepTypes.RepeatDispense || step.Type == Steps.Enums.StepTypes.Dilute || step.Type == Steps.Enums.StepTypes.Dispense)
                         selection = step.GetValueGroup(Steps.Enums.StepAttributeGroupTypes.Target)?.GetValue<Utility.BuisnessObjects.Complex.SelectionElement>(Steps.Enums.StepAttributeValueTypes.Selection);
                     else if (step.Type == Steps.Enums.StepTypes.MultiAspirate)
                         selection = step.GetValueGroup(Steps.Enums.StepAttributeGroupTypes.Source)?.GetValue<Utility.BuisnessObjects.Complex.SelectionElement>(Steps.Enums.StepAttributeValueTypes.Selection);
@@ -137,12 +137,12 @@ namespace ASSIST_Plus.Library.ConfigMigration
                 // This is reached only if every step was processed without throwing, so a partial
                 // failure leaves DataVersion at 1.
                 config.DataVersion = 2;
-                return LoadConfigResult.CFG_SUCCESS;
+                return LoadConfigResult.Success;
             }
             catch (System.Exception e)
             {
-                Logger.Exception(e, LogMessage.Config_Migrate_Exception);
-                return LoadConfigResult.CFG_MigrationFAILED;
+                Logger.Exception(e, LogMessage.CONFIG_MigrationFailed);
+                return LoadConfigResult.VersionMigrationFailed;
             }
 
 

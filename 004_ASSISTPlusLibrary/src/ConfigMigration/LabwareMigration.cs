@@ -8,7 +8,7 @@ namespace ASSIST_Plus.Library.ConfigMigration
     {
         /// <summary>
         /// Upgrades a labware item step by step up to ConfigVersion 1; any exception is logged and
-        /// reported as CFG_MigrationFAILED.
+        /// reported as VersionMigrationFailed.
         /// </summary>
         public static LoadConfigResult Migrate(this ILabwareComponent item)
         {
@@ -20,26 +20,26 @@ namespace ASSIST_Plus.Library.ConfigMigration
                     switch (item.ConfigVersion)
                     {
                         case 0:
-                            if (item.MigrateToV1() == LoadConfigResult.CFG_SUCCESS)
+                            if (item.MigrateToV1() == LoadConfigResult.Success)
                                 continue;
-                            return LoadConfigResult.CFG_MigrationFAILED;
+                            return LoadConfigResult.VersionMigrationFailed;
                         default:
-                            { return LoadConfigResult.CFG_MigrationFAILED; }
+                            { return LoadConfigResult.VersionMigrationFailed; }
                     }
                 }
-                return LoadConfigResult.CFG_SUCCESS;
+                return LoadConfigResult.Success;
             }
             catch (System.Exception e)
             {
-                Logger.Exception(e, LogMessage.Config_Migrate_Exception);
-                return LoadConfigResult.CFG_MigrationFAILED;
+                Logger.Exception(e, LogMessage.CONFIG_MigrationFailed);
+                return LoadConfigResult.VersionMigrationFailed;
             }
         }
 
         private static LoadConfigResult MigrateToV1(this ILabwareComponent item)
         {
             item.ConfigVersion = 1;
-            return LoadConfigResult.CFG_SUCCESS;
+            return LoadConfigResult.Success;
         }
     }
 }

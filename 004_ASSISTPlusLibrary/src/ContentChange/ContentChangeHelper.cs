@@ -18,7 +18,7 @@ namespace ASSIST_Plus.Library.ContentChange
 	/// </summary>
 	public class ContentChangeHelper
 	{
-		public static void ModifySteps(List<ContentChangeAction> actions, AssistConfig config, Labware.Pipette.Pipette pipette, Section section, IDeckContent newContentItem)
+		public static void ModifySteps(List<ContentChangeAction> actions, AssistConfig config, Labware.Pipette.Pipette pipette, Section section = null, IDeckContent newContentItem = null)
 		{
 			if (config != null)
 			{
@@ -213,11 +213,11 @@ namespace ASSIST_Plus.Library.ContentChange
 				{
 					if (Math.Abs(group.GetValue<int?>(StepAttributeValueTypes.OffsetX) ?? 0) > offsetXRange)
 					{
-						group.SetValue(StepAttributeValueTypes.OffsetX, DefaultProvider.DefaultValueProvider.StepDefaults?.OffsetX ?? 0);
+						group.SetValue<int?>(StepAttributeValueTypes.OffsetX, DefaultProvider.DefaultValueProvider.StepDefaults?.OffsetX ?? 0);
 					}
 					if (Math.Abs(group.GetValue<int?>(StepAttributeValueTypes.OffsetY) ?? 0) > offsetYRange)
 					{
-						group.SetValue(StepAttributeValueTypes.OffsetY, DefaultProvider.DefaultValueProvider.StepDefaults?.OffsetY ?? 0);
+						group.SetValue<int?>(StepAttributeValueTypes.OffsetY, DefaultProvider.DefaultValueProvider.StepDefaults?.OffsetY ?? 0);
 					}
 				}
 			}

@@ -100,9 +100,9 @@ namespace ASSIST_Plus.Library.FillingState
             {
                 if (prevItem.NextState != null)
                 {
-                    // The old successor's PrevState is not moved to the new item, so it still
-                    // points to prevItem.
+                    // The old successor now follows the new item.
                     item.NextState = prevItem.NextState;
+                    item.NextState.PrevState = item;
                 }
                 prevItem.NextState = item;
             }
@@ -153,8 +153,9 @@ namespace ASSIST_Plus.Library.FillingState
             {
                 if (nextItem.PrevState != null)
                 {
-                    // The predecessor's NextState is not redirected to the new item.
+                    // The old predecessor now leads to the new item.
                     item.PrevState = nextItem.PrevState;
+                    item.PrevState.NextState = item;
                 }
                 nextItem.PrevState = item;
             }

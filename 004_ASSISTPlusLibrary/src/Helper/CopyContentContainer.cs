@@ -12,6 +12,7 @@ namespace ASSIST_Plus.Library.Helper
 
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using ASSIST_Plus.Library.Steps.Enums.Attributes;
     using ASSIST_Plus.Attribute;
     using ASSIST_Plus.Library.Enums;

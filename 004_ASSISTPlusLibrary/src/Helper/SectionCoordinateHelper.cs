@@ -54,7 +54,7 @@ namespace ASSIST_Plus.Library.Helper
         /// <summary>
         /// Calculates the bounds of the given <paramref name="wellConfig"/> and returns its bounds.
         /// </summary>
-        public static Rect GetWellBounds(WellConfigurationBase wellConfig, int x, int y, bool withGap = false)
+        public static Rect GetWellBounds(WellConfigurationBase wellConfig, int x = 0, int y = 0, bool withGap = false)
         {
             // Validates that the point is within the bounds.
             if (x < 0 || x >= wellConfig.CollumnCount || y < 0 || y >= wellConfig.RowCount)
@@ -175,7 +175,7 @@ namespace ASSIST_Plus.Library.Helper
         /// <returns>
         /// <see langword="null"/> if no match could be found. Otherwise <see cref="Well"/>.
         /// </returns>
-        public static Well GetWellFromEnumerable(IEnumerable<Well> controls, TupleCoord pos) => controls.FirstOrDefault(w => w.CoordinatesReal.Equals(TupleCoordToPair(pos)));
+        public static Well GetWellFromEnumerable(this IEnumerable<Well> controls, TupleCoord pos) => controls.FirstOrDefault(w => w.CoordinatesReal.Equals(TupleCoordToPair(pos)));
 
         /// <summary>
         /// Searches (<see cref="IEnumerable{Well}"/>) for a <see cref="Well"/> at the given
@@ -184,7 +184,7 @@ namespace ASSIST_Plus.Library.Helper
         /// <returns>
         /// <see langword="null"/> if no match could be found. Otherwise <see cref="Well"/>.
         /// </returns>
-        public static Well GetWellFromEnumerable(IEnumerable<Well> controls, int x, int y) => controls.FirstOrDefault(w => w.CoordinatesReal.Equals(TupleCoordToPair(x, y)));
+        public static Well GetWellFromEnumerable(this IEnumerable<Well> controls, int x, int y) => controls.FirstOrDefault(w => w.CoordinatesReal.Equals(TupleCoordToPair(x, y)));
 
         /// <summary>
         /// Converts the given <paramref name="x"/> and <paramref name="y"/> into a <see cref="Utility.BuisnessObjects.Pair{int, char}"/>.

@@ -21,9 +21,9 @@ namespace ASSIST_Plus.Library.Labware
     /// <summary>
     /// Represents a labware within a welllayout.
     /// </summary>
-    [XmlInclude(typeof(Tubeholder))]
-    [XmlInclude(typeof(Reservoir))]
-    [XmlInclude(typeof(Plate))]
+    [XmlInclude(typeof(Tubeholder.Tubeholder))]
+    [XmlInclude(typeof(Reservoir.Reservoir))]
+    [XmlInclude(typeof(Plate.Plate))]
     [DebuggerDisplay("Name: {UniqueName}")]
     public class LabwareBase : ConfigBase,  ILabwareComponent
     {
@@ -275,7 +275,7 @@ namespace ASSIST_Plus.Library.Labware
             component.NameOriginally = NEW_COMPONENT_NAME;
             component.Name = Name + "_Copy";
             component.IsIxveren = false;
-            component.CurrentStatus = ChangeStatus.IsNew;
+            component.CurrentStatus = ChangeStatus.New;
 
             return component;
         }
@@ -338,7 +338,7 @@ namespace ASSIST_Plus.Library.Labware
             {
                 // Marking an item as new resets its original name to the placeholder, so it no
                 // longer matches any stored name.
-                if (this.CurrentStatus == ChangeStatus.IsNew)
+                if (this.CurrentStatus == ChangeStatus.New)
                 {
                     this.NameOriginally = NEW_COMPONENT_NAME;
                 }

@@ -2,7 +2,6 @@ using ASSIST_Plus.Library.Labware;
 using ASSIST_Plus.Library.Labware.BaseObjects;
 using ASSIST_Plus.Library.Labware.Deck;
 using ASSIST_Plus.Library.Labware.Reservoir;
-using ASSIST_Plus.Library.Measuring.StateRecording.Structs;
 using ASSIST_Plus.Library.Steps;
 using ASSIST_Plus.Library.Steps.Enums;
 using ASSIST_Plus.Utility;
@@ -37,7 +36,7 @@ namespace ASSIST_Plus.Library.PipettingHeights
         /// <param name="config">The configuration.</param>
         /// <param name="validationType">Type of the validation.</param>
         /// <param name="changedContentSection">The section and a virtual changed content section.</param>
-        public static void CalculateStepHeights(this Step step, AssistConfig config, StepAttributeValueTypes validationType, Tuple<Deck.Section, IDeckContent> changedContentSection = null)
+        public static void CalculateStepHeights(this Step step, AssistConfig config, StepAttributeValueTypes validationType, Tuple<Section, IDeckContent> changedContentSection = null)
         {
             // Steps of these types move no liquid through a tip, so they get no pipetting heights
             // and their groups stay as they are.
@@ -114,7 +113,7 @@ namespace ASSIST_Plus.Library.PipettingHeights
                             break;
                     }
 
-                    Deck.Section section = config.Deck.GetConfigDeckSection(sectionGroup);
+                    Section section = config.Deck.GetConfigDeckSection(sectionGroup);
                     IDeckContent sectionContent = section?.Content;
                     // A caller can pass a section together with content that is not yet on the
                     // deck. That content replaces the real content only for the matching section,
@@ -143,7 +142,7 @@ namespace ASSIST_Plus.Library.PipettingHeights
                                                  StepAttributeGroupTypes heightType,
                                                  StepAttributeGroup heightGroup,
                                                  StepAttributeGroup sectionGroup,
-                                                 Deck.Section section,
+                                                 Section section,
                                                  IDeckContent sectionContent)
         {
             // Each of these may be missing, for example a step without a chosen source or an empty
@@ -218,7 +217,7 @@ namespace ASSIST_Plus.Library.PipettingHeights
         /// <param name="step">The step containing the heights.</param>
         /// <param name="config">The configuration.</param>
         /// <param name="changedContentSection">The section and a virtual changed content section.</param>
-        public static void UpdateSafetyBottomDistance(this Step step, AssistConfig config, Tuple<Deck.Section, IDeckContent> changedContentSection = null)
+        public static void UpdateSafetyBottomDistance(this Step step, AssistConfig config, Tuple<Section, IDeckContent> changedContentSection = null)
         {
             if (step.Type != StepTypes.Delay && step.Type != StepTypes.ManualFilling && step.Type != StepTypes.ManualFilling_First && step.Type != StepTypes.Message)
             {
@@ -242,7 +241,7 @@ namespace ASSIST_Plus.Library.PipettingHeights
                             break;
                     }
 
-                    Deck.Section section = config.Deck.GetConfigDeckSection(sectionGroup);
+                    Section section = config.Deck.GetConfigDeckSection(sectionGroup);
                     IDeckContent sectionContent = section?.Content;
                     if (changedContentSection != null)
                     {
@@ -320,7 +319,7 @@ namespace ASSIST_Plus.Library.PipettingHeights
                         break;
                 }
 
-                Deck.Section section = config.Deck?.GetConfigDeckSection(sectionGroup);
+                Section section = config.Deck?.GetConfigDeckSection(sectionGroup);
                 if (section != null)
                 {
                     return GetElementRange(step,
@@ -374,7 +373,7 @@ namespace ASSIST_Plus.Library.PipettingHeights
         public static void CalculateHeights(this List<HeightElement> heightElements,
                                             Step step,
                                             StepAttributeGroupTypes heightType,
-                                            Deck.Section section,
+                                            Section section,
                                             bool tipTravel,
                                             bool heightConfigType,
                                             int elementBottomHeight,
@@ -553,7 +552,7 @@ namespace ASSIST_Plus.Library.PipettingHeights
                     sectionGroup = step.GetValueGroup(StepAttributeGroupTypes.Target);
                     break;
             }
-            Deck.Section section = config.Deck.GetConfigDeckSection(sectionGroup);
+            Section section = config.Deck.GetConfigDeckSection(sectionGroup);
             if (heightsGroup != null && sectionGroup != null)
             {
                 if (section?.Content != null && config.Deck != null)
@@ -677,7 +676,7 @@ namespace ASSIST_Plus.Library.PipettingHeights
             return heights;
         }
 
-        private static (int elementBottomHeight, int elementHeight) GetElementRange(Step step, StepAttributeGroup heightGroup, Deck.Section section, IDeckContent sectionContent, AssistConfig config)
+        private static (int elementBottomHeight, int elementHeight) GetElementRange(Step step, StepAttributeGroup heightGroup, Section section, IDeckContent sectionContent, AssistConfig config)
         {
             // Absolute floor height of the well, as in CalculateHeights. The bottom distance is
             // added to it further down.

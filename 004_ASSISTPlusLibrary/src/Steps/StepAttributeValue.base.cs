@@ -127,7 +127,7 @@ namespace ASSIST_Plus.Library.Steps
                 {
                     if (Debugger.IsAttached)
                         Debugger.Break();
-                    Logger.Exception(ex, LogMessage.CouldNotParseData);
+                    Logger.Exception(ex, LogMessage.CONFIG_StepValue_ParseFailed);
                     // JSON that does not parse gives null, which GetValue then returns as
                     // default(T).
                     _value = null;

@@ -138,7 +138,7 @@ namespace ASSIST_Plus.Report.ViewModel
                     }
                     else
                     {
-                        Logger.Write(LogLevel.Error, LogMessage.E_Report_RenderingFailed,
+                        Logger.Write(LogLevel.Error, LogMessage.DATAOBJECT_MissingValues, formatParameter:
                             $"In der Config {config.DisplayFileName} konnte kein Deck/Pipette/Tip gefunden werden.");
                     }
 
@@ -151,7 +151,7 @@ namespace ASSIST_Plus.Report.ViewModel
                     }
                     else
                     {
-                        Logger.Write(LogLevel.Error, LogMessage.E_Report_RenderingFailed, $"Es konnten keine Schritte in der Config {config.DisplayFileName} gefunden werden.");
+                        Logger.Write(LogLevel.Error, LogMessage.DATAOBJECT_MissingValues, formatParameter: $"Es konnten keine Schritte in der Config {config.DisplayFileName} gefunden werden.");
                     }
 
                     // The creation date is taken from the local clock at the moment of building.
@@ -163,11 +163,11 @@ namespace ASSIST_Plus.Report.ViewModel
                     _ixverenReport.ReportParameters["pageLabelParam"].Value = Library.Library.GetLocalizedString("Reporting_PageLabel");
                     _ixverenReport.ReportParameters["dateMYYYYParam"].Value = $"{date.Day} {formattedMonthName} {date.Year}";
 
-                    Logger.Write(LogLevel.Debug, LogMessage.D_Report_RenderStarting, config.DisplayFileName, outPutFolder);
+                    Logger.Write(LogLevel.Debug, LogMessage.REPORT_RenderStarting, formatParameter: new[] { config.DisplayFileName, outPutFolder });
                 }
                 else
                 {
-                    Logger.Write(LogLevel.Debug, LogMessage.E_Report_RenderingFailed, "Es wurde keine Config übergeben, um den Report zu erstellen. Config = NULL.");
+                    Logger.Write(LogLevel.Debug, LogMessage.DATAOBJECT_MissingValues, formatParameter: "Es wurde keine Config übergeben, um den Report zu erstellen. Config = NULL.");
 
                 }
 
@@ -175,7 +175,7 @@ namespace ASSIST_Plus.Report.ViewModel
             catch (Exception e)
             {
                 Console.WriteLine(e.StackTrace);
-                Logger.Exception(e, LogMessage.D_Report_RenderFailed, config.DisplayFileName);
+                Logger.Exception(e, LogMessage.REPORT_ErrorGenerate, config.DisplayFileName);
                 _showErrorAction?.Invoke(this, ReportExitCode.ErrorCompilingReport);
                 return null;
             }
@@ -209,14 +209,14 @@ namespace ASSIST_Plus.Report.ViewModel
                 }
                 catch (IOException ioe)
                 {
-                    Logger.Exception(ioe, LogMessage.E_Report_WritingFailed, config?.DisplayFileName, outPutFolder);
+                    Logger.Exception(ioe, LogMessage.REPORT_ErrorWrite, config?.DisplayFileName, outPutFolder);
                     _showErrorAction?.Invoke(this, ReportExitCode.ErrorSavingReport);
                     return null;
                 }
             }
             catch (Exception e)
             {
-                Logger.Exception(e, LogMessage.E_Report_WritingFailed, config?.DisplayFileName, outPutFolder);
+                Logger.Exception(e, LogMessage.REPORT_ErrorWrite, config?.DisplayFileName, outPutFolder);
                 _showErrorAction?.Invoke(this, ReportExitCode.ErrorGeneralSavingReport);
                 return null;
             }

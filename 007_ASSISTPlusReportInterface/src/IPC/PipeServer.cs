@@ -108,7 +108,7 @@ namespace ASSIST_Plus.ReportInterface.IPC
             }
             catch (Exception ex)
             {
-                Logger.Exception(ex, LogMessage.Error_CancelReportProcess);
+                Logger.Exception(ex, LogMessage.REPORT_CancelFailed);
             }
         }
         
@@ -152,7 +152,7 @@ namespace ASSIST_Plus.ReportInterface.IPC
             {
                 case IPCCommand.Startup_Reply:
                     Console.WriteLine("IPC Server: Startup Complete");
-                    Logger.Write(LogLevel.Diagnostic, LogMessage.Diag_ProcessReportPipeline);
+                    Logger.Write(LogLevel.Trace, LogMessage.REPORTPROCESSOR_ServerStartupComplete);
                     this.Status = IPCStatus.Server_ReadyToSendInfo;
                     break;
                 case IPCCommand.SendInfo_Success:

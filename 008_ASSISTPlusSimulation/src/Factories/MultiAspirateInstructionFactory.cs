@@ -131,7 +131,7 @@ namespace ASSIST_Plus.Simulation.Factories
                 // own; the loop stops with a warning instead of repeating forever.
                 if (currentSources.Count == 0 && remainingSources.Any())
                 {
-                    Logger.Write(LogLevel.Warning, LogMessage.Simulation_FactoryMultiAspirateErrorMaxVolume);
+                    Logger.Write(LogLevel.Warning, LogMessage.INSTRUCTION_VolumeToHigh);
                     break;
                 }
 

@@ -85,7 +85,7 @@ namespace ASSIST_Plus.Simulation.Factories
                         // aber diese Menge noch nicht abgearbeitet wurde, Log-File informieren.
                         if (first && t.Item2 <= Pipette.MaxVolume)
                         {
-                            Logger.Write(LogLevel.Debug, LogMessage.Instruction_RepeatDispense_SourceVolumeRequirement);
+                            Logger.Write(LogLevel.Debug, LogMessage.INSTRUCTION_RepeatDispense_VolumeExceedsTip);
                         }
                         // Nicht zum aktuellen aspirat-Volumen hinzufügen.
                         return false;
@@ -94,7 +94,7 @@ namespace ASSIST_Plus.Simulation.Factories
 
                 if (current.Count == 0 && remainingTargets.Any())
                 {
-                    Logger.Write(LogLevel.Error, LogMessage.Instruction_RepeatDispense_DispenseError);
+                    Logger.Write(LogLevel.Error, LogMessage.INSTRUCTION_NoDispenseTargetAvailable);
                     break;
                 }
 

@@ -64,7 +64,7 @@ namespace ASSIST_Plus.Utility.BuisnessObjects
             catch (Exception e)
             {
                 // The file name goes into the log entry to show which file failed.
-                Logger.Exception(e, LogMessage.KnProxyHost_ReadXRack_xmlSerializationException,
+                Logger.Exception(e, LogMessage.CONFIG_NotExisting,
                     fileName);
                 return false;
             }
@@ -81,7 +81,7 @@ namespace ASSIST_Plus.Utility.BuisnessObjects
             catch (Exception e)
             {
                 // A stream has no name, so only the exception is logged.
-                Logger.Exception(e, LogMessage.LabwareConfigurationHandler_InvalidXmlConfigFileStreamMessage);
+                Logger.Exception(e, LogMessage.Config_NoStream);
                 return false;
             }
         }

@@ -59,12 +59,14 @@ namespace ASSIST_Plus.Utility.BuisnessObjects
 
         #region Public Methods
 
+        public override bool Equals(object obj)
+        {
+            return base.Equals(obj) && Equals(Item3, ((Pair<T1, T2, T3>)obj).Item3);
+        }
+
         public override int GetHashCode()
         {
-            // Because ?? binds looser than ^, this parses as Item1?.GetHashCode() ?? (1 ^
-            // (Item2?.GetHashCode() ?? (1 ^ (Item3?.GetHashCode() ?? 1)))); Item2 and Item3 count
-            // only when the earlier items are null.
-            return Item1?.GetHashCode() ?? 1 ^ Item2?.GetHashCode() ?? 1 ^ Item3?.GetHashCode() ?? 1;
+            return (Item1?.GetHashCode() ?? 1) ^ (Item2?.GetHashCode() ?? 1) ^ (Item3?.GetHashCode() ?? 1);
         }
 
         public override string ToString()

@@ -300,7 +300,7 @@ namespace ASSIST_Plus.Controls
 
 		private void Window_Closed(object sender, WindowClosedEventArgs e)
 		{
-			Logger.Write(Logging.LogLevel.Info, Logging.LogMessage.C_301, nameof(Window_Closed), args: LabwareComponent.Name);
+			Logger.Write(Logging.LogLevel.Info, Logging.LogMessage.CONTROLS_WindowClosed, nameof(Window_Closed), formatParameter: LabwareComponent.Name);
 
 			// Closed first so the error window does not outlive the dialog.
 			_validationErrorWindow?.Close();
@@ -313,11 +313,11 @@ namespace ASSIST_Plus.Controls
 			{
 				if (Globals.Instance.Library.Reset(LabwareComponent))
 				{
-					Logger.Write(Logging.LogLevel.Info, Logging.LogMessage.C_302, nameof(Window_Closed), args: LabwareComponent.Name);
+					Logger.Write(Logging.LogLevel.Info, Logging.LogMessage.CONFIG_Component_Reset_Succeeded, nameof(Window_Closed), formatParameter: LabwareComponent.Name);
 				}
 				else
 				{
-					Logger.Write(Logging.LogLevel.Error, Logging.LogMessage.C_303, nameof(Window_Closed), args: LabwareComponent.Name);
+					Logger.Write(Logging.LogLevel.Error, Logging.LogMessage.CONFIG_Componente_Reset_Failed, nameof(Window_Closed), formatParameter: LabwareComponent.Name);
 				}
 			}
 		}

@@ -243,7 +243,7 @@ namespace ASSIST_Plus.Controls
 
 		internal override void StepValueHeightsControl_Loaded(object sender, RoutedEventArgs e)
 		{
-			Logger.Write(LogLevel.Debug, LogMessage.STEPPLATECONTROL_START, nameof(StepValueHeightsControl_Loaded));
+			Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_MethodsLoaded_Start, nameof(StepValueHeightsControl_Loaded));
 
 			if (CurrentStep != null)
 			{
@@ -295,7 +295,7 @@ namespace ASSIST_Plus.Controls
 			// well.
 			TipTouchControlVisible = CurrentSection != null && CurrentSection.SectionContent != null && CurrentSection.SectionContent.SelectedWells.Any();
 
-			Logger.Write(LogLevel.Debug, LogMessage.STEPPLATECONTROL_END, nameof(StepValueHeightsControl_Loaded));
+			Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_MethodsLoaded_End, nameof(StepValueHeightsControl_Loaded));
 		}
 
 		protected override void CreateInfos()

@@ -271,11 +271,11 @@ namespace ASSIST_Plus.Controls
 
         internal virtual void StepValueHeightsControl_Loaded(object sender, RoutedEventArgs e)
         {
-            Logger.Write(LogLevel.DEBUG, LogMessage.MC_POSITION_MODEL_TOUCH_LOADING_START);
+            Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_MethodsLoaded_Start);
             // Refreshes only when the value group belongs to the current step.
             if (DeckSectionStepGroup != null && CurrentStep != null && CurrentStep.ValueGroups.Contains(ValueStepGroup))
                 UpdateValues();
-            Logger.Write(LogLevel.DEBUG, LogMessage.MC_POSITION_MODEL_TOUCH_LOADING_END);
+            Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_MethodsLoaded_End);
         }
 
         protected void StepValueHeightsControl_TouchMouseDown(object sender, Point position, Viewbox viewbox, HandleDragState dragState)

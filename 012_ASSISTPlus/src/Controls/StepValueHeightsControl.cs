@@ -491,7 +491,7 @@ namespace ASSIST_Plus.Controls
 
         internal override void StepValueHeightsControl_Loaded(object sender, RoutedEventArgs e)
         {
-            Logger.Write(LogLevel.Debug, LogMessage.MethodStart, nameof(StepValueHeightsControl_Loaded));
+            Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_MethodsLoaded_Start, nameof(StepValueHeightsControl_Loaded));
             if (CurrentStep != null)
             {
                 // The source configuration reads the source selection and tip usage groups.
@@ -542,7 +542,7 @@ namespace ASSIST_Plus.Controls
             }
 
 
-            Logger.Write(LogLevel.Debug, LogMessage.MethodEnd, nameof(StepValueHeightsControl_Loaded));
+            Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_MethodsLoaded_End, nameof(StepValueHeightsControl_Loaded));
         }
 
         protected virtual List<HeightElement> GetAndInitDefaultHeightValues()

@@ -69,7 +69,7 @@ namespace ASSIST_Plus.Controls
         }
         internal override void StepValueHeightsControl_Loaded(object sender, RoutedEventArgs e)
         {
-            Logger.Write(LogLevel.Debug, LogMessage.Control_LoadControlValues_Start, source: nameof(StepValueHeightsControl_Loaded));
+            Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_MethodsLoaded_Start, methodName: nameof(StepValueHeightsControl_Loaded));
             // Values are loaded only when the value group belongs to the current step, so a
             // control left over from another step keeps its old state.
             if (CurrentStep != null && CurrentStep.ValueGroups.Contains(ValueStepGroup))
@@ -107,7 +107,7 @@ namespace ASSIST_Plus.Controls
             {
                 ((IExtendedLifecycle)deckControl).Loaded();
             }
-            Logger.Write(LogLevel.Debug, LogMessage.Control_LoadControlValues_Stop, source: nameof(StepValueHeightsControl_Loaded));
+            Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_MethodsLoaded_End, methodName: nameof(StepValueHeightsControl_Loaded));
         }
 
         /// <summary>

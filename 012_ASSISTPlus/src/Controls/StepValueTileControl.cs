@@ -314,7 +314,7 @@ namespace ASSIST_Plus.Controls
         /// <param name="e"></param>
         public void StepValueTileControl_Loaded(object sender, RoutedEventArgs e)
         {
-            Logger.Write(LogLevel.Debug, LogMessage.STM_UIElementLoaded);
+            Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_MethodsLoaded_Start);
 
             if (DataContext is Step step)
             {
@@ -349,7 +349,7 @@ namespace ASSIST_Plus.Controls
                     }
                 }
             }
-            Logger.Write(LogLevel.Debug, LogMessage.STM_UIElementLoadedCompleted);
+            Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_MethodsLoaded_End);
         }
 
         private void StepValueList_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -46,7 +46,7 @@ namespace ASSIST_Plus.Controls
 
         private static void OnStepValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            Logger.Write(LogLevel.Debug, LogMessage.USER_CTL_INFO_002, "OnStepValueChanged");
+            Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_StepValueChanged_Start, "OnStepValueChanged");
 
             var control = d as StepValueToggleControl;
             #region Bug 18: Check Box lebel Issue in Step Edit Screen fix
@@ -65,7 +65,7 @@ namespace ASSIST_Plus.Controls
                 }
                 #endregion
             }
-            Logger.Write(LogLevel.Debug, LogMessage.USER_CTL_INFO_003, "OnStepValueChanged");
+            Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_StepValueChanged_End, "OnStepValueChanged");
         }
 
         #endregion
@@ -227,7 +227,7 @@ namespace ASSIST_Plus.Controls
 
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            Logger.Write(LogLevel.Debug, LogMessage.USER_CTL_INFO_000, "OnValueChanged");
+            Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_ValueChanged_Start, "OnValueChanged");
 
             if (d is StepValueToggleControl control && e.NewValue != null)
             {
@@ -247,7 +247,7 @@ namespace ASSIST_Plus.Controls
                 }
             }
 
-            Logger.Write(LogLevel.Debug, LogMessage.USER_CTL_INFO_001, "OnValueChanged");
+            Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_ValueChanged_End, "OnValueChanged");
         }
         #endregion        
 

@@ -40,7 +40,7 @@ namespace ASSIST_Plus.Converter
             }
             catch (Exception ex)
             {
-                Logger.Exception(ex, Logging.LogMessage.E36, string.Format("Der Wert {0} konnte nicht konvertiert werden.", value));
+                Logger.Exception(ex, Logging.LogMessage.SINGLELOGMESSAGE_Exception, string.Format("Der Wert {0} konnte nicht konvertiert werden.", value));
             }
             // An unknown operator or a failed conversion returns the input value, not a bool.
             return value;

@@ -41,7 +41,7 @@ namespace ASSIST_Plus.Converter
             }
             catch (Exception ex)
             {
-                Logger.Exception(ex, Logging.LogMessage.E36, string.Format("Der Wert {0} konnte nicht konvertiert werden.", value));
+                Logger.Exception(ex, Logging.LogMessage.SINGLELOGMESSAGE_Exception, string.Format("Der Wert {0} konnte nicht konvertiert werden.", value));
             }
             return value;
         }

@@ -47,7 +47,7 @@ namespace ASSIST_Plus.Converter
         /// </summary>
         public static void ClearControlCache()
         {
-            Logger.Write(LogLevel.Debug, LogMessage.E49);
+            Logger.Write(LogLevel.Debug, LogMessage.CONVERTER_ClearControlCache_Start);
             _sourceControl.DisposeIfNotNull();
             _sourceControl = null;
             _volumeControl.DisposeIfNotNull();
@@ -75,7 +75,7 @@ namespace ASSIST_Plus.Converter
             _manualVolumeControl.DisposeIfNotNull();
             _manualVolumeControl = null;
             ClearCurrentControl();
-            Logger.Write(LogLevel.Debug, LogMessage.E50);
+            Logger.Write(LogLevel.Debug, LogMessage.CONVERTER_ClearControlCache_End);
         }
 
         public static void ClearCurrentControl()
@@ -85,18 +85,18 @@ namespace ASSIST_Plus.Converter
 
         public static void ReloadCurrentControl()
         {
-            Logger.Write(LogLevel.Debug, LogMessage.E51, args: _currentControl?.Name);
+            Logger.Write(LogLevel.Debug, LogMessage.CONVERTER_ReloadCurrentControl_Start, formatParameter: _currentControl?.Name);
             // Panels that do not implement IExtendedLifecycle are left as they are.
             if (_currentControl is null) return;
 
             if (_currentControl is IExtendedLifecycle control)
                 control.Loaded();
-            Logger.Write(LogLevel.Debug, LogMessage.E52, args: _currentControl?.Name);
+            Logger.Write(LogLevel.Debug, LogMessage.CONVERTER_ReloadCurrentControl_End, formatParameter: _currentControl?.Name);
         }
 
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            Logger.Write(LogLevel.Debug, LogMessage.E47);
+            Logger.Write(LogLevel.Debug, LogMessage.CONVERTER_ConvertMethodTabs_Start);
             UserControl userControl = null;
             if (values.Length >= 2)
             {
@@ -208,7 +208,7 @@ namespace ASSIST_Plus.Converter
             // This runs even when no case matched, so unknown types or bad input replace the
             // current panel with null.
             _currentControl = userControl;
-            Logger.Write(LogLevel.Debug, LogMessage.E48);
+            Logger.Write(LogLevel.Debug, LogMessage.CONVERTER_ConvertMethodTabs_End);
             return userControl;
         }
 

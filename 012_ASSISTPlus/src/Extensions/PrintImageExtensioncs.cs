@@ -73,7 +73,7 @@ namespace ASSIST_Plus.Extensions
                         int pixelHeight = (int)(height * CM_TO_INCH_FACTOR * BASE_DPI);
                         (pixelWidth, pixelHeight) = DPIUtility.ClampToResolution(pixelWidth, pixelHeight, screenResolution);
                         if (PipeClient.DEBUG_MODE == ReportDebugMode.Dimension || PipeClient.DEBUG_MODE == ReportDebugMode.Dimension_Full)
-                            Logger.Write(PipeClient.DEBUG_LOGLEVEL, LogMessage.MSG422, nameof(CreateImage), $"{nameof(CreateImage)}.cs", 103, $"ScaleFactor: {scaleFactor} Operating System: {DPIUtility.GetOSVersion()} Screen resolution: {screenResolution.Item1},{screenResolution.Item2}");
+                            Logger.Write(PipeClient.DEBUG_LOGLEVEL, LogMessage.DEBUG_Complete, nameof(CreateImage), $"{nameof(CreateImage)}.cs", 103, $"ScaleFactor: {scaleFactor} Operating System: {DPIUtility.GetOSVersion()} Screen resolution: {screenResolution.Item1},{screenResolution.Item2}");
                         switch (item)
                         {
                             case Pipette pipette:
@@ -205,11 +205,11 @@ namespace ASSIST_Plus.Extensions
                                 Task.Delay(10).Wait();
                                 if (waitCounter > 500)
                                 {
-                                    Logger.Write(LogLevel.Warning, LogMessage.MSG173, nameof(CreateImage), $"{ nameof(CreateImage)}.cs", 235, new string[] { $"{item?.GetType()?.Name ?? string.Empty }_{ step?.Type.ToString() ?? string.Empty}_{step?.Description}" });
+                                    Logger.Write(LogLevel.Warning, LogMessage.RENDERCONTROL_RenderingToLong, nameof(CreateImage), $"{ nameof(CreateImage)}.cs", 235, new string[] { $"{item?.GetType()?.Name ?? string.Empty }_{ step?.Type.ToString() ?? string.Empty}_{step?.Description}" });
                                     return;
                                 }
                             }
-                            Logger.Write(LogLevel.Verbose, LogMessage.MSG173, nameof(CreateImage), $"{ nameof(CreateImage)}.cs", 241, new string[] { $"{item?.GetType()?.Name ?? string.Empty }_{ step?.Type.ToString() ?? string.Empty}_{step?.Description}", $"{waitCounter * 10} ms" });
+                            Logger.Write(LogLevel.Trace, LogMessage.RENDERCONTROL_RenderingDebugInfo, nameof(CreateImage), $"{ nameof(CreateImage)}.cs", 241, new string[] { $"{item?.GetType()?.Name ?? string.Empty }_{ step?.Type.ToString() ?? string.Empty}_{step?.Description}", $"{waitCounter * 10} ms" });
                         });
                         // For step views only the inner deck named "PrintDeck" is rendered. If it
                         // is not found, the whole control is rendered.
@@ -228,11 +228,11 @@ namespace ASSIST_Plus.Extensions
                             bitmap.Render(userControl);
                             image.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bitmap));
                         }
-                        Logger.Write(LogLevel.Verbose, LogMessage.MSG175, nameof(CreateImage), $"{nameof(CreateImage)}.cs", 280, $"{item}");
+                        Logger.Write(LogLevel.Trace, LogMessage.RENDERCONTROL_RenderingSucceeded, nameof(CreateImage), $"{nameof(CreateImage)}.cs", 280, $"{item}");
                     }
                     catch (Exception ex)
                     {
-                        Logger.Exception(ex, LogMessage.MSG176, $"{item}");
+                        Logger.Exception(ex, LogMessage.RENDERCONTROL_RenderingFailed, $"{item}");
                         Globals.Instance.ShowError(null, new ErrorKeyEventArgs("RenderControl_RenderingFailed"));
                     }
                     // Runs even after a rendering failure. The PNG stream is loaded into a
@@ -249,7 +249,7 @@ namespace ASSIST_Plus.Extensions
                     }
                     catch (Exception ex)
                     {
-                        Logger.Exception(ex, LogMessage.MSG176, $"{item}");
+                        Logger.Exception(ex, LogMessage.RENDERCONTROL_RenderingFailed, $"{item}");
                         Globals.Instance.ShowError(null, new ErrorKeyEventArgs("RenderControl_RenderingFailed"));
                     }
                     finally

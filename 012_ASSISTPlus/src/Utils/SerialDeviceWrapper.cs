@@ -322,7 +322,7 @@ namespace ASSIST_Plus.Utils
                         {
                             this.IsDeviceBusy = true;
                         }
-                        Logger.Write(LogLevel.Debug, LogMessage.Communication__AlreadyWaitingForPipette, nameof(InvokeCommand),
+                        Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_CommandOnHold, nameof(InvokeCommand),
                                      $"{nameof(SerialDeviceWrapper)}.cs", 286,
                                      SerialDevice.Portname ?? "", command ?? "");
                     }
@@ -330,7 +330,7 @@ namespace ASSIST_Plus.Utils
                     this.ConnectionState = this.DetermineStatus();
                     return;
                 }
-                Logger.Write(LogLevel.Debug, LogMessage.Communication__AlreadyWaitingForCommand, nameof(InvokeCommand),
+                Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_IsBusy, nameof(InvokeCommand),
                              $"{nameof(SerialDeviceWrapper)}.cs", 294,
                              SerialDevice.Portname??"", command ?? "");
                 return;
@@ -420,7 +420,7 @@ namespace ASSIST_Plus.Utils
             {
                 this.IsDeviceBusy = false;
                 this.ConnectionState = ConnectionState.Error;
-                Logger.Exception(ex, LogMessage.Program__SendToPipetteException);
+                Logger.Exception(ex, LogMessage.COMMUNICATION_SendingFileFailed);
                 Globals.Instance.ShowError(this, new ErrorKeyEventArgs(ControlExtensions.GetLocalizedString("Download_ErrorWritingFile", null, null), false, true));
             }
         }
@@ -516,13 +516,13 @@ namespace ASSIST_Plus.Utils
                                     && step.Type != StepTypes.Mix)
                                 {
                                     var vals = programData.Step_Pipetting_AspirationStartHeight[stepIndex];
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, $"{stepIndex} {pipettingSource.TypeText} " +
+                                    Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: $"{stepIndex} {pipettingSource.TypeText} " +
                                                                     $"- {StepAttributeValueTypes.HeightPipetting} " +
                                                                     $"AspValues From Pipette " +
                                                                     $"Anzahl: {vals.Length} " +
                                                                     $"Values: {vals.ToList().ToListString()}");
                                     var heightElements = HeightCalculationHelper.GetAndInitHeightValues(step, pipettingSource, config);
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
 
                                     var (minHeight, maxHeight) = HeightCalculationHelper.GetElementRange(step, pipettingSource, config);
                                     if (vals.Any())
@@ -539,7 +539,7 @@ namespace ASSIST_Plus.Utils
                                             SerialDeviceWrapper.UpdateSaftyDistance(config, step, pipettingSource, StepAttributeGroupTypes.Pipetting, minPipValue);
                                             (minHeight, maxHeight) = HeightCalculationHelper.GetElementRange(step, pipettingSource, config);
                                         }
-                                        Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, string.Format("{0} {1} - {2} " +
+                                        Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: string.Format("{0} {1} - {2} " +
                                                         "Grenzwerte Min {3} Max {4}", stepIndex.ToString(), pipettingSource.TypeText,
                                                         StepAttributeValueTypes.HeightPipetting.ToString(), minHeight, maxHeight));
 
@@ -555,7 +555,7 @@ namespace ASSIST_Plus.Utils
                                             }
                                         }
                                     }
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
 
                                     pipettingSource.SetValue(StepAttributeValueTypes.HeightPipetting, heightElements);
                                 }
@@ -566,16 +566,16 @@ namespace ASSIST_Plus.Utils
                                     && step.Type != StepTypes.Mix)
                                 {
                                     var vals = programData.Step_Pipetting_DisperseStartHeight[stepIndex];
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, $"{stepIndex} {pipettingSource.TypeText} " +
+                                    Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: $"{stepIndex} {pipettingSource.TypeText} " +
                                                                     $"- {StepAttributeValueTypes.HeightPipetting} " +
                                                                     $"DispValues From Pipette " +
                                                                     $"Anzahl: {vals.Length} " +
                                                                     $"Values: {vals.ToList().ToListString()}");
                                     var heightElements = HeightCalculationHelper.GetAndInitHeightValues(step, pipettingDispense, config);
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
 
                                     var (minHeight, maxHeight) = HeightCalculationHelper.GetElementRange(step, pipettingDispense, config);
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, string.Format("{0} {1} - {2} " +
+                                    Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: string.Format("{0} {1} - {2} " +
                                                     "Grenzwerte Min {3} Max {4}", stepIndex.ToString(), pipettingSource.TypeText,
                                                     StepAttributeValueTypes.HeightPipetting.ToString(), minHeight, maxHeight));
                                     if (vals.Any())
@@ -595,7 +595,7 @@ namespace ASSIST_Plus.Utils
                                             }
                                         }
                                     }
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, nameof(SynchronizeProgramFile), "", 498, $"{stepIndex}", $"{pipettingDispense.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 498, $"{stepIndex}", $"{pipettingDispense.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
 
                                     pipettingDispense.SetValue(StepAttributeValueTypes.HeightPipetting, heightElements);
                                 }
@@ -606,16 +606,16 @@ namespace ASSIST_Plus.Utils
                                     && (mixSource.GetValue<bool>(StepAttributeValueTypes.Mix) is true))
                                 {
                                     var vals = programData.Step_Mix_SourceStartHeight[stepIndex];
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, $"{stepIndex} {pipettingSource.TypeText} " +
+                                    Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: $"{stepIndex} {pipettingSource.TypeText} " +
                                                                     $"- {StepAttributeValueTypes.HeightPipetting} " +
                                                                     $"SourceMixValues From Pipette " +
                                                                     $"Anzahl: {vals.Length} " +
                                                                     $"Values: {vals.ToList().ToListString()}");
                                     var heightElements = HeightCalculationHelper.GetAndInitHeightValues(step, mixSource, config);
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
 
                                     var (minHeight, maxHeight) = HeightCalculationHelper.GetElementRange(step, mixSource, config);
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, string.Format("{0} {1} - {2} " +
+                                    Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: string.Format("{0} {1} - {2} " +
                                                     "Grenzwerte Min {3} Max {4}", stepIndex.ToString(), pipettingSource.TypeText,
                                                     StepAttributeValueTypes.HeightPipetting.ToString(), minHeight, maxHeight));
                                     if (vals.Any())
@@ -636,7 +636,7 @@ namespace ASSIST_Plus.Utils
                                             }
                                         }
                                     }
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, nameof(SynchronizeProgramFile), "", 520, $"{stepIndex}", $"{mixSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 520, $"{stepIndex}", $"{mixSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
 
                                     mixSource.SetValue(StepAttributeValueTypes.HeightPipetting, heightElements);
                                 }
@@ -647,16 +647,16 @@ namespace ASSIST_Plus.Utils
                                     && (mixTarget.GetValue<bool>(StepAttributeValueTypes.Mix) is true))
                                 {
                                     var vals = programData.Step_Mix_TargetStartHeight[stepIndex];
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, $"{stepIndex} {pipettingSource.TypeText} " +
+                                    Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: $"{stepIndex} {pipettingSource.TypeText} " +
                                                                     $"- {StepAttributeValueTypes.HeightPipetting} " +
                                                                     $"TargetMixValues From Pipette " +
                                                                     $"Anzahl: {vals.Length} " +
                                                                     $"Values: {vals.ToList().ToListString()}");
                                     var heightElements = HeightCalculationHelper.GetAndInitHeightValues(step, mixTarget, config);
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
 
                                     var (minHeight, maxHeight) = HeightCalculationHelper.GetElementRange(step, mixTarget, config);
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, string.Format("{0} {1} - {2} " +
+                                    Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: string.Format("{0} {1} - {2} " +
                                                     "Grenzwerte Min {3} Max {4}", stepIndex.ToString(), pipettingSource.TypeText,
                                                     StepAttributeValueTypes.HeightPipetting.ToString(), minHeight, maxHeight));
                                     if (vals.Any())
@@ -677,7 +677,7 @@ namespace ASSIST_Plus.Utils
                                             }
                                         }
                                     }
-                                    Logger.Write(LogLevel.Trace, LogMessage.Program__SynchronizationValues, nameof(SynchronizeProgramFile), "", 498, $"{stepIndex}", $"{mixTarget.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 498, $"{stepIndex}", $"{mixTarget.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
 
                                     mixTarget.SetValue(StepAttributeValueTypes.HeightPipetting, heightElements);
                                 }
@@ -741,7 +741,7 @@ namespace ASSIST_Plus.Utils
                     }
                     else
                     {
-                        Logger.Write(LogLevel.Warning, LogMessage.UserInterface__CommandFunctionIsNull, $"{nameof(SerialDevice_OnAnswer)}", "ASSIST_Plus/Utils/SerialDeviceWrapper");
+                        Logger.Write(LogLevel.Warning, LogMessage.COMMUNICATION_ErrorSerialDeviceNull, $"{nameof(SerialDevice_OnAnswer)}", "ASSIST_Plus/Utils/SerialDeviceWrapper");
                     }
                     break;
                 case Command_Fileaccess_Write _:
@@ -802,7 +802,7 @@ namespace ASSIST_Plus.Utils
                                     if (program.Header.UUID == Globals.Instance.CurrentConfig.UniqueIdentifier)
                                     {
                                         canSynchronize = true;
-                                        Logger.Write(LogLevel.Info, LogMessage.Program__ReadSuccessSynchronized, $"{nameof(SerialDevice_OnAnswer)}",
+                                        Logger.Write(LogLevel.Info, LogMessage.COMMUNICATION_CanSynchronize, $"{nameof(SerialDevice_OnAnswer)}",
                                             $"{nameof(SerialDeviceWrapper)}.cs", 733, $"{program.ProgramName??""}");
                                         break;
                                     }
@@ -814,7 +814,7 @@ namespace ASSIST_Plus.Utils
                     }
                     else
                     {
-                        Logger.Write(LogLevel.Warning, LogMessage.UserInterface__CommandFunctionIsNull,
+                        Logger.Write(LogLevel.Warning, LogMessage.COMMUNICATION_ErrorSerialDeviceNull,
                             $"{nameof(SerialDevice_OnAnswer)}", $"{nameof(SerialDeviceWrapper)}.cs", 746);
                     }
 
@@ -835,12 +835,12 @@ namespace ASSIST_Plus.Utils
                                 this.InvokeCommand(() => this.SerialDevice.ReadFile(this.SerialDevice.StoredPrograms[index].MetaData.name));
                             }
                         }
-                        Logger.Write(LogLevel.Verbose, LogMessage.Communication__LoadPrograms, $"{nameof(SerialDevice_OnAnswer)}", 
+                        Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_ReceivedProgramList, $"{nameof(SerialDevice_OnAnswer)}", 
                             $"{nameof(SerialDeviceWrapper)}.cs", 770, $"{this.SerialDevice?.StoredPrograms?.Count??-1}" ?? "");
                     }
                     else
                     {
-                        Logger.Write(LogLevel.Warning, LogMessage.UserInterface__CommandFunctionIsNull,
+                        Logger.Write(LogLevel.Warning, LogMessage.COMMUNICATION_ErrorSerialDeviceNull,
                             $"{nameof(SerialDevice_OnAnswer)}", $"{nameof(SerialDeviceWrapper)}.cs", 774);
                     }
                     break;

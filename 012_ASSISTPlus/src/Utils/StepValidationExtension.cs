@@ -83,7 +83,7 @@ namespace ASSIST_Plus.Utils
                     }
                     catch (Exception e)
                     {
-                        _ = Logger.Exception(e, LogMessage.Generate_StepValidation_RunningAfterUi_Failed);
+                        _ = Logger.Exception(e, LogMessage.VALIDATION_ErrorOccured);
 
                         _ = Globals.Instance.ShowError(null, new ErrorKeyEventArgs("Validation_ErrorOccured", false, true, false, null));
                     }

@@ -820,7 +820,7 @@ namespace ASSIST_Plus.ViewModels
                     }
                     catch (Exception e)
                     {
-                        Logger.Exception(e, LogMessage.E_ManualDownloadFailed, url.ToString());
+                        Logger.Exception(e, LogMessage.FTP_CONNECTION_FAILED, url.ToString());
                     }
 
                     DataAccess.ReadXml<PdfsVersionInfo>("Docs\\Manual-Version.xml", out var versions);
@@ -851,7 +851,7 @@ namespace ASSIST_Plus.ViewModels
                     }
                     catch (Exception e)
                     {
-                        Logger.Exception(e, LogMessage.E_ManualDownloadFailed, url.ToString());
+                        Logger.Exception(e, LogMessage.FTP_CONNECTION_FAILED, url.ToString());
                     }
 
                     // If the download failed but an earlier copy exists, that copy is opened.
@@ -862,7 +862,7 @@ namespace ASSIST_Plus.ViewModels
                 }
                 catch (Exception e)
                 {
-                    Logger.Exception(e, LogMessage.E_ManualOpenFailed);
+                    Logger.Exception(e, LogMessage.PDF_OPEN);
                     Globals.Instance.ShowError(this, new ErrorKeyEventArgs("Pdf_Open_Failed", true, true, false, null));
                 }
                 // Every exception is caught above, so the busy flag is cleared on every path.
@@ -897,7 +897,7 @@ namespace ASSIST_Plus.ViewModels
             /// </summary>
             public void CancleCreatePDF(object obj)
             {
-                Logger.Write(LogLevel.Info,LogMessage.D_CancleCreatePDF);
+                Logger.Write(LogLevel.Info,LogMessage.REPORT_GenerationCancel);
                 PipeServer.CancelCurrentReportProcess();
                 Globals.Instance.IsBusy = false;
                 Globals.Instance.BusyIndicatorButtonVisibility = Visibility.Collapsed;
@@ -933,7 +933,7 @@ namespace ASSIST_Plus.ViewModels
                         pS.ConnectedProcess.WaitForExit();
                         var exitCode = pS.ConnectedProcess.ExitCode;
                         Console.WriteLine($"IPC Server ended with Code: {exitCode}");
-                        Logger.Write(LogLevel.Info, LogMessage.D_ReportProcessEnded, exitCode.ToString());
+                        Logger.Write(LogLevel.Info, LogMessage.REPORT_Exited, formatParameter: exitCode.ToString());
                         // ExitCode is read before Close. Close releases the process handle, and
                         // ExitCode cannot be read after that.
                         pS.ConnectedProcess?.Close();
@@ -942,7 +942,7 @@ namespace ASSIST_Plus.ViewModels
                 }
                 catch (Exception e)
                 {
-                    Logger.Exception(e, LogMessage.E_ReportCreationFailed);
+                    Logger.Exception(e, LogMessage.REPORT_TaskFailed);
                     Globals.Instance.ShowError(this, new ErrorKeyEventArgs("Report_GenerationFailed", false, true, false, null));
                 }
                 finally
@@ -968,24 +968,24 @@ namespace ASSIST_Plus.ViewModels
                     {
                         case IPCCommand.GetInfo:
                             AssistIOBridge.WriteConsoleLog(logLevel, "IPC Server -> Sending Info");
-                            Logger.Write(LogLevel.Info,LogMessage.D_ReportSendInformation);
+                            Logger.Write(LogLevel.Info,LogMessage.REPORTPROCESSOR_ServerSendingInfo);
                             server.SendInfo();
                             break;
                         case IPCCommand.GetConfig:
                             AssistIOBridge.WriteConsoleLog(logLevel, "IPC Server -> Sending Config...");
-                            Logger.Write(LogLevel.Info, LogMessage.D_ReportSendConfiguration);
+                            Logger.Write(LogLevel.Info, LogMessage.REPORTPROCESSOR_ServerSendingConfig);
                             server.SendConfig(Globals.Instance.CurrentConfig);
                             break;
                         case IPCCommand.GetInfo_Failure:
                             Console.WriteLine("IPC Server -> Sending Info failed!");
-                            Logger.Write(LogLevel.Error,LogMessage.E_ReportSendInformationFailure);
+                            Logger.Write(LogLevel.Error,LogMessage.REPORTPROCESSOR_ServerSendingInfoFailed);
                             Globals.Instance.ShowError(this, new ErrorKeyEventArgs("Report_GenerationFailed", false, true, false, null));
                             AssistIOBridge.WriteConsoleLog(logLevel, "\t\t- Shutting down client");
                             server.SendMessage(IPCCommand.Exit);
                             break;
                         case IPCCommand.GetConfig_Failure:
                             Console.WriteLine("IPC Server -> Sending Config failed!");
-                            Logger.Write(LogLevel.Error,LogMessage.E_ReportSendConfigurationFailure);
+                            Logger.Write(LogLevel.Error,LogMessage.REPORTPROCESSOR_ServerSendingConfigFailed);
                             Globals.Instance.ShowError(this, new ErrorKeyEventArgs("Report_GenerationFailed", false, true, false, null));
                             AssistIOBridge.WriteConsoleLog(logLevel, "\t\t- Shutting down client");
                             server.SendMessage(IPCCommand.Exit);
@@ -995,14 +995,14 @@ namespace ASSIST_Plus.ViewModels
                             // The key arrives as big-endian UTF-16. The reply uses the same
                             // encoding and the form "key:text", so it names the key it answers.
                             var key = System.Text.Encoding.BigEndianUnicode.GetString(data.Data);
-                            Logger.Write(LogLevel.Debug,LogMessage.D_ReportSendResource,key);
+                            Logger.Write(LogLevel.Debug,LogMessage.REPORTPROCESSOR_ServerReceivedResourceRequest, formatParameter: key);
                             Console.WriteLine($"\t\tKey: {key}");
                             var localizedString = Library.Library.GetLocalizedString(key);
                             var sendData = System.Text.Encoding.BigEndianUnicode.GetBytes($"{key}:{localizedString}");
                             server.SendMessage(new DataPacket(IPCCommand.GetResource_Success, sendData));
                             break;
                         case IPCCommand.CloseReport:
-                            Logger.Write(LogLevel.Info,LogMessage.D_ReportShutDown);
+                            Logger.Write(LogLevel.Info,LogMessage.REPORTPROCESSOR_ServerShutdownClient);
                             AssistIOBridge.WriteConsoleLog(logLevel, "IPC Server -> Shutting down Client");
                             server.SendMessage(IPCCommand.Exit);
                             break;
@@ -1017,28 +1017,28 @@ namespace ASSIST_Plus.ViewModels
                             switch (errorCode)
                             {
                                 case ReportExitCode.ReportIsOpen:                                    
-                                    Logger.Write(LogLevel.Error, LogMessage.E_ReportIsAlreadyOpen);
+                                    Logger.Write(LogLevel.Error, LogMessage.REPORTPROCESSOR_ReportIsOpen);
                                     Globals.Instance.ShowError(this, new ErrorKeyEventArgs("Report_IsOpen", true, true, false, null));
                                     break;
                                 case ReportExitCode.ReportOpenFailed:
-                                    Logger.Write(LogLevel.Error, LogMessage.E_ReportOpeningFailed);
-                                    Logger.Write(LogLevel.Error, LogMessage.E_ReportGenerationFailed);
+                                    Logger.Write(LogLevel.Error, LogMessage.REPORTPROCESSOR_FailedToOpen);
+                                    Logger.Write(LogLevel.Error, LogMessage.REPORTPROCESSOR_ReportGenerationFailed);
                                     Globals.Instance.ShowError(this, new ErrorKeyEventArgs("Report_OpenFailed", false, true, false, null));
                                     break;
                                 case ReportExitCode.ReportGenerationFailed:
-                                    Logger.Write(LogLevel.Error, LogMessage.E_ReportGenerationFailed);
+                                    Logger.Write(LogLevel.Error, LogMessage.REPORTPROCESSOR_ReportGenerationFailed);
                                     Globals.Instance.ShowError(this, new ErrorKeyEventArgs("Report_GenerationFailed", false, true, false, null));
                                     break;
                             }
                             
                             //stop server...
-                            Logger.Write(LogLevel.Info,LogMessage.D_ReportCreationFailed);
+                            Logger.Write(LogLevel.Info,LogMessage.REPORTPROCESSOR_ServerShutdownClient);
                             AssistIOBridge.WriteConsoleLog(logLevel, "\t\t- Shutting down client");
                             server.SendMessage(IPCCommand.Exit);
                             break;
                         // An Exit from the helper is only logged; nothing is sent back.
                         case IPCCommand.Exit:
-                            Logger.Write(LogLevel.Info,LogMessage.D_ReportShutDown);
+                            Logger.Write(LogLevel.Info,LogMessage.REPORTPROCESSOR_ServerShuttingDown);
                             Console.WriteLine("IPC Server -> Shutting down...");
                             break;
                     }

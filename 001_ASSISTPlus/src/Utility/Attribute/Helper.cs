@@ -25,9 +25,16 @@ namespace ASSIST_Plus.Utility.Attribute
                     result = target.GetType().GetCustomAttributes(typeof(T), false);
                     break;
                 case AttributeImplementationKind.Member:
+                case AttributeImplementationKind.Enum:
+                case AttributeImplementationKind.Field:
                     // Takes the first member named by target.ToString(); throws when no member has
                     // that name, such as a combined flags value.
                     result = target.GetType().GetMember(target.ToString())[0].GetCustomAttributes(typeof(T), false);
+                    break;
+                case AttributeImplementationKind.All:
+                    result = target.GetType().GetMember(target.ToString())[0].GetCustomAttributes(typeof(T), false);
+                    if (result.Length == 0)
+                        result = target.GetType().GetCustomAttributes(typeof(T), false);
                     break;
             }
             // The kind is not part of the key, so a later call with another kind gets the first

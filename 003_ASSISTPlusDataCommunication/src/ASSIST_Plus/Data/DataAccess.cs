@@ -46,18 +46,18 @@ namespace ASSIST_Plus.Data
                         }
                         catch (Exception e)
                         {
-                            Logger.Exception(e, LogMessage.DATA_ERROR_READ_XML, fileName);
+                            Logger.Exception(e, LogMessage.CONFIG_NotExisting, fileName);
                             return false;
                         }
                     }
                 }
                 // A missing file is logged at error level and yields false, not an exception.
-                Logger.Write(LogLevel.ERROR, LogMessage.DATA_ERROR_READ_XML, fileName);
+                Logger.Write(LogLevel.Error, LogMessage.CONFIG_NotExisting, formatParameter: fileName);
                 return false;
             }
             catch (Exception e)
             {
-                Logger.Exception(e, LogMessage.DATA_ERROR_READ_XML, fileName);
+                Logger.Exception(e, LogMessage.CONFIG_NotExisting, fileName);
                 return false;
             }
         }
@@ -82,14 +82,14 @@ namespace ASSIST_Plus.Data
                     }
                     catch (Exception e)
                     {
-                        Logger.Exception(e, LogMessage.DATA_ERROR_READ_XML_STREAM);
+                        Logger.Exception(e, LogMessage.Config_NoStream);
                         return false;
                     }
                 }
             }
             catch (Exception e)
             {
-                Logger.Exception(e, LogMessage.DATA_ERROR_READ_XML_STREAM);
+                Logger.Exception(e, LogMessage.Config_NoStream);
                 return false;
             }
         }
@@ -120,7 +120,7 @@ namespace ASSIST_Plus.Data
             }
             catch (Exception e)
             {
-                Logger.Exception(e, LogMessage.DATA_ERROR_WRITE_XML, fileName);
+                Logger.Exception(e, LogMessage.CONFIG_CouldNotBeSaved, fileName);
                 return false;
             }
         }
@@ -142,7 +142,7 @@ namespace ASSIST_Plus.Data
             }
             catch (Exception e)
             {
-                Logger.Exception(e, LogMessage.DATA_ERROR_WRITE_XML_STREAM);
+                Logger.Exception(e, LogMessage.CONFIG_CouldNotBeWritten);
                 return false;
             }
         }
@@ -161,7 +161,7 @@ namespace ASSIST_Plus.Data
             }
             catch (Exception e)
             {
-                Logger.Exception(e, LogMessage.DATA_ERROR_DELETE_XML);
+                Logger.Exception(e, LogMessage.CONFIG_CouldNotBeDeleted, path);
                 return false;
             }
         }

@@ -91,7 +91,7 @@ namespace ASSIST_Plus.Library.Config.FileManagement
             get
             {
                 // The short-circuit means LoadConfig runs only while nothing is cached.
-                if (_config == null && AssistConfig.LoadConfig(this, out _config) == LoadConfigResult.ConfigurationHadToBeMigrated)
+                if (_config == null && AssistConfig.LoadConfig(this, out _config) == LoadConfigResult.VersionNeedsToBeMigrated)
                 {
                     AssistConfigMigration.Migrate(_config);
                 }

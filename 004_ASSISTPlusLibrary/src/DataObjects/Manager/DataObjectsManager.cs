@@ -144,7 +144,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
             }
             catch (Exception ex)
             {
-                Logger.Exception(ex, LogMessage.Excp_Param);
+                Logger.Exception(ex, LogMessage.DATAOBJECT_GetTabelInfoFailed);
                 return null;
             }
         }
@@ -190,7 +190,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
             }
             catch (Exception ex)
             {
-                Logger.Exception(ex, LogMessage.Excp_Param);
+                Logger.Exception(ex, LogMessage.DATAOBJECT_GetTabelInfoFailed);
                 return null;
             }
         }
@@ -278,7 +278,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
             }
             catch (Exception ex)
             {
-                Logger.Exception(ex, LogMessage.Excp_Param);
+                Logger.Exception(ex, LogMessage.DATAOBJECT_GetTabelInfoFailed);
                 return null;
             }
         }
@@ -335,7 +335,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
             }
             catch (Exception ex)
             {
-                Logger.Exception(ex, LogMessage.Excp_Param);
+                Logger.Exception(ex, LogMessage.DATAOBJECT_GetTabelInfoFailed);
                 return null;
             }
         }
@@ -367,7 +367,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
                 {
                     SetMixPipettingSummaryData(step);
                 }
-                else if (step.Type != StepTypes.ManualFilling_First || step.Type != StepTypes.ManualFilling)
+                else if (step.Type != StepTypes.ManualFilling_First && step.Type != StepTypes.ManualFilling)
                 {
                     var pairOldTarget = null as Pair<int, char>;
                     var pairOldTargetRightSide = null as Pair<int, char>;
@@ -472,7 +472,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
                             {
                                 if (step.Type != StepTypes.Dilute)
                                 { 
-                                    if (_sourcePosition.Content is Reservoir && _sourcePosition.ContentOrientation == SectionObjectOrientation.Portrait)
+                                    if (_sourcePosition.Content is Reservoir && _sourcePosition.ContentOrientation == Orientation.Portrait)
                                     {
                                         sourceRowAndColumn = $"{pairSource.Item2}{pairSource.Item1}";
                                     }
@@ -485,7 +485,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
                             // The same display rules as for the source are applied to the target.
                             if (!(_targetPosition.Content is Reservoir targetReservoir) || targetReservoir.Wells.CollumnCount != 1)
                             {
-                                if (_targetPosition.Content is Reservoir && _targetPosition.ContentOrientation == SectionObjectOrientation.Portrait)
+                                if (_targetPosition.Content is Reservoir && _targetPosition.ContentOrientation == Orientation.Portrait)
                                 {
                                     targetPosition = $"{pairTarget.Item2}{pairTarget.Item1}";
                                 }
@@ -523,7 +523,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
                             }
                         }
                         else
-                            Logger.Write(LogLevel.Error, LogMessage.Error_WithParam,
+                            Logger.Write(LogLevel.Error, LogMessage.DATAOBJECT_MissingValues, formatParameter:
                                 $"Config {Context.DisplayFileName}: Der Wert der Decksektionpositionierung für den Step {step.Name} mit der ID {step.ID} ist null.");
                     }
                 }
@@ -532,7 +532,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
             }
             catch (Exception ex)
             {
-                Logger.Exception(ex, LogMessage.Excp_Param);
+                Logger.Exception(ex, LogMessage.DATAOBJECT_GetTabelInfoFailed);
                 return null;
             }
         }
@@ -553,7 +553,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
             }
             catch (Exception ex)
             {
-                Logger.Exception(ex, LogMessage.Excp_Param, "ManualFilling-Step Table");
+                Logger.Exception(ex, LogMessage.DATAOBJECT_GetValuesFaild, "ManualFilling-Step Table");
                 return null;
             }
         }
@@ -612,7 +612,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
             }
             catch (Exception ex)
             {
-                Logger.Exception(ex, LogMessage.Excp_Param);
+                Logger.Exception(ex, LogMessage.DATAOBJECT_GetTabelInfoFailed);
                 return null;
             }
         }
@@ -658,7 +658,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
             }
             catch (Exception ex)
             {
-                Logger.Exception(ex, LogMessage.Excp_Param);
+                Logger.Exception(ex, LogMessage.DATAOBJECT_GetTabelInfoFailed);
                 return null;
             }
         }
@@ -1508,7 +1508,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
             }
             catch (Exception ex)
             {
-                Logger.Exception(ex, LogMessage.Excp_Boot, "den Schritt " + step?.Type);
+                Logger.Exception(ex, LogMessage.DATAOBJECT_GetValuesFaild, "den Schritt " + step?.Type);
             }
         }
         #endregion

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ASSIST_Plus.Library.Labware.Deck;
-using ASSIST_Plus.Library.Labware.Displayable;
 using ASSIST_Plus.Logic.BuisnessObjects;
 using ASSIST_Plus.Utility;
 using System.Windows;
@@ -185,9 +185,9 @@ namespace ASSIST_Plus.Library.Labware.BaseObjects
             {
                 case Logic.Enums.ChangeStatus.Deleted:
                     return true;
-                case Logic.Enums.ChangeStatus.Modified:
+                case Logic.Enums.ChangeStatus.Changed:
                 case Logic.Enums.ChangeStatus.New:
-                case Logic.Enums.ChangeStatus.Normal:
+                case Logic.Enums.ChangeStatus.Saved:
                     if(!_unsavedChanges)
                         if(!(Measurements?.UnsavedChanges() ?? false))
                             if(!(Wells?.UnsavedChanges() ?? false))

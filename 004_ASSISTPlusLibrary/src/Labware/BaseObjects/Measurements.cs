@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Xml.Serialization;
-using ASSIST_Plus.Library.Attributes;
 using ASSIST_Plus.Library.Enums;
 using ASSIST_Plus.Library.Labware.Deck;
 using ASSIST_Plus.Library.Labware.Reservoir;

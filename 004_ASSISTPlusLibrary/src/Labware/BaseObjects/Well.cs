@@ -387,7 +387,7 @@ namespace ASSIST_Plus.Library.Labware.BaseObjects
                     //Berechnung für den Reservoir
                     switch (reservoirConfig.Type)
                     {
-                        case ReservoirType.Cube:
+                        case ReservoirType.Block:
                             return FillingStateHeightHelper.CalculateCubeFillingHeight(reservoirConfig.Size, reservoirConfig.Length, volume);
 
                         default:
@@ -461,7 +461,7 @@ namespace ASSIST_Plus.Library.Labware.BaseObjects
                 //Berechnung für den Reservoir
                 switch (reservoirConfig.Type)
                 {
-                    case ReservoirType.Cube:
+                    case ReservoirType.Block:
                         return FillingStateVolumeHelper.CalculateCubeVolume(reservoirConfig.Size, reservoirConfig.Length, height);
 
                     default:

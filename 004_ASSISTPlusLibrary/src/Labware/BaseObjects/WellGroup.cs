@@ -312,7 +312,7 @@ namespace ASSIST_Plus.Library.Labware.BaseObjects
         /// <param name="spacing">Specify spacing between wells</param>
         /// <param name="selectionBrush">Select supplied wells.</param>
         /// <param name="fillBrush">Wells fill brush</param>
-        public WellGroup(Well idWell, int channelCount, SpacingInformation spacing, WellSelection selectionBrush, SolidColorBrush fillBrush, bool gatherOnly = false)
+        public WellGroup(Well idWell, int channelCount, SpacingInformation spacing, WellSelection selectionBrush, SolidColorBrush fillBrush = null, bool gatherOnly = false)
         {
             this.IdentifierWell = idWell;
             this.ChannelCount = channelCount;

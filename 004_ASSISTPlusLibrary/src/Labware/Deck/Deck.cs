@@ -108,7 +108,7 @@ namespace ASSIST_Plus.Library.Labware.Deck
 		public Deck(bool isNew = false)
 		{
 			if (isNew)
-				CurrentStatus = ChangeStatus.ChangedNotSaved;
+				CurrentStatus = ChangeStatus.Changed;
 		}
 		public int Width
 		{
@@ -315,7 +315,7 @@ namespace ASSIST_Plus.Library.Labware.Deck
 			{
 				case ChangeStatus.ChangedSaved:
 					return true;
-				case ChangeStatus.ChangedNotSaved:
+				case ChangeStatus.Changed:
 				case ChangeStatus.Deleted:
 				case ChangeStatus.New:
 					if (!this._unsavedChanges)

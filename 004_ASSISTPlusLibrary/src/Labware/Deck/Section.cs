@@ -4,7 +4,6 @@ using System;
 using System.Diagnostics;
 using System.Xml.Serialization;
 using ASSIST_Plus.Library.Labware.Reservoir;
-using ASSIST_Plus.Library.Utility;
 using ASSIST_Plus.Logging;
 using ASSIST_Plus.Logic.BuisnessObjects;
 

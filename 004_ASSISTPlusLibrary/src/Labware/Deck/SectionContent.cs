@@ -191,7 +191,7 @@ namespace ASSIST_Plus.Library.Labware.Deck
             {
                 // Along rows, or with one column, a reservoir allows only the pipette's minimum
                 // spacing at step 1.
-                if (orientation == Orientation.Row || content.Wells.CollumnCount == 1)
+                if (orientation == Orientation.Landscape || content.Wells.CollumnCount == 1)
                 {
                     possibleSpacing.Add(new SpacingInformation(currentPipette.MinSpacing, 1));
                 }
@@ -223,8 +223,8 @@ namespace ASSIST_Plus.Library.Labware.Deck
             }
             else
             {
-                var wellCount = orientation == Orientation.Row ? content.Wells.RowCount : content.Wells.CollumnCount;
-                var wellGap = orientation == Orientation.Row ? content.Wells.RowGap : content.Wells.CollumnGap;
+                var wellCount = orientation == Orientation.Landscape ? content.Wells.RowCount : content.Wells.CollumnCount;
+                var wellGap = orientation == Orientation.Landscape ? content.Wells.RowGap : content.Wells.CollumnGap;
 
                 for (var pipetteChannelLoop = 1; pipetteChannelLoop < wellCount; pipetteChannelLoop++)
                 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using ASSIST_Plus.Library.BuisnessObjects;
 using ASSIST_Plus.Library.Enums;
 using ASSIST_Plus.Library.Labware.BaseObjects;
 using ASSIST_Plus.Library.Labware.Pipette;

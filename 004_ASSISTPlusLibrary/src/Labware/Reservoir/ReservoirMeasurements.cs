@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Media;
@@ -235,7 +236,7 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
 
             switch (config.Type)
             {
-                case ReservoirType.COL:
+                case ReservoirType.Block:
 
                     #region Columns
 
@@ -269,7 +270,7 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
 
                     #endregion
                     break;
-                case ReservoirType.ROW:
+                case ReservoirType.V_Shape_10: case ReservoirType.V_Shape_25: case ReservoirType.V_Shape_100:
                     #region Row
 
                     switch (orientation)
@@ -388,7 +389,7 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
 
                 switch (config.Type)
                 {
-                    case ReservoirType.ROW:
+                    case ReservoirType.V_Shape_10: case ReservoirType.V_Shape_25: case ReservoirType.V_Shape_100:
 
                         figure.Segments.Add(
                             new LineSegment(new Point(wellStartY + wellSize / 2, fillingHeight), true));
@@ -398,7 +399,7 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
 
                         break;
 
-                    case ReservoirType.COL:
+                    case ReservoirType.Block:
                         {
 
                             var wellGap = Measurements.CalcPixel(config.CollumnGap, 1);
@@ -508,7 +509,7 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
 
             switch (config.Type)
             {
-                case ReservoirType.COL:
+                case ReservoirType.Block:
 
                     // The fill stops 10 % of the depth below the top, leaving a visible headspace.
                     var marginTop = Measurements.CalcPixel(config.Depth * 0.1, 1);
@@ -529,7 +530,7 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
 
                     break;
 
-                case ReservoirType.ROW:
+                case ReservoirType.V_Shape_10: case ReservoirType.V_Shape_25: case ReservoirType.V_Shape_100:
 
                     var marginTopRow = Measurements.CalcPixel(config.Depth * 0.1, 1);
 

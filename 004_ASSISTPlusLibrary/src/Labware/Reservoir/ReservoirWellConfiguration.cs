@@ -17,8 +17,8 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
 
         
         /// <summary>
-        /// Length and RowGap share one backing field, so a well spans exactly one row pitch.
-        /// Changing Length therefore notifies both names.
+        /// Setting Length sets the base RowGap to the same value, so a well spans exactly one row
+        /// pitch.
         /// </summary>
         [XmlElement]
         public int Length
@@ -28,12 +28,10 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
             {
                 if (_rowGap == value) { return; }
                 _rowGap = value;
-                OnPropertyChanged("RowGap");
+                RowGap = value;
                 OnPropertyChanged("Length");
             }
         }
-
-        public int RowGap { get { return Length; } }
 
         public ReservoirType Type
         {

@@ -130,14 +130,14 @@ namespace ASSIST_Plus.Library.Labware.Tips
 		[XmlIgnore]
         public string IconText
 		{
-            // Converts '[123]' to '1.23' and '[1230]' to '12.30' or '[10000]' to '100.
+            // Converts '[123]' to '1.23' and '[1230]' to '12.3' or '[10000]' to '100.
             get
             {
                 // Volume is stored in hundredths of a microlitre: 123 gives 1.23µl, 1230 gives
                 // 12.3µl and 10000 gives 100µl.
-                if(Volume % 100 > 0)
+                if(Volume % 10 > 0)
                     return (Volume / 100.0).ToString("N2") + "µl";
-                if (Volume % 1000 > 0)
+                if (Volume % 100 > 0)
                     return (Volume / 100.0).ToString("N1") + "µl";
                 return (Volume / 100.0).ToString("N0") + "µl";
             }

@@ -198,7 +198,7 @@ namespace ASSIST_Plus.ViewModels.MainContent
             {
                 // Exceptions are logged and not rethrown, so a failing refresh does not escape the
                 // event handler.
-                Logger.Exception(exc, LogLevel.Error, LogMessage.GUI_032);
+                Logger.Exception(exc, LogLevel.Error, LogMessage.COMMUNICATION_RefreshCurrentDevice);
             }
         }
         #region PropertyChanged

@@ -320,7 +320,7 @@ namespace ASSIST_Plus.ViewModels.MainContent
                         {
                             // If the build fails, Simulation stays null and the commands that
                             // check for null stay disabled.
-                            Logger.Exception(ex, LogMessage.GUI_023, $"Ein Fehler in der Simulation der {config}.");
+                            Logger.Exception(ex, LogMessage.SINGLELOGMESSAGE_Exception, $"Ein Fehler in der Simulation der {config}.");
                             Simulation = null;
                         }
                     }

@@ -1,5 +1,4 @@
 using System;
-using ASSIST_Plus.Library.Data;
 
 
 namespace ASSIST_Plus.Library.Steps.Enums.Attributes

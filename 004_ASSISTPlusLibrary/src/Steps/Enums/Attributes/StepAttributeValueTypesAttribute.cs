@@ -1,4 +1,3 @@
-using ASSIST_Plus.Library.Data;
 using ASSIST_Plus.Utility.Attribute;
 using System;
 using System.Linq.Expressions;

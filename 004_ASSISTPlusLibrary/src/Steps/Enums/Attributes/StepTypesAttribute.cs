@@ -1,4 +1,3 @@
-using ASSIST_Plus.Library.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;

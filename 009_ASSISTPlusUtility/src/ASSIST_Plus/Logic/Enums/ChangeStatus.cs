@@ -8,6 +8,8 @@ namespace ASSIST_Plus.Logic.Enums
         Saved,
         New,
         Changed,
-        Sync
+        Sync,
+        ChangedSaved,
+        Deleted
     }
 }
