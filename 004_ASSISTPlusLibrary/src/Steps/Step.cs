@@ -1,12 +1,9 @@
 using ASSIST_Plus.Attribute;
 using ASSIST_Plus.Library.DefaultProvider;
 using ASSIST_Plus.Library.Labware.Pipette;
-using ASSIST_Plus.Library.Steps.Attributes;
 using ASSIST_Plus.Library.Steps.Enums;
 using ASSIST_Plus.Library.Steps.Enums.Attributes;
-using ASSIST_Plus.Library.Steps.ValueRanges;
 using ASSIST_Plus.Logic.BuisnessObjects;
-using ASSIST_Plus.Logic.BuisnessObjects.Attributes;
 using ASSIST_Plus.Utility;
 using ASSIST_Plus.Utility.Attribute;
 using System;
@@ -24,7 +21,7 @@ namespace ASSIST_Plus.Library.Steps
     {
         #region Private Fields
 
-        private StepTypes stepType;
+        private StepTypes stepType = StepTypes.Unknown;
         private ObservableCollection<StepAttributeGroup> valueGroups = new ObservableCollection<StepAttributeGroup>();
         private Guid id;
         private string description;
@@ -79,8 +76,8 @@ namespace ASSIST_Plus.Library.Steps
 
                 // Text that is blank or cannot be parsed gives StepTypes.Unknown.
                 var step = StepTypes.Unknown;
-                if (!string.IsNullOrWhiteSpace(value))
-                    Enum.TryParse<StepTypes>(value, out step);
+                if (!string.IsNullOrWhiteSpace(value) && !Enum.TryParse<StepTypes>(value, out step))
+                    step = StepTypes.Unknown;
 
                 this.Type = step;
                 this.OnPropertyChanged(nameof(this.TypeText));

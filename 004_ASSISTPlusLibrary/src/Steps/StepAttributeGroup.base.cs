@@ -27,7 +27,7 @@ namespace ASSIST_Plus.Library.Steps
 
         public StepAttributeGroup()
         {
-            CurrentStatus = ChangeStatus.Added;
+            CurrentStatus = ChangeStatus.New;
         }
 
         #endregion
@@ -101,7 +101,7 @@ namespace ASSIST_Plus.Library.Steps
                 if (groupType != null && groupType.Values.Contains(valueType))
                 {
                     // The new item uses the group's current tracker state, so it is only marked
-                    // Added while tracking is active.
+                    // New while tracking is active.
                     current = StepAttributeValue.CreateValue(valueType, _changeTrackerActive);
                     Values.Add(current);
                     // Adding a missing value counts as a change of the group itself.
@@ -223,7 +223,7 @@ namespace ASSIST_Plus.Library.Steps
                 newValues.Values.AddRange(attribute.Values.Select(s => StepAttributeValue.CreateValue(s, changeTrackerActive)));
 
             // With tracking inactive, the freshly built group and its values are not reported as
-            // Added or unsaved.
+            // New or unsaved.
             if (!changeTrackerActive)
                 newValues.ResetChangeTracker();
 

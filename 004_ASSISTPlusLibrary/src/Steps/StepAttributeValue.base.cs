@@ -34,9 +34,9 @@ namespace ASSIST_Plus.Library.Steps
 
         public StepAttributeValue()
         {
-            // A new value starts as Added. CreateValue resets this when change tracking is
+            // A new value starts as New. CreateValue resets this when change tracking is
             // inactive.
-            CurrentStatus = ChangeStatus.Added;
+            CurrentStatus = ChangeStatus.New;
         }
 
         #endregion
@@ -211,7 +211,7 @@ namespace ASSIST_Plus.Library.Steps
 
         /// <summary>
         /// Creates a value that holds its type's declared default. With changeTrackerActive false,
-        /// it is not marked as Added.
+        /// it is not marked as New.
         /// </summary>
         internal static StepAttributeValue CreateValue(StepAttributeValueTypes type, bool changeTrackerActive)
         {
