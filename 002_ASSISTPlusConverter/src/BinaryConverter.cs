@@ -121,7 +121,7 @@ namespace ASSIST_Plus.Converter
             WriteUShort(BINSPECVERSION, "u16 File Version");
 
             //VIALINK Version
-            Version assistVersion = Assembly.GetEntryAssembly().GetName().Version;
+            Version assistVersion = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version;
 
             WriteUShort(assistVersion.Major, "u16 VIALINK Version");
 
@@ -181,7 +181,7 @@ namespace ASSIST_Plus.Converter
 
             // 1. Anzahl
             WriteUShort(_config.Deck.Sections.Count(s => s.Content != null), "u16 Anzahl");
-            var offsets = (_config.GlobalParameters.GetValue<List<SectionOffsetElement>>(StepAttributeValueTypes.DeckSectionOffset));
+            var offsets = (_config.GlobalParameters.GetValue<List<SectionOffsetElement>>(StepAttributeValueTypes.SectionOffsets));
 
             // 2. Deckpunkt mit X-Pos.,Y-Pos
 
@@ -241,7 +241,7 @@ namespace ASSIST_Plus.Converter
                 int evaporation = 0;
                 // Deepwell reservoirs get one compartment per column, at least 1. All other types
                 // get one.
-                if (reservoir.Wells.Type == ReservoirType.DeepwellReservoir)
+                if (reservoir.Wells.Type == ReservoirType.Block)
                 {
                     evaporation = reservoir.Wells.CollumnCount > 0 ? reservoir.Wells.CollumnCount : 1;
                 }
@@ -277,7 +277,7 @@ namespace ASSIST_Plus.Converter
                 WriteIntLength(reservoir.Measurements.GetClearHeight(_config.GlobalParameters, reservoirSection), "i32 Clear Height");
 
                 // Evaporation
-                if (reservoir.Wells.Type == ReservoirType.DeepwellReservoir)
+                if (reservoir.Wells.Type == ReservoirType.Block)
                 {
                     Size raster = reservoir.GetRaster(reservoirSection.ContentOrientation);
                     WriteUShortLength((int)raster.Width, "u16\tRaster Compartments");
@@ -293,12 +293,12 @@ namespace ASSIST_Plus.Converter
 
                 //7. Footprint
 
-                if (reservoirSection.ContentOrientation == Orientation.Vertical)
+                if (reservoirSection.ContentOrientation == Orientation.Landscape)
                 {
                     WriteUShortLength(reservoir.Measurements.FootprintLengthMM, "u16 Footprint X");
                     WriteUShortLength(reservoir.Measurements.FootprintWidthMM, "u16 Footprint Y");
                 }
-                else if (reservoirSection.ContentOrientation == Orientation.Horizontal)
+                else if (reservoirSection.ContentOrientation == Orientation.Portrait)
                 {
                     WriteUShortLength(reservoir.Measurements.FootprintWidthMM, "u16 Footprint X");
                     WriteUShortLength(reservoir.Measurements.FootprintLengthMM, "u16 Footprint Y");
@@ -342,7 +342,7 @@ namespace ASSIST_Plus.Converter
                     // 3. Koordinate Reference
                     // 3.1 X
 
-                    if (plateSection.ContentOrientation == Orientation.Vertical)
+                    if (plateSection.ContentOrientation == Orientation.Landscape)
                     {
                         Point hole00 = plate.GetFirstHolePositionByOrientation(plateSection.ContentOrientation);
                         // 3.1 X
@@ -377,12 +377,12 @@ namespace ASSIST_Plus.Converter
                     WriteInt(plate.Measurements.GetClearHeight(_config.GlobalParameters, plateSection), "i32 Clear Height");
 
                     // 6. Footprint
-                    if (plateSection.ContentOrientation == Orientation.Vertical)
+                    if (plateSection.ContentOrientation == Orientation.Landscape)
                     {
                         WriteUShortLength(plate.Measurements.FootprintLengthMM, "u16 Footprint X");
                         WriteUShortLength(plate.Measurements.FootprintWidthMM, "u16 Footprint Y");
                     }
-                    else if (plateSection.ContentOrientation == Orientation.Horizontal)
+                    else if (plateSection.ContentOrientation == Orientation.Portrait)
                     {
                         WriteUShortLength(plate.Measurements.FootprintWidthMM, "u16 Footprint X");
                         WriteUShortLength(plate.Measurements.FootprintLengthMM, "u16 Footprint Y");
@@ -421,8 +421,8 @@ namespace ASSIST_Plus.Converter
                     stepType = (ushort)StepTypes.Marker;
                 }
 
-                // Types above ExternalStepMarker get no table entry.
-                if (stepType <= (ushort)StepTypes.ExternalStepMarker)
+                // ExternalStepMarker and the types above it get no table entry.
+                if (stepType < (ushort)StepTypes.ExternalStepMarker)
                 {
                     WriteUShort(stepType, "u16 Steptyp");
                 }
@@ -440,11 +440,11 @@ namespace ASSIST_Plus.Converter
                 // type appears in the step table alone.
                 switch (step.Type)
                 {
-                    case StepTypes.Aspirate:
-                    case StepTypes.Dispense:
+                    case StepTypes.RepeatDispense:
+                    case StepTypes.Mix:
                     case StepTypes.Transfer:
-                    case StepTypes.Tips:
-                    case StepTypes.NewTip:
+                    case StepTypes.Dilute:
+                    case StepTypes.MultiAspirate:
                         WriteTransferStepData(step);
                         break;
                     case StepTypes.Delay:
@@ -467,36 +467,36 @@ namespace ASSIST_Plus.Converter
             Logger.Write(LogLevel.Info, LogMessage.CONVERTER_StartTransferData);
 
             var sourceGroup = step.GetValueGroup(StepAttributeGroupTypes.Source);
-            var sourceSelectionElement = sourceGroup?.GetValue<SelectionElement>(StepAttributeValueTypes.SourceWells) ?? new SelectionElement();
+            var sourceSelectionElement = sourceGroup?.GetValue<SelectionElement>(StepAttributeValueTypes.Selection) ?? new SelectionElement();
 
             var transferGroup = step.GetValueGroup(StepAttributeGroupTypes.Target);
-            var targetSelectionElement = transferGroup?.GetValue<SelectionElement>(StepAttributeValueTypes.SourceWells) ?? new SelectionElement();
+            var targetSelectionElement = transferGroup?.GetValue<SelectionElement>(StepAttributeValueTypes.Selection) ?? new SelectionElement();
 
             var wasteGroup = step.GetValueGroup(StepAttributeGroupTypes.Waste);
-            var wasteSelectionElement = wasteGroup?.GetValue<SelectionElement>(StepAttributeValueTypes.SourceWells) ?? new SelectionElement();
+            var wasteSelectionElement = wasteGroup?.GetValue<SelectionElement>(StepAttributeValueTypes.Selection) ?? new SelectionElement();
 
-            var aspSettingsGroup = step.GetValueGroup(StepAttributeGroupTypes.AspirateSettings);
-            var dispSettingsGroup = step.GetValueGroup(StepAttributeGroupTypes.DispenseSettings);
+            var aspSettingsGroup = step.GetValueGroup(StepAttributeGroupTypes.Aspiration);
+            var dispSettingsGroup = step.GetValueGroup(StepAttributeGroupTypes.Dispense);
 
             var pipettingGroup = step.GetValueGroup(StepAttributeGroupTypes.Pipetting);
 
-            var tipChangeGroup = step.GetValueGroup(StepAttributeGroupTypes.TipChange);
+            var tipChangeGroup = step.GetValueGroup(StepAttributeGroupTypes.Tips);
 
             var sourceMixGroup = step.GetValueGroup(StepAttributeGroupTypes.SourceMix);
 
             var targetMixGroup = step.GetValueGroup(StepAttributeGroupTypes.TargetMix);
 
-            var tipTouchGroup = step.GetValueGroup(StepAttributeGroupTypes.Touch);
+            var tipTouchGroup = step.GetValueGroup(StepAttributeGroupTypes.TipTouchTarget);
 
             var variousGroup = step.GetValueGroup(StepAttributeGroupTypes.Various);
 
             // sampleCount sets the length of every per-sample array in this step: volumes, wells,
-            // heights and mix heights are all padded or cut to it. A Dispense counts the target
+            // heights and mix heights are all padded or cut to it. A Mix counts the target
             // wells. Other types let the TransferAttribute pick the variable side. With no
             // attribute, or none of its flags set, the count stays 0.
             var sampleCount = 0;
             var transferAttribute = step.Type.GetAttribute<TransferAttribute>();
-            if (step.Type == StepTypes.Dispense)
+            if (step.Type == StepTypes.Mix)
             {
                 sampleCount = targetSelectionElement.Wells?.Count ?? 0;
             }
@@ -519,10 +519,10 @@ namespace ASSIST_Plus.Converter
                 }
             }
 
-            // For a Dispense, the target wells and target mix move into the source slot. The
+            // For a Mix, the target wells and target mix move into the source slot. The
             // target slot is then written from null groups, so it comes out as an empty selection
             // with default values. sampleCount was already taken from the target wells above.
-            if (step.Type == StepTypes.Dispense)
+            if (step.Type == StepTypes.Mix)
             {
                 sourceGroup = transferGroup;
                 sourceMixGroup = targetMixGroup;
@@ -574,10 +574,13 @@ namespace ASSIST_Plus.Converter
             // 1. Sampelanzahl
             WriteUShort(sampleCount, "u16 Number of Samples");
 
-            // A Transfer takes its volumes per source well, and every other type per target well.
-            List<Pair<int, int>> transferWells = stepType == StepTypes.Transfer ? sourceSelectionElement.Wells : targetSelectionElement.Wells;
+            // A Transfer and a MultiAspirate take their volumes per source well, and every other
+            // type per target well.
+            List<Pair<int, int>> transferWells = stepType == StepTypes.Transfer || stepType == StepTypes.MultiAspirate ? sourceSelectionElement.Wells : targetSelectionElement.Wells;
 
-            var volumeList = pipetteGroup.GetValue<List<VolumeElement>>(StepAttributeValueTypes.VolumeList) ?? new List<VolumeElement>();
+            // A Mix step has no Pipetting, Aspiration or Dispense group: their fields are written
+            // as 0 (and the heights as variable).
+            var volumeList = pipetteGroup?.GetValue<List<VolumeElement>>(StepAttributeValueTypes.DispenseVolume) ?? new List<VolumeElement>();
 
             // Volumes follow the order of the wells and are matched by well equality. A well with
             // no volume entry gets 0, and volume entries for wells that are not selected are
@@ -603,47 +606,48 @@ namespace ASSIST_Plus.Converter
             }
 
             // 3. Aspiration Speed in % relativ to max Speed
-            int aspSpeed = pipetteGroup.GetValue<int>(StepAttributeValueTypes.AspSpeed);
+            int aspSpeed = pipetteGroup?.GetValue<int>(StepAttributeValueTypes.AspirationSpeed) ?? 0;
             WriteByte(aspSpeed, $"u8  Aspiration Speed ");
 
             WriteUInt(0, "u32 Exact Asp. Speed");
 
             // 4. Disp Speed in % relativ to max Speed
-            var dispSpeed = pipetteGroup.GetValue<int>(StepAttributeValueTypes.DispSpeed);
+            var dispSpeed = pipetteGroup?.GetValue<int>(StepAttributeValueTypes.DispenseSpeed) ?? 0;
             WriteByte(dispSpeed, $"u8  Dispense Speed");
 
             WriteUInt(0, "u32 Exact Disp. Speed");
 
             // 5. Slow Down Aspiration|Dispense
-            var slowLiquidExit = pipetteGroup.GetValue<bool>(StepAttributeValueTypes.SlowDown);
+            var slowLiquidExit = pipetteGroup?.GetValue<bool>(StepAttributeValueTypes.SlowLiquidExit) ?? false;
             WriteBool(slowLiquidExit, "u8\tSlow Liquid Exit");
 
-            var aspPause = pipetteGroup.GetValue<int>(StepAttributeValueTypes.AspirationPause);
+            var aspPause = pipetteGroup?.GetValue<int>(StepAttributeValueTypes.AspirationDelay) ?? 0;
             WriteByte(aspPause, "u8\tAspiration Pause");
 
-            var dispPause = pipetteGroup.GetValue<int>(StepAttributeValueTypes.DispensePause);
+            var dispPause = pipetteGroup?.GetValue<int>(StepAttributeValueTypes.DispenseDelay) ?? 0;
             WriteByte(dispPause, "u8\tDispense Pause");
 
             // 9. Erste Dispense Volumen
-            var firstDispVolume = pipetteGroup.GetValue<int>(StepAttributeValueTypes.FirstDispense);
+            var firstDispVolume = pipetteGroup?.GetValue<int>(StepAttributeValueTypes.FirstDispenseVolume) ?? 0;
             WriteVolumeValue(firstDispVolume, "u16 First Dispense");
 
             // 10. letzte Dispense Volumen
-            var lastDispenseVolume = stepType == StepTypes.Aspirate ? pipetteGroup.GetValue<int>(StepAttributeValueTypes.LastDispenseVolume) : 0;
+            var lastDispenseVolume = stepType == StepTypes.RepeatDispense ? pipetteGroup.GetValue<int>(StepAttributeValueTypes.LastDispenseVolume) : 0;
 
             // 11. letzter Disp type
             int lastDispType = 0;
-            // Aspirate with a last volume writes type 1 when ReuseLast is set, otherwise 3. For
-            // Tips, disposal choice index 0 gives 3 and index 1 gives 4. A missing attribute
-            // counts as index 0. A choice not in the list, or at any later index, gives 0.
-            if (stepType == StepTypes.Aspirate && lastDispenseVolume > 0)
+            // RepeatDispense with a last volume writes type 1 when the rest goes back to the
+            // source, otherwise 3. For Dilute, back-to choice index 0 (tip) gives 3 and index 1
+            // (waste) gives 4. A missing attribute counts as index 0. A choice not in the list, or
+            // at any later index, gives 0.
+            if (stepType == StepTypes.RepeatDispense && lastDispenseVolume > 0)
             {
-                lastDispType = pipetteGroup.GetValue<bool>(StepAttributeValueTypes.ReuseLast) ? 1 : 3;
+                lastDispType = pipetteGroup.GetValue<string>(StepAttributeValueTypes.LastDispenseType) == "Source" ? 1 : 3;
             }
-            else if (stepType == StepTypes.Tips)
+            else if (stepType == StepTypes.Dilute)
             {
-                var strType = pipetteGroup.GetValue<string>(StepAttributeValueTypes.TipDisposal);
-                int index = StepAttributeValueTypes.TipDisposal.GetAttribute<DropDownValueAttribute>()?.Values.IndexOf(strType) ?? 0;
+                var strType = pipetteGroup.GetValue<string>(StepAttributeValueTypes.LastAspirationBackTo);
+                int index = StepAttributeValueTypes.LastAspirationBackTo.GetAttribute<DropDownValueAttribute>()?.Values.IndexOf(strType) ?? 0;
                 if (index < 0)
                 {
                     lastDispType = 0;
@@ -664,7 +668,7 @@ namespace ASSIST_Plus.Converter
 
             // Type 1 points at the first source well and type 4 at the first waste well. Type 3
             // has no well and writes 0/0.
-            if ((stepType == StepTypes.Aspirate || stepType == StepTypes.Tips) && lastDispType > 0)
+            if ((stepType == StepTypes.RepeatDispense || stepType == StepTypes.Dilute) && lastDispType > 0)
             {
                 if (lastDispType == 1)
                 {
@@ -694,7 +698,7 @@ namespace ASSIST_Plus.Converter
             WriteShortLength(0, "Bottom Air Gap Volume");
 
             // 16. Aspiration Start Height global
-            var aspStartHeights = aspGroup.GetValue<List<HeightElement>>(StepAttributeValueTypes.StartHeight) ?? new List<HeightElement>();
+            var aspStartHeights = aspGroup?.GetValue<List<HeightElement>>(StepAttributeValueTypes.Heights) ?? new List<HeightElement>();
 
             for (int i = 0; i < sampleCount; i++)
             {
@@ -722,7 +726,7 @@ namespace ASSIST_Plus.Converter
             }
 
             // 18. Variable HeightsrbasteWidth
-            var aspVarHeighPerWell = aspGroup.GetValue<bool>(StepAttributeValueTypes.SameHeightForAll);
+            var aspVarHeighPerWell = aspGroup?.GetValue<bool>(StepAttributeValueTypes.HeightConfigType) ?? false;
             // The byte is set when heights vary per well, which is the inverse of
             // SameHeightForAll.
             WriteBool(!aspVarHeighPerWell, "u8 Asp. Variable Height");
@@ -730,7 +734,7 @@ namespace ASSIST_Plus.Converter
             WriteShortLength(0, "i16 Eintauchtiefe Aspirate", 1);
 
             // 19. Disp Entripheights
-            var dispStartHeights = dispGroup.GetValue<List<HeightElement>>(StepAttributeValueTypes.StartHeight) ?? new List<HeightElement>();
+            var dispStartHeights = dispGroup?.GetValue<List<HeightElement>>(StepAttributeValueTypes.Heights) ?? new List<HeightElement>();
             for (int i = 0; i < sampleCount; i++)
             {
                 if (dispStartHeights.Count > i)
@@ -757,13 +761,13 @@ namespace ASSIST_Plus.Converter
             }
 
             // 21 Disp Variable Heights
-            var dispVarHeightPerWell = dispGroup.GetValue<bool>(StepAttributeValueTypes.SameHeightForAll);
+            var dispVarHeightPerWell = dispGroup?.GetValue<bool>(StepAttributeValueTypes.HeightConfigType) ?? false;
             WriteBool(!dispVarHeightPerWell, "u8 Disp. Variable Height");
 
             WriteShortLength(0, "i16 Eintauchtiefe Dispense", 1);
 
             // 22 Dispense Type
-            var dispContactModus = pipetteGroup.GetValue<bool>(StepAttributeValueTypes.DispensingMode);
+            var dispContactModus = pipetteGroup?.GetValue<bool>(StepAttributeValueTypes.DispenseType) ?? false;
             // The byte is the inverse of DispensingMode.
             WriteBool(!dispContactModus, "u8 Dipense-Type");
 
@@ -800,9 +804,9 @@ namespace ASSIST_Plus.Converter
             // 24 TipLoad ClearHeight: Höhe der Wanne
             int tipLoadClearHeight = 0;
 
-            // For a Dispense the working section is the target's, matching the swap into the
+            // For a Mix the working section is the target's, matching the swap into the
             // source slot.
-            if (stepType == StepTypes.Dispense)
+            if (stepType == StepTypes.Mix)
             {
                 mySection = targetSelectionElement.DeckSection;
             }
@@ -832,14 +836,14 @@ namespace ASSIST_Plus.Converter
         {
             //1. Source/Target
             //1.1 Type
-            SelectionElement pointGroup = group?.GetValue<SelectionElement>(StepAttributeValueTypes.SourceWells) ?? new SelectionElement();
+            SelectionElement pointGroup = group?.GetValue<SelectionElement>(StepAttributeValueTypes.Selection) ?? new SelectionElement();
             int mySection = pointGroup.DeckSection;
             // DeckSection indexes the full section list, empty sections included. A negative value
             // means no section.
             Section section = mySection >= 0 ? _config.Deck.Sections[mySection] : null;
 
             // Only an existing group without a usable section raises the notification. A null
-            // group, as in the target slot of a Dispense, is silent and writes defaults.
+            // group, as in the target slot of a Mix, is silent and writes defaults.
             if (section == null || section.Content == null)
             {
                 //Daten ungültig
@@ -881,11 +885,11 @@ namespace ASSIST_Plus.Converter
             WriteUShortLength(spacing, "u16 Spacing", 1);
 
             //1.5 XOffset
-            var xOffset = group?.GetValue<int?>(StepAttributeValueTypes.XOffset);
+            var xOffset = group?.GetValue<int?>(StepAttributeValueTypes.OffsetX);
             WriteIntLength(xOffset, "Offset X Pos.");
 
             //1.6 YOffset
-            var yOffset = group?.GetValue<int?>(StepAttributeValueTypes.YOffset);
+            var yOffset = group?.GetValue<int?>(StepAttributeValueTypes.OffsetY);
             WriteIntLength(yOffset, "Offset Y Pos.");
 
             // 1.7 Min & Max Z Position
@@ -922,14 +926,14 @@ namespace ASSIST_Plus.Converter
         public void WriteTransferWasteData(StepAttributeGroup wasteGroup, StepAttributeGroup pipettingGroup)
         {
             // 1.1 Type
-            string typeString = pipettingGroup.GetValue<string>(StepAttributeValueTypes.TipDisposal);
-            var typeIndex = StepAttributeValueTypes.TipDisposal.GetAttribute<DropDownValueAttribute>()?.Values.IndexOf(typeString) ?? 0;
+            string typeString = pipettingGroup?.GetValue<string>(StepAttributeValueTypes.LastAspirationBackTo);
+            var typeIndex = StepAttributeValueTypes.LastAspirationBackTo.GetAttribute<DropDownValueAttribute>()?.Values.IndexOf(typeString) ?? 0;
 
             // Index 1 is the same disposal choice that gives last-dispense type 4. Both branches
             // write 6 bytes, so the layout does not shift.
             if (typeIndex == 1)
             {
-                SelectionElement pointGroup = wasteGroup.GetValue<SelectionElement>(StepAttributeValueTypes.SourceWells) ?? new SelectionElement();
+                SelectionElement pointGroup = wasteGroup.GetValue<SelectionElement>(StepAttributeValueTypes.Selection) ?? new SelectionElement();
                 int mySection = pointGroup.DeckSection;
                 Section section = mySection >= 0 ? _config.Deck.Sections[mySection] : null;
 
@@ -951,7 +955,7 @@ namespace ASSIST_Plus.Converter
                 WriteUShortLength(spacing, "u16 Spacing", 1);
 
                 //1.4 Dispense Pos
-                var startDispHeight = wasteGroup.GetValue<int>(StepAttributeValueTypes.TipDisposalHeight);
+                var startDispHeight = wasteGroup.GetValue<int>(StepAttributeValueTypes.WasteHeight);
                 WriteShortLength(startDispHeight, " i16 Disp. Height", 1);
             }
             else
@@ -990,7 +994,7 @@ namespace ASSIST_Plus.Converter
         {
             // The ApplyToTarget value alone decides whether the full mix data or the padding
             // follows. A null group counts as false.
-            bool isTargetMix = mixGroup?.GetValue<bool>(StepAttributeValueTypes.ApplyToTarget) ?? false;
+            bool isTargetMix = mixGroup?.GetValue<bool>(StepAttributeValueTypes.MixActive) ?? false;
 
             //0. Target / Source -> Target true, false = Source
             WriteBool(isTargetMix, "u8  Source/Target Mix");
@@ -998,25 +1002,24 @@ namespace ASSIST_Plus.Converter
             if (isTargetMix)
             {
                 //1. Volumen
-                var volume = mixGroup.GetValue<int>(StepAttributeValueTypes.VolumeMix);
+                var volume = mixGroup.GetValue<int>(StepAttributeValueTypes.MixVolume);
                 WriteVolumeValue(volume, "u16 Volume");
 
                 //2. Speed
-                var speed = mixGroup.GetValue<int>(StepAttributeValueTypes.Speed);
+                var speed = mixGroup.GetValue<int>(StepAttributeValueTypes.MixSpeed);
                 WriteByte(speed, "u8  Speed");
 
                 WriteUInt(0, "u32 Exact Mix Speed");
 
                 //3. Pause
-                var mixPause = mixGroup.GetValue<int>(StepAttributeValueTypes.MixPause);
-                WriteByte(mixPause, "u8\tMix Pause");
+                WriteByte(0, "u8\tMix Pause");
 
                 //4. Zyklen
-                var zyclelCount = mixGroup.GetValue<int>(StepAttributeValueTypes.Cycles);
+                var zyclelCount = mixGroup.GetValue<int>(StepAttributeValueTypes.MixCycles);
                 WriteByte(zyclelCount, "u8  Cycles");
 
                 //5. Start Height
-                var mixHeights = mixGroup.GetValue<List<HeightElement>>(StepAttributeValueTypes.StartHeight) ?? new List<HeightElement>();
+                var mixHeights = mixGroup.GetValue<List<HeightElement>>(StepAttributeValueTypes.Heights) ?? new List<HeightElement>();
                 for (int i = 0; i < sampleCount; i++)
                 {
                     if (mixHeights.Count > i)
@@ -1046,7 +1049,7 @@ namespace ASSIST_Plus.Converter
                 WriteBool(false, "u8 Autom. Height");
 
                 //7.1 Blow out if target mix only
-                if (mixGroup.Type == StepAttributeGroupTypes.TargetMix && step.Type != StepTypes.Dispense)
+                if (mixGroup.Type == StepAttributeGroupTypes.TargetMix && step.Type != StepTypes.Mix)
                 {
                     var blowOut = mixGroup.GetValue<bool>(StepAttributeValueTypes.BlowOut);
                     WriteBool(blowOut, "u8\tBlow Out");
@@ -1058,14 +1061,14 @@ namespace ASSIST_Plus.Converter
             {
                 int addBytes = 0;
 
-                // A TargetMix group reserves the extra blow-out byte. A null group reserves it
-                // only on a Dispense step.
-                if (mixGroup?.Type == StepAttributeGroupTypes.TargetMix)
+                // A TargetMix group reserves the extra blow-out byte, except in the source slot
+                // of a Mix step (as above). A null group reserves it only on a Mix step.
+                if (mixGroup?.Type == StepAttributeGroupTypes.TargetMix && step.Type != StepTypes.Mix)
                 {
                     addBytes = 1;
                 }
 
-                if (mixGroup == null && step.Type == StepTypes.Dispense)
+                if (mixGroup == null && step.Type == StepTypes.Mix)
                 {
                     addBytes = 1;
                 }
@@ -1082,13 +1085,13 @@ namespace ASSIST_Plus.Converter
 
         private void WriteTransferTipTouchData(StepAttributeGroup tipTouchGroup)
         {
-            var enabled = tipTouchGroup?.GetValue<bool>(StepAttributeValueTypes.TipTouch) ?? false;
+            var enabled = tipTouchGroup?.GetValue<bool>(StepAttributeValueTypes.TipTouchActive) ?? false;
             int type = 0;
 
             // Type 1 uses a direction, 2 does not, and 0 means off. Both branches write 5 bytes.
             if (enabled)
             {
-                var tipTouchUseDirection = tipTouchGroup?.GetValue<bool>(StepAttributeValueTypes.UseDirection) ?? false;
+                var tipTouchUseDirection = tipTouchGroup?.GetValue<bool>(StepAttributeValueTypes.TipTouchType) ?? false;
 
                 type = tipTouchUseDirection ? 1 : 2;
 
@@ -1115,15 +1118,15 @@ namespace ASSIST_Plus.Converter
         private void WriteTransferVariousData(StepAttributeGroup variousGroup)
         {
             //1. Speed X
-            var xSpeed = variousGroup.GetValue<int>(StepAttributeValueTypes.XSpeed);
+            var xSpeed = variousGroup.GetValue<int>(StepAttributeValueTypes.SpeedX);
             WriteByte(xSpeed, "u8  Speed X - Achse");
 
             //2. Speed Y
-            var ySpeed = variousGroup.GetValue<int>(StepAttributeValueTypes.YSpeed);
+            var ySpeed = variousGroup.GetValue<int>(StepAttributeValueTypes.SpeedY);
             WriteByte(ySpeed, "u8  Speed Y - Achse");
 
             //3. Speed Z
-            var zSpeed = variousGroup.GetValue<int>(StepAttributeValueTypes.ZSpeed);
+            var zSpeed = variousGroup.GetValue<int>(StepAttributeValueTypes.SpeedZ);
             WriteByte(zSpeed, "u8  Speed Z - Achse");
 
             // Twenty zero bytes end each block of this kind. Their count is part of the layout.
@@ -1137,12 +1140,12 @@ namespace ASSIST_Plus.Converter
             var delayGroup = step.GetValueGroup(StepAttributeGroupTypes.Delay);
 
             // 1. Time in s
-            var delayTime = delayGroup.GetValue<int>(StepAttributeValueTypes.Delaytime);
+            var delayTime = delayGroup.GetValue<int>(StepAttributeValueTypes.DelayTime);
             // The delay time is in seconds and must fit 0..65535.
             WriteUShort(delayTime, "u16 Zeit[s]");
 
             // 2. pause on run  / Start
-            var pausOnRun = delayGroup.GetValue<bool>(StepAttributeValueTypes.DelayPausOnStart);
+            var pausOnRun = delayGroup.GetValue<bool>(StepAttributeValueTypes.ContinueOnRun);
             WriteBool(pausOnRun, "u8  Weiter bei Start/ Run");
 
             // Reserve
@@ -1159,10 +1162,7 @@ namespace ASSIST_Plus.Converter
             var messageGroup = step.GetValueGroup(StepAttributeGroupTypes.Message);
 
             // 1. Message Typ
-            var messageTypeString = messageGroup.GetValue<string>(StepAttributeValueTypes.MessageType);
-            var messageTypeIndex = StepAttributeValueTypes.MessageType.GetAttribute<DropDownValueAttribute>()?.Values.IndexOf(messageTypeString) ?? 0;
-
-            WriteByte(messageTypeIndex, "u8 Typ");
+            WriteByte(0, "u8 Typ");
 
             // 2. Zeile#1
             var row1 = messageGroup.GetValue<string>(StepAttributeValueTypes.Message1) ?? string.Empty;

@@ -68,8 +68,8 @@ namespace ASSIST_Plus.Converter
         {
             var fileVersion = ReadU16();
             var vialabVersion = ReadU16();
-            var vialabSubrevision = ReadU16();
             var vialabRevision = ReadU16();
+            var vialabSubrevision = ReadU16();
             // The Guid(byte[]) constructor takes the 16 bytes in its own mixed byte order, not the
             // big-endian order used for the numeric fields.
             var uuid = new Guid(ReadBytes(16));

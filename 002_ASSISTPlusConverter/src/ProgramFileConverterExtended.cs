@@ -82,8 +82,8 @@ namespace ASSIST_Plus.Converter
         {
             ushort fileVersion = ReadU16();
             ushort versionNumber = ReadU16();
-            ushort subRevisionNumber = ReadU16();
             ushort revisionNumber = ReadU16();
+            ushort subRevisionNumber = ReadU16();
             // Uses the 16 bytes as they are. Guid(byte[]) reads its first three fields
             // little-endian, so this does not follow the big-endian byte order used everywhere
             // else.

@@ -73,40 +73,56 @@ namespace ASSIST_Plus.Data.Communication
         }
 
         /// <summary>
-        /// A ushort followed by six 4-byte ints, 26 bytes.
+        /// Three deck points: position X/Y, offsets X/Y/Z (all 0) and the section letter, 21 bytes
+        /// each.
         /// </summary>
         private void GenerateDeck()
         {
             WriteUShort(3);
             WriteInt(500);
             WriteInt(500);
+            WriteBytes(new Byte[12]);
+            WriteByte((Byte)'A');
             WriteInt(5000);
             WriteInt(500);
+            WriteBytes(new Byte[12]);
+            WriteByte((Byte)'B');
             WriteInt(10000);
             WriteInt(500);
+            WriteBytes(new Byte[12]);
+            WriteByte((Byte)'C');
         }
 
+        /// <summary>
+        /// One reservoir with 12 compartments on deck point 0.
+        /// </summary>
         private void GenerateReservoir()
         {
             WriteUShort(1);
-            WriteUShort(0);
-            WriteUShort(0);
-            WriteUShort(150);
-            WriteUShort(120);
-            WriteInt(500);
-            WriteInt(500);
-            WriteInt(30000);
-            WriteInt(500);
-            WriteInt(40000);
-            WriteByte(12);
-            WriteUShort(900);
-            WriteUShort(0);
+            WriteUShort(0); // id
+            WriteUShort(0); // deck point
+            WriteUShort(150); // nominal volume
+            WriteByte(12); // compartments
+            for (int i = 0; i < 12; i++)
+            {
+                WriteUShort(120); // start volume
+            }
+            WriteInt(500); // pickup x
+            WriteInt(500); // pickup y
+            WriteInt(30000); // height nominal volume
+            WriteInt(500); // height volume 0
+            WriteInt(40000); // clear height
+            WriteUShort(900); // raster x
+            WriteUShort(0); // raster y
+            WriteUShort(0); // formula
+            WriteUShort(12776); // footprint x
+            WriteUShort(8548); // footprint y
+            WriteUShort(4400); // total height
             WriteBytes(new Byte[20]);
         }
 
         /// <summary>
-        /// The leading ushort appears to be a plate count; two plate blocks follow, of 36 and 34
-        /// bytes, since only the first block has the extra ushort at 239.
+        /// Two plates on deck points 1 and 2, 44 bytes each.
         /// </summary>
         private void GeneratePlates()
         {
@@ -119,6 +135,9 @@ namespace ASSIST_Plus.Data.Communication
             WriteUShort(900);
             WriteUShort(900);
             WriteInt(10000);
+            WriteUShort(12776); // footprint x
+            WriteUShort(8548); // footprint y
+            WriteUShort(1440); // total height
             WriteBytes(new Byte[20]);
 
             WriteUShort(2);
@@ -129,6 +148,9 @@ namespace ASSIST_Plus.Data.Communication
             WriteUShort(900);
             WriteUShort(900);
             WriteInt(10000);
+            WriteUShort(12776); // footprint x
+            WriteUShort(8548); // footprint y
+            WriteUShort(1440); // total height
             WriteBytes(new Byte[20]);
         }
 
@@ -149,17 +171,19 @@ namespace ASSIST_Plus.Data.Communication
         {
             GenerateTransferStep_PipettingData();
             GenerateTransferStep_SourceTargetData();
+            GenerateTransferStep_WasteData();
             GenerateTransferStep_TipChangeData();
             GenerateTransferStep_MixData();
             GenerateTransferStep_TipTouchData();
             GenerateTransferStep_VariousData();
         }
 
+        /// <summary>
+        /// 12 samples: their volumes, then speeds and dispense settings, then 12 start and 12 end
+        /// heights for aspiration and for dispense.
+        /// </summary>
         private void GenerateTransferStep_PipettingData()
         {
-            // Each group of ushorts is preceded by a ushort whose value matches the count of
-            // ushorts that follow: 12 here, then 10, then 20; changing a count without changing
-            // the values breaks the layout.
             WriteUShort(12);
             WriteUShort(250);
             WriteUShort(250);
@@ -173,16 +197,20 @@ namespace ASSIST_Plus.Data.Communication
             WriteUShort(250);
             WriteUShort(250);
             WriteUShort(250);
-            WriteByte(8);
-            WriteByte(8);
-            WriteByte(0); // affectedbysourcedefaults
-            WriteByte(0); // affectedbytargetdefaults
-            WriteUShort(10);
-            WriteByte(0); // affectedbysourcexyoffsets
-            WriteByte(0); // affectedbysourcedepthoffsets
-            WriteByte(0); // affectedbysourcedepthoffsets
-            // This count is 10, yet 24 ushorts follow before the next byte.
-            WriteUShort(10);
+            WriteByte(8); // aspiration speed
+            WriteUInt(0); // exact aspiration speed
+            WriteByte(8); // dispense speed
+            WriteUInt(0); // exact dispense speed
+            WriteByte(0); // slow liquid exit
+            WriteByte(0); // aspiration pause
+            WriteByte(0); // dispense pause
+            WriteUShort(10); // first dispense volume
+            WriteByte(0); // last dispense type
+            WriteByte(0); // last dispense well x
+            WriteByte(0); // last dispense well y
+            WriteUShort(10); // last dispense volume
+            WriteUShort(0); // extra blow out volume
+            WriteUShort(0); // bottom air gap volume
             WriteUShort(50);
             WriteUShort(50);
             WriteUShort(50);
@@ -207,9 +235,8 @@ namespace ASSIST_Plus.Data.Communication
             WriteUShort(50);
             WriteUShort(50);
             WriteUShort(50);
-            WriteByte(0); // bias empty
-            // This count is 20, yet 24 ushorts follow.
-            WriteUShort(20);
+            WriteByte(0); // aspiration variable heights
+            WriteShort(20); // aspiration submerge depth
             WriteUShort(50);
             WriteUShort(50);
             WriteUShort(50);
@@ -234,13 +261,16 @@ namespace ASSIST_Plus.Data.Communication
             WriteUShort(50);
             WriteUShort(50);
             WriteUShort(50);
-            WriteByte(0); // affected by empty bias
-            WriteByte(0); // affected by preset
+            WriteByte(0); // dispense variable heights
+            WriteShort(20); // dispense submerge depth
+            WriteByte(0); // dispense type
+            WriteInt(40000); // source target clear height
+            WriteInt(40000); // tip load clear height
         }
 
         /// <summary>
-        /// The same 26 bytes, ushort and two ints are written twice, once per side; each half is 36
-        /// bytes.
+        /// Source and then target: type, number and 12 wells (26 bytes), spacing, offsets X/Y and
+        /// minimal/maximal height; each half is 40 bytes.
         /// </summary>
         private void GenerateTransferStep_SourceTargetData()
         {
@@ -273,6 +303,8 @@ namespace ASSIST_Plus.Data.Communication
             WriteUShort(90);
             WriteInt(0);
             WriteInt(-100);
+            WriteShort(500); // minimal height
+            WriteShort(4500); // maximal height
             WriteByte(0);
             WriteByte(0);
             WriteByte(0);
@@ -302,6 +334,16 @@ namespace ASSIST_Plus.Data.Communication
             WriteUShort(90);
             WriteInt(0);
             WriteInt(-100);
+            WriteShort(500); // minimal height
+            WriteShort(4500); // maximal height
+        }
+
+        /// <summary>
+        /// No waste: type, number, spacing and height all 0, 6 bytes.
+        /// </summary>
+        private void GenerateTransferStep_WasteData()
+        {
+            WriteBytes(new Byte[6]);
         }
 
         private void GenerateTransferStep_TipChangeData()
@@ -309,6 +351,7 @@ namespace ASSIST_Plus.Data.Communication
             WriteByte(1);
             WriteByte(0);
             WriteByte(0);
+            WriteByte(0); // pre-wetting
         }
 
         private void GenerateTransferStep_MixData()
@@ -316,81 +359,82 @@ namespace ASSIST_Plus.Data.Communication
             WriteByte(1);
             WriteUShort(250); // premix volume
             WriteByte(8);
+            WriteUInt(0); // exact speed
             WriteByte(0);
             WriteByte(0);
 
-            // Twelve x/y pairs labelled a to l, 48 bytes.
-            WriteUShort(20); // premix aspirate xoffset pair a
-            WriteUShort(20); // premix aspirate y offset pair a
-            WriteUShort(20); // premix aspirate xoffset pair b
-            WriteUShort(20); // premix aspirate y offset pair b
-            WriteUShort(20); // premix aspirate xoffset pair c
-            WriteUShort(20); // premix aspirate y offset pair c
-            WriteUShort(20); // premix aspirate xoffset pair d
-            WriteUShort(20); // premix aspirate y offset pair d
-            WriteUShort(20); // premix aspirate xoffset pair e
-            WriteUShort(20); // premix aspirate y offset pair e
-            WriteUShort(20); // premix aspirate xoffset pair f
-            WriteUShort(20); // premix aspirate y offset pair f
-            WriteUShort(20); // premix aspirate xoffset pair g
-            WriteUShort(20); // premix aspirate y offset pair g
-            WriteUShort(20); // premix aspirate xoffset pair h
-            WriteUShort(20); // premix aspirate y offset pair h
-            WriteUShort(20); // premix aspirate xoffset pair i
-            WriteUShort(20); // premix aspirate y offset pair i
-            WriteUShort(20); // premix aspirate xoffset pair j
-            WriteUShort(20); // premix aspirate y offset pair j
-            WriteUShort(20); // premix aspirate xoffset pair k
-            WriteUShort(20); // premix aspirate y offset pair k
-            WriteUShort(20); // premix aspirate xoffset pair l
-            WriteUShort(20); // premix aspirate y offset pair l
+            // Twelve start heights, then twelve end heights, 48 bytes.
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
 
-            WriteByte(1);
+            WriteByte(1); // automatic height
+            WriteShort(0); // submerge depth
 
             WriteByte(1); // post mix enabled bool
             WriteUShort(250); // post mix tip volume
-            WriteByte(8); // post mix target id
+            WriteByte(8); // post mix speed
+            WriteUInt(0); // exact speed
             WriteByte(0);
             WriteByte(0);
 
-            WriteUShort(20); // postmix dispense xoffset pair a
-            WriteUShort(20); // postmix dispense y offset pair a
-            WriteUShort(20); // postmix dispense xoffset pair b
-            WriteUShort(20); // postmix dispense y offset pair b
-            WriteUShort(20); // postmix dispense xoffset pair c
-            WriteUShort(20); // postmix dispense y offset pair c
-            WriteUShort(20); // postmix dispense xoffset pair d
-            WriteUShort(20); // postmix dispense y offset pair d
-            WriteUShort(20); // postmix dispense xoffset pair e
-            WriteUShort(20); // postmix dispense y offset pair e
-            WriteUShort(20); // postmix dispense xoffset pair f
-            WriteUShort(20); // postmix dispense y offset pair f
-            WriteUShort(20); // postmix dispense xoffset pair g
-            WriteUShort(20); // postmix dispense y offset pair g
-            WriteUShort(20); // postmix dispense xoffset pair h
-            WriteUShort(20); // postmix dispense y offset pair h
-            WriteUShort(20); // postmix dispense xoffset pair i
-            WriteUShort(20); // postmix dispense y offset pair i
-            WriteUShort(20); // postmix dispense xoffset pair j
-            WriteUShort(20); // postmix dispense y offset pair j
-            WriteUShort(20); // postmix dispense xoffset pair k
-            WriteUShort(20); // postmix dispense y offset pair k
-            WriteUShort(20); // postmix dispense xoffset pair l
-            WriteUShort(20); // postmix dispense y offset pair l
+            // Twelve start heights, then twelve end heights, 48 bytes.
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
+            WriteUShort(20);
 
-            WriteByte(1); // affected by tip change
-            WriteByte(0); // affected by plate defaults
+            WriteByte(1); // automatic height
+            WriteByte(0); // blow out
+            WriteShort(0); // submerge depth
         }
 
         private void GenerateTransferStep_TipTouchData()
         {
-            WriteByte(1); // tip touch before aspirate bool
-            WriteUShort(50); // tip touch before aspirate touch duration
-            WriteUShort(10); // tip touch before aspirate retract distance
-
-            WriteByte(1); // tip touch after dispense bool
-            WriteUShort(50); // tip touch after dispense tip touch duration
-            WriteUShort(10); // tip touch after dispense retract distance
+            WriteByte(1); // tip touch type
+            WriteShort(50); // tip touch height
+            WriteUShort(10); // tip touch distance
         }
 
         private void GenerateTransferStep_VariousData()
@@ -398,6 +442,7 @@ namespace ASSIST_Plus.Data.Communication
             WriteByte(8);
             WriteByte(8);
             WriteByte(8);
+            WriteBytes(new Byte[20]);
         }
 
         private void WriteByte(Byte value)
@@ -460,8 +505,8 @@ namespace ASSIST_Plus.Data.Communication
         }
 
         /// <summary>
-        /// Pads with spaces or cuts to exactly length characters, then encodes as UTF-16
-        /// big-endian, so the field is always 2 * length bytes; a null str throws.
+        /// Pads with spaces or cuts to exactly length characters, then encodes as ASCII, as the
+        /// readers decode text, so the field is always length bytes; a null str throws.
         /// </summary>
         private void WriteString(String str, int length)
         {
@@ -473,7 +518,7 @@ namespace ASSIST_Plus.Data.Communication
             {
                 str = str.Substring(0, length);
             }
-            var data = Encoding.BigEndianUnicode.GetBytes(str);
+            var data = Encoding.ASCII.GetBytes(str);
             Data.AddRange(data);
         }
 

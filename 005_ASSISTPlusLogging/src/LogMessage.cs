@@ -50,6 +50,11 @@ namespace ASSIST_Plus.Logging
         [String("Es ist ein Fehler aufgetreten")]
         COMMON_Error,
         /// <summary>
+        /// Fehlermeldung wird dem Benutzer angezeigt.
+        /// </summary>
+        [String("Fehlermeldung '{0}' wird angezeigt.")]
+        COMMON_ErrorShown,
+        /// <summary>
         /// Fehler bei der Migration des Elements.
         /// </summary>
         [String("Bei der Migration des Elements ist ein Fehler aufgetreten.")]

@@ -14,7 +14,7 @@ namespace ASSIST_Plus.Simulation {
         #region ChannelConfiguration
 
         public static ChannelConfiguration GetSourceChannels(this AssistConfig config, Step step) {
-            StepAttributeGroup stepGroup = step.GetValueGroup(StepAttributeGroupTypes.Sources);
+            StepAttributeGroup stepGroup = step.GetValueGroup(StepAttributeGroupTypes.Source);
             return GetChannelConfiguration(config, stepGroup);
         }
 
@@ -23,12 +23,12 @@ namespace ASSIST_Plus.Simulation {
         /// section index.
         /// </summary>
         public static List<Pair<ChannelConfiguration, int>> GetSpacingChannels(this AssistConfig config, Step step) {
-            StepAttributeGroup stepGroup = step.GetValueGroup(StepAttributeGroupTypes.Spacing);
+            StepAttributeGroup stepGroup = step.GetValueGroup(StepAttributeGroupTypes.ManualVolume);
             return GetSpacingChannelConfiguration(config, stepGroup);
         }
 
         public static ChannelConfiguration GetTargetChannels(this AssistConfig config, Step step) {
-            StepAttributeGroup stepGroup = step.GetValueGroup(StepAttributeGroupTypes.Targets);
+            StepAttributeGroup stepGroup = step.GetValueGroup(StepAttributeGroupTypes.Target);
             return GetChannelConfiguration(config, stepGroup);
         }
 
@@ -52,12 +52,12 @@ namespace ASSIST_Plus.Simulation {
         private static List<Pair<ChannelConfiguration, int>> GetSpacingChannelConfiguration(AssistConfig config, StepAttributeGroup stepGroup) {
             var result = new List<Pair<ChannelConfiguration, int>>();
 
-            var manualVolumeList = stepGroup.GetValue<List<Pair<int, int>>>(StepAttributeValueTypes.ManualVolumeList);
+            var manualVolumeList = stepGroup.GetValue<List<Pair<int, int>>>(StepAttributeValueTypes.ManualSpacing);
             // Without a manual volume list the result is an empty list, never null.
             if (manualVolumeList != null) {
                 // Sorting by section, then volume, fixes the order of the returned list; if the
                 // spacing list is absent this call throws on null.
-                var manualSpacing = stepGroup.GetValue<List<ManualVolumeElement>>(StepAttributeValueTypes.ManualVolumeSpacing).OrderBy(i => i.Section).ThenBy(v => v.Volume);
+                var manualSpacing = stepGroup.GetValue<List<ManualVolumeElement>>(StepAttributeValueTypes.ManualVolume).OrderBy(i => i.Section).ThenBy(v => v.Volume);
 
                 foreach (var vol in manualSpacing) {
                     // Only the first manual volume pair whose Item2 matches the section is used,

@@ -19,7 +19,7 @@ namespace ASSIST_Plus.ReportProcessor
 
         private static ParameterContainer _parameterContainer;
 
-        public static ParameterContainer ParameterContainer => _parameterContainer ?? new ParameterContainer();
+        public static ParameterContainer ParameterContainer => _parameterContainer ?? (_parameterContainer = new ParameterContainer());
 
         public static ReportExitCode ExitCode
         {
@@ -39,7 +39,7 @@ namespace ASSIST_Plus.ReportProcessor
             switch (ParameterContainer.DebugMode)
             {
                 case ReportDebugMode.Advanced:
-                case ReportDebugMode.FullDebugging:
+                case ReportDebugMode.Advanced_Set:
                     Console.WriteLine("IPC Client -> Debug mode: Advanced");
                     PrintImageExtensioncs.DEBUG_MODE = true;
 #if DEBUG
@@ -48,7 +48,7 @@ namespace ASSIST_Plus.ReportProcessor
                     Console.WriteLine("IPC Client -> [!] Not a Debug build. Debugger will not be launched.");
 #endif
                     break;
-                case ReportDebugMode.OnlyShowPdfUIs:
+                case ReportDebugMode.Full:
                     Console.WriteLine("IPC Client -> Debug mode: Full");
                     PrintImageExtensioncs.DEBUG_MODE = true;
 #if DEBUG
@@ -57,7 +57,7 @@ namespace ASSIST_Plus.ReportProcessor
                     Console.WriteLine("IPC Client -> [!] Not a Debug build. Debugger will not be launched.");
 #endif
                     break;
-                case ReportDebugMode.UiAndExe:
+                case ReportDebugMode.UIOnly:
                     Console.WriteLine("IPC Client -> Debug mode: UIOnly");
                     PrintImageExtensioncs.DEBUG_MODE = true;
                     break;
@@ -67,11 +67,11 @@ namespace ASSIST_Plus.ReportProcessor
             }
 
             Logger.Write(ParameterContainer.C_DebugLogLevel, LogMessage.DEBUG_Complete, formatParameter: $"IPC Client -> Debug mode: {ParameterContainer.DebugMode}");
-            if (ParameterContainer.DebugMode == ReportDebugMode.Advanced || ParameterContainer.DebugMode == ReportDebugMode.FullDebugging)
+            if (ParameterContainer.DebugMode == ReportDebugMode.Advanced || ParameterContainer.DebugMode == ReportDebugMode.Advanced_Set)
             {
                 DPIUtility.DPICheck().Log(ParameterContainer.C_DebugLogLevel, "Initial DPI-Settings");
 
-                if (ParameterContainer.DebugMode == ReportDebugMode.FullDebugging)
+                if (ParameterContainer.DebugMode == ReportDebugMode.Advanced_Set)
                 {
                     try
                     {
@@ -89,7 +89,7 @@ namespace ASSIST_Plus.ReportProcessor
             base.OnStartup(e);
             new MainWindow().Show();
 
-            if (ParameterContainer.DebugMode == ReportDebugMode.Advanced || ParameterContainer.DebugMode == ReportDebugMode.FullDebugging)
+            if (ParameterContainer.DebugMode == ReportDebugMode.Advanced || ParameterContainer.DebugMode == ReportDebugMode.Advanced_Set)
             {
                 DPIUtility.DPICheck(Current.MainWindow).Log(ParameterContainer.C_DebugLogLevel, "Main Window DPI-Settings");
             }

@@ -42,8 +42,8 @@ namespace ASSIST_Plus.ReportProcessor
 
 			if (!SetupConnection())
 			{
-				// close the window.
-				Close();
+				// close the window, once App has shown it.
+				Dispatcher.BeginInvoke(new Action(Close));
 				if (System.Diagnostics.Debugger.IsAttached)
 				{
 					System.Diagnostics.Debugger.Break();
@@ -58,7 +58,7 @@ namespace ASSIST_Plus.ReportProcessor
 		private void MainWindow_Closed(object sender, EventArgs e)
 		{
 			// Notify MainApplication that the client is closed.
-			_interfaceClient?.SendMessage(IPCCommand.Remove);
+			_interfaceClient?.SendMessage(IPCCommand.Shutdown);
 
 			// Dispose the client.
 			_interfaceClient.DisposeIfNotNull();
@@ -88,23 +88,23 @@ namespace ASSIST_Plus.ReportProcessor
 			{
 				switch (data.Command)
 				{
-					case IPCCommand.SetDataInfo: // Info command received.
+					case IPCCommand.SendInfo: // Info command received.
 						Logger.Write(LogLevel.Debug, LogMessage.REPORTPROCESSOR_ClientReceivedInfo, formatParameter: data.Data.Length.ToString());
 						Console.WriteLine("IPC Client -> Received Info: {0}", data.Data.Length);
 						if (_reportGenerator.SetInfo(data.Data))
 						{
 							Logger.Write(LogLevel.Trace, LogMessage.REPORTPROCESSOR_ClientInfoRead);
 							// Reply.
-							_interfaceClient.SendMessage(IPCCommand.DataInfoLoaded);
+							_interfaceClient.SendMessage(IPCCommand.SendInfo_Success);
 						}
 						else
 						{
 							Logger.Write(LogLevel.Trace, LogMessage.REPORTPROCESSOR_ClientInfoFailed);
 							Console.WriteLine("IPC Client -> Receiving Info failed: {0}", data.Data.Length);
-							_interfaceClient.SendMessage(IPCCommand.DataInfoLoadFailed);
+							_interfaceClient.SendMessage(IPCCommand.SendInfo_Error);
 						}
 						break;
-					case IPCCommand.SetConfig: // Config command received.
+					case IPCCommand.SendConfig: // Config command received.
 						Logger.Write(LogLevel.Debug, LogMessage.REPORTPROCESSOR_ClientReceivedConfig, formatParameter: data.Data.Length.ToString());
 						if (_reportGenerator.SetConfig(data.Data))
 						{
@@ -112,7 +112,7 @@ namespace ASSIST_Plus.ReportProcessor
 							Console.WriteLine("IPC Client -> Received Config: {0}", data.Data.Length);
 
 							// Reply.
-							_interfaceClient.SendMessage(IPCCommand.ConfigLoaded);
+							_interfaceClient.SendMessage(IPCCommand.SendConfig_Success);
 
 							// Start the File creation.
 							Task.Run(() => CreateReport());
@@ -121,10 +121,10 @@ namespace ASSIST_Plus.ReportProcessor
 						{
 							Logger.Write(LogLevel.Error, LogMessage.REPORTPROCESSOR_ClientConfigFailed);
 							Console.WriteLine("IPC Client -> Receiving Config failed: {0}", data.Data.Length);
-							_interfaceClient.SendMessage(IPCCommand.ConfigLoadFailed);
+							_interfaceClient.SendMessage(IPCCommand.SendConfig_Error);
 						}
 						break;
-					case IPCCommand.Remove:
+					case IPCCommand.Shutdown:
 						// Needs to be done in the Main Thread, otherwise the Report can't be
 						// opened.
 						Application.Current.Dispatcher.Invoke(() =>
@@ -169,14 +169,26 @@ namespace ASSIST_Plus.ReportProcessor
 				return result;
 			};
 
-			if (_reportGenerator.CreateReport(OnError).Result)
+			bool created;
+			try
+			{
+				created = _reportGenerator.CreateReport(OnError).Result;
+			}
+			catch (Exception ex)
+			{
+				// The program waits for an answer, so a failure is reported as well.
+				Logger.Exception(ex, LogMessage.REPORT_ErrorGenerate, _reportGenerator.ApplicationFilePath);
+				created = false;
+			}
+
+			if (created)
 			{
 				Console.WriteLine("IPC Client -> Writing Report Complete");
 				// Reply.
-				_interfaceClient.SendMessage(IPCCommand.ReportCreateComplete);
+				_interfaceClient.SendMessage(IPCCommand.GenerateReport_Success);
                 _interfaceClient.NotifyReportGenerated();
 
-                App.ExitCode = ReportExitCode.NoError;
+                App.ExitCode = ReportExitCode.Success;
 			}
 			else
 			{
@@ -185,9 +197,9 @@ namespace ASSIST_Plus.ReportProcessor
 				// Check if Error Code is already processed.
 				if (!ReportExitCodeEvaluator.IsError(App.ExitCode))
 				{
-					App.ExitCode = ReportExitCode.Error_Generic;
+					App.ExitCode = ReportExitCode.Error_Unknown;
 				}
-				DataPacket toSend = new DataPacket(IPCCommand.ReportCreateFailed, 
+				DataPacket toSend = new DataPacket(IPCCommand.GenerateReport_Error, 
 					new byte[] { (byte)App.ExitCode });
 				_interfaceClient.SendMessage(toSend);
 			}

@@ -27,11 +27,12 @@ namespace ASSIST_Plus.ReportProcessor
                 // Name and id must both match, so another instance with that name is never picked.
                 var parentProcess = Process.GetProcessesByName(parentProcessName).FirstOrDefault(p => p.Id == id);
                 AssistIOBridge.WriteConsoleLog(App.ParameterContainer.C_DebugLogLevel,
-                    $"ProcessLifetimeController attached to \"{childProcess.ProcessName}\" (ID:{childProcess.Id}) -> Monitoring \"{parentProcess?.ProcessName}\" (ID:{parentProcess.Id})");
+                    $"ProcessLifetimeController attached to \"{childProcess.ProcessName}\" (ID:{childProcess.Id}) -> Monitoring \"{parentProcess?.ProcessName}\" (ID:{parentProcess?.Id})");
 
+                // A parent that is not found has already ended, so this process ends at once.
                 parentProcess?.WaitForExit();
                 AssistIOBridge.WriteConsoleLog(App.ParameterContainer.C_DebugLogLevel,
-                    $"ProcessLifeController -> Parent process \"{parentProcess.ProcessName}\" (ID:{parentProcess.Id}) died!");
+                    $"ProcessLifeController -> Parent process \"{parentProcessName}\" (ID:{id}) died!");
                 // Kill ends this process at once; application exit handlers do not run.
                 Process.GetCurrentProcess().Kill();
             });

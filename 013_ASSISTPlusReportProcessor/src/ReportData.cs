@@ -99,17 +99,26 @@ namespace ASSIST_Plus.ReportProcessor
             bool? success = null;
             Application.Current.Dispatcher.Invoke(() =>
             {
-                using (System.IO.MemoryStream ms = new System.IO.MemoryStream(configBuffer))
+                try
                 {
-                    if (AssistIOBridge.LoadConfig(ms, out AssistConfig cfg))
+                    using (System.IO.MemoryStream ms = new System.IO.MemoryStream(configBuffer))
                     {
-                        Config = cfg;
-                        success = true;
+                        if (AssistIOBridge.LoadConfig(ms, out AssistConfig cfg))
+                        {
+                            Config = cfg;
+                            success = true;
+                        }
+                        else
+                        {
+                            success = false;
+                        }
                     }
-                    else
-                    {
-                        success = false;
-                    }
+                }
+                catch (Exception ex)
+                {
+                    AssistIOBridge.WriteConsoleLog(LogLevel.Error,
+                        "\t\tError reading Config " + ex.Message);
+                    success = false;
                 }
             });
 
@@ -154,7 +163,7 @@ namespace ASSIST_Plus.ReportProcessor
 						Application.Current.Dispatcher.Invoke(() =>
 						{
 							SolidColorBrush brush = null;
-							brush = WellColorConverter.CreateColorBrush(WellSelection.Standard, stepObject.ColorIndex);
+							brush = WellColorConverter.CreateColorBrush(WellSelection.None, stepObject.ColorIndex);
 							System.Drawing.Color color = System.Drawing.Color.FromArgb(
 								brush.Color.A,
 								brush.Color.R,
@@ -170,7 +179,16 @@ namespace ASSIST_Plus.ReportProcessor
             if (output != null)
 			{
 				// Open Report.
-				System.Diagnostics.Process.Start(output);
+				try
+				{
+					System.Diagnostics.Process.Start(output);
+				}
+				catch (Exception ex)
+				{
+					Logger.Exception(ex, LogMessage.REPORT_ErrorOpen, ApplicationFilePath, output);
+					errorAction(this, ReportExitCode.Error_OpenFailed);
+					return false;
+				}
 				AssistIOBridge.WriteConsoleLog(App.ParameterContainer.C_DebugLogLevel, 
 					"IPC Client -> Writing Report complete");
 				return true;

@@ -27,7 +27,7 @@ namespace Telerik.Reporting
         public bool Visible { get; set; } = true;
 
         /// <summary>
-        /// Gets the property bindings evaluated for each data object ("Visible", "Value", "DataSource").
+        /// Gets the property bindings evaluated for each data object ("Visible", "Value", "DataSource", "Style.BackgroundColor").
         /// </summary>
         public BindingCollection Bindings { get; } = new BindingCollection();
 

@@ -176,7 +176,7 @@ namespace ASSIST_Plus.Report.ViewModel
             {
                 Console.WriteLine(e.StackTrace);
                 Logger.Exception(e, LogMessage.REPORT_ErrorGenerate, config.DisplayFileName);
-                _showErrorAction?.Invoke(this, ReportExitCode.ErrorCompilingReport);
+                _showErrorAction?.Invoke(this, ReportExitCode.Error_Generating);
                 return null;
             }
             #endregion
@@ -199,7 +199,7 @@ namespace ASSIST_Plus.Report.ViewModel
                 {
                     // outPutFolder is used as the full path of the PDF file itself, and the same
                     // string is returned on success.
-                    using (FileStream fs = new FileStream(outPutFolder, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+                    using (FileStream fs = new FileStream(outPutFolder, FileMode.Create, FileAccess.ReadWrite))
                     {
                         fs.Write(result.DocumentBytes, 0, result.DocumentBytes.Length);
                         fs.Close();
@@ -210,14 +210,14 @@ namespace ASSIST_Plus.Report.ViewModel
                 catch (IOException ioe)
                 {
                     Logger.Exception(ioe, LogMessage.REPORT_ErrorWrite, config?.DisplayFileName, outPutFolder);
-                    _showErrorAction?.Invoke(this, ReportExitCode.ErrorSavingReport);
+                    _showErrorAction?.Invoke(this, ReportExitCode.Error_IsOpen);
                     return null;
                 }
             }
             catch (Exception e)
             {
                 Logger.Exception(e, LogMessage.REPORT_ErrorWrite, config?.DisplayFileName, outPutFolder);
-                _showErrorAction?.Invoke(this, ReportExitCode.ErrorGeneralSavingReport);
+                _showErrorAction?.Invoke(this, ReportExitCode.Error_Generating);
                 return null;
             }
             finally

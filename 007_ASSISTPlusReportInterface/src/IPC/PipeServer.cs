@@ -120,9 +120,7 @@ namespace ASSIST_Plus.ReportInterface.IPC
                 // deserialize it with matching types.
                 var formatter = (IFormatter)new BinaryFormatter();
                 formatter.Serialize(info, Info);
-                // GetBuffer returns the whole internal buffer, which can be longer than the
-                // written data, so the payload may carry trailing zero bytes.
-                var bytes = info.GetBuffer().ToArray();
+                var bytes = info.ToArray();
                 AssistIOBridge.WriteConsoleLog(PipeClient.DEBUG_LOGLEVEL, $"\t\tSize: {bytes.Length}");
                 Pipe.SendMessage(new DataPacket(IPCCommand.SendInfo, bytes));
             }
@@ -138,7 +136,7 @@ namespace ASSIST_Plus.ReportInterface.IPC
             {
                 if (await Library.AssistConfig.SaveConfig(config, configStream))
                 {
-                    var bytes = configStream.GetBuffer().ToArray();
+                    var bytes = configStream.ToArray();
                     AssistIOBridge.WriteConsoleLog(PipeClient.DEBUG_LOGLEVEL, $"\t\tSize: {bytes.Length}");
                     Pipe.SendMessage(new DataPacket(IPCCommand.SendConfig, bytes));
                 }

@@ -9,5 +9,6 @@ namespace ASSIST_Plus.Simulation.Enums
         TipChange_AfterStep,
         TipChange_ModeA,
         TipChange_ModeB,
+        TipChange_ModeC,
     }
 }

@@ -22,16 +22,16 @@ namespace ASSIST_Plus.Simulation.Factories
     {
       var instructions = new List<IInstruction>();
 
-      var delayOptions = this.Step.GetValueGroup(StepAttributeGroupTypes.DelayOptions);
+      var delayOptions = this.Step.GetValueGroup(StepAttributeGroupTypes.Delay);
 
       if (delayOptions != null)
       {
-        // Duration and magnet flag come from the DelayOptions group; without that group no
+        // Duration and continue-on-run flag come from the Delay group; without that group no
         // instruction is produced.
-        var durationSeconds = delayOptions.GetValue<System.Int32>(StepAttributeValueTypes.DelayDurationSeconds);
-        var useMagnet = delayOptions.GetValue<Boolean>(StepAttributeValueTypes.DelayActivateMagnet);
+        var durationSeconds = delayOptions.GetValue<System.Int32>(StepAttributeValueTypes.DelayTime);
+        var continueOnRun = delayOptions.GetValue<Boolean>(StepAttributeValueTypes.ContinueOnRun);
 
-        instructions.Add(new DelayInstruction(durationSeconds, useMagnet, MessageInstruction.MESSAGEDISPLAY_DURATION));
+        instructions.Add(new DelayInstruction(durationSeconds, continueOnRun, MessageInstruction.MESSAGEDISPLAY_DURATION));
       }
 
       // A delay never loads or ejects a tip, so the incoming hasTip is returned as is.

@@ -14,7 +14,7 @@ using System.Linq;
 namespace ASSIST_Plus.Simulation.Factories
 {
   /// <summary>
-  /// Erstellt die Protokoll-Instruktionen für einen <see cref="DiluteMixTransfer"/>-<see cref="Step"/>.
+  /// Erstellt die Protokoll-Instruktionen für einen <see cref="StepTypes.Dilute"/>-<see cref="Step"/>.
   /// </summary>
   public class DiluteInstructionFactory : InstructionFactoryBase
   {
@@ -25,7 +25,7 @@ namespace ASSIST_Plus.Simulation.Factories
     /// <param name="step">Der aktuelle <see cref="Step"/>.</param>
     public DiluteInstructionFactory(AssistConfig config, Step step) : base(config, step)
     {
-      if (this.Step.Type != StepTypes.DiluteMixTransfer)
+      if (this.Step.Type != StepTypes.Dilute)
         throw new ArgumentException("Ungültiger this.Step-Typ.", "step");
     }
 
@@ -137,9 +137,7 @@ namespace ASSIST_Plus.Simulation.Factories
             //only change tips when tip change is configured at ModeA
             if (tipChange.TipChange == TipChangeType.TipChange_ModeA)
             {
-              // A null tip touch configuration also passes this check and adds a touch
-              // instruction.
-              if (tipTouch?.Type != TipTouchType.None)
+              if (tipTouch != null && tipTouch.Type != TipTouchType.None)
               {
                 instructions.Add(new TipTouchInstruction(target.Item1, targetChannels, tipTouch));
               }
@@ -175,7 +173,7 @@ namespace ASSIST_Plus.Simulation.Factories
             // before aspirating.
             if (tipChange.TipChange == TipChangeType.TipChange_ModeA)
             {
-              if (tipTouch?.Type != TipTouchType.None)
+              if (tipTouch != null && tipTouch.Type != TipTouchType.None)
               {
                 instructions.Add(new TipTouchInstruction(targets.LastOrDefault().Item1, targetChannels, tipTouch));
               }
@@ -199,8 +197,7 @@ namespace ASSIST_Plus.Simulation.Factories
               instructions.Add(new MoveToInstruction(waste, wasteChannels));
 
               var wasteHeight = wasteHeights.FirstOrDefault(l => l.Well.Item1 == waste.Column && l.Well.Item2 == waste.Row);
-              // The waste dispense uses the first target's volume, not the last one's.
-              instructions.Add(new DispenseInstruction(waste, wasteChannels, targets.FirstOrDefault()?.Item2 ?? 0, wasteHeight, true));
+              instructions.Add(new DispenseInstruction(waste, wasteChannels, targets.LastOrDefault()?.Item2 ?? 0, wasteHeight, true));
 
               //only change tips when tip change is configured at ModeA
               if (tipChange.TipChange == TipChangeType.TipChange_ModeA)

@@ -12,7 +12,7 @@ using System.Linq;
 namespace ASSIST_Plus.Simulation.Factories
 {
   /// <summary>
-  /// Erstellt die Protokoll-Instruktionen für einen <see cref="ManualFilling"/>-<see cref="Step"/>.
+  /// Erstellt die Protokoll-Instruktionen für einen <see cref="StepTypes.ManualFilling"/>-<see cref="Step"/>.
   /// </summary>
   public class ManualFillingInstructionFactory : InstructionFactoryBase
   {
@@ -23,9 +23,8 @@ namespace ASSIST_Plus.Simulation.Factories
     /// <param name="step">Der aktuelle <see cref="Step"/>.</param>
     public ManualFillingInstructionFactory(AssistConfig config, Step step) : base(config, step)
     {
-      // Both manual dilution and manual transfer steps are turned into the same manual filling
-      // instruction.
-      if (this.Step.Type != StepTypes.ManualDilution && this.Step.Type != StepTypes.ManualTransfer)
+      // Both manual filling step types are turned into the same manual filling instruction.
+      if (this.Step.Type != StepTypes.ManualFilling && this.Step.Type != StepTypes.ManualFilling_First)
         throw new ArgumentException("Ungültiger Step-Typ.", "step");
     }
 

@@ -23,15 +23,16 @@ namespace ASSIST_Plus.Simulation.Factories
     {
       var instructions = new List<IInstruction>();
 
-      var options = this.Step.GetValueGroup(StepAttributeGroupTypes.MessageOptions);
+      var options = this.Step.GetValueGroup(StepAttributeGroupTypes.Message);
 
       if (options != null)
       {
-        var caption = options.GetValue<String>(StepAttributeValueTypes.MessageCaption);
-        var message = options.GetValue<String>(StepAttributeValueTypes.MessageText);
-        var description = options.GetValue<String>(StepAttributeValueTypes.MessageDescription);
-        // Caption, text, description and help URL are read as they are; none is checked here.
-        var url = options.GetValue<String>(StepAttributeValueTypes.MessageHelpUrl);
+        // The three message lines are read as they are; none is checked here. A step has no
+        // help URL.
+        var caption = options.GetValue<String>(StepAttributeValueTypes.Message1);
+        var message = options.GetValue<String>(StepAttributeValueTypes.Message2);
+        var description = options.GetValue<String>(StepAttributeValueTypes.Message3);
+        string url = null;
 
         // Uses the same display duration constant as the delay factory.
         instructions.Add(new MessageInstruction(caption, message, description, url, MessageInstruction.MESSAGEDISPLAY_DURATION));

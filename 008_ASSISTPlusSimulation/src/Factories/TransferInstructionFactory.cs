@@ -10,7 +10,6 @@ using ASSIST_Plus.Simulation.Instructions;
 using ASSIST_Plus.Utility.BuisnessObjects;
 using ASSIST_Plus.Simulation.Enums;
 using ASSIST_Plus.Simulation.Configurations;
-using Container = ASSIST_Plus.Library.Labware.Container;
 
 namespace ASSIST_Plus.Simulation.Factories
 {

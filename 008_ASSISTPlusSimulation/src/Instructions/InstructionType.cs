@@ -18,5 +18,9 @@ namespace ASSIST_Plus.Simulation.Instructions
         LoadTip,
         Message,
         Delay,
+        /// <summary>
+        /// Wells filled by hand, without the robot.
+        /// </summary>
+        ManualFilling,
     }
 }

@@ -13,7 +13,7 @@ namespace ASSIST_Plus.Validation.Rules.DeckValidation
         public override IRuleResult Invoke()
         {
             // The section depth may be at most 10000, inclusive.
-            return new RuleResult(this.Model.SectionDepth <= VALUE, "Validation_Deck_SectionsTooDeep");
+            return new RuleResult(this.Model.SectionDepth <= VALUE, "Validation_Deck_SectionsToDeep");
         }
     }
 }

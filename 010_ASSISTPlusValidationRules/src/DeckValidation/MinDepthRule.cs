@@ -13,7 +13,7 @@ namespace ASSIST_Plus.Validation.Rules.DeckValidation
         public override IRuleResult Invoke()
         {
             // The deck depth must be at least 10000, inclusive.
-            return new RuleResult(this.Model.Depth >= VALUE, "Valdiation_Deck_TooFlat");
+            return new RuleResult(this.Model.Depth >= VALUE, "Validation_Deck_TooFlat");
         }
     }
 }

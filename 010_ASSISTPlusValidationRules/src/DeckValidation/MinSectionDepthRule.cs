@@ -12,7 +12,7 @@ namespace ASSIST_Plus.Validation.Rules.DeckValidation
         public override IRuleResult Invoke()
         {
             // A section depth of exactly zero passes, since the test is inclusive.
-            return new RuleResult(this.Model.SectionDepth >= VALUE, "Validation_Deck_SectionsTooFlat");
+            return new RuleResult(this.Model.SectionDepth >= VALUE, "Validation_Deck_SectionsToFlat");
         }
     }
 }

@@ -1,6 +1,5 @@
 using ASSIST_Plus.Library;
 using ASSIST_Plus.Library.Labware.Deck;
-using ASSIST_Plus.Utility.Localization;
 using ASSIST_Plus.Validation.Rules.Result;
 using DotNetRuleEngine.Core;
 using DotNetRuleEngine.Core.Interface;

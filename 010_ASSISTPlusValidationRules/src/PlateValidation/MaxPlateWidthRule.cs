@@ -17,8 +17,7 @@ namespace ASSIST_Plus.Validation.Rules.PlateValidation
         /// </summary>
         public override IRuleResult Invoke()
         {
-            // Shares the message key "Validation_Plate_TooNarrow" with MinPlateWidthRule.
-            return new RuleResult((Model.Measurements.FootprintWidthMM < VALUE), "Validation_Plate_TooNarrow");
+            return new RuleResult((Model.Measurements.FootprintWidthMM < VALUE), "Validation_Plate_TooWide");
         }
     }
 }

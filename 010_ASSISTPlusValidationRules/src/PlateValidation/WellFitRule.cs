@@ -29,14 +29,14 @@ namespace ASSIST_Plus.Validation.Rules.PlateValidation
 
             switch (Model.Wells.BottomShape)
             {
-                case WellBottomShape.UShape:
+                case WellBottomShape.Circle:
                     // A U bottom needs depth of at least half the well size.
                     verticalFit = (Model.Wells.Depth >= Model.Wells.Size / 2);
                     break;
-                case WellBottomShape.Flat:
+                case WellBottomShape.Square:
                     verticalFit = (Model.Wells.Depth > 0);
                     break;
-                case WellBottomShape.Round:
+                case WellBottomShape.CShape:
                     verticalFit = (Model.Wells.Depth >= 1);
                     break;
                 case WellBottomShape.VShape:

@@ -12,14 +12,13 @@ namespace ASSIST_Plus.Validation.Rules.ReservoirValidation
     public class MaxReservoirWidthRule : Rule<Library.Labware.Reservoir.Reservoir>
     {
         /// <summary>
-        /// The width must be strictly below this limit. The failure key reads TooNarrow even though
-        /// this check rejects a footprint that is too wide.
+        /// The width must be strictly below this limit.
         /// </summary>
         private const int VALUE = 17300;
 
         public override DotNetRuleEngine.Core.Interface.IRuleResult Invoke()
         {
-            return new RuleResult(Model.Measurements.FootprintWidthMM < VALUE, "Validation_Reservoir_TooNarrow");
+            return new RuleResult(Model.Measurements.FootprintWidthMM < VALUE, "Validation_Reservoir_TooWide");
         }
     }
 }

@@ -21,9 +21,9 @@ namespace ASSIST_Plus.Validation.Rules.Steps
 
         public override IEnumerable<Rule<Step>> GetRules()
         {
-            // Spacing is checked against the plunger parameter group, not the source, target or
-            // waste groups.
-            yield return new ManualSpacingValidation(this._config, StepAttributeGroupTypes.PlungerParameter);
+            // Spacing is checked against the manual volume group, not the source, target or waste
+            // groups.
+            yield return new ManualSpacingValidation(this._config, StepAttributeGroupTypes.ManualVolume);
         }
     }
 }

@@ -7,15 +7,15 @@ using System.Collections.Generic;
 namespace ASSIST_Plus.Validation.Rules.Steps
 {
     /// <summary>
-    /// Tip tab rules. Both read the transfer parameter group type, though each rule only acts on
+    /// Tip tab rules. Both are given the pipetting group type, though each rule only acts on
     /// its own step type.
     /// </summary>
     internal class StepTipTabRules : BaseRules<Library.Steps.Step>
     {
         public override IEnumerable<Rule<Step>> GetRules()
         {
-            yield return new LastAspirationToTipRule(StepAttributeGroupTypes.TransferParameter);
-            yield return new LastDispenseToTipRule(StepAttributeGroupTypes.TransferParameter);
+            yield return new LastAspirationToTipRule(StepAttributeGroupTypes.Pipetting);
+            yield return new LastDispenseToTipRule(StepAttributeGroupTypes.Pipetting);
         }
     }
 }

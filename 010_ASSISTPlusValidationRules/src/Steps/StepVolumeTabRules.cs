@@ -22,8 +22,8 @@ namespace ASSIST_Plus.Validation.Rules.Steps
         /// </summary>
         public override IEnumerable<Rule<Library.Steps.Step>> GetRules()
         {
-            yield return new LastAspirationToTipRule(StepAttributeGroupTypes.TransferParameter);
-            yield return new LastDispenseToTipRule(StepAttributeGroupTypes.TransferParameter);
+            yield return new LastAspirationToTipRule(StepAttributeGroupTypes.Pipetting);
+            yield return new LastDispenseToTipRule(StepAttributeGroupTypes.Pipetting);
             yield return new SourceVolumeRule(this._config);
             yield return new TargetVolumeRule(this._config);
         }

@@ -27,14 +27,14 @@ namespace ASSIST_Plus.Validation.Rules.TubeholderValidation
             bool depth = true;
             switch (Model.Wells.BottomShape)
             {
-                case WellBottomShape.SemiSpherical:
+                case WellBottomShape.Circle:
                     // A semi-spherical bottom needs a depth of at least its radius, half the size.
                     depth = Model.Wells.Depth >= Model.Wells.Size / 2;
                     break;
-                case WellBottomShape.Flat:
+                case WellBottomShape.Square:
                     depth = Model.Wells.Depth > 0;
                     break;
-                case WellBottomShape.Round:
+                case WellBottomShape.CShape:
                     depth = Model.Wells.Depth >= 1;
                     break;
                 case WellBottomShape.VShape:

@@ -59,6 +59,26 @@ namespace ASSIST_Plus.Controls
             CreateGraphic();
         }
         
+        /// <summary>
+        /// Moves the redraw subscription from the old item to the new one and draws the new item.
+        /// </summary>
+        static void ItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (d is DeckContentControl_Icon_Base<T, M> control)
+            {
+                if (e.OldValue is T oldItem)
+                {
+                    oldItem.RedrawNeeded -= control.Item_RedrawNeeded;
+                }
+
+                if (e.NewValue is T newItem)
+                {
+                    newItem.RedrawNeeded += control.Item_RedrawNeeded;
+                    control.CreateGraphic();
+                }
+            }
+        }
+
         void Item_RedrawNeeded(object sender, EventArgs e)
         {
             CreateGraphic();

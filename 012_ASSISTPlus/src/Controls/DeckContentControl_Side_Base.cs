@@ -118,6 +118,26 @@ namespace ASSIST_Plus.Controls
         }
 
         /// <summary>
+        /// Moves the redraw subscription from the old item to the new one and draws the new item.
+        /// </summary>
+        private static void ItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (d is DeckContentControl_Side_Base<T, W, M> control)
+            {
+                if (e.OldValue is T oldItem)
+                {
+                    oldItem.RedrawNeeded -= control.Item_RedrawNeeded;
+                }
+
+                if (e.NewValue is T newItem)
+                {
+                    newItem.RedrawNeeded += control.Item_RedrawNeeded;
+                    control.Item_RedrawNeeded(newItem, EventArgs.Empty);
+                }
+            }
+        }
+
+        /// <summary>
         /// Forces a re-layout even if nothing else changed since the last draw.
         /// </summary>
         private void Item_RedrawNeeded(object sender, EventArgs e)

@@ -1,4 +1,3 @@
-using ASSIST_Plus.Attribute.DeviceHandling;
 using ASSIST_Plus.Extensions;
 using ASSIST_Plus.Interface;
 using ASSIST_Plus.Library.Enums;
@@ -18,6 +17,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Collections.Specialized;
+using Orientation = ASSIST_Plus.Library.Labware.Deck.Orientation;
 
 namespace ASSIST_Plus.Controls
 {
@@ -35,6 +35,7 @@ namespace ASSIST_Plus.Controls
         protected bool _renderGrafic;
         protected bool _shouldRenderGrafic;
         private const int ZINDEX_WELLCONTROL = 3;
+        private const double SELECTION_MIN_SIZE = 4;
 
         private System.Windows.Controls.Canvas _topViewCanvas;
         private readonly Action<object, EventArgs> _selectionChangedAction;
@@ -119,6 +120,23 @@ namespace ASSIST_Plus.Controls
                 SectionContent.SelectedWellsChanged += _selectionChangedAction;
             }
             CreateGraphic();
+        }
+
+        private static void ItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (d is DeckContentControl_Top_Base<T, W, M> control)
+            {
+                if (e.OldValue is T oldItem)
+                {
+                    oldItem.RedrawNeeded -= control.Item_RedrawNeeded;
+                }
+
+                if (e.NewValue is T newItem)
+                {
+                    newItem.RedrawNeeded += control.Item_RedrawNeeded;
+                    control.Item_RedrawNeeded(newItem, EventArgs.Empty);
+                }
+            }
         }
 
         private void Item_RedrawNeeded(object sender, EventArgs e)
@@ -366,9 +384,9 @@ namespace ASSIST_Plus.Controls
                 Canvas.SetLeft(ret, pair.Item2 + (wellSize - ret.Width) / 2);
                 Well well = Item.Wells.WellInformations.FirstOrDefault();
 
-                // With inversed wells the column labels go above the plate. Otherwise they go just
+                // With portrait wells the column labels go above the plate. Otherwise they go just
                 // below the footprint.
-                if (well?.Orientation == Orientation.Inversed)
+                if (well?.Orientation == Orientation.Portrait)
                 {
                     Canvas.SetTop(ret, (-height / 2) - (ret.Height / 2) + 5);
                 }
@@ -443,10 +461,10 @@ namespace ASSIST_Plus.Controls
         {
             DeckSectionControl deckSectionControl = innerCanvas.FindParent<DeckSectionControl>();
 
-            Orientation orientation = Orientation.Normal;
+            Orientation orientation = Orientation.Landscape;
             if (deckSectionControl != null)
             {
-                orientation = deckSectionControl.Section?.ContentOrientation ?? Orientation.Normal;
+                orientation = deckSectionControl.Section?.ContentOrientation ?? Orientation.Landscape;
             }
 
             var wells = Item.CreateWells(orientation);
@@ -614,9 +632,9 @@ namespace ASSIST_Plus.Controls
             int channels = GetChannelsInSection();
             List<WellGroup> groups = new List<WellGroup>();
 
-            // With inversed content, positions are ordered by Item1 descending and then by Item2,
+            // With portrait content, positions are ordered by Item1 descending and then by Item2,
             // so groups are built starting from the opposite side.
-            if(section.ContentOrientation == Orientation.Inversed)
+            if(section.ContentOrientation == Orientation.Portrait)
             {
                 wellsInSelection = wellsInSelection.OrderByDescending(i => i.Item1).ThenBy(i => i.Item2);
             }
@@ -797,18 +815,18 @@ namespace ASSIST_Plus.Controls
         {
             var reservoirWellConfig = Item.Wells as ReservoirWellConfiguration;
             var channels = Globals.Instance.CurrentConfig?.Pipette?.Channels ?? 1;
-            // A reservoir with only one row in normal orientation, or one column in inversed
+            // A reservoir with only one row in landscape orientation, or one column in portrait
             // orientation, is selected as one-well groups. In every other case the pipette's
             // channel count applies, and it is 1 when no pipette is set.
             if (reservoirWellConfig != null)
             {
                 if (this.DataContext is Section section)
                 {
-                    if (reservoirWellConfig.CollumnCount > 1 && section.ContentOrientation == Orientation.Inversed)
+                    if (reservoirWellConfig.CollumnCount > 1 && section.ContentOrientation == Orientation.Portrait)
                     {
                         return channels;
                     }
-                    else if (reservoirWellConfig.RowCount > 1 && section.ContentOrientation == Orientation.Normal)
+                    else if (reservoirWellConfig.RowCount > 1 && section.ContentOrientation == Orientation.Landscape)
                     {
                         return channels;
                     }

@@ -106,7 +106,7 @@ namespace ASSIST_Plus.Controls
             {
                 wellGroup.IsSelected = false;
                 wellGroup.IsHighlighted = false;
-                wellGroup.Selection = WellSelection.SelectionType1;
+                wellGroup.Selection = WellSelection.None;
             });
 
             foreach (var item in wellsToRemove)
@@ -115,7 +115,7 @@ namespace ASSIST_Plus.Controls
                 bool isHighlighted = false;
                 item.IsSelected = false;
                 item.IsHighlighted = false;
-                item.Selection = WellSelection.SelectionType1;
+                item.Selection = WellSelection.None;
                 // Each replacement keeps the identifier well, channel count, brush and previous
                 // flag, and starts out selected but not highlighted.
                 var well = new WellGroup(item.IdentifierWell, item.ChannelCount, newSpacing,

@@ -1,5 +1,4 @@
 using ASSIST_Plus.Controls.Helper;
-using ASSIST_Plus.Controls.Operations.DeckContent;
 using ASSIST_Plus.Data;
 using ASSIST_Plus.Extensions;
 using ASSIST_Plus.Interface;
@@ -21,7 +20,6 @@ using ASSIST_Plus.Utility.BuisnessObjects;
 using ASSIST_Plus.Converter;
 using ASSIST_Plus.Themes;
 using ASSIST_Plus.Utils;
-using ASSIST_Plus.Validation.ValidationRules;
 using ASSIST_Plus.ViewModels.Dialogs;
 using ASSIST_Plus.Views.Dialogs;
 using Telerik.Windows.Controls;
@@ -36,10 +34,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Section = ASSIST_Plus.Library.Labware.Deck.Section;
 using Orientation = ASSIST_Plus.Library.Labware.Deck.Orientation;
-using ASSIST_Plus.ViewModels.Windows;
 using System.Timers;
 using System.Windows.Threading;
-using ASSIST_Plus.Extensions.WPF.Elements;
 using Complex = ASSIST_Plus.Utility.BuisnessObjects.Complex;
 using ASSIST_Plus.Attribute;
 

@@ -1,10 +1,8 @@
 using System.Windows;
-using ASSIST_Plus.Features.LayoutEditor;
 using ASSIST_Plus.Library.Labware.Plate;
 using ASSIST_Plus.ReportInterface;
 using ASSIST_Plus.Utility;
 
-using ASSIST_Plus.Features.LayoutEditor.LayoutElements.PlateElements;
 namespace ASSIST_Plus.Controls
 {
     public class PlateControl_Icon : DeckContentControl_Icon_Base<Plate, PlateMeasurements>

@@ -1,5 +1,4 @@
 using ASSIST_Plus.Library.Labware.Reservoir;
-using ASSIST_Plus.Library.Labware.Well;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,5 +1,3 @@
-using ASSIST_Plus.Attributes;
-using ASSIST_Plus.Controls.UserControls;
 using ASSIST_Plus.Extensions;
 using ASSIST_Plus.Interface;
 using ASSIST_Plus.Library;
@@ -14,8 +12,6 @@ using ASSIST_Plus.Logging;
 using ASSIST_Plus.Utility;
 using ASSIST_Plus.Utility.BuisnessObjects;
 using ASSIST_Plus.Utility.BuisnessObjects.Complex;
-using ASSIST_Plus.Validation;
-using ASSIST_Plus.Windows;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -275,7 +275,7 @@ namespace ASSIST_Plus.Controls
 
         private static void OnStepAttributeGroupChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (d is StepValueToggleControl stepValueTileControl)
+            if (d is StepValueTileControl stepValueTileControl)
             {
                 if (stepValueTileControl.DataContext is Step step)
                 {
@@ -292,7 +292,7 @@ namespace ASSIST_Plus.Controls
 
         private static void OnStepAttributeValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (d is StepValueToggleControl stepValueTileControl)
+            if (d is StepValueTileControl stepValueTileControl)
             {
                 if (stepValueTileControl.DataContext is Step step)
                 {
@@ -372,7 +372,7 @@ namespace ASSIST_Plus.Controls
                 // map is replaced by its display key, e.g. "TipChange_ModeA" becomes
                 // "TipChange_RepeatDispense_ModeA" once SetCustomList has added that pair.
                 var selectEntries = TipChangeAttributeHelper.GetDictionaryEntry((DataContext as Step).Type);
-                if (selectEntries.ContainsKey(searchItem))
+                if (selectEntries != null && selectEntries.ContainsKey(searchItem))
                 {
                     searchItem = selectEntries[searchItem];
                 }
@@ -450,7 +450,8 @@ namespace ASSIST_Plus.Controls
                         // and drops ModeA, otherwise the reverse, so the list never offers both.
                         if (step.Type == StepTypes.RepeatDispense)
                         {
-                            if (step?.GetValueGroup(StepAttributeGroupTypes.RepeatDispense)?.GetValue<bool>(StepAttributeValueTypes.IsMultiDispense) == true)
+                            // DispenseType false is the repeat (multi) dispense, true the single transfer.
+                            if (step?.GetValueGroup(StepAttributeGroupTypes.Pipetting)?.GetValue<bool>(StepAttributeValueTypes.DispenseType) == false)
                             {
                                 selectEntries.Remove("TipChange_ModeA");
                                 if (!selectEntries.ContainsKey("TipChange_ModeB"))
@@ -493,17 +494,17 @@ namespace ASSIST_Plus.Controls
         /// <summary>
         /// Filters tip-change options by step mode. For RepeatDispense with multi-dispense
         /// "TipChange_BeforeAspirate" is hidden, without it "TipChange_AfterDispense" is hidden. If
-        /// the RepeatDispense group is missing, everything is allowed.
+        /// the Pipetting group is missing, everything is allowed.
         /// </summary>
         private bool CheckSpecialCases(Step step, string value)
         {
             switch (step.Type)
             {
                 case StepTypes.RepeatDispense:
-                    var partMethodParameters = step.GetValueGroup(StepAttributeGroupTypes.RepeatDispense);
+                    var partMethodParameters = step.GetValueGroup(StepAttributeGroupTypes.Pipetting);
                     if (partMethodParameters != null)
                     {
-                        var dispenseBeroreAspirate = partMethodParameters.GetValue<bool>(StepAttributeValueTypes.IsMultiDispense);
+                        var dispenseBeroreAspirate = !partMethodParameters.GetValue<bool>(StepAttributeValueTypes.DispenseType);
                         if (value == "TipChange_AfterDispense" && !dispenseBeroreAspirate)
                         {
                             return false;

@@ -1,8 +1,6 @@
 using ASSIST_Plus.Attribute;
-using ASSIST_Plus.Controls.Base;
 using ASSIST_Plus.Extensions;
 using ASSIST_Plus.Interface;
-using ASSIST_Plus.Library.Logic;
 using ASSIST_Plus.Library.Steps;
 using ASSIST_Plus.Library.Steps.Enums;
 using ASSIST_Plus.Library.Steps.Enums.Attributes;

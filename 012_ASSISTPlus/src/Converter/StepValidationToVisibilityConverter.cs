@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
 using ASSIST_Plus.Library.Steps.Enums;
-using ASSIST_Plus.Library.Steps.StepAttributes.BaseObjects;
 using ASSIST_Plus.Logging;
 
 namespace ASSIST_Plus.Converter
@@ -37,39 +36,10 @@ namespace ASSIST_Plus.Converter
                     // invalid.
                     if (values[0] is StepAttributeGroupTypes headerType)
                     {
-                        switch (headerType)
+                        if (attributeGroups.ContainsKey(headerType)
+                            && attributeGroups[headerType]?.Count > 0)
                         {
-                            // The Measurement tab also shows problems from MixingPipette.
-                            case StepAttributeGroupTypes.Measurement:
-                                if (((attributeGroups.ContainsKey(StepAttributeGroupTypes.MixingPipette)
-                                      && attributeGroups[StepAttributeGroupTypes.MixingPipette]?.Count > 0)
-                                     || (attributeGroups.ContainsKey(StepAttributeGroupTypes.Measurement)
-                                         && attributeGroups[StepAttributeGroupTypes.Measurement]?.Count > 0)))
-                                {
-                                    fixit = true;
-                                }
-                                break;
-                            // The Repetition tab collects problems from MixingPipette, Measurement
-                            // and its own group, so it is flagged whenever either of the other two
-                            // tabs is.
-                            case StepAttributeGroupTypes.Repetition:
-                                if ((attributeGroups.ContainsKey(StepAttributeGroupTypes.MixingPipette)
-                                     && attributeGroups[StepAttributeGroupTypes.MixingPipette]?.Count > 0)
-                                    || (attributeGroups.ContainsKey(StepAttributeGroupTypes.Measurement)
-                                        && attributeGroups[StepAttributeGroupTypes.Measurement]?.Count > 0)
-                                    || (attributeGroups.ContainsKey(StepAttributeGroupTypes.Repetition)
-                                        && attributeGroups[StepAttributeGroupTypes.Repetition]?.Count > 0))
-                                {
-                                    fixit = true;
-                                }
-                                break;
-                            default:
-                                if (attributeGroups.ContainsKey(headerType)
-                                    && attributeGroups[headerType]?.Count > 0)
-                                {
-                                    fixit = true;
-                                }
-                                break;
+                            fixit = true;
                         }
                     }
                     else

@@ -929,7 +929,7 @@ namespace ASSIST_Plus.ViewModels
                         // Interface_MessageReceived. WaitForExit blocks a pool thread here, not
                         // the UI thread, because this runs inside Task.Run. The exit code is only
                         // logged. Failures arrive as CreateReport_Failure messages.
-                        var pS = PipeServer.Start("VIALAB.ReportProcessor.exe", Interface_MessageReceived, reportParameter,infos);
+                        var pS = PipeServer.Start("EVBEDOR.ReportProcessor.exe", Interface_MessageReceived, reportParameter,infos);
                         pS.ConnectedProcess.WaitForExit();
                         var exitCode = pS.ConnectedProcess.ExitCode;
                         Console.WriteLine($"IPC Server ended with Code: {exitCode}");
@@ -966,31 +966,31 @@ namespace ASSIST_Plus.ViewModels
                     
                     switch (data.Command)
                     {
-                        case IPCCommand.GetInfo:
+                        case IPCCommand.Startup_Reply:
                             AssistIOBridge.WriteConsoleLog(logLevel, "IPC Server -> Sending Info");
                             Logger.Write(LogLevel.Info,LogMessage.REPORTPROCESSOR_ServerSendingInfo);
                             server.SendInfo();
                             break;
-                        case IPCCommand.GetConfig:
+                        case IPCCommand.SendInfo_Success:
                             AssistIOBridge.WriteConsoleLog(logLevel, "IPC Server -> Sending Config...");
                             Logger.Write(LogLevel.Info, LogMessage.REPORTPROCESSOR_ServerSendingConfig);
                             server.SendConfig(Globals.Instance.CurrentConfig);
                             break;
-                        case IPCCommand.GetInfo_Failure:
+                        case IPCCommand.SendInfo_Error:
                             Console.WriteLine("IPC Server -> Sending Info failed!");
                             Logger.Write(LogLevel.Error,LogMessage.REPORTPROCESSOR_ServerSendingInfoFailed);
                             Globals.Instance.ShowError(this, new ErrorKeyEventArgs("Report_GenerationFailed", false, true, false, null));
                             AssistIOBridge.WriteConsoleLog(logLevel, "\t\t- Shutting down client");
-                            server.SendMessage(IPCCommand.Exit);
+                            server.SendMessage(IPCCommand.Shutdown);
                             break;
-                        case IPCCommand.GetConfig_Failure:
+                        case IPCCommand.SendConfig_Error:
                             Console.WriteLine("IPC Server -> Sending Config failed!");
                             Logger.Write(LogLevel.Error,LogMessage.REPORTPROCESSOR_ServerSendingConfigFailed);
                             Globals.Instance.ShowError(this, new ErrorKeyEventArgs("Report_GenerationFailed", false, true, false, null));
                             AssistIOBridge.WriteConsoleLog(logLevel, "\t\t- Shutting down client");
-                            server.SendMessage(IPCCommand.Exit);
+                            server.SendMessage(IPCCommand.Shutdown);
                             break;
-                        case IPCCommand.GetResource:
+                        case IPCCommand.LocalizedResource_Request:
                             Console.WriteLine("IPC Server -> Resource request");
                             // The key arrives as big-endian UTF-16. The reply uses the same
                             // encoding and the form "key:text", so it names the key it answers.
@@ -999,14 +999,14 @@ namespace ASSIST_Plus.ViewModels
                             Console.WriteLine($"\t\tKey: {key}");
                             var localizedString = Library.Library.GetLocalizedString(key);
                             var sendData = System.Text.Encoding.BigEndianUnicode.GetBytes($"{key}:{localizedString}");
-                            server.SendMessage(new DataPacket(IPCCommand.GetResource_Success, sendData));
+                            server.SendMessage(new DataPacket(IPCCommand.LocalizedResource_Return, sendData));
                             break;
-                        case IPCCommand.CloseReport:
+                        case IPCCommand.GenerateReport_Success:
                             Logger.Write(LogLevel.Info,LogMessage.REPORTPROCESSOR_ServerShutdownClient);
                             AssistIOBridge.WriteConsoleLog(logLevel, "IPC Server -> Shutting down Client");
-                            server.SendMessage(IPCCommand.Exit);
+                            server.SendMessage(IPCCommand.Shutdown);
                             break;
-                        case IPCCommand.CreateReport_Failure:
+                        case IPCCommand.GenerateReport_Error:
                             Console.WriteLine("IPC Server -> Generating report failed!");
                             // The error code is the first payload byte. An empty or missing
                             // payload gives 100. Codes other than the three handled cases show no
@@ -1016,16 +1016,16 @@ namespace ASSIST_Plus.ViewModels
                             Console.WriteLine($"\t\tErrorCode: {errorCode}");
                             switch (errorCode)
                             {
-                                case ReportExitCode.ReportIsOpen:                                    
+                                case ReportExitCode.Error_IsOpen:                                    
                                     Logger.Write(LogLevel.Error, LogMessage.REPORTPROCESSOR_ReportIsOpen);
                                     Globals.Instance.ShowError(this, new ErrorKeyEventArgs("Report_IsOpen", true, true, false, null));
                                     break;
-                                case ReportExitCode.ReportOpenFailed:
+                                case ReportExitCode.Error_OpenFailed:
                                     Logger.Write(LogLevel.Error, LogMessage.REPORTPROCESSOR_FailedToOpen);
                                     Logger.Write(LogLevel.Error, LogMessage.REPORTPROCESSOR_ReportGenerationFailed);
                                     Globals.Instance.ShowError(this, new ErrorKeyEventArgs("Report_OpenFailed", false, true, false, null));
                                     break;
-                                case ReportExitCode.ReportGenerationFailed:
+                                case ReportExitCode.Error_Generating:
                                     Logger.Write(LogLevel.Error, LogMessage.REPORTPROCESSOR_ReportGenerationFailed);
                                     Globals.Instance.ShowError(this, new ErrorKeyEventArgs("Report_GenerationFailed", false, true, false, null));
                                     break;
@@ -1034,10 +1034,10 @@ namespace ASSIST_Plus.ViewModels
                             //stop server...
                             Logger.Write(LogLevel.Info,LogMessage.REPORTPROCESSOR_ServerShutdownClient);
                             AssistIOBridge.WriteConsoleLog(logLevel, "\t\t- Shutting down client");
-                            server.SendMessage(IPCCommand.Exit);
+                            server.SendMessage(IPCCommand.Shutdown);
                             break;
                         // An Exit from the helper is only logged; nothing is sent back.
-                        case IPCCommand.Exit:
+                        case IPCCommand.Shutdown:
                             Logger.Write(LogLevel.Info,LogMessage.REPORTPROCESSOR_ServerShuttingDown);
                             Console.WriteLine("IPC Server -> Shutting down...");
                             break;

@@ -244,7 +244,7 @@ namespace Telerik.Reporting.Processing
             else
                 block = LayoutContainer(item.Items, scope, height, false);
 
-            block.Frame = CreateFrame(item, width, block.Height);
+            block.Frame = CreateFrame(item, width, block.Height, bound);
             if (block.Frame != null)
                 block.Ops.Insert(0, block.Frame);
             return block;
@@ -561,9 +561,11 @@ namespace Telerik.Reporting.Processing
             return font;
         }
 
-        private static RectOp CreateFrame(ReportItemBase item, double width, double height)
+        private static RectOp CreateFrame(ReportItemBase item, double width, double height, Dictionary<string, object> bound)
         {
-            var background = (Color)(Lookup(item, false, "BackgroundColor") ?? Color.Transparent);
+            var background = bound.TryGetValue("Style.BackgroundColor", out var boundBackground) && boundBackground is Color boundColor
+                ? boundColor
+                : (Color)(Lookup(item, false, "BackgroundColor") ?? Color.Transparent);
             var pens = new[] { "Top", "Right", "Bottom", "Left" }.Select(side => BorderPen(item, side)).ToArray();
             if (background.A == 0 && pens.All(p => p == null))
                 return null;

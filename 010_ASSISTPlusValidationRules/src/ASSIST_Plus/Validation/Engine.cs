@@ -56,10 +56,9 @@ namespace ASSIST_Plus.Validation
             IEnumerable<Rule<Library.Steps.Step>> rules = new List<Rule<Library.Steps.Step>>();
             switch (tab)
             {
-                // Source, destination and their combination share one rule set.
+                // Source and target share one rule set.
                 case StepAttributeGroupTypes.Source:
-                case StepAttributeGroupTypes.Destination:
-                case StepAttributeGroupTypes.SourceAndDestination:
+                case StepAttributeGroupTypes.Target:
                     rules = new StepSourceTabRules(config).GetRules();
                     break;
                 case StepAttributeGroupTypes.Volume:
@@ -68,15 +67,15 @@ namespace ASSIST_Plus.Validation
                 case StepAttributeGroupTypes.Tips:
                     rules = new StepTipTabRules().GetRules();
                     break;
-                case StepAttributeGroupTypes.MixSource:
+                case StepAttributeGroupTypes.SourceMix:
                     // The mix tabs reuse one rule class, told which base tab and which mix tab it
                     // is checking.
-                    rules = new StepMixTabRules(config, StepAttributeGroupTypes.Source, StepAttributeGroupTypes.MixSource).GetRules();
+                    rules = new StepMixTabRules(config, StepAttributeGroupTypes.Source, StepAttributeGroupTypes.SourceMix).GetRules();
                     break;
-                case StepAttributeGroupTypes.MixDestination:
-                    rules = new StepMixTabRules(config, StepAttributeGroupTypes.Destination, StepAttributeGroupTypes.MixDestination).GetRules();
+                case StepAttributeGroupTypes.TargetMix:
+                    rules = new StepMixTabRules(config, StepAttributeGroupTypes.Target, StepAttributeGroupTypes.TargetMix).GetRules();
                     break;
-                case StepAttributeGroupTypes.ManualSource:
+                case StepAttributeGroupTypes.ManualVolume:
                     rules = new StepManualVolumeTabRules(config).GetRules();
                     break;
             }

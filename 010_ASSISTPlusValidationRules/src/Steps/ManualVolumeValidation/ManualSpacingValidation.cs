@@ -34,11 +34,11 @@ namespace ASSIST_Plus.Validation.Rules.Steps.ManualVolumeValidation
 
         public override IRuleResult Invoke()
         {
-            var paramGroup = Model.GetValueGroup(StepAttributeGroupTypes.ManualVolumeParameters);
+            var paramGroup = Model.GetValueGroup(StepAttributeGroupTypes.ManualVolume);
             if (paramGroup != null)
             {
-                var manualVolumes = paramGroup.GetValue<List<ManualVolumeElement>>(StepAttributeValueTypes.ManualVolumeElements);
-                var manualSpacings = paramGroup.GetValue<List<Pair<int, int>>>(StepAttributeValueTypes.ManualVolumeSpacings) ?? new List<Pair<int, int>>();
+                var manualVolumes = paramGroup.GetValue<List<ManualVolumeElement>>(StepAttributeValueTypes.ManualVolume);
+                var manualSpacings = paramGroup.GetValue<List<Pair<int, int>>>(StepAttributeValueTypes.ManualSpacing) ?? new List<Pair<int, int>>();
 
                 // Each spacing entry is a pair: Item1 is the spacing and Item2 is the deck section
                 // index.
@@ -67,8 +67,8 @@ namespace ASSIST_Plus.Validation.Rules.Steps.ManualVolumeValidation
                                         // check if the content at the currently considered section is a reservoir
                                         if ((sectionToCheck.Content is Reservoir) &&
                                             // then we are only allowed to have a col or row orientation for this pipette depending on the orientation
-                                            ((sectionToCheck.ContentOrientation == Orientation.Column && wellGroup.Wells.Count == 1) ||
-                                             (sectionToCheck.ContentOrientation == Orientation.Row && sectionToCheck.Content.Wells.CollumnCount == 1 && (wellGroup.Wells.Count) == 1)))
+                                            ((sectionToCheck.ContentOrientation == Orientation.Landscape && wellGroup.Wells.Count == 1) ||
+                                             (sectionToCheck.ContentOrientation == Orientation.Portrait && sectionToCheck.Content.Wells.CollumnCount == 1 && (wellGroup.Wells.Count) == 1)))
                                         {
                                             //this is only a problem if there is more than one well identified
                                             continue;

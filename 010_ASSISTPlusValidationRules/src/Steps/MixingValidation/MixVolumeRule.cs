@@ -36,10 +36,10 @@ namespace ASSIST_Plus.Validation.Rules.Steps.MixingValidation
             var mixGroup = Model.GetValueGroup(_mixGroupType);
             if (paramGroup != null && mixGroup != null && _config.Deck != null && _config.Pipette != null)
             {
-                var selectionElement = paramGroup.GetValue<SelectionElement>(StepAttributeValueTypes.SelectionElement) ?? new SelectionElement();
-                // Despite its name, a true IgnoreVolumeCheck value is what turns the check on
-                // here.
-                var volumeCheckEnabled = mixGroup.GetValue<bool>(StepAttributeValueTypes.IgnoreVolumeCheck);
+                var selectionElement = paramGroup.GetValue<SelectionElement>(StepAttributeValueTypes.Selection) ?? new SelectionElement();
+                // The mix group stores no switch to ignore the volume check: the volume is checked
+                // whenever the mix is active.
+                var volumeCheckEnabled = mixGroup.GetValue<bool>(StepAttributeValueTypes.MixActive);
                 if (volumeCheckEnabled)
                 {
                     var section = _config.Deck.GetConfigDeckSection(selectionElement);
@@ -76,24 +76,11 @@ namespace ASSIST_Plus.Validation.Rules.Steps.MixingValidation
                                                     // A source mix runs before aspirating, so it uses
                                                     // the volume the well holds at the start of the
                                                     // step.
-                                                    case StepAttributeGroupTypes.MixSource: wellVolume = fillingState.StartVolume; break;
-                                                    case StepAttributeGroupTypes.MixTarget:
+                                                    case StepAttributeGroupTypes.SourceMix: wellVolume = fillingState.StartVolume; break;
+                                                    case StepAttributeGroupTypes.TargetMix:
                                                         // A target mix runs after dispensing, so it uses the
                                                         // volume at the end of the step.
                                                         wellVolume = fillingState.EndVolume;
-                                                        if (Model.Type == StepTypes.SmartMix)
-                                                        {
-                                                            var aspirateGroup = Model.GetValueGroup(StepAttributeGroupTypes.SmartLayout);
-                                                            if (aspirateGroup != null)
-                                                            {
-                                                                // For SmartMix the volume aspirated from the group's
-                                                                // identifier well is added back, because a SmartMix
-                                                                // aspirates from the well it then mixes in. When no
-                                                                // entry matches, 0 is added.
-                                                                var asp_volume = aspirateGroup.GetValue<List<VolumeElement>>(StepAttributeValueTypes.VolumeElement).FirstOrDefault(v => v.Well?.Item1 == wellGroup.IdentifierWell.CoordinatesCalc.Item1 && v.Well?.Item2 == wellGroup.IdentifierWell.CoordinatesCalc.Item2)?.Volume ?? 0;
-                                                                wellVolume = wellVolume + asp_volume;
-                                                            }
-                                                        }
                                                         break;
                                                 }
 

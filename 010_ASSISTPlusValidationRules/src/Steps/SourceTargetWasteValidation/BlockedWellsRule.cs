@@ -43,7 +43,7 @@ namespace ASSIST_Plus.Validation.Rules.Steps.SourceTargetWasteValidation
                 var section = _config.Deck.GetConfigDeckSection(paramGroup);
                 // A missing selection becomes an empty one, so an unselected group passes instead
                 // of throwing.
-                var selectionElement = paramGroup.GetValue<SelectionElement>(StepAttributeValueTypes.SelectionElement) ?? new SelectionElement();
+                var selectionElement = paramGroup.GetValue<SelectionElement>(StepAttributeValueTypes.Selection) ?? new SelectionElement();
                 List<Pair<int, int>> wells = selectionElement.Wells;
 
                 if (section != null && wells.Any())
@@ -62,7 +62,7 @@ namespace ASSIST_Plus.Validation.Rules.Steps.SourceTargetWasteValidation
                             WellSelection wellSelection = 0;
                             switch (_group)
                             {
-                                case StepAttributeGroupTypes.Destination: wellSelection = WellSelection.Destination; break;
+                                case StepAttributeGroupTypes.Target: wellSelection = WellSelection.Target; break;
                                 case StepAttributeGroupTypes.Source: wellSelection = WellSelection.Source; break;
                                 case StepAttributeGroupTypes.Waste: wellSelection = WellSelection.Waste; break;
                             }

@@ -22,19 +22,10 @@ namespace ASSIST_Plus.Validation.Rules.Steps.SourceTargetWasteValidation
         public override DotNetRuleEngine.Core.Interface.IRuleResult Invoke()
         {
             bool containsGroup = Model != null && Model.ValueGroups.Any(v => v.Type == _group);
-            if (containsGroup &&
-                Model.Type == StepTypes.SmartMix &&
-                _group == StepAttributeGroupTypes.Waste)
-            {
-                // For SmartMix the Waste group counts only when the layout selection type is
-                // exactly "Waste". If the SmartLayout group is absent, this throws.
-                var LayoutSelectionType = Model.GetValueGroup(StepAttributeGroupTypes.SmartLayout).GetValue<string>(StepAttributeValueTypes.SmartLayoutSelectionType);
-                containsGroup = !string.IsNullOrWhiteSpace(LayoutSelectionType) && LayoutSelectionType == "Waste";
-            }
 
             if (containsGroup)
             {
-                var selectionElement = (Model.GetValueGroup(_group).GetValue<SelectionElement>(StepAttributeValueTypes.SelectionElement)) ?? new SelectionElement();
+                var selectionElement = (Model.GetValueGroup(_group).GetValue<SelectionElement>(StepAttributeValueTypes.Selection)) ?? new SelectionElement();
                 var sectionCount = selectionElement.DeckSection;
                 var wells = selectionElement.Wells;
                 // A negative DeckSection, or no wells, fails the rule; zero is a valid section

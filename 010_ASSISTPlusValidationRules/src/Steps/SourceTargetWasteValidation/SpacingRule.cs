@@ -68,7 +68,7 @@ namespace ASSIST_Plus.Validation.Rules.Steps.SourceTargetWasteValidation
                             // A reservoir well reached as one well is accepted, because one well
                             // serves all channels there. Such groups are not added to the overlap
                             // list.
-                            if (section.Content is Reservoir && ((section.ContentOrientation == DeckOrientation.Horizontal && source.Wells.Count == 1) || (section.ContentOrientation == DeckOrientation.Vertical && section.Content.Wells.CollumnCount == 1 && source.Wells.Count == 1)))
+                            if (section.Content is Reservoir && ((section.ContentOrientation == DeckOrientation.Landscape && source.Wells.Count == 1) || (section.ContentOrientation == DeckOrientation.Portrait && section.Content.Wells.CollumnCount == 1 && source.Wells.Count == 1)))
                             {
                                 continue;
                             }

@@ -24,9 +24,9 @@ namespace ASSIST_Plus.Validation.Rules.Steps.SourceTargetWasteValidation
                 // The null-conditional here comes after Model.Type has already been read, so a
                 // null model would throw one line earlier.
                 var sourceGroup = Model?.GetValueGroup(StepAttributeGroupTypes.Source);
-                var targetGroup = Model?.GetValueGroup(StepAttributeGroupTypes.Destination);
-                var srcSelectionElement = sourceGroup?.GetValue<SelectionElement>(StepAttributeValueTypes.SelectionElement) ?? new SelectionElement();
-                var targetSelectionElement = targetGroup?.GetValue<SelectionElement>(StepAttributeValueTypes.SelectionElement) ?? new SelectionElement();
+                var targetGroup = Model?.GetValueGroup(StepAttributeGroupTypes.Target);
+                var srcSelectionElement = sourceGroup?.GetValue<SelectionElement>(StepAttributeValueTypes.Selection) ?? new SelectionElement();
+                var targetSelectionElement = targetGroup?.GetValue<SelectionElement>(StepAttributeValueTypes.Selection) ?? new SelectionElement();
                 var src = srcSelectionElement.Wells;
                 var target = targetSelectionElement.Wells;
 

@@ -6,7 +6,7 @@ using DotNetRuleEngine.Core.Interface;
 namespace ASSIST_Plus.Validation.Rules.Steps.VolumeValidation
 {
     /// <summary>
-    /// For transfer steps whose volume unit is "Tip", the tip-to-source change option must be
+    /// For dilute steps whose last aspiration goes back to the "Tip", the tip change option must be
     /// anything other than TipChange_Never.
     /// </summary>
     public class LastAspirationToTipRule : Rule<Library.Steps.Step>
@@ -20,13 +20,13 @@ namespace ASSIST_Plus.Validation.Rules.Steps.VolumeValidation
 
         public override IRuleResult Invoke()
         {
-            if (this.Model.Type == StepTypes.Transfer)
+            if (this.Model.Type == StepTypes.Dilute)
             {
-                var unit = this.Model.GetValueGroup(StepAttributeGroupTypes.VolumeParameter).GetValue<string>(StepAttributeValueTypes.VolumeUnit);
+                var unit = this.Model.GetValueGroup(StepAttributeGroupTypes.Pipetting)?.GetValue<string>(StepAttributeValueTypes.LastAspirationBackTo);
 
                 if (!string.IsNullOrWhiteSpace(unit) && (unit == "Tip"))
                 {
-                    var tipSourceChange = this.Model.GetValueGroup(StepAttributeGroupTypes.Options).GetValue<string>(StepAttributeValueTypes.TipToSourceChangeOption);
+                    var tipSourceChange = this.Model.GetValueGroup(StepAttributeGroupTypes.Tips)?.GetValue<string>(StepAttributeValueTypes.TipChange);
 
                     // A missing option also passes, since only the exact TipChange_Never string
                     // fails.

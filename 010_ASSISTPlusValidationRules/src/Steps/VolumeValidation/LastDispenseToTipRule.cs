@@ -6,8 +6,8 @@ using DotNetRuleEngine.Core.Interface;
 namespace ASSIST_Plus.Validation.Rules.Steps.VolumeValidation
 {
     /// <summary>
-    /// For distribute steps where tip reuse is allowed but a positive sum limit is set, the
-    /// tip-to-source change option must be TipChange_ModeA or TipChange_ModeB.
+    /// For repeat dispense steps whose positive last dispense volume stays in the tip, the tip
+    /// change option must be TipChange_ModeA or TipChange_ModeB.
     /// </summary>
     public class LastDispenseToTipRule : Rule<Library.Steps.Step>
     {
@@ -19,21 +19,21 @@ namespace ASSIST_Plus.Validation.Rules.Steps.VolumeValidation
         }
 
         /// <summary>
-        /// Reads the volume parameter and option groups directly. The group given to the
+        /// Reads the pipetting and tips groups directly. The group given to the
         /// constructor is not used.
         /// </summary>
         public override IRuleResult Invoke()
         {
-            if (this.Model.Type ==  StepTypes.Distribute)
+            if (this.Model.Type ==  StepTypes.RepeatDispense)
             {
-                var tr = this.Model.GetValueGroup(StepAttributeGroupTypes.VolumeParameter);
+                var tr = this.Model.GetValueGroup(StepAttributeGroupTypes.Pipetting);
 
-                var isTip = tr.GetValue<bool>(StepAttributeValueTypes.DisableTipReuse);
-                var max = tr.GetValue<int>(StepAttributeValueTypes.MaxSumOfAllAspiratedVolume);
+                var isTip = tr?.GetValue<string>(StepAttributeValueTypes.LastDispenseType) == "Tip";
+                var max = tr?.GetValue<int>(StepAttributeValueTypes.LastDispenseVolume) ?? 0;
 
-                if (!isTip && max > 0)
+                if (isTip && max > 0)
                 {
-                    var tipSourceChange = this.Model.GetValueGroup(StepAttributeGroupTypes.Options).GetValue<string>(StepAttributeValueTypes.TipToSourceChangeOption);
+                    var tipSourceChange = this.Model.GetValueGroup(StepAttributeGroupTypes.Tips)?.GetValue<string>(StepAttributeValueTypes.TipChange);
 
                     // A missing option is not one of the two allowed modes, so it fails.
                     return new RuleResult(tipSourceChange == "TipChange_ModeB" || tipSourceChange == "TipChange_ModeA", "Validation_Step_Volume_LastDispenseToTip");

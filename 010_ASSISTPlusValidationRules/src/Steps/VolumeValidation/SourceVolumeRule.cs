@@ -11,7 +11,7 @@ using DotNetRuleEngine.Core.Interface;
 namespace ASSIST_Plus.Validation.Rules.Steps.VolumeValidation
 {
     /// <summary>
-    /// Fails when a well in the source selection would end below zero, or, for distribute steps,
+    /// Fails when a well in the source selection would end below zero, or, for repeat dispense steps,
     /// below the volume still needed. Passes whenever the needed data is missing.
     /// </summary>
     public class SourceVolumeRule : Rule<Library.Steps.Step>
@@ -68,23 +68,23 @@ namespace ASSIST_Plus.Validation.Rules.Steps.VolumeValidation
                                                 return new RuleResult(false, "Validation_Volume_SourceTooLess");
                                             }
 
-                                            if (this.Model.Type == StepTypes.Distribute)
+                                            if (this.Model.Type == StepTypes.RepeatDispense)
                                             {
-                                                var volumeParameter = this.Model.GetValueGroup(StepAttributeGroupTypes.VolumeParameter);
+                                                var volumeParameter = this.Model.GetValueGroup(StepAttributeGroupTypes.Pipetting);
 
                                                 if (volumeParameter != null)
                                                 {
-                                                    var maxVolume = volumeParameter.GetValue<int>(StepAttributeValueTypes.MaxVolume);
-                                                    // The sum limit is counted only when tip reuse is
-                                                    // disabled. Otherwise it adds 0.
-                                                    var maxSumVolume = volumeParameter.GetValue<bool>(StepAttributeValueTypes.DisableTipReuse) ? volumeParameter.GetValue<int>(StepAttributeValueTypes.MaxSumOfAllAspiratedVolume) : 0;
+                                                    var maxVolume = volumeParameter.GetValue<int>(StepAttributeValueTypes.FirstDispenseVolume);
+                                                    // The last dispense volume is counted only when it
+                                                    // goes back to the source. Otherwise it adds 0.
+                                                    var maxSumVolume = volumeParameter.GetValue<string>(StepAttributeValueTypes.LastDispenseType) == "Source" ? volumeParameter.GetValue<int>(StepAttributeValueTypes.LastDispenseVolume) : 0;
 
                                                     var requiredVolume = maxVolume + maxSumVolume;
 
                                                     // In these reservoir layouts, one well feeds every
                                                     // channel at once. Example: 100 needed per channel
                                                     // with 8 channels gives 800.
-                                                    if (section.Content is Library.Labware.Reservoir.Reservoir reservoir && ((section.ContentOrientation == Library.Labware.Deck.Orientation.Horizontal) || (section.ContentOrientation == Library.Labware.Deck.Orientation.Vertical && reservoir.Wells.CollumnCount == 1)))
+                                                    if (section.Content is Library.Labware.Reservoir.Reservoir reservoir && ((section.ContentOrientation == Library.Labware.Deck.Orientation.Landscape) || (section.ContentOrientation == Library.Labware.Deck.Orientation.Portrait && reservoir.Wells.CollumnCount == 1)))
                                                     {
                                                         requiredVolume = requiredVolume * this._config.Pipette.Channels;
                                                     }

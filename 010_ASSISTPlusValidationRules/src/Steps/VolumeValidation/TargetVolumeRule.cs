@@ -88,13 +88,13 @@ namespace ASSIST_Plus.Validation.Rules.Steps.VolumeValidation
                                             // fails.
                                             if (this.Model.Type == StepTypes.Transfer)
                                             {
-                                                var plungerParameter = this.Model.GetValueGroup(StepAttributeGroupTypes.VolumeParameter);
+                                                var plungerParameter = this.Model.GetValueGroup(StepAttributeGroupTypes.Pipetting);
 
                                                 if (plungerParameter != null)
                                                 {
                                                     // Finds the volume entry whose well matches the
                                                     // identifier well's coordinates. No match adds 0.
-                                                    var volumeElement = (plungerParameter.GetValue<List<Utility.BuisnessObjects.Complex.VolumeElement>>(StepAttributeValueTypes.VolumeList) ?? new List<Utility.BuisnessObjects.Complex.VolumeElement>())
+                                                    var volumeElement = (plungerParameter.GetValue<List<Utility.BuisnessObjects.Complex.VolumeElement>>(StepAttributeValueTypes.DispenseVolume) ?? new List<Utility.BuisnessObjects.Complex.VolumeElement>())
                                                        .FirstOrDefault(v => v.Well?.Item1 == source.IdentifierWell.CoordinatesCalc.Item1 && v.Well?.Item2 == source.IdentifierWell.CoordinatesCalc.Item2);
 
                                                     if (maxWellVolume < es.EndVolume + (volumeElement?.Volume ?? 0))

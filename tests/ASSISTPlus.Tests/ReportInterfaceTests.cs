@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.IO;
+using System.IO.Pipes;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading.Tasks;
+using ASSIST_Plus.Library;
+using ASSIST_Plus.Library.Enums;
+using ASSIST_Plus.Logging;
+using ASSIST_Plus.ReportInterface;
+using ASSIST_Plus.ReportInterface.Pipeline;
+using Xunit;
+
+namespace ASSISTPlus.Tests
+{
+    public class ReportInterfaceTests
+    {
+        // the two pipes of program and report process, as PipeServer and PipeClient open them
+        private sealed class PipePair : IDisposable
+        {
+            public PipePair()
+            {
+                var serverIn = new AnonymousPipeServerStream(PipeDirection.In, HandleInheritability.Inheritable);
+                var serverOut = new AnonymousPipeServerStream(PipeDirection.Out, HandleInheritability.Inheritable);
+                Client = new PipelineStream<AnonymousPipeClientStream>(
+                    new AnonymousPipeClientStream(PipeDirection.In, serverOut.GetClientHandleAsString()),
+                    new AnonymousPipeClientStream(PipeDirection.Out, serverIn.GetClientHandleAsString()));
+                Server = new PipelineStream<AnonymousPipeServerStream>(serverIn, serverOut);
+            }
+
+            public PipelineStream<AnonymousPipeServerStream> Server { get; }
+
+            public PipelineStream<AnonymousPipeClientStream> Client { get; }
+
+            public void Dispose()
+            {
+                Server.Dispose();
+                Client.Dispose();
+            }
+        }
+
+        [Fact]
+        public void PipelineStream_MessageAndLargePayloadArriveWhole()
+        {
+            using (var pipes = new PipePair())
+            {
+                var received = new BlockingCollection<DataPacket>();
+                pipes.Client.MessageReceived += (sender, data) => received.Add(data);
+                pipes.Client.StartListening();
+
+                // far more than the pipe holds, so it arrives in parts
+                var payload = Enumerable.Range(0, 300000).Select(i => (byte)(i * 7 + 1)).ToArray();
+                var sending = Task.Run(() =>
+                {
+                    pipes.Server.SendMessage(IPCCommand.Startup_Ping);
+                    pipes.Server.SendMessage(new DataPacket(IPCCommand.SendConfig, payload));
+                });
+
+                var packets = new[] { received.Take(), received.Take() };
+                Assert.True(sending.Wait(5000));
+                var ping = packets.Single(p => p.Command == IPCCommand.Startup_Ping);
+                Assert.Equal(0, ping.Length);
+                Assert.Equal(payload, packets.Single(p => p.Command == IPCCommand.SendConfig).Data);
+            }
+        }
+
+        [Fact]
+        public void PipelineStream_FrameWithBadLengthIsSkipped()
+        {
+            using (var pipes = new PipePair())
+            {
+                pipes.Server.PipeOut.Write(new byte[] { 10, (byte)IPCCommand.SendInfo, 0xFF, 0xFF, 0xFF, 0xFE, 11 }, 0, 7);
+                pipes.Server.SendMessage(new DataPacket(IPCCommand.GenerateReport_Error, new[] { (byte)ReportExitCode.Error_OpenFailed }));
+
+                Assert.Equal(IPCCommand.None, pipes.Client.ReceiveReply().Command);
+                var next = pipes.Client.ReceiveReply();
+                Assert.Equal(IPCCommand.GenerateReport_Error, next.Command);
+                Assert.True(ReportExitCodeEvaluator.IsError((ReportExitCode)next.Data[0]));
+            }
+        }
+
+        [Fact]
+        public void DataPacket_CommandOnlyArrivesEmpty()
+        {
+            using (var pipes = new PipePair())
+            {
+                pipes.Client.SendMessage(new DataPacket(IPCCommand.SendInfo_Success));
+                var packet = pipes.Server.ReceiveReply();
+                Assert.Equal(IPCCommand.SendInfo_Success, packet.Command);
+                Assert.Empty(packet.Data);
+
+                // nothing arrives in time: the worker's "nothing received"
+                pipes.Server.Timeout = 100;
+                pipes.Client.Close();
+                Assert.Equal(DataPacket.Empty.Command, pipes.Server.ReceiveReply().Command);
+            }
+        }
+
+        [Fact]
+        public void InfoContainer_ReadBackThroughItsFormatter()
+        {
+            var info = new AssistIOBridge.InfoContainer(Path.Combine("reports", "Method.pdf"), "Method.iaa", new CultureInfo("de-DE"), "user");
+            using (var stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, info);
+                stream.Position = 0;
+                var read = (AssistIOBridge.InfoContainer)new BinaryFormatter().Deserialize(stream);
+
+                Assert.Equal(info.FilePath, read.FilePath);
+                Assert.Equal("Method.iaa", read.ApplicationFilepath);
+                Assert.Equal("de-DE", read.CultureInfo.Name);
+                Assert.Equal("user", read.Username);
+            }
+        }
+
+        [Fact]
+        public void ParameterContainer_ArgumentReadAsTheReportProcessReadsIt()
+        {
+            var sent = new ParameterContainer
+            {
+                DebugMode = ReportDebugMode.Advanced_Set,
+                R_ServerHandleOut = "1208",
+                R_ServerHandleIn = "1212",
+                R_ProcessName = "ASSISTPlus",
+                R_ProcessID = 4711,
+            };
+            // PipeServer passes container:"…"; the command line hands it over without the quotes
+            var argument = "container:" + ParameterContainer.ToArgumentString(sent);
+
+            var index = argument.IndexOf(":");
+            Assert.Equal("container", argument.Substring(0, index));
+            var read = ParameterContainer.FromArgumentString(argument.Substring(index + 1));
+
+            Assert.Equal(ReportDebugMode.Advanced_Set, read.DebugMode);
+            Assert.Equal(LogLevel.Trace, read.C_DebugLogLevel);
+            Assert.Equal("1208", read.R_ServerHandleOut);
+            Assert.Equal("1212", read.R_ServerHandleIn);
+            Assert.Equal("ASSISTPlus", read.R_ProcessName);
+            Assert.Equal(4711, read.R_ProcessID);
+
+            // without a parent process id the report process does not watch its parent
+            var withoutParent = ParameterContainer.FromArgumentString(ParameterContainer.ToArgumentString(new ParameterContainer()));
+            Assert.Null(withoutParent.R_ProcessID);
+            Assert.Equal(LogLevel.Info, withoutParent.C_DebugLogLevel);
+        }
+    }
+}
