@@ -239,7 +239,7 @@ namespace ASSIST_Plus.Converter
 
                 // 5. Verdunstungsvolumen
                 int evaporation = 0;
-                // Deepwell reservoirs get one compartment per column, at least 1. All other types
+                // Block reservoirs get one compartment per column, at least 1. All other types
                 // get one.
                 if (reservoir.Wells.Type == ReservoirType.Block)
                 {
@@ -727,8 +727,8 @@ namespace ASSIST_Plus.Converter
 
             // 18. Variable HeightsrbasteWidth
             var aspVarHeighPerWell = aspGroup?.GetValue<bool>(StepAttributeValueTypes.HeightConfigType) ?? false;
-            // The byte is set when heights vary per well, which is the inverse of
-            // SameHeightForAll.
+            // The byte is set when the heights are variable (following the filling level), the
+            // inverse of HeightConfigType (fixed heights).
             WriteBool(!aspVarHeighPerWell, "u8 Asp. Variable Height");
 
             WriteShortLength(0, "i16 Eintauchtiefe Aspirate", 1);
@@ -768,7 +768,7 @@ namespace ASSIST_Plus.Converter
 
             // 22 Dispense Type
             var dispContactModus = pipetteGroup?.GetValue<bool>(StepAttributeValueTypes.DispenseType) ?? false;
-            // The byte is the inverse of DispensingMode.
+            // The byte is the inverse of DispenseType.
             WriteBool(!dispContactModus, "u8 Dipense-Type");
 
             // 23 SourceTargetClear Height
@@ -929,8 +929,8 @@ namespace ASSIST_Plus.Converter
             string typeString = pipettingGroup?.GetValue<string>(StepAttributeValueTypes.LastAspirationBackTo);
             var typeIndex = StepAttributeValueTypes.LastAspirationBackTo.GetAttribute<DropDownValueAttribute>()?.Values.IndexOf(typeString) ?? 0;
 
-            // Index 1 is the same disposal choice that gives last-dispense type 4. Both branches
-            // write 6 bytes, so the layout does not shift.
+            // Index 1 (waste) is the same back-to choice that gives last-dispense type 4. Both
+            // branches write 6 bytes, so the layout does not shift.
             if (typeIndex == 1)
             {
                 SelectionElement pointGroup = wasteGroup.GetValue<SelectionElement>(StepAttributeValueTypes.Selection) ?? new SelectionElement();
@@ -992,7 +992,7 @@ namespace ASSIST_Plus.Converter
 
         private void WriteTransferMixData(StepAttributeGroup mixGroup, Step step, int sampleCount)
         {
-            // The ApplyToTarget value alone decides whether the full mix data or the padding
+            // The MixActive value alone decides whether the full mix data or the padding
             // follows. A null group counts as false.
             bool isTargetMix = mixGroup?.GetValue<bool>(StepAttributeValueTypes.MixActive) ?? false;
 

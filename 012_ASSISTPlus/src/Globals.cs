@@ -16,13 +16,13 @@ using ASSIST_Plus.Library.Config;
 using ASSIST_Plus.Library.Config.FileManagement;
 using ASSIST_Plus.Library.ConfigMigration;
 using ASSIST_Plus.Library.Steps;
-using ASSIST_Plus.Library.Steps.Enums;
 using ASSIST_Plus.Logging;
 using ASSIST_Plus.Themes;
 using ASSIST_Plus.Utility;
 using ASSIST_Plus.Utility.BuisnessObjects;
 using ASSIST_Plus.Utility.Enums;
 using ASSIST_Plus.Utility.EventArgs;
+using ASSIST_Plus.Utils;
 using WPFLocalizeExtension.Engine;
 using AssistLibrary = ASSIST_Plus.Library.Library;
 
@@ -420,10 +420,7 @@ namespace ASSIST_Plus
         /// </summary>
         private void Step_ValidationNeeded(object sender, StepValueChangedEventArgs e)
         {
-            if (sender is Step step)
-            {
-                ValidateStep(step, e.ChangedValueType);
-            }
+            (sender as Step)?.ValidateStepTabs(e.ChangedValueType);
         }
 
         /// <summary>
@@ -434,24 +431,21 @@ namespace ASSIST_Plus
             if (sender is AssistConfig config && config.Steps != null)
             {
                 config.Steps.ForEach(HookStep);
-                ValidateSteps(config);
+                config.Steps.ForEach(s => s.ValidateStepTabs());
             }
         }
 
         /// <summary>
         /// Füllstände aller Wells und Validierung aller Schritte
         /// </summary>
-        partial void CalculateConfig(AssistConfig config);
-
-        /// <summary>
-        /// Validierung aller Schritte
-        /// </summary>
-        partial void ValidateSteps(AssistConfig config);
-
-        /// <summary>
-        /// Verzögerte Validierung eines Schritts nach Änderung eines Werts
-        /// </summary>
-        partial void ValidateStep(Step step, StepAttributeValueTypes valueType);
+        private void CalculateConfig(AssistConfig config)
+        {
+            if (config.Deck != null)
+            {
+                config.CalculateFillingState(true);
+            }
+            config.Steps.ForEach(s => s.ValidateStepTabs());
+        }
 
         /// <summary>
         /// Fragt bei ungespeicherten Änderungen, ob gespeichert werden soll; "Ja" speichert.

@@ -104,8 +104,8 @@ namespace ASSIST_Plus.ReportInterface.Pipeline
                             if (lengthBuffer != null)
                             {
                                 var length = _converter.ToInt32(lengthBuffer, 0);
-                                //wait for data specified by data length
-                                var buffer = length == 0 ? new byte[0] : ReadBuffer(length);
+                                //wait for data specified by data length; a negative length is a broken frame
+                                var buffer = length == 0 ? new byte[0] : length > 0 ? ReadBuffer(length) : null;
                                 if (buffer != null)
                                 {
                                     //wait for the end signal
@@ -157,8 +157,8 @@ namespace ASSIST_Plus.ReportInterface.Pipeline
             }
 
             /// <summary>
-            /// Waits up to Timeout ms for at least one byte. A single Read may return fewer than
-            /// length bytes, so the caller can get a partly filled buffer.
+            /// Reads exactly length bytes. A pipe hands a large payload over in several parts, so
+            /// it reads on until all have arrived; the Timeout ms wait starts again with each part.
             /// </summary>
             private byte[] ReadBuffer(int length)
             {
@@ -166,15 +166,26 @@ namespace ASSIST_Plus.ReportInterface.Pipeline
                 int read = 0;
                 _stopwatch.Reset();
                 _stopwatch.Start();
-                // The loop ends on the first non-zero read or when the stopwatch passes Timeout.
-                // Null means nothing arrived in time.
-                while (read == 0 && _stopwatch.ElapsedMilliseconds < Timeout)
+                // Null means not all bytes arrived in time, or the pipe is closed or broken.
+                try
                 {
-                    read = PipeIn.Read(bytes, 0, length);
+                    while (read < length && _stopwatch.ElapsedMilliseconds < Timeout)
+                    {
+                        var count = PipeIn.Read(bytes, read, length - read);
+                        if (count != 0)
+                        {
+                            read += count;
+                            _stopwatch.Restart();
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    return null;
                 }
 
                 _stopwatch.Stop();
-                if (read != 0)
+                if (read == length)
                 {
                     return bytes;
                 }

@@ -66,15 +66,14 @@ namespace ASSIST_Plus.Behavior
                 switch (_viewModel)
                 {
                     case MainWindowViewModel vm:
-                        // Templates and Settings always show the button. Help shows it only when a
-                        // configuration is loaded. Any other backstage leaves the visibility
-                        // unchanged.
-                        if (vm.OpenBackstageItem == BackstageType.Templates || vm.OpenBackstageItem == BackstageType.Settings)
+                        // Library and Settings always show the button. File shows it only when a
+                        // configuration is loaded.
+                        if (vm.OpenBackstageItem == BackstageType.Library || vm.OpenBackstageItem == BackstageType.Settings)
                         {
                             AssociatedObject.Visibility = Visibility.Visible;
                             return;
                         }
-                        else if (vm.OpenBackstageItem == BackstageType.Help)
+                        else if (vm.OpenBackstageItem == BackstageType.File)
                         {
                             AssociatedObject.Visibility = Globals.Instance.CurrentAssistConfigLoaded ? Visibility.Visible : Visibility.Collapsed;
                             return;

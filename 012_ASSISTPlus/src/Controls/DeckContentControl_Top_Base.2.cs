@@ -478,7 +478,7 @@ namespace ASSIST_Plus.Controls
             }
             // The overview draws its wells at once. Other deck types defer drawing to Background
             // priority so the UI stays responsive while many WellControls are built.
-            if (DeckControlType == DeckControlType.Overview)
+            if (DeckControlType == DeckControlType.SampleRecent)
             {
                 LoadWells(innerCanvas, wells);
             }
@@ -545,7 +545,7 @@ namespace ASSIST_Plus.Controls
                 && deck != null
                 && deck.ShowEmptySections
                 && deck.GroupAreaVisibility == Visibility.Visible
-                && deck.DeckControlType == DeckControlType.Layout)
+                && deck.DeckControlType == DeckControlType.Material)
             {
                 return false;
             }

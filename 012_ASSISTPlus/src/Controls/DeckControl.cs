@@ -252,7 +252,7 @@ namespace ASSIST_Plus.Controls
         {
             get
             {
-                if (DeckControlType == DeckControlType.PrintView)
+                if (DeckControlType == DeckControlType.Print)
                 {
                     return 0;
                 }
@@ -293,7 +293,7 @@ namespace ASSIST_Plus.Controls
             // area shown.
             EditContentCommand = new RelayCommand(SetSectionGroupContent,
                                       obj =>
-                                          DeckControlType == DeckControlType.SingleSelection &&
+                                          DeckControlType == DeckControlType.Material &&
                                           GroupAreaVisibility == Visibility.Visible);
 
             SwitchSectionCommand = new RelayCommand(SwitchContentSection, CanSwitchContentSection);
@@ -355,8 +355,8 @@ namespace ASSIST_Plus.Controls
                         }
                     }
 
-                    if (deckControl.DeckControlType != DeckControlType.SingleSelection
-                        && deckControl.DeckControlType != DeckControlType.SectionMonitor)
+                    if (deckControl.DeckControlType != DeckControlType.Material
+                        && deckControl.DeckControlType != DeckControlType.Library)
                     {
                         // Inside a property-changed callback the Deck property already returns the
                         // new value. Detaching before attaching avoids a second subscription when
@@ -463,8 +463,8 @@ namespace ASSIST_Plus.Controls
                 CalcScaleFactor(viewBox);
             }
 
-            if (DeckControlType != DeckControlType.SingleSelection
-                && DeckControlType != DeckControlType.SectionMonitor)
+            if (DeckControlType != DeckControlType.Material
+                && DeckControlType != DeckControlType.Library)
             {
                 foreach (Section section in Deck.Sections)
                 {
@@ -522,7 +522,7 @@ namespace ASSIST_Plus.Controls
                 // for the group holding the clicked section.
                 if (CanSelectSection)
                 {
-                    if (DeckControlType == DeckControlType.SectionMonitor)
+                    if (DeckControlType == DeckControlType.Library)
                     {
                         DeckControl_Footprint.Children.OfType<DeckSectionControl>().ForEach(i => i.IsSelected = false);
                         sectionControl.IsSelected = true;
@@ -554,7 +554,7 @@ namespace ASSIST_Plus.Controls
                 {
                     // Outside single-selection and section-monitor modes no overlap check is made;
                     // the footprint is only brought in line with which sections hold content.
-                    if (DeckControlType != DeckControlType.SectionMonitor && DeckControlType != DeckControlType.SingleSelection)
+                    if (DeckControlType != DeckControlType.Library && DeckControlType != DeckControlType.Material)
                     {
                         CreateSections();
                     }
@@ -659,7 +659,7 @@ namespace ASSIST_Plus.Controls
 
             // In section-monitor mode any section property change except CurrentStatus rebuilds
             // all groups, including changes raised while the redraw guard is set.
-            if (DeckControlType == DeckControlType.SectionMonitor)
+            if (DeckControlType == DeckControlType.Library)
             {
                 CreateSectionGroups(true);
             }
@@ -679,7 +679,7 @@ namespace ASSIST_Plus.Controls
         {
             if (Deck != null)
             {
-                if (GroupAreaVisibility == Visibility.Visible && DeckControlType != DeckControlType.PrintView && Visibility == Visibility.Visible)
+                if (GroupAreaVisibility == Visibility.Visible && DeckControlType != DeckControlType.Print && Visibility == Visibility.Visible)
                 {
                     double parentWidth = viewBox.ActualWidth;
                     double canvasWidth = DeckControl_Footprint.ActualWidth;
@@ -693,7 +693,7 @@ namespace ASSIST_Plus.Controls
                         sg.SetScaleFactor(DeckControlType, _scaleFactor);
                     });
                 }
-                else if (GroupAreaVisibility == Visibility.Visible && DeckControlType == DeckControlType.PrintView)
+                else if (GroupAreaVisibility == Visibility.Visible && DeckControlType == DeckControlType.Print)
                 {
                     double parentWidth = viewBox.ActualWidth;
                     double canvasWidth = DeckControl_Footprint.ActualWidth;
@@ -822,7 +822,7 @@ namespace ASSIST_Plus.Controls
                         // In the other modes only filled sections are shown here. Controls of
                         // sections that lost their content are disposed, and controls are added
                         // for newly filled sections.
-                        if (DeckControlType != DeckControlType.SingleSelection && DeckControlType != DeckControlType.SectionMonitor)
+                        if (DeckControlType != DeckControlType.Material && DeckControlType != DeckControlType.Library)
                         {
                             IEnumerable<DeckSectionControl> toRemove = existingSections.Where(c => c.Section.Content == null);
                             IEnumerable<Section> sectionsToCreate = Deck.Sections.Where(s => s.Content != null && !existingSections.Any(c => c.Section != null && c.Section.Equals(s)));
@@ -1156,7 +1156,7 @@ namespace ASSIST_Plus.Controls
 
             if (group != null)
             {
-                Complex.SelectionElement sourceElement = group.GetValue<Complex.SelectionElement>(StepAttributeValueTypes.SelectedWell) ?? new Complex.SelectionElement();
+                Complex.SelectionElement sourceElement = group.GetValue<Complex.SelectionElement>(StepAttributeValueTypes.Selection) ?? new Complex.SelectionElement();
 
                 int sourceIndex = sourceElement.DeckSection;
                 List<Pair<int, int>> wells = sourceElement.Wells;
@@ -1171,22 +1171,22 @@ namespace ASSIST_Plus.Controls
         }
 
         /// <summary>
-        /// Wash and WashBeads steps never count. AddTiprack and Method steps are checked through
-        /// their manual-filling destination wells. Replace checks source wells only, Transfer adds
-        /// multi-destination wells, and all other types check source and destination.
+        /// Delay and Message steps never count. Manual filling steps are checked through their
+        /// manual volume wells. Dilute adds its waste wells, and all types check source and
+        /// target.
         /// </summary>
         private bool CheckIfSectionUsed(int currentSectionIndex)
         {
             foreach (Step step in Globals.Instance.CurrentConfig.Steps)
             {
-                if (step.Type != StepTypes.WashBeads && step.Type != StepTypes.Wash)
+                if (step.Type != StepTypes.Delay && step.Type != StepTypes.Message)
                 {
-                    if (step.Type == StepTypes.AddTiprack || step.Type == StepTypes.Method)
+                    if (step.Type == StepTypes.ManualFilling || step.Type == StepTypes.ManualFilling_First)
                     {
-                        var group = step.GetValueGroup(StepAttributeGroupTypes.ManualFilling);
+                        var group = step.GetValueGroup(StepAttributeGroupTypes.ManualVolume);
                         if (group != null)
                         {
-                            var manVolumes = group.GetValue<List<Complex.ManualVolumeElement>>(StepAttributeValueTypes.DestinationWell) ?? new List<Complex.ManualVolumeElement>();
+                            var manVolumes = group.GetValue<List<Complex.ManualVolumeElement>>(StepAttributeValueTypes.ManualVolume) ?? new List<Complex.ManualVolumeElement>();
                             foreach (var mv in manVolumes)
                             {
                                 if (!mv.WellCoordinates.IsNullOrEmpty() && mv.Section == currentSectionIndex)
@@ -1200,17 +1200,13 @@ namespace ASSIST_Plus.Controls
                     {
                         List<StepAttributeGroupTypes> checkGroups = new List<StepAttributeGroupTypes>()
                         {
-                            StepAttributeGroupTypes.SourceWell
+                            StepAttributeGroupTypes.Source,
+                            StepAttributeGroupTypes.Target
                         };
-                        
-                        if (step.Type != StepTypes.Replace)
-                        {
-                            checkGroups.Add(StepAttributeGroupTypes.DestinationWell);
-                        }
 
-                        if (step.Type == StepTypes.Transfer)
+                        if (step.Type == StepTypes.Dilute)
                         {
-                            checkGroups.Add(StepAttributeGroupTypes.MultiDestinationWells);
+                            checkGroups.Add(StepAttributeGroupTypes.Waste);
                         }
 
                         foreach (StepAttributeGroupTypes groupType in checkGroups)
@@ -1331,13 +1327,13 @@ namespace ASSIST_Plus.Controls
                                 // replaced by 200; 200 replaced by 300 needs none.
                                 if (currentContent.Wells.NominalWellVolume > selectedItem.Wells.NominalWellVolume)
                                 {
-                                    changeActions.Add(ContentChangeAction.ChangeWell);
+                                    changeActions.Add(ContentChangeAction.ContentVolume);
                                 }
 
                                 if (currentContent.Wells.Depth != selectedItem.Wells.Depth
                                     || currentContent.Measurements.HeightMM != selectedItem.Measurements.HeightMM)
                                 {
-                                    changeActions.Add(ContentChangeAction.ChangeWellRelatedHeight);
+                                    changeActions.Add(ContentChangeAction.Heights);
                                 }
                             }
 
@@ -1355,19 +1351,19 @@ namespace ASSIST_Plus.Controls
                             {
                                 if (currentContent.Wells.NominalWellVolume > selectedItem.Wells.NominalWellVolume)
                                 {
-                                    changeActions.Add(ContentChangeAction.ChangeWell);
+                                    changeActions.Add(ContentChangeAction.ContentVolume);
                                 }
 
                                 if (currentContent.Wells.Depth != selectedItem.Wells.Depth
                                     || currentContent.Measurements.HeightMM != selectedItem.Measurements.HeightMM)
                                 {
-                                    changeActions.Add(ContentChangeAction.ChangeWellRelatedHeight);
+                                    changeActions.Add(ContentChangeAction.Heights);
                                 }
 
                                 if (currentContent.Wells.Size > selectedItem.Wells.Size
                                     || (currentContent.Wells as ReservoirWellConfiguration).Length > newReservoir.Wells.Length)
                                 {
-                                    changeActions.Add(ContentChangeAction.ChangeReservoirSubsectionSize);
+                                    changeActions.Add(ContentChangeAction.Offset);
                                 }
                             }
 
@@ -1592,14 +1588,15 @@ namespace ASSIST_Plus.Controls
 
             if (IsZooming == false)
             {
-                IsZooming = true;
-
                 ZoomedSectionNumber = sectionControls
                     .IndexOf(sectionControls.FirstOrDefault(i => i.Section.Equals((obj as SectionGroup).Sections.FirstOrDefault(s => s.Content != null))));
 
-                if (sectionControls.Count > 0
+                // A group without a shown filled section has nothing to zoom.
+                if (ZoomedSectionNumber >= 0
                     && targetCanvas.Content == null)
                 {
+                    IsZooming = true;
+
                     var source = sectionControls[ZoomedSectionNumber];
 
                     ZoomedSectionControl = source;
@@ -1627,7 +1624,7 @@ namespace ASSIST_Plus.Controls
                 targetCanvas.Content = null;
                 // ZoomedSectionNumber, recorded on zoom-in, sets where the control is put back;
                 // its margin is reset first.
-                canvas.Children.Insert(ZoomedSectionNumber + 1, source);
+                canvas.Children.Insert(ZoomedSectionNumber, source);
             }
 
             // System.Timers.Timer raises Elapsed on a pool thread, so ZoomChanged is marshalled to

@@ -196,7 +196,7 @@ namespace ASSIST_Plus.Controls
             double footprintHight = begin + Math.Max(tipOffset - end, 0);
             // The canvas only ever grows here, so it keeps the height of the tallest labware added
             // so far, even after that labware is removed.
-            if (footprintHight > DeckControl_Footprint.Height)
+            if (double.IsNaN(DeckControl_Footprint.Height) || footprintHight > DeckControl_Footprint.Height)
             { DeckControl_Footprint.Height = footprintHight; }
 
             //Draw sectionControl as absolut item in deckControl_footprint canvas

@@ -98,7 +98,7 @@ namespace ASSIST_Plus.Controls
             {
                 // Content is only interactive when the deck allows selection and this is not the
                 // Top view.
-                ContentItem.IsEnabled = DeckControl.CanSelectSection && DeckControl.DeckControlType != DeckControlType.Top;
+                ContentItem.IsEnabled = DeckControl.CanSelectSection && DeckControl.DeckControlType != DeckControlType.Simulation;
             }
         }
 
@@ -154,7 +154,7 @@ namespace ASSIST_Plus.Controls
 
             if (DeckControl != null)
             {
-                if ((DeckControl.Deck?.SectionGroups.IsNullOrEmpty() == false) && DeckControl.GroupAreaVisibility == Visibility.Visible && DeckControl.DeckControlType != DeckControlType.Top)
+                if ((DeckControl.Deck?.SectionGroups.IsNullOrEmpty() == false) && DeckControl.GroupAreaVisibility == Visibility.Visible && DeckControl.DeckControlType != DeckControlType.Simulation)
                 {
                     // A section is assumed to be in at most one group; only the first match is
                     // highlighted.
@@ -174,7 +174,7 @@ namespace ASSIST_Plus.Controls
 
             if (DeckControl != null)
             {
-                if ((DeckControl.Deck?.SectionGroups.IsNullOrEmpty() == false) && DeckControl.GroupAreaVisibility == Visibility.Visible && DeckControl.DeckControlType != DeckControlType.Top)
+                if ((DeckControl.Deck?.SectionGroups.IsNullOrEmpty() == false) && DeckControl.GroupAreaVisibility == Visibility.Visible && DeckControl.DeckControlType != DeckControlType.Simulation)
                 {
                     SectionGroup sg = DeckControl.Deck.SectionGroups.FirstOrDefault(group => group.Sections.Contains(Section));
                     if (sg != null)
@@ -189,7 +189,7 @@ namespace ASSIST_Plus.Controls
         {
             if (ContentItem != null && DeckControl != null)
             {
-                ContentItem.IsEnabled = DeckControl.CanSelectSection && DeckControl.DeckControlType != DeckControlType.Top;
+                ContentItem.IsEnabled = DeckControl.CanSelectSection && DeckControl.DeckControlType != DeckControlType.Simulation;
             }
         }
 

@@ -1,14 +1,21 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ASSIST_Plus.Extensions;
 using ASSIST_Plus.Library.Labware;
+using ASSIST_Plus.Library.Labware.BaseObjects;
+using ASSIST_Plus.Library.Labware.Deck;
+using ASSIST_Plus.Library.Labware.Plate;
+using ASSIST_Plus.Library.Labware.Reservoir;
+using ASSIST_Plus.Library.Labware.Tubeholder;
 using ASSIST_Plus.Logging;
 using ASSIST_Plus.ViewModels.Dialogs;
 using ASSIST_Plus.Views.Dialogs;
@@ -244,8 +251,59 @@ namespace ASSIST_Plus.Controls
 			var container = (LabwareComponentConfigContainer)obj;
 			var labware = (LabwareBase)args.NewValue;
 			// Captured only when the component is assigned, not re-read at close. Components with
-			// status Added are skipped by the revert in Window_Closed.
-			container._isNewConfig = labware.CurrentStatus == Logic.Enums.ChangeStatus.Added;
+			// status New are skipped by the revert in Window_Closed.
+			container._isNewConfig = labware.CurrentStatus == Logic.Enums.ChangeStatus.New;
+
+			// Every change of the component is checked against its rules, so Save stays disabled
+			// while the component is invalid.
+			if (args.OldValue is LabwareBase oldLabware)
+			{
+				oldLabware.PropertyChanged -= container.LabwareComponent_Changed;
+				if (oldLabware is DrawingBaseObject oldDrawing)
+				{
+					oldDrawing.RedrawNeeded -= container.LabwareComponent_Changed;
+				}
+			}
+
+			labware.PropertyChanged += container.LabwareComponent_Changed;
+			if (labware is DrawingBaseObject drawing)
+			{
+				drawing.RedrawNeeded += container.LabwareComponent_Changed;
+			}
+
+			container.CheckLabwareComponent();
+		}
+
+		private void LabwareComponent_Changed(object sender, EventArgs e)
+		{
+			CheckLabwareComponent();
+		}
+
+		/// <summary>
+		/// Runs the rules of the component's type and shows the failed ones as ValidationErrors.
+		/// </summary>
+		private async void CheckLabwareComponent()
+		{
+			Task<Tuple<IEnumerable<Validation.Rules.Result.RuleResult>, bool>> check;
+			switch (LabwareComponent)
+			{
+				case Plate plate:
+					check = Validation.Engine.Check(plate);
+					break;
+				case Deck deck:
+					check = Validation.Engine.Check(deck);
+					break;
+				case Reservoir reservoir:
+					check = Validation.Engine.Check(reservoir);
+					break;
+				case Tubeholder tubeholder:
+					check = Validation.Engine.Check(tubeholder);
+					break;
+				default:
+					return;
+			}
+
+			ValidationErrors = (await check).Item1;
 		}
 
 		private static void OnValidationErrorsPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

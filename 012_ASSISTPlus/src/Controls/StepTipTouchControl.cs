@@ -25,7 +25,7 @@ namespace ASSIST_Plus.Controls
 	/// <summary>
 	/// Settings panel for tip-touch height and side offset. It draws the side view of the selected
 	/// labware, the fill line, and draggable handles that are linked to the numeric sliders. Height
-	/// and distance are stored in the TipTouchHeightDistance step group, in the same integer units
+	/// and distance are stored in the TipTouchTarget step group, in the same integer units
 	/// as ElementHeight.
 	/// </summary>
 	public class StepTipTouchControl : StepValueHeightsBase
@@ -50,6 +50,7 @@ namespace ASSIST_Plus.Controls
 
 		public StepTipTouchControl()
 		{
+			DefaultStyleKey = typeof(StepTipTouchControl);
 		}
 		#endregion
 
@@ -60,7 +61,7 @@ namespace ASSIST_Plus.Controls
 			get
 			{
 				return ValueStepGroup?.GetValue<bool>(StepAttributeValueTypes
-				.TipTouchMode) ?? false;
+				.TipTouchType) ?? false;
 			}
 
 			// The incoming value is ignored. The mode is read from the step group, so the setter
@@ -215,7 +216,7 @@ namespace ASSIST_Plus.Controls
 			}
 
 
-			if (GetTemplateChild("viewBox") is Viewbox viewBox)
+			if (GetTemplateChild("sideView_Viewbox") is Viewbox viewBox)
 			{
 				viewBox.IsVisibleChanged += ViewBox_IsVisibleChanged;
 			}
@@ -248,8 +249,8 @@ namespace ASSIST_Plus.Controls
 			if (CurrentStep != null)
 			{
 				//Get current step groups
-				ValueStepGroup = CurrentStep.GetValueGroup(StepAttributeGroupTypes.TipTouchHeightDistance);
-				DeckSectionStepGroup = CurrentStep.GetValueGroup(StepAttributeGroupTypes.TransportPosition);
+				ValueStepGroup = CurrentStep.GetValueGroup(StepAttributeGroupTypes.TipTouchTarget);
+				DeckSectionStepGroup = CurrentStep.GetValueGroup(StepAttributeGroupTypes.Target);
 
 
 				if (ValueStepGroup != null && DeckSectionStepGroup != null)
@@ -266,7 +267,7 @@ namespace ASSIST_Plus.Controls
 
 
                     //Get current values
-                    _tipTouchMode = ValueStepGroup.GetValue<bool>(StepAttributeValueTypes.TipTouchMode);
+                    _tipTouchMode = ValueStepGroup.GetValue<bool>(StepAttributeValueTypes.TipTouchType);
 
                     if (content != null)
 					{
@@ -321,9 +322,10 @@ namespace ASSIST_Plus.Controls
 
 				if (GetTemplateChild("TipTouchMode") is StepValueToggleControl TipTouchMode)
 				{
-					// The mode toggle is hidden, not collapsed, for Aspirate steps, so the layout
-					// keeps its space.
-					TipTouchMode.Visibility = CurrentStep.Type == StepTypes.Aspirate ? Visibility.Hidden : Visibility.Visible;
+					// The mode toggle would be hidden, not collapsed, for aspirate-only steps, so the
+					// layout keeps its space; the step types of the library all dispense into their
+					// target, so it is always shown.
+					TipTouchMode.Visibility = Visibility.Visible;
 				}
 
 				FrameworkElement sideViewViewBoxContent = sideViewViewBoxTemp.Child as FrameworkElement;
@@ -388,12 +390,12 @@ namespace ASSIST_Plus.Controls
 					int divisor = 0;
 
 					// The water line width is half the well size. For a reservoir whose first well
-					// is oriented Top, the well length is used instead.
+					// is oriented Portrait, the well length is used instead.
 					divisor = SelectedDeckContentElement.Wells.Size;
 
 					// FirstOrDefault on an empty list returns null here, so .Orientation would
 					// throw. The list must have at least one entry if it is not null.
-					if (SelectedDeckContentElement is Library.Labware.Reservoir.Reservoir deckContentElement && deckContentElement.Wells.WellInformations?.FirstOrDefault().Orientation == Library.Labware.Deck.Orientation.Top)
+					if (SelectedDeckContentElement is Library.Labware.Reservoir.Reservoir deckContentElement && deckContentElement.Wells.WellInformations?.FirstOrDefault().Orientation == Library.Labware.Deck.Orientation.Portrait)
 					{
 						divisor = deckContentElement.Wells.Length;
 					}
@@ -427,7 +429,7 @@ namespace ASSIST_Plus.Controls
 
 				if (!double.IsNaN(startHeight))
 				{
-					var tipTouchHeightToolTip = AddLineWithDragHandle(infoCanvasTemp, TIPTOUCHHEIGHT_NAME, -arrowHeight + 150, Measurements.CalcPixel(startHeight) + canvasCenter, infoCanvasTemp.ActualWidth / 2, Measurements.CalcPixel(startHeight) + canvasCenter, HandleDragState.TipTouchHeight, enabled: false);
+					var tipTouchHeightToolTip = AddLineWithDragHandle(infoCanvasTemp, TIPTOUCHHEIGHT_NAME, -arrowHeight + 150, Measurements.CalcPixel(startHeight) + canvasCenter, infoCanvasTemp.ActualWidth / 2, Measurements.CalcPixel(startHeight) + canvasCenter, HandleDragState.TipTouchHeight);
 
 					if (tipTouchHeightToolTip.Item2)
 					{
@@ -448,8 +450,8 @@ namespace ASSIST_Plus.Controls
 					if (!double.IsNaN(tipTouchSide))
 					{
 
-						AddLine(infoCanvasTemp, TIPTOUCHSIDE_VLINELEFT, infoCanvasTemp.ActualWidth / 2d, -(arrowHeight / 4) + canvasCenter, infoCanvasTemp.ActualWidth / 2d, infoCanvasTemp.ActualHeight / 5 * 2, HandleDragState.TipTouchSide, isVertDragHandle: true);
-						AddLine(infoCanvasTemp, TIPTOUCHSIDE_HLINE, infoCanvasTemp.ActualWidth / 2d, -tooltipMargin / 5 + canvasCenter, infoCanvasTemp.ActualWidth / 2d + Measurements.CalcPixel(tipTouchSide), -tooltipMargin / 5 + canvasCenter, HandleDragState.TipTouchSide, isVertDragHandle: true);
+						AddLine(infoCanvasTemp, TIPTOUCHSIDE_VLINELEFT, infoCanvasTemp.ActualWidth / 2d, -(arrowHeight / 4) + canvasCenter, infoCanvasTemp.ActualWidth / 2d, infoCanvasTemp.ActualHeight / 5 * 2, HandleDragState.TipTouchSide, fromTop: true);
+						AddLine(infoCanvasTemp, TIPTOUCHSIDE_HLINE, infoCanvasTemp.ActualWidth / 2d, -tooltipMargin / 5 + canvasCenter, infoCanvasTemp.ActualWidth / 2d + Measurements.CalcPixel(tipTouchSide), -tooltipMargin / 5 + canvasCenter, HandleDragState.TipTouchSide, fromTop: true);
 
 
 						// Arrowheads are drawn only when the offset is more than 10 pixels either
@@ -474,14 +476,14 @@ namespace ASSIST_Plus.Controls
 							new List<FrameworkElement> { tipSideArrowRight0, tipSideArrowRight1, tipSideArrowLeft0, tipSideArrowLeft1 }.Where(e => e != null).ForEach(e => infoCanvasTemp.Children.Remove(e));
 						}
 
-						var tipTouchSideToolTip = AddLineWithDragHandle(infoCanvasTemp, TIPTOUCHSIDE_VLINERIGHT, infoCanvasTemp.ActualWidth / 2 + Measurements.CalcPixel(tipTouchSide), -(arrowHeight / 4) + 26 + canvasCenter, infoCanvasTemp.ActualWidth / 2 + Measurements.CalcPixel(tipTouchSide), infoCanvasTemp.ActualHeight - canvasCenter, HandleDragState.TipTouchSide, true, enabled: false, isHorizontal: true);
+						var tipTouchSideToolTip = AddLineWithDragHandle(infoCanvasTemp, TIPTOUCHSIDE_VLINERIGHT, infoCanvasTemp.ActualWidth / 2 + Measurements.CalcPixel(tipTouchSide), -(arrowHeight / 4) + 26 + canvasCenter, infoCanvasTemp.ActualWidth / 2 + Measurements.CalcPixel(tipTouchSide), infoCanvasTemp.ActualHeight - canvasCenter, HandleDragState.TipTouchSide, true, isHSlide: true);
 
 						if (tipTouchSideToolTip.Item2)
 						{
-							AddHandleEvents(infoCanvasTemp, tipTouchSideToolTip.Item1, HandleDragState.TipTouchSide, drawText: true, isHorizontal: true);
+							AddHandleEvents(infoCanvasTemp, tipTouchSideToolTip.Item1, HandleDragState.TipTouchSide, isTop: true, isHSlide: true);
 						}
 
-						AddInfoText(infoCanvasTemp, sideInfo.GetLocalizedString(), infoCanvasTemp.ActualWidth / 2d + Measurements.CalcPixel(tipTouchSide), -(arrowHeight / 3) + canvasCenter, "TipTouchDistanceControl", reverse: false, isHorizontalHandle: true, reverseSize: true, vanish: false);
+						AddInfoText(infoCanvasTemp, sideInfo.GetLocalizedString(), infoCanvasTemp.ActualWidth / 2d + Measurements.CalcPixel(tipTouchSide), -(arrowHeight / 3) + canvasCenter, "TipTouchDistanceControl", isRight: false, isTop: true, isHSlide: true, textOnly: false);
 					}
 				}
 				else
@@ -707,7 +709,7 @@ namespace ASSIST_Plus.Controls
             // therefore runs only once both are visible, whichever of them becomes visible last.
             if (e.NewValue is bool newVisibilityState && newVisibilityState)
             {
-                if (GetTemplateChild("viewBox") is Viewbox viewBox && viewBox.IsVisible)
+                if (GetTemplateChild("sideView_Viewbox") is Viewbox viewBox && viewBox.IsVisible)
                 {
                     CreateInfos();
                 }

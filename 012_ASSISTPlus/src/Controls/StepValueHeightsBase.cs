@@ -152,9 +152,9 @@ namespace ASSIST_Plus.Controls
             {
                 var wells = 0;
 
-                // Vertical reservoirs are measured by well length; other content by well size, or
+                // Portrait reservoirs are measured by well length; other content by well size, or
                 // 0 when none is selected.
-                if (SelectedDeckContentElement is Reservoir res && (res.Wells.WellInformations?.FirstOrDefault()?.Orientation ?? 0) == ASSIST_Plus.Library.Labware.Deck.Orientation.Vertical)
+                if (SelectedDeckContentElement is Reservoir res && (res.Wells.WellInformations?.FirstOrDefault()?.Orientation ?? 0) == ASSIST_Plus.Library.Labware.Deck.Orientation.Portrait)
                 {
                     wells = res.Wells.Length;
                 }
@@ -452,7 +452,7 @@ namespace ASSIST_Plus.Controls
 
         /// <summary>
         /// Moves the subscription to the new group so changes in the old group no longer redraw
-        /// this control or keep a reference to it. Only TipLoadingType value changes trigger a
+        /// this control or keep a reference to it. Only TipTravel value changes trigger a
         /// redraw.
         /// </summary>
         private static void OnValueStepChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -464,7 +464,7 @@ namespace ASSIST_Plus.Controls
                 {
                     if (e.OldValue is StepAttributeGroup oldSelection)
                     {
-                        var valItem = oldSelection.GetValueItem(StepAttributeValueTypes.TipLoadingType);
+                        var valItem = oldSelection.GetValueItem(StepAttributeValueTypes.TipTravel);
                         if (valItem != null)
                         {
                             valItem.StepValueChanged -= led.StepValueChanged;
@@ -477,7 +477,7 @@ namespace ASSIST_Plus.Controls
                 {
                     if (e.NewValue is StepAttributeGroup newSelection)
                     {
-                        var valItem = newSelection.GetValueItem(StepAttributeValueTypes.TipLoadingType);
+                        var valItem = newSelection.GetValueItem(StepAttributeValueTypes.TipTravel);
                         if (valItem != null)
                         {
                             valItem.StepValueChanged += led.StepValueChanged;
@@ -717,7 +717,7 @@ namespace ASSIST_Plus.Controls
         /// <param name="dashed">if set to <c>true</c> the line will be drawn dashed.</param>
         /// <param name="dashedBlack">if set to <c>true</c> the dashed line will be black otherwise it will be primary color.</param>
         /// <param name="isHSlide">if set to <c>true</c> the line will be moveable only horizontal.</param>
-        protected (Rectangle, bool) AddLineWithDragHandle(Canvas canvas, string name, double x, double y, double xEnd, double yEnd, HandleDragState dragState, bool fromTop = false, bool dashed = false, bool dashedBlack = false, double scale = 1, bool isHSlide = false)
+        protected (Rectangle handle, bool dragHandle) AddLineWithDragHandle(Canvas canvas, string name, double x, double y, double xEnd, double yEnd, HandleDragState dragState, bool fromTop = false, bool dashed = false, bool dashedBlack = false, double scale = 1, bool isHSlide = false)
         {
             // Handlers are added on every AddHandleEvents call. Callers should wire a handle only
             // when the returned flag is true, otherwise a reused rectangle collects duplicate
@@ -878,7 +878,7 @@ namespace ASSIST_Plus.Controls
         {
             // DeckSectionStepGroup must be non-null here. A missing selection falls back to an
             // empty SelectionElement.
-            var selectionItem = DeckSectionStepGroup.GetValue<SelectionElement>(StepAttributeValueTypes.SelectSection) ?? new SelectionElement();
+            var selectionItem = DeckSectionStepGroup.GetValue<SelectionElement>(StepAttributeValueTypes.Selection) ?? new SelectionElement();
 
             var configSection = Globals.Instance.CurrentConfig?.Deck?.GetConfigDeckSection(selectionItem);
 

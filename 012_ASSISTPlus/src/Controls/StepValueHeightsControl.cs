@@ -214,11 +214,12 @@ namespace ASSIST_Plus.Controls
         {
             get
             {
-                // For a pipetting step's tip usage group and a Nemesys aspiration group, the end
-                // height is taken from the last element of all heights. Otherwise it comes from
-                // the first highlighted element. The result is 0 when there is no element.
-                var obj = CurrentStep?.Type == StepTypes.Pipetting && ValueStepGroup?.Type == StepAttributeGroupTypes.TipUsage ||
-                          CurrentStep?.Type == StepTypes.Nemesys && ValueStepGroup?.Type == StepAttributeGroupTypes.NemesysSyringeAspiration
+                // For a repeat dispense's aspiration group and a multi aspirate's dispense group
+                // (one well used again and again), the end height is taken from the last element
+                // of all heights. Otherwise it comes from the first highlighted element. The
+                // result is 0 when there is no element.
+                var obj = CurrentStep?.Type == StepTypes.RepeatDispense && ValueStepGroup?.Type == StepAttributeGroupTypes.Aspiration ||
+                          CurrentStep?.Type == StepTypes.MultiAspirate && ValueStepGroup?.Type == StepAttributeGroupTypes.Dispense
                     ? AllHeightElements?.LastOrDefault()?.EndHeight : CurrentHeightElements?.FirstOrDefault()?.EndHeight;
                 return obj ?? 0;
             }
@@ -232,11 +233,11 @@ namespace ASSIST_Plus.Controls
 
         // BottomSafetyValueAttribute
         public NumericValueAttribute BottomSafetyValueAttribute
-            => StepAttributeValueTypes.PipettingBottomMinTipSafety.GetAttribute<NumericValueAttribute>();
+            => StepAttributeValueTypes.WellBottomMinHeight.GetAttribute<NumericValueAttribute>();
 
         // HeightsValueAttribute
         public NumericValueAttribute HeightsValueAttribute =>
-            StepAttributeValueTypes.PipettingHeight.GetAttribute<NumericValueAttribute>();
+            StepAttributeValueTypes.Heights.GetAttribute<NumericValueAttribute>();
 
         //WellBottomMinAttributeValue
         private StepAttributeValue _wellbottomMinAttributeValue1;
@@ -353,6 +354,7 @@ namespace ASSIST_Plus.Controls
 
         public StepValueHeightsControl()
         {
+            DefaultStyleKey = typeof(StepValueHeightsControl);
             // Both lists start empty so the LINQ calls and Count checks never meet null.
             AllHeightElements = new List<HeightElement>();
             CurrentHeightElements = new List<HeightElement>();
@@ -487,20 +489,20 @@ namespace ASSIST_Plus.Controls
             Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_MethodsLoaded_Start, nameof(StepValueHeightsControl_Loaded));
             if (CurrentStep != null)
             {
-                // The source configuration reads the source selection and tip usage groups.
-                // Otherwise the target selection and target configuration groups are read. Both
-                // groups must exist before values are loaded.
+                // The source configuration reads the source and aspiration groups. Otherwise the
+                // target and dispense groups are read. Both groups must exist before values are
+                // loaded.
                 DeckSectionStepGroup = SourceConfiguration
-                    ? CurrentStep?.GetValueGroup(StepAttributeGroupTypes.SourceSelection)
-                    : CurrentStep.GetValueGroup(StepAttributeGroupTypes.TargetSelection);
+                    ? CurrentStep?.GetValueGroup(StepAttributeGroupTypes.Source)
+                    : CurrentStep.GetValueGroup(StepAttributeGroupTypes.Target);
                 ValueStepGroup = SourceConfiguration
-                    ? CurrentStep?.GetValueGroup(StepAttributeGroupTypes.TipUsage)
-                    : CurrentStep.GetValueGroup(StepAttributeGroupTypes.TargetConfiguration);
+                    ? CurrentStep?.GetValueGroup(StepAttributeGroupTypes.Aspiration)
+                    : CurrentStep.GetValueGroup(StepAttributeGroupTypes.Dispense);
                 if (DeckSectionStepGroup != null && ValueStepGroup != null)
                 {
                     //get new value
                     WellBottomMinAttributeValue =
-                        ValueStepGroup.GetValueItem(StepAttributeValueTypes.PipettingBottomMinTipSafety);
+                        ValueStepGroup.GetValueItem(StepAttributeValueTypes.WellBottomMinHeight);
                     SetCurrentSection();
                     UpdateValues();
                 }
@@ -517,7 +519,7 @@ namespace ASSIST_Plus.Controls
                     if (CurrentSection.Content is Reservoir && CurrentSection.Content.Wells.CollumnCount == 1 ||
                         AllHeightElements.Count == 1)
                     {
-                        HeightConfigType = true;
+                        ValueStepGroup.SetValue(StepAttributeValueTypes.HeightConfigType, true);
                         stepValueToggleControl.Visibility = Visibility.Collapsed;
                     }
                     else
@@ -542,7 +544,7 @@ namespace ASSIST_Plus.Controls
         {
             List<HeightElement> result = HeightCalculationHelper
                 .GetAndInitHeightValues(CurrentStep, ValueStepGroup, DeckSectionStepGroup, ElementBottom);
-            ValueStepGroup.SetValue(StepAttributeValueTypes.PipettingHeight, result);
+            ValueStepGroup.SetValue(StepAttributeValueTypes.Heights, result);
             HeightCalculationHelper.CalculateHeights(result, CurrentStep, ValueStepGroup.Type, CurrentSection, TipTravel, HeightConfigType, ElementBottom, ElementHeight,
                 Globals.Instance.CurrentConfig.Pipette.Channels);
             return result;
@@ -566,7 +568,7 @@ namespace ASSIST_Plus.Controls
             _supressRedraw = false;
 
             if (!_showPlateForSelection) return;
-            WellSelection wellSelection = DeckSectionStepGroup.Type == StepAttributeGroupTypes.SourceSelection
+            WellSelection wellSelection = DeckSectionStepGroup.Type == StepAttributeGroupTypes.Source
                 ? WellSelection.Source
                 : WellSelection.Target;
             // The previous section's selection, its previous-step selection and its spacing are
@@ -581,7 +583,7 @@ namespace ASSIST_Plus.Controls
                 IDeckContent content = CurrentSection.Content;
                 CurrentSection.SectionContent.SelectedWells.Clear();
 
-                SelectionElement sourceTargetSelection = DeckSectionStepGroup.GetValue<SelectionElement>(StepAttributeValueTypes.WellsSelection)
+                SelectionElement sourceTargetSelection = DeckSectionStepGroup.GetValue<SelectionElement>(StepAttributeValueTypes.Selection)
                                                          ?? new SelectionElement();
                 var wells = sourceTargetSelection.Wells;
                 var direction = sourceTargetSelection.WorkingDirection;
@@ -707,20 +709,20 @@ namespace ASSIST_Plus.Controls
                     int start = 0, end = 0;
                     switch (ValueStepGroup.Type)
                     {
-                        case StepAttributeGroupTypes.Source:
-                        case StepAttributeGroupTypes.Target:
-                        case StepAttributeGroupTypes.WashConfiguration:
+                        case StepAttributeGroupTypes.SourceMix:
+                        case StepAttributeGroupTypes.TargetMix:
                             start = end = _lastFillingState.StartVolume;
                             break;
-                        case StepAttributeGroupTypes.Pipetting:
+                        case StepAttributeGroupTypes.Aspiration:
+                        case StepAttributeGroupTypes.Dispense:
                             if (CurrentStep.Type == StepTypes.Mix)
                             {
                                 StepAttributeGroup mixSource =
-                                    CurrentStep.GetValueGroup(StepAttributeGroupTypes.MixSource);
+                                    CurrentStep.GetValueGroup(StepAttributeGroupTypes.SourceMix);
 
                                 if (mixSource != null)
                                 {
-                                    int vol = mixSource.GetValue<List<VolumeElement>>(StepAttributeValueTypes.Volume)
+                                    int vol = mixSource.GetValue<List<VolumeElement>>(StepAttributeValueTypes.DispenseVolume)
                                         ?.FirstOrDefault(
                                             v =>
                                                 v.Well?.Item1 == AllHeightElements.FirstOrDefault()?.Well?.Item1 &&
@@ -753,12 +755,12 @@ namespace ASSIST_Plus.Controls
                 if (sideView2 != null && !double.IsNaN(sideView2.Height))
                 {
                     int diameter = 0;
-                    // A horizontally oriented reservoir is drawn with its length as the width, and
+                    // A portrait oriented reservoir is drawn with its length as the width, and
                     // other labware with its well size. The value is halved to a radius and
                     // widened by one pixel.
                     if (SelectedDeckContentElement is Reservoir reservoir &&
                         reservoir.Wells.WellInformations?.FirstOrDefault()?.Orientation ==
-                        ASSIST_Plus.Library.Labware.Deck.Orientation.Horizontal)
+                        ASSIST_Plus.Library.Labware.Deck.Orientation.Portrait)
                     {
                         diameter = reservoir.Wells.Length;
                     }
@@ -902,7 +904,7 @@ namespace ASSIST_Plus.Controls
                 }
 
 
-                // Saving writes PipettingHeight back to the step. _supressRedraw is set around the
+                // Saving writes Heights back to the step. _supressRedraw is set around the
                 // save so the write does not start another drawing pass from inside this one.
                 _supressRedraw = true;
                 SaveValue();
@@ -916,8 +918,15 @@ namespace ASSIST_Plus.Controls
             {
                 case HandleDragState.StartHeight:
                     // The start height is scaled the same way as the bottom distance, so a drag
-                    // value of 2.5 is stored as 250. It is not clipped here.
-                    StartHeight = (int)((double)newValue * 100);
+                    // value of 2.5 is stored as 250. It is not clipped here; CalculateHeights
+                    // keeps it between ElementBottom and ElementHeight.
+                    int startHeight = (int)((double)newValue * 100);
+                    CurrentHeightElements.ForEach(h => h.StartHeight = startHeight);
+                    HeightCalculationHelper.CalculateHeights(AllHeightElements, CurrentStep, ValueStepGroup.Type, CurrentSection, TipTravel,
+                        HeightConfigType, ElementBottom, ElementHeight, Globals.Instance.CurrentConfig.Pipette.Channels);
+                    CreateInfos();
+                    OnPropertyChanged(STARTHEIGHT_NAME);
+                    OnPropertyChanged(nameof(EndHeight));
                     break;
                 case HandleDragState.BottomDistance:
                     // The drag value arrives in display units and is stored as an int in
@@ -954,7 +963,7 @@ namespace ASSIST_Plus.Controls
         {
             if (ValueStepGroup != null)
             {
-                ValueStepGroup.SetValue(StepAttributeValueTypes.PipettingHeight,
+                ValueStepGroup.SetValue(StepAttributeValueTypes.Heights,
                     AllHeightElements);
             }
         }

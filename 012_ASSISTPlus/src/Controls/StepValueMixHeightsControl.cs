@@ -74,23 +74,22 @@ namespace ASSIST_Plus.Controls
             // control left over from another step keeps its old state.
             if (CurrentStep != null && CurrentStep.ValueGroups.Contains(ValueStepGroup))
             {
-                SourceConfiguration = ValueStepGroup.Type == StepAttributeGroupTypes.Source;
-                // The deck section group follows the source or destination side of this value
-                // group.
-                DeckSectionStepGroup = SourceConfiguration ? CurrentStep?.GetValueGroup(StepAttributeGroupTypes.DeckSourceSection) : CurrentStep?.GetValueGroup(StepAttributeGroupTypes.DeckDestinationSection);
+                SourceConfiguration = ValueStepGroup.Type == StepAttributeGroupTypes.SourceMix;
+                // The deck section group follows the source or target side of this value group.
+                DeckSectionStepGroup = SourceConfiguration ? CurrentStep?.GetValueGroup(StepAttributeGroupTypes.Source) : CurrentStep?.GetValueGroup(StepAttributeGroupTypes.Target);
                 // Heights are set up only for an optional step group that is switched on and has a
                 // deck section.
-                if (DeckSectionStepGroup != null && ValueStepGroup != null && ValueStepGroup.GetValue<bool>(StepAttributeValueTypes.IsOptionalToUse))
+                if (DeckSectionStepGroup != null && ValueStepGroup != null && ValueStepGroup.GetValue<bool>(StepAttributeValueTypes.MixActive))
                 {
-                    // Only source and destination groups have a well-bottom minimum; for any other
-                    // type the value is left as it was.
+                    // The mix groups take the well-bottom minimum of the aspiration or dispense
+                    // group on the same side; for any other type the value is left as it was.
                     switch (ValueStepGroup.Type)
                     {
-                        case StepAttributeGroupTypes.Source:
-                            WellBottomMinAttributeValue = CurrentStep.GetValueGroup(StepAttributeGroupTypes.SourceCurrentWellBottomMinGroup)?.GetValueItem(StepAttributeValueTypes.WellBottomMin);
+                        case StepAttributeGroupTypes.SourceMix:
+                            WellBottomMinAttributeValue = CurrentStep.GetValueGroup(StepAttributeGroupTypes.Aspiration)?.GetValueItem(StepAttributeValueTypes.WellBottomMinHeight);
                             break;
-                        case StepAttributeGroupTypes.Destination:
-                            WellBottomMinAttributeValue = CurrentStep.GetValueGroup(StepAttributeGroupTypes.DestinationCurrentWellBottomMinGroup)?.GetValueItem(StepAttributeValueTypes.WellBottomMin);
+                        case StepAttributeGroupTypes.TargetMix:
+                            WellBottomMinAttributeValue = CurrentStep.GetValueGroup(StepAttributeGroupTypes.Dispense)?.GetValueItem(StepAttributeValueTypes.WellBottomMinHeight);
                             break;
                     }
 

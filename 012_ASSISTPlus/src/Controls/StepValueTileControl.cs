@@ -66,6 +66,11 @@ namespace ASSIST_Plus.Controls
 
         #endregion
 
+        public StepValueTileControl()
+        {
+            DefaultStyleKey = typeof(StepValueTileControl);
+        }
+
         #region Public Properties
 
         public StepAttributeValue StepValue

@@ -76,6 +76,7 @@ namespace ASSIST_Plus.Controls
 
         public StepValueToggleControl()
         {
+            DefaultStyleKey = typeof(StepValueToggleControl);
         }
 
         public StepAttributeValue StepValue

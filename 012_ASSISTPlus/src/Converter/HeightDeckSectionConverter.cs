@@ -23,17 +23,17 @@ namespace ASSIST_Plus.Converter
                 if (values[0] is StepAttributeGroup stepAttributeGroup && values[1] is Step step)
                     switch (stepAttributeGroup.Type)
                     {
-                        case StepAttributeGroupTypes.InSourceHeights: 
+                        case StepAttributeGroupTypes.Aspiration: 
                         case StepAttributeGroupTypes.SourceMix: 
                             // Source heights and source mixing both refer to the source deck
                             // section.
-                            return step.GetValueGroup(StepAttributeGroupTypes.SourceView);
-                        case StepAttributeGroupTypes.InTargetHeights:
+                            return step.GetValueGroup(StepAttributeGroupTypes.Source);
+                        case StepAttributeGroupTypes.Dispense:
                         case StepAttributeGroupTypes.TargetMix:
-                        case StepAttributeGroupTypes.InTipTouchHeights:
+                        case StepAttributeGroupTypes.TipTouchTarget:
                             // Target heights, target mixing and tip touch all refer to the target
                             // deck section.
-                            return step.GetValueGroup(StepAttributeGroupTypes.TargetView);
+                            return step.GetValueGroup(StepAttributeGroupTypes.Target);
                     }
             }
             // Fewer than two values, wrong value types or any other group type give null.

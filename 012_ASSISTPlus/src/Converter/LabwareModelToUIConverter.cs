@@ -145,7 +145,7 @@ namespace ASSIST_Plus.Converter
                 Section deckSection = values[0] as Section;
                 if (deckSection == null)
                     throw new Exception("Falscher Typ! Der Converter erwartet eine Section.");
-                else if (deckSection.Content == null || (values.Length < 2 && !(values[1] is IDeckContent)))
+                else if (deckSection.Content == null || (values.Length < 2 || !(values[1] is IDeckContent)))
                     return null;
 
                 // A true bool in slot 3 suppresses the view entirely.
@@ -221,13 +221,14 @@ namespace ASSIST_Plus.Converter
                             throw new Exception("Unbekannter ILabwareComponent-Typ");
                     }
                 }
-                else if (option2.HasValue && (option2.Value == Library.Enums.DeckControlType.SourceAndTargetView || option2.Value == Library.Enums.DeckControlType.BiologicalAssay))
+                else if (option2.HasValue && option2.Value == Library.Enums.DeckControlType.Methods)
                 {
-                    // Source-and-target and biological assay views bypass the cache, so every
+                    // The source-and-target view of the methods bypasses the cache, so every
                     // binding gets its own instance.
-                    return CreateControl(deckSection, option2.HasValue ? option2.Value : Library.Enums.DeckControlType.Undefined, selectionMode);
+                    return CreateControl(deckSection, option2.Value, selectionMode);
                 }
-                return GetDeckContentTopControl(deckSection, option2.HasValue ? option2.Value : Library.Enums.DeckControlType.Undefined, selectionMode, wellSelectionParam);
+                // Without a deck type the control keeps the type's default, as a new control has.
+                return GetDeckContentTopControl(deckSection, option2.GetValueOrDefault(), selectionMode, wellSelectionParam);
             }
         }
 
@@ -252,8 +253,8 @@ namespace ASSIST_Plus.Converter
 
             if (_controlCacheTop.TryGetValue(key, out control))
             {
-                // A null selection mode defaults to Source, the same default CreateControl uses.
-                control.CurrentSelectionMode = selectionMode.HasValue ? (SelectionMode)selectionMode : SelectionMode.Source;
+                // A null selection mode defaults to SourceTarget, the same default CreateControl uses.
+                control.CurrentSelectionMode = selectionMode.HasValue ? (SelectionMode)selectionMode : SelectionMode.SourceTarget;
                 return control;
             }
 
@@ -279,21 +280,21 @@ namespace ASSIST_Plus.Converter
                     {
                         DeckControlType = deckType,
                         Item = plate,
-                        CurrentSelectionMode = selectionMode.HasValue ? (SelectionMode)selectionMode : SelectionMode.Source
+                        CurrentSelectionMode = selectionMode.HasValue ? (SelectionMode)selectionMode : SelectionMode.SourceTarget
                     };
                 else if (item is Reservoir reservoir)
                     result = new ReservoirControl_Top()
                     {
                         DeckControlType = deckType,
                         Item = reservoir,
-                        CurrentSelectionMode = selectionMode.HasValue ? (SelectionMode)selectionMode : SelectionMode.Source
+                        CurrentSelectionMode = selectionMode.HasValue ? (SelectionMode)selectionMode : SelectionMode.SourceTarget
                     };
                 else if (item is Tubeholder tubeholder)
                     result = new TubeholderControl_Top()
                     {
                         DeckControlType = deckType,
                         Item = tubeholder,
-                        CurrentSelectionMode = selectionMode.HasValue ? (SelectionMode)selectionMode : SelectionMode.Source
+                        CurrentSelectionMode = selectionMode.HasValue ? (SelectionMode)selectionMode : SelectionMode.SourceTarget
                     };
                 else
                     throw new Exception("Unbekannter ILabwareComponent-Typ");

@@ -111,11 +111,10 @@ namespace ASSIST_Plus.Converter
 
                     switch (type)
                     {
-                        // Source, target and RFID groups share a single SourceTargetView. Only the
+                        // Source and target groups share a single SourceTargetView. Only the
                         // step in its DataContext changes.
-                        case StepAttributeGroupTypes.SourceView:
-                        case StepAttributeGroupTypes.TargetView:
-                        case StepAttributeGroupTypes.CompRFID:
+                        case StepAttributeGroupTypes.Source:
+                        case StepAttributeGroupTypes.Target:
                             if (_sourceControl is null)
                                 _sourceControl = new SourceTargetView();
                             _sourceControl.DataContext = step;
@@ -140,19 +139,19 @@ namespace ASSIST_Plus.Converter
                             userControl = _pipettingSpeedsControl;
                             break;
 
-                        case StepAttributeGroupTypes.InSourceHeights:
+                        case StepAttributeGroupTypes.Aspiration:
                             if (_sourceHeightsControl is null)
                                 _sourceHeightsControl = new PipettingHeightsView();
                             _sourceHeightsControl.DataContext = step;
                             userControl = _sourceHeightsControl;
                             break;
-                        case StepAttributeGroupTypes.InTargetHeights:
+                        case StepAttributeGroupTypes.Dispense:
                             if (_targetHeightsControl is null)
                                 _targetHeightsControl = new TargetPipettingHeightsView();
                             _targetHeightsControl.DataContext = step;
                             userControl = _targetHeightsControl;
                             break;
-                        case StepAttributeGroupTypes.Tip:
+                        case StepAttributeGroupTypes.Tips:
                             if (_tipControl is null)
                                 _tipControl = new TipView();
                             _tipControl.DataContext = step;
@@ -177,7 +176,7 @@ namespace ASSIST_Plus.Converter
                             _targetMixControl.MixHeights.CurrentStep = step;
                             userControl = _targetMixControl;
                             break;
-                        case StepAttributeGroupTypes.InTipTouchHeights:
+                        case StepAttributeGroupTypes.TipTouchTarget:
                             if (_tipTouchControl is null)
                                 _tipTouchControl = new TipTouchView();
                             _tipTouchControl.DataContext = step;

@@ -6,22 +6,20 @@ using System.Windows.Data;
 namespace ASSIST_Plus.Converter
 {
     /// <summary>
-    /// True only for Vertical; every other orientation gives false.
+    /// True only for Portrait; Landscape gives false.
     /// </summary>
     public sealed class OrientationBooleanConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter,
             CultureInfo culture)
         {
-            return (Orientation)value == Orientation.Vertical ? true : false;
+            return (Orientation)value == Orientation.Portrait ? true : false;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter,
             CultureInfo culture)
         {
-            // This casts the incoming value, normally a bool, to Orientation. It does not reverse
-            // the mapping done in Convert.
-            return ((Orientation)value);
+            return (bool)value ? Orientation.Portrait : Orientation.Landscape;
         }
     }
 }

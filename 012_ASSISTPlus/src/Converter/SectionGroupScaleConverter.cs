@@ -20,7 +20,6 @@ namespace ASSIST_Plus.Converter
             {
                 int visibleZones;
                 Dictionary<DeckControlType, double> scaleDictionary;
-                DeckControlType deviceType;
                 double current;
                 int wide;
                 // Any value that is not an int counts as 0 zones, so the width becomes 0.
@@ -33,14 +32,11 @@ namespace ASSIST_Plus.Converter
                 if (scaleDictionary == null)
                     scaleDictionary = new Dictionary<DeckControlType, double>();
 
-                if (values[2] is DeckControlType)
-                    deviceType = (DeckControlType)values[2];
-                else
-                    deviceType = DeckControlType.Unknown;
-                // Deck types missing from the dictionary use a factor of 1.
+                // Without a deck type, or for deck types missing from the dictionary, the factor
+                // is 1.
                 current = 1;
 
-                if (scaleDictionary != null && scaleDictionary.ContainsKey(deviceType))
+                if (values[2] is DeckControlType deviceType && scaleDictionary.ContainsKey(deviceType))
                     current = scaleDictionary[deviceType];
 
                 // The cast truncates toward zero, e.g. 3 * 1.5 = 4.5 becomes 4.

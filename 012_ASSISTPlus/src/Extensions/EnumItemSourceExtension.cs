@@ -21,7 +21,7 @@ namespace ASSIST_Plus.Extensions
             // Enum.GetValues throws if _type is null or not an enum, so the markup must name an
             // enum type.
             foreach (Enum v in Enum.GetValues(_type))
-                list.Add(GetDescription(v).GetLocalizedString());
+                list.Add(v.GetDescription().GetLocalizedString());
 
             // Entries follow the enum's value order, so positions line up with the values.
             return list;

@@ -24,17 +24,17 @@ namespace ASSIST_Plus.TemplateSelectors {
                         return this.SourceTemplate;
                     case StepAttributeGroupTypes.Volume:
                         return this.VolumeTemplate;
-                    // TipSelection uses PipetteTemplate. TipTemplate belongs to the separate Tip
-                    // group.
-                    case StepAttributeGroupTypes.TipSelection:
+                    // The pipetting tab uses PipetteTemplate. TipTemplate belongs to the separate
+                    // Tips group.
+                    case StepAttributeGroupTypes.PipettingSpeeds:
                         return this.PipetteTemplate;
-                    case StepAttributeGroupTypes.Tip:
+                    case StepAttributeGroupTypes.Tips:
                         return this.TipTemplate;
-                    case StepAttributeGroupTypes.TipTouchSelection:
+                    case StepAttributeGroupTypes.TipTouchTarget:
                         return this.TipTouchTemplate;
-                    // MixOptions and Mix share one template.
-                    case StepAttributeGroupTypes.MixOptions:
-                    case StepAttributeGroupTypes.Mix:
+                    // Source and target mixing share one template.
+                    case StepAttributeGroupTypes.SourceMix:
+                    case StepAttributeGroupTypes.TargetMix:
                         return this.MixTemplate;
                     case StepAttributeGroupTypes.Various:
                         return this.VariousTemplate;

@@ -217,9 +217,9 @@ namespace ASSIST_Plus.Utils
                         {
                             if (channelConfigs[i] != null)
                             {
-                                // Zero volumes are skipped, except for Wait steps, where a zero
-                                // volume still resets the well.
-                                if (volumes[i] != 0 || step.Type == StepTypes.Wait)
+                                // Zero volumes are skipped, except for manual filling steps, where
+                                // a zero volume still resets the well.
+                                if (volumes[i] != 0 || step.Type == StepTypes.ManualFilling)
                                 {
                                     // Alle Wells einer Position durchgehen - normalerweise ist eine Position aber einem Well
                                     foreach (var position in pipettePositions[i].Wells)
@@ -240,9 +240,9 @@ namespace ASSIST_Plus.Utils
                                                     // steps that existed then.
                                                     var fill = bla.FillingStateList.FirstOrDefault(f => f.StepID.Equals(step.ID));
 
-                                                    if (step.Type == StepTypes.Wait || step.Type == StepTypes.PurgeDeleteTips)
+                                                    if (step.Type == StepTypes.ManualFilling || step.Type == StepTypes.ManualFilling_First)
                                                     {
-                                                        // Wait and PurgeDeleteTips set an absolute volume
+                                                        // Manual fillings set an absolute volume
                                                         // that replaces the running fill, so a later
                                                         // assignment within the step overwrites an earlier
                                                         // one instead of adding to it.

@@ -83,7 +83,7 @@ namespace ASSIST_Plus.Utils
                     }
                     catch (Exception e)
                     {
-                        _ = Logger.Exception(e, LogMessage.VALIDATION_ErrorOccured);
+                        Logger.Exception(e, LogMessage.VALIDATION_ErrorOccured);
 
                         _ = Globals.Instance.ShowError(null, new ErrorKeyEventArgs("Validation_ErrorOccured", false, true, false, null));
                     }
@@ -119,7 +119,7 @@ namespace ASSIST_Plus.Utils
                 // revalidate tabs of all steps, because of filling level needed for validation of heights
                 if (!Globals.Instance.CurrentConfig.FillingStateInformation.IsNullOrEmpty())
                 {
-                    validateTabs.Add(Enums.StepAttributeGroupTypes.WorklistAdditionals);
+                    validateTabs.Add(Enums.StepAttributeGroupTypes.Volume);
 
                     foreach (Step s in Globals.Instance.CurrentConfig.Steps)
                     {
@@ -127,61 +127,33 @@ namespace ASSIST_Plus.Utils
                         {
                             // Each call re-enters this method for one tab; the fillings are now
                             // set, so the rebuild branch is skipped there.
-                            s.ValidateStepTabs(Enums.StepAttributeGroupTypes.WorklistAdditionals);
+                            s.ValidateStepTabs(Enums.StepAttributeGroupTypes.Volume);
                         }
                     }
                 }
             }
 
-            // Checks the caller's tabs, not validateTabs, so WorklistAdditionals added by the
-            // filling rebuild does not trigger the worklist height tabs.
-            if (tabs.Contains(Enums.StepAttributeGroupTypes.WorklistAdditionals))
+            // Checks the caller's tabs, not validateTabs, so Volume added by the filling rebuild
+            // does not trigger the mix tabs.
+            if (tabs.Contains(Enums.StepAttributeGroupTypes.Volume))
             {
                 // recalc during Validation
-                if (!tabs.Contains(Enums.StepAttributeGroupTypes.PipettingHeightsLldWorklist))
+                if (!tabs.Contains(Enums.StepAttributeGroupTypes.SourceMix))
                 {
-                    // Worklist height tabs depend on the worklist additionals and are recalculated
-                    // during their validation.
-                    validateTabs.Add(Enums.StepAttributeGroupTypes.PipettingHeightsLldWorklist);
+                    // The mix tabs check the mix volume against the filling levels and are
+                    // validated with the volumes.
+                    validateTabs.Add(Enums.StepAttributeGroupTypes.SourceMix);
                 }
 
-                if (!tabs.Contains(Enums.StepAttributeGroupTypes.PipettingHeightsZdpWorklist))
+                if (!tabs.Contains(Enums.StepAttributeGroupTypes.TargetMix))
                 {
-                    validateTabs.Add(Enums.StepAttributeGroupTypes.PipettingHeightsZdpWorklist);
+                    validateTabs.Add(Enums.StepAttributeGroupTypes.TargetMix);
                 }
             }
 
             // Duplicates from the caller or from the additions above are removed so no tab is
             // checked twice.
             validateTabs = validateTabs.Distinct().ToList();
-
-            // precheck to reduced validation again
-            if (tabs.Contains(Enums.StepAttributeGroupTypes.General) || tabs.Contains(Enums.StepAttributeGroupTypes.PipettingHeightsLld) || tabs.Contains(Enums.StepAttributeGroupTypes.PipettingHeightsZdp))
-            {
-                // Drops height or general tabs that do not apply to this step type; only runs when
-                // the caller requested General, Lld or Zdp.
-                switch (step.Type)
-                {
-                    case Enums.StepTypes.PrePosition:
-                        {
-                            _ = validateTabs.Remove(Enums.StepAttributeGroupTypes.PipettingHeightsLld);
-                            _ = validateTabs.Remove(Enums.StepAttributeGroupTypes.PipettingHeightsZdp);
-                            break;
-                        }
-                    case Enums.StepTypes.PipetteMix:
-                        {
-                            _ = validateTabs.Remove(Enums.StepAttributeGroupTypes.General);
-                            _ = validateTabs.Remove(Enums.StepAttributeGroupTypes.PipettingHeightsLld);
-                            break;
-                        }
-                    default:
-                        {
-                            _ = validateTabs.Remove(Enums.StepAttributeGroupTypes.General);
-                            _ = validateTabs.Remove(Enums.StepAttributeGroupTypes.PipettingHeightsZdp);
-                            break;
-                        }
-                }
-            }
 
             foreach (Enums.StepAttributeGroupTypes t in validateTabs)
             {
@@ -229,10 +201,10 @@ namespace ASSIST_Plus.Utils
                 // validate steps volumes?
                 if (x.RecalculateVolumes)
                 {
-                    // Fillings are updated before the tabs are validated below, since worklist
+                    // Fillings are updated before the tabs are validated below, since volume
                     // validation reads the filling levels.
                     step.UpdateStepFillings(Globals.Instance.CurrentConfig);
-                    specialTabCalls.Add(Enums.StepAttributeGroupTypes.WorklistAdditionals); // reqiured, cause fillings could change because of volume differences?
+                    specialTabCalls.Add(Enums.StepAttributeGroupTypes.Volume); // reqiured, cause fillings could change because of volume differences?
                 }
 
                 // recalculate heights?
@@ -240,7 +212,7 @@ namespace ASSIST_Plus.Utils
                 {
                     // Heights are recalculated before the tab validation at the end of this
                     // method.
-                    _ = HeightCalculationHelper.CalculateStepHeights(step, Globals.Instance.CurrentConfig, valueTypes);
+                    HeightCalculationHelper.CalculateStepHeights(step, Globals.Instance.CurrentConfig, valueTypes);
                 }
 
                 // validate all steps?
@@ -252,7 +224,7 @@ namespace ASSIST_Plus.Utils
                         {
                             // Other steps are revalidated immediately, not through the debounce
                             // queue.
-                            s.ValidateStepTabs(Enums.StepAttributeGroupTypes.WorklistAdditionals);
+                            s.ValidateStepTabs(Enums.StepAttributeGroupTypes.Volume);
                         }
                     }
                 }

@@ -25,7 +25,7 @@ namespace ASSIST_Plus.Controls.Simulation
             DefaultStyleKey = typeof(FillingControl);
         }
 
-        public FillingControl(Well well)
+        public FillingControl(Well well) : this()
         {
             Well = well;
         }
@@ -84,7 +84,7 @@ namespace ASSIST_Plus.Controls.Simulation
         }
 
         /// <summary>
-        /// Horizontal wells and non-reservoir wells take the configuration's Size. Vertical
+        /// Landscape wells and non-reservoir wells take the configuration's Size. Portrait
         /// reservoir wells take the reservoir Length instead.
         /// </summary>
         public int FillingWidth
@@ -94,7 +94,7 @@ namespace ASSIST_Plus.Controls.Simulation
                 int width = 0;
                 var orientation = Well.Orientation;
 
-                if (orientation == ASSIST_Plus.Library.Labware.Deck.Orientation.Horizontal || !(Well.WellConfiguration is ReservoirWellConfiguration))
+                if (orientation == ASSIST_Plus.Library.Labware.Deck.Orientation.Landscape || !(Well.WellConfiguration is ReservoirWellConfiguration))
                 {
                     width = Well.WellConfiguration.Size;
                 }

@@ -11,7 +11,7 @@ namespace ASSIST_Plus.Controls.Simulation
 		/// </summary>
 		public static int GetActualHeight(this Section section)
 		{
-			return section.Content.GetHeight() + section.Depth;
+			return section.Content.Measurements.HeightMM + section.Depth;
 		}
 
 		/// <summary>
@@ -25,17 +25,17 @@ namespace ASSIST_Plus.Controls.Simulation
 			{
 				case Reservoir reservoir:
 					firstHolePosition = reservoir.GetPickup(section.ContentOrientation).X;
-					// When a reservoir is not in Default orientation, every group index gives the
+					// When a reservoir is not in Landscape orientation, every group index gives the
 					// same pickup position.
-					columnGap = section.ContentOrientation == Orientation.Default ? reservoir.Wells.CollumnGap : 0;
+					columnGap = section.ContentOrientation == Orientation.Landscape ? reservoir.Wells.CollumnGap : 0;
 					break;
 				case ASSIST_Plus.Library.Labware.Plate.Plate plate:
-					firstHolePosition = section.ContentOrientation == Orientation.Default ? plate.Wells.FirstHolePosition_X : plate.Wells.FirstHolePosition_Y;
-					columnGap = section.ContentOrientation == Orientation.Default ? plate.Wells.CollumnGap : plate.Wells.RowGap;
+					firstHolePosition = section.ContentOrientation == Orientation.Landscape ? plate.Wells.FirstHolePosition_X : plate.Wells.FirstHolePosition_Y;
+					columnGap = section.ContentOrientation == Orientation.Landscape ? plate.Wells.CollumnGap : plate.Wells.RowGap;
 					break;
 				case Tubeholder tubeholder:
-					firstHolePosition = section.ContentOrientation == Orientation.Default ? tubeholder.Wells.FirstHolePosition_X : tubeholder.Wells.FirstHolePosition_Y;
-					columnGap = section.ContentOrientation == Orientation.Default ? tubeholder.Wells.CollumnGap : tubeholder.Wells.RowGap;
+					firstHolePosition = section.ContentOrientation == Orientation.Landscape ? tubeholder.Wells.FirstHolePosition_X : tubeholder.Wells.FirstHolePosition_Y;
+					columnGap = section.ContentOrientation == Orientation.Landscape ? tubeholder.Wells.CollumnGap : tubeholder.Wells.RowGap;
 					break;
 				default:
 					return 0;

@@ -38,6 +38,7 @@ namespace ASSIST_Plus.Controls.Simulation
 
 		public SimulationPipetteControl()
 		{
+			DefaultStyleKey = typeof(SimulationPipetteControl);
 		}
 
 		/// <summary>
