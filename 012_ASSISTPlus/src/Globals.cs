@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
@@ -8,6 +9,8 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Threading;
+using ASSIST_Plus.Controls;
 using ASSIST_Plus.Data;
 using ASSIST_Plus.Data.Communication;
 using ASSIST_Plus.Extensions;
@@ -17,6 +20,7 @@ using ASSIST_Plus.Library.Config.FileManagement;
 using ASSIST_Plus.Library.ConfigMigration;
 using ASSIST_Plus.Library.Steps;
 using ASSIST_Plus.Logging;
+using ASSIST_Plus.Notification;
 using ASSIST_Plus.Themes;
 using ASSIST_Plus.Utility;
 using ASSIST_Plus.Utility.BuisnessObjects;
@@ -32,7 +36,7 @@ namespace ASSIST_Plus
     /// Zentrale Zustände des Programms: aktuelle Akte, Bibliothek, Benutzer- und Systemeinstellungen,
     /// Kommunikation, Busy-Zustand, Fehlermeldungen und Benachrichtigungen.
     /// </summary>
-    public sealed partial class Globals : INotifyPropertyChanged
+    public sealed class Globals : INotifyPropertyChanged
     {
         #region Fields
 
@@ -105,6 +109,11 @@ namespace ASSIST_Plus
         }
 
         public bool CurrentAssistConfigLoaded => CurrentConfig != null;
+
+        /// <summary>
+        /// Meldungen der Statusleiste (das Hauptfenster bindet daran)
+        /// </summary>
+        public ObservableCollection<StatusbarItemControl> Notifications { get; } = new ObservableCollection<StatusbarItemControl>();
 
         /// <summary>
         /// Pipette, Tip, Deck und Schritte sind gesetzt und kein Schritt hat eine Validierungsmeldung.
@@ -537,10 +546,21 @@ namespace ASSIST_Plus
         /// </summary>
         public void Notify(string text, TimeSpan duration)
         {
-            Dispatch(() => AddNotification(text, duration));
-        }
+            Dispatch(() =>
+            {
+                var item = new StatusbarItemControl(new TextNotification(text));
+                item.DoClose += (s, e) => Notifications.Remove(item);
+                Notifications.Add(item);
 
-        partial void AddNotification(string text, TimeSpan duration);
+                var timer = new DispatcherTimer { Interval = duration };
+                timer.Tick += (s, e) =>
+                {
+                    timer.Stop();
+                    item.InvokeDoClose();
+                };
+                timer.Start();
+            });
+        }
 
         private static void Dispatch(Action action)
         {

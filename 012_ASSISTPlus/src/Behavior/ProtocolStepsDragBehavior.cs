@@ -14,8 +14,8 @@ using System;
 namespace ASSIST_Plus.Behavior
 {
     /// <summary>
-    /// Attached property that lets a RadListBox of steps accept drops. A cell-effectors placeholder
-    /// step marks the insertion position.
+    /// Attached property that lets a RadListBox of steps accept drops. A placeholder step (type Unknown)
+    /// marks the insertion position.
     /// </summary>
     public class ProtocolStepsDragBehavior
     {
@@ -121,7 +121,7 @@ namespace ASSIST_Plus.Behavior
                     // For a move within the same list, the moved step is removed first. The
                     // placeholder's index is then read in the list without that step, so the
                     // insert lands where the placeholder was shown.
-                    Step placeholder = Globals.Instance.CurrentConfig.Steps.FirstOrDefault(i => i.Type == StepTypes.CellEffectorsHeader);
+                    Step placeholder = Globals.Instance.CurrentConfig.Steps.FirstOrDefault(i => i.Type == StepTypes.Unknown);
                     if (placeholder != null)
                     {
                         // Remove original item before insert
@@ -135,7 +135,7 @@ namespace ASSIST_Plus.Behavior
                 }
                 else
                 {
-                    Step placeholder = Globals.Instance.CurrentConfig.Steps.FirstOrDefault(i => i.Type == StepTypes.CellEffectorsHeader);
+                    Step placeholder = Globals.Instance.CurrentConfig.Steps.FirstOrDefault(i => i.Type == StepTypes.Unknown);
                     if (placeholder != null)
                     {
                         dropIndex = Globals.Instance.CurrentConfig.Steps.IndexOf(placeholder);
@@ -192,17 +192,17 @@ namespace ASSIST_Plus.Behavior
                 if (targetStep != null && obj != null)
                 {
                     // Check if the list holds steps other than the placeholder
-                    if (!targetSource.All(i => i.Type == StepTypes.CellEffectorsHeader))
+                    if (!targetSource.All(i => i.Type == StepTypes.Unknown))
                     {
-                        // Avoid placeholder at position top/botttom of Header
-                        if (targetStep.Type != StepTypes.CellEffectorsHeader)
+                        // Avoid placeholder at position top/botttom of the placeholder itself
+                        if (targetStep.Type != StepTypes.Unknown)
                         {
 
                             Point pos = e.GetPosition(element as IInputElement);
 
                             // Process or default placeholder
-                            Step placeholder = targetSource.FirstOrDefault(i => i.Type == StepTypes.CellEffectorsHeader) 
-                                ?? Step.CreateStep(StepTypes.CellEffectorsHeader);
+                            Step placeholder = targetSource.FirstOrDefault(i => i.Type == StepTypes.Unknown) 
+                                ?? Step.CreateStep(StepTypes.Unknown);
 
                             // This is -1 when a new placeholder was just created and is not yet in
                             // the list.
@@ -270,7 +270,7 @@ namespace ASSIST_Plus.Behavior
                         // Add placeholder if source is Empty
                         if(targetSource.Count == 0)
                         {
-                            targetSource.Add(Step.CreateStep(StepTypes.CellEffectorsHeader));
+                            targetSource.Add(Step.CreateStep(StepTypes.Unknown));
                         }
                     }
                     // Move is reported only when there is both a payload and a step under the

@@ -102,8 +102,8 @@ namespace ASSIST_Plus.Behavior
             IDragPayload payload = DragDropPayloadManager.GeneratePayload(null);
             var selectedItem = (sender as RadListBox)?.SelectedItem;
 
-            // Dont allow drag/drop when selected item is the header
-            if (selectedItem is Step tmpStep && tmpStep.Type == StepTypes.ProtocolStepsHeader)
+            // Dont allow drag/drop when selected item is the placeholder (no real step)
+            if (selectedItem is Step tmpStep && tmpStep.Type == StepTypes.Unknown)
             {
                 return;
             }
@@ -135,15 +135,15 @@ namespace ASSIST_Plus.Behavior
                     {
                         if (e.Effects == DragDropEffects.None)
                         {
-                            // When the current target rejects the drop, the cell-effectors
+                            // When the current target rejects the drop, the
                             // placeholder is removed from the step list so no stale drop marker
                             // remains.
                             targetBehavior._currentContainer.CanDrop = false;
 
-                            // Remove cell effectors placeholder if target container not supported
+                            // Remove placeholder if target container not supported
                             if (targetBehavior.AssociatedObject.DataContext is MethodsViewModel)
                             {
-                                foreach (Step effector in Globals.Instance.CurrentConfig.Steps.Where(i => i.Type == StepTypes.CellEffectorsHeader).ToList())
+                                foreach (Step effector in Globals.Instance.CurrentConfig.Steps.Where(i => i.Type == StepTypes.Unknown).ToList())
                                 {
                                     Globals.Instance.CurrentConfig.Steps.Remove(effector);
                                 }

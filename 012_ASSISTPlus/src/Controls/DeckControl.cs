@@ -284,6 +284,11 @@ namespace ASSIST_Plus.Controls
 
         #region Methods
 
+        public DeckControl()
+        {
+            DefaultStyleKey = typeof(DeckControl);
+        }
+
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();

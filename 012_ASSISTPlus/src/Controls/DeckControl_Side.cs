@@ -44,6 +44,11 @@ namespace ASSIST_Plus.Controls
             get { return (Canvas)GetTemplateChild("DeckControl_Footprint"); }
         }
 
+        public DeckControl_Side()
+        {
+            DefaultStyleKey = typeof(DeckControl_Side);
+        }
+
         /// <summary>   Executes the 'template applied' action. </summary>
         /// <remarks>   2020-08-26. </remarks>
         public override void OnApplyTemplate()
@@ -214,6 +219,11 @@ namespace ASSIST_Plus.Controls
     public sealed class DeckSectionSideViewControl : UserControl
     {
         public static readonly DependencyProperty SectionProperty = DependencyProperty.Register("Section", typeof(Section), typeof(DeckSectionSideViewControl));
+
+        public DeckSectionSideViewControl()
+        {
+            DefaultStyleKey = typeof(DeckSectionSideViewControl);
+        }
 
         public Section Section { get { return GetValue(SectionProperty) as Section; } set { SetValue(SectionProperty, value); } }
 

@@ -30,7 +30,8 @@ namespace ASSIST_Plus.Controls
         #endregion
 
         public DeckSectionControl()
-        {            
+        {
+            DefaultStyleKey = typeof(DeckSectionControl);
         }
 
         #region Content

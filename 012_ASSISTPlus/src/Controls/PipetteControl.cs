@@ -11,6 +11,11 @@ namespace ASSIST_Plus.Controls
     {
         public static readonly DependencyProperty PipetteProperty = DependencyProperty.Register("Pipette", typeof(Pipette), typeof(PipetteControl));
 
+        public PipetteControl()
+        {
+            DefaultStyleKey = typeof(PipetteControl);
+        }
+
         public Pipette Pipette
         {
             get { return (Pipette)GetValue(PipetteProperty); }

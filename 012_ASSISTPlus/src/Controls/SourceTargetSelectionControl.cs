@@ -293,11 +293,6 @@ namespace ASSIST_Plus.Controls
                         List<WellGroup> wellGroups = CreateSelectedWellGroups(selection.Key, Step.Type, section.Content, element.Wells, spacing);
                         wellGroups.ForEach(wg => wg.IsSelected = true);
                         section.SectionContent.SelectedWells.AddRange(wellGroups);
-
-                        if (selection.Key == CurrentSelection)
-                        {
-                            section.SectionContent.SelectedSpacing = spacing;
-                        }
                     }
                 }
             }
@@ -354,17 +349,19 @@ namespace ASSIST_Plus.Controls
                 sampleCount = sources > 0 ? sources : -1;
             }
 
-            SelectionElement current = Step.GetValueGroup(SELECTION_GROUPS[CurrentSelection])?.GetValue<SelectionElement>(StepAttributeValueTypes.Selection);
+            StepAttributeGroup currentGroup = Step.GetValueGroup(SELECTION_GROUPS[CurrentSelection]);
+            SelectionElement current = currentGroup?.GetValue<SelectionElement>(StepAttributeValueTypes.Selection);
             Section currentSection = current != null ? _loadedDeck.Sections.ElementAtOrDefault(current.DeckSection) : null;
             _currentSectionContent = currentSection?.Content != null ? currentSection.SectionContent : null;
 
+            // The section holding the selection works with the selection's own spacing.
+            if (_currentSectionContent != null)
+            {
+                _currentSectionContent.SelectedSpacing = GetSpacing(currentSection, currentGroup);
+            }
+
             if (_spacingSelection != null)
             {
-                if (_currentSectionContent != null && !_currentSectionContent.AvailableSpacing.Any())
-                {
-                    _currentSectionContent.CalcSpacing(Globals.Instance.CurrentConfig?.Pipette, currentSection.ContentOrientation, currentSection.Content);
-                }
-
                 _updatingSpacing = true;
                 _spacingSelection.ItemsSource = _currentSectionContent?.AvailableSpacing;
                 _spacingSelection.SelectedIndex = _currentSectionContent?.SelectedSpacingIndex ?? -1;

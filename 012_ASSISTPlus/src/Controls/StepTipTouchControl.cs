@@ -406,7 +406,7 @@ namespace ASSIST_Plus.Controls
 
 
 				//Add TipTouch height line and info
-				bool tipTouchMode = TipTouchMode;
+				bool tipTouchMode = this.TipTouchMode;
 				int tipTouchHeight = TipTouchHeight;
 
 

@@ -17,6 +17,11 @@ namespace ASSIST_Plus.Controls
     {
         public static readonly DependencyProperty TipProperty = DependencyProperty.Register("Tip", typeof(Tip), typeof(TipControl));
 
+        public TipControl()
+        {
+            DefaultStyleKey = typeof(TipControl);
+        }
+
         public Tip Tip
         {
             get { return (Tip)GetValue(TipProperty); }

@@ -111,10 +111,11 @@ namespace ASSIST_Plus.Converter
 
                     switch (type)
                     {
-                        // Source and target groups share a single SourceTargetView. Only the
-                        // step in its DataContext changes.
+                        // Source, target and waste groups share a single SourceTargetView. Only
+                        // the step in its DataContext changes.
                         case StepAttributeGroupTypes.Source:
                         case StepAttributeGroupTypes.Target:
+                        case StepAttributeGroupTypes.Waste:
                             if (_sourceControl is null)
                                 _sourceControl = new SourceTargetView();
                             _sourceControl.DataContext = step;

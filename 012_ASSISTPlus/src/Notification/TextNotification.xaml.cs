@@ -1,6 +1,5 @@
 using ASSIST_Plus.Controls;
 using ASSIST_Plus.Library;
-using ASSIST_Plus.Utilities.Logging;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Navigation;
 using System.Windows;

@@ -1,7 +1,6 @@
 using ASSIST_Plus.Controls;
 using ASSIST_Plus.Extensions;
 using ASSIST_Plus.Library;
-using ASSIST_Plus.Utilities.Logging;
 using ASSIST_Plus.Views.BackstageContent;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Navigation;

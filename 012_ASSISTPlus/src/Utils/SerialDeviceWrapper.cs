@@ -23,11 +23,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using Telerik.Windows.Controls.Data.Validation;
-using ASSIST_Plus.ViewModel;
 using System.Runtime.CompilerServices;
 using System.Timers;
 using SerialInterface.Commands;
-using ASSIST_Plus.View.Dialogs;
 using ASSIST_Plus.Utility;
 using ASSIST_Plus.Utility.EventArgs;
 using ASSIST_Plus.Utility.BuisnessObjects;
@@ -64,9 +62,9 @@ namespace ASSIST_Plus.Utils
         {
             InitializeActions();
 
-            // Until the device's program list is loaded, RequestingList is shown instead of the
+            // Until the device's program list is loaded, Busy is shown instead of the
             // device's own state.
-            this.ConnectionState = serialDevice.LoadedProgramList ? serialDevice.ConnectionState : ConnectionState.RequestingList;
+            this.ConnectionState = serialDevice.LoadedProgramList ? serialDevice.ConnectionState : ConnectionState.Busy;
             this.SerialDevice = serialDevice;
             this.Pipette = PipetteConverter.ConvertPipette(this.SerialDevice.ModelNumber, Globals.Instance.Library.Pipettes);
             this.SendToPipetteCommand = new RelayCommand(SendToPipette,
@@ -94,8 +92,8 @@ namespace ASSIST_Plus.Utils
         }
 
         /// <summary>
-        /// Sending needs an idle wrapper, a non-blank display name, a Ready and compatible device,
-        /// and a state other than DifferentConfig.
+        /// Sending needs an idle wrapper, a non-blank display name, a Connected and compatible device,
+        /// and a state other than DeviceIncompatible.
         /// </summary>
         public bool CanSend
         {
@@ -103,9 +101,9 @@ namespace ASSIST_Plus.Utils
             {
                 return !IsDeviceBusy
                     && (!string.IsNullOrWhiteSpace(Globals.Instance.CurrentConfig?.DisplayNameOnPipette)
-                        && this.SerialDevice.ConnectionState == ConnectionState.Ready
+                        && this.SerialDevice.ConnectionState == ConnectionState.Connected
                         && this.SerialDevice.DeviceIsCompatible)
-                    && (!(this.ConnectionState == ConnectionState.DifferentConfig));
+                    && (!(this.ConnectionState == ConnectionState.DeviceIncompatible));
             }
         }
 
@@ -351,7 +349,7 @@ namespace ASSIST_Plus.Utils
                 }
             }
             this.IsDeviceBusy = true;
-            this.ConnectionState = ConnectionState.Downloading;
+            this.ConnectionState = ConnectionState.Writing;
 
 
             string programName = null;
@@ -421,7 +419,7 @@ namespace ASSIST_Plus.Utils
                 this.IsDeviceBusy = false;
                 this.ConnectionState = ConnectionState.Error;
                 Logger.Exception(ex, LogMessage.COMMUNICATION_SendingFileFailed);
-                Globals.Instance.ShowError(this, new ErrorKeyEventArgs(ControlExtensions.GetLocalizedString("Download_ErrorWritingFile", null, null), false, true));
+                Globals.Instance.ShowError(this, new ErrorKeyEventArgs("Download_ErrorWritingFile", true));
             }
         }
 
@@ -458,11 +456,12 @@ namespace ASSIST_Plus.Utils
         /// <summary>
         /// Copies deck offsets and adjusted start heights from a program read back from the device
         /// into config. It is called on the UI thread. Device data is keyed by the step's position
-        /// in config.Steps, so steps must be in the same order as in the program that was sent.
+        /// in the file's step table, which leaves out program-only steps, so steps must be in the
+        /// same order as in the program that was sent.
         /// </summary>
         private void SynchronizeProgramFile(ProgramDataContainer programData, AssistConfig config)
         {
-            var levelOffsets = config.GlobalParameters.GetValue<List<SectionOffsetElement>>(StepAttributeValueTypes.SectionOffset) ?? new List<SectionOffsetElement>();
+            var levelOffsets = config.GlobalParameters.GetValue<List<SectionOffsetElement>>(StepAttributeValueTypes.SectionOffsets) ?? new List<SectionOffsetElement>();
             for (int i = 0; i < programData.Deck_Count; i++)
             {
                 var sectionName = programData.Deck_Section[i];
@@ -489,23 +488,23 @@ namespace ASSIST_Plus.Utils
             }
             // Written back because the list may have been created here rather than read from the
             // parameters.
-            config.GlobalParameters.SetValue(StepAttributeValueTypes.SectionOffset, levelOffsets);
+            config.GlobalParameters.SetValue(StepAttributeValueTypes.SectionOffsets, levelOffsets);
 
             foreach (var step in config.Steps)
             {
-                var stepIndex = config.Steps.IndexOf(step);
+                var stepIndex = config.Steps.TakeWhile(s => s != step).Count(s => s.Type < StepTypes.ExternalStepMarker || s.Type == StepTypes.LegacyMarker);
                 switch (step.Type)
                 {
-                    case StepTypes.Aspirate: 
-                    case StepTypes.Dispense:
+                    case StepTypes.RepeatDispense:
+                    case StepTypes.MultiAspirate:
                     case StepTypes.Dilute:
                     case StepTypes.Transfer:
                     case StepTypes.Mix:
                         {
-                            var pipettingSource   = step.GetValueGroup(StepAttributeGroupTypes.PipettingSource);
-                            var pipettingDispense = step.GetValueGroup(StepAttributeGroupTypes.PipettingDispense);
-                            var mixSource         = step.GetValueGroup(StepAttributeGroupTypes.MixSource);
-                            var mixTarget         = step.GetValueGroup(StepAttributeGroupTypes.MixTarget);
+                            var pipettingSource   = step.GetValueGroup(StepAttributeGroupTypes.Aspiration);
+                            var pipettingDispense = step.GetValueGroup(StepAttributeGroupTypes.Dispense);
+                            var mixSource         = step.GetValueGroup(StepAttributeGroupTypes.SourceMix);
+                            var mixTarget         = step.GetValueGroup(StepAttributeGroupTypes.TargetMix);
 
                             if (pipettingSource != null)
                             {
@@ -517,12 +516,12 @@ namespace ASSIST_Plus.Utils
                                 {
                                     var vals = programData.Step_Pipetting_AspirationStartHeight[stepIndex];
                                     Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: $"{stepIndex} {pipettingSource.TypeText} " +
-                                                                    $"- {StepAttributeValueTypes.HeightPipetting} " +
+                                                                    $"- {StepAttributeValueTypes.Heights} " +
                                                                     $"AspValues From Pipette " +
                                                                     $"Anzahl: {vals.Length} " +
                                                                     $"Values: {vals.ToList().ToListString()}");
                                     var heightElements = HeightCalculationHelper.GetAndInitHeightValues(step, pipettingSource, config);
-                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.Heights}", $"{heightElements.ToListString()}");
 
                                     var (minHeight, maxHeight) = HeightCalculationHelper.GetElementRange(step, pipettingSource, config);
                                     if (vals.Any())
@@ -536,12 +535,12 @@ namespace ASSIST_Plus.Utils
                                         // then read again.
                                         if (minPipValue < minHeight)
                                         {
-                                            SerialDeviceWrapper.UpdateSaftyDistance(config, step, pipettingSource, StepAttributeGroupTypes.Pipetting, minPipValue);
+                                            SerialDeviceWrapper.UpdateSaftyDistance(config, step, pipettingSource, StepAttributeGroupTypes.Source, minPipValue);
                                             (minHeight, maxHeight) = HeightCalculationHelper.GetElementRange(step, pipettingSource, config);
                                         }
                                         Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: string.Format("{0} {1} - {2} " +
                                                         "Grenzwerte Min {3} Max {4}", stepIndex.ToString(), pipettingSource.TypeText,
-                                                        StepAttributeValueTypes.HeightPipetting.ToString(), minHeight, maxHeight));
+                                                        StepAttributeValueTypes.Heights.ToString(), minHeight, maxHeight));
 
                                         // Device values beyond the number of height elements are
                                         // ignored. Each value is clamped into the range; for
@@ -555,9 +554,9 @@ namespace ASSIST_Plus.Utils
                                             }
                                         }
                                     }
-                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.Heights}", $"{heightElements.ToListString()}");
 
-                                    pipettingSource.SetValue(StepAttributeValueTypes.HeightPipetting, heightElements);
+                                    pipettingSource.SetValue(StepAttributeValueTypes.Heights, heightElements);
                                 }
                             }
                             if (pipettingDispense != null)
@@ -567,24 +566,24 @@ namespace ASSIST_Plus.Utils
                                 {
                                     var vals = programData.Step_Pipetting_DisperseStartHeight[stepIndex];
                                     Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: $"{stepIndex} {pipettingSource.TypeText} " +
-                                                                    $"- {StepAttributeValueTypes.HeightPipetting} " +
+                                                                    $"- {StepAttributeValueTypes.Heights} " +
                                                                     $"DispValues From Pipette " +
                                                                     $"Anzahl: {vals.Length} " +
                                                                     $"Values: {vals.ToList().ToListString()}");
                                     var heightElements = HeightCalculationHelper.GetAndInitHeightValues(step, pipettingDispense, config);
-                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.Heights}", $"{heightElements.ToListString()}");
 
                                     var (minHeight, maxHeight) = HeightCalculationHelper.GetElementRange(step, pipettingDispense, config);
                                     Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: string.Format("{0} {1} - {2} " +
                                                     "Grenzwerte Min {3} Max {4}", stepIndex.ToString(), pipettingSource.TypeText,
-                                                    StepAttributeValueTypes.HeightPipetting.ToString(), minHeight, maxHeight));
+                                                    StepAttributeValueTypes.Heights.ToString(), minHeight, maxHeight));
                                     if (vals.Any())
                                     {
                                         var minPipValue = vals.Min() * 10;
 
                                         if (minPipValue < minHeight)
                                         {
-                                            SerialDeviceWrapper.UpdateSaftyDistance(config, step, pipettingDispense, StepAttributeGroupTypes.Dispensing, minPipValue);
+                                            SerialDeviceWrapper.UpdateSaftyDistance(config, step, pipettingDispense, StepAttributeGroupTypes.Target, minPipValue);
                                             (minHeight, maxHeight) = HeightCalculationHelper.GetElementRange(step, pipettingDispense, config);
                                         }
                                         for (int index = 0; index < vals.Length; index++)
@@ -595,36 +594,36 @@ namespace ASSIST_Plus.Utils
                                             }
                                         }
                                     }
-                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 498, $"{stepIndex}", $"{pipettingDispense.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 498, $"{stepIndex}", $"{pipettingDispense.TypeText} - {StepAttributeValueTypes.Heights}", $"{heightElements.ToListString()}");
 
-                                    pipettingDispense.SetValue(StepAttributeValueTypes.HeightPipetting, heightElements);
+                                    pipettingDispense.SetValue(StepAttributeValueTypes.Heights, heightElements);
                                 }
                             }
                             if (mixSource != null)
                             {
                                 if ((programData.Step_Mix_SourceStartHeight?.ContainsKey(stepIndex) is true) 
-                                    && (mixSource.GetValue<bool>(StepAttributeValueTypes.Mix) is true))
+                                    && (mixSource.GetValue<bool>(StepAttributeValueTypes.MixActive) is true))
                                 {
                                     var vals = programData.Step_Mix_SourceStartHeight[stepIndex];
                                     Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: $"{stepIndex} {pipettingSource.TypeText} " +
-                                                                    $"- {StepAttributeValueTypes.HeightPipetting} " +
+                                                                    $"- {StepAttributeValueTypes.Heights} " +
                                                                     $"SourceMixValues From Pipette " +
                                                                     $"Anzahl: {vals.Length} " +
                                                                     $"Values: {vals.ToList().ToListString()}");
                                     var heightElements = HeightCalculationHelper.GetAndInitHeightValues(step, mixSource, config);
-                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.Heights}", $"{heightElements.ToListString()}");
 
                                     var (minHeight, maxHeight) = HeightCalculationHelper.GetElementRange(step, mixSource, config);
                                     Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: string.Format("{0} {1} - {2} " +
                                                     "Grenzwerte Min {3} Max {4}", stepIndex.ToString(), pipettingSource.TypeText,
-                                                    StepAttributeValueTypes.HeightPipetting.ToString(), minHeight, maxHeight));
+                                                    StepAttributeValueTypes.Heights.ToString(), minHeight, maxHeight));
                                     if (vals.Any())
                                     {
                                         var minPipValue = vals.Min() * 10;
 
                                         if (minPipValue < minHeight)
                                         {
-                                            SerialDeviceWrapper.UpdateSaftyDistance(config, step, pipettingSource, StepAttributeGroupTypes.Pipetting, minPipValue);
+                                            SerialDeviceWrapper.UpdateSaftyDistance(config, step, pipettingSource, StepAttributeGroupTypes.Source, minPipValue);
                                             (minHeight, maxHeight) = HeightCalculationHelper.GetElementRange(step, mixSource, config);
                                         }
 
@@ -636,36 +635,36 @@ namespace ASSIST_Plus.Utils
                                             }
                                         }
                                     }
-                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 520, $"{stepIndex}", $"{mixSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 520, $"{stepIndex}", $"{mixSource.TypeText} - {StepAttributeValueTypes.Heights}", $"{heightElements.ToListString()}");
 
-                                    mixSource.SetValue(StepAttributeValueTypes.HeightPipetting, heightElements);
+                                    mixSource.SetValue(StepAttributeValueTypes.Heights, heightElements);
                                 }
                             }
                             if (mixTarget != null)
                             {
                                 if ((programData.Step_Mix_TargetStartHeight?.ContainsKey(stepIndex) is true) 
-                                    && (mixTarget.GetValue<bool>(StepAttributeValueTypes.Mix) is true))
+                                    && (mixTarget.GetValue<bool>(StepAttributeValueTypes.MixActive) is true))
                                 {
                                     var vals = programData.Step_Mix_TargetStartHeight[stepIndex];
                                     Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: $"{stepIndex} {pipettingSource.TypeText} " +
-                                                                    $"- {StepAttributeValueTypes.HeightPipetting} " +
+                                                                    $"- {StepAttributeValueTypes.Heights} " +
                                                                     $"TargetMixValues From Pipette " +
                                                                     $"Anzahl: {vals.Length} " +
                                                                     $"Values: {vals.ToList().ToListString()}");
                                     var heightElements = HeightCalculationHelper.GetAndInitHeightValues(step, mixTarget, config);
-                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.Heights}", $"{heightElements.ToListString()}");
 
                                     var (minHeight, maxHeight) = HeightCalculationHelper.GetElementRange(step, mixTarget, config);
                                     Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: string.Format("{0} {1} - {2} " +
                                                     "Grenzwerte Min {3} Max {4}", stepIndex.ToString(), pipettingSource.TypeText,
-                                                    StepAttributeValueTypes.HeightPipetting.ToString(), minHeight, maxHeight));
+                                                    StepAttributeValueTypes.Heights.ToString(), minHeight, maxHeight));
                                     if (vals.Any())
                                     {
                                         var minPipValue = vals.Min() * 10;
 
                                         if (minPipValue < minHeight)
                                         {
-                                            SerialDeviceWrapper.UpdateSaftyDistance(config, step, pipettingDispense, StepAttributeGroupTypes.Dispensing, minPipValue);
+                                            SerialDeviceWrapper.UpdateSaftyDistance(config, step, pipettingDispense, StepAttributeGroupTypes.Target, minPipValue);
                                             (minHeight, maxHeight) = HeightCalculationHelper.GetElementRange(step, mixTarget, config);
                                         }
 
@@ -677,14 +676,14 @@ namespace ASSIST_Plus.Utils
                                             }
                                         }
                                     }
-                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 498, $"{stepIndex}", $"{mixTarget.TypeText} - {StepAttributeValueTypes.HeightPipetting}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 498, $"{stepIndex}", $"{mixTarget.TypeText} - {StepAttributeValueTypes.Heights}", $"{heightElements.ToListString()}");
 
-                                    mixTarget.SetValue(StepAttributeValueTypes.HeightPipetting, heightElements);
+                                    mixTarget.SetValue(StepAttributeValueTypes.Heights, heightElements);
                                 }
                             }
                             // Derived heights are recalculated for every step of these types, even
                             // when the device sent no values for it.
-                            HeightCalculationHelper.CalculateStepHeights(step, config, StepAttributeValueTypes.HeightPipetting);
+                            HeightCalculationHelper.CalculateStepHeights(step, config, StepAttributeValueTypes.Heights);
                             break;
                         }
                     default: break;
@@ -713,7 +712,7 @@ namespace ASSIST_Plus.Utils
                 {
                     safeDist = 0;
                 }
-                heightGroup.SetValue(StepAttributeValueTypes.SafeDistance, safeDist);
+                heightGroup.SetValue(StepAttributeValueTypes.WellBottomMinHeight, safeDist);
             }
         }
 
@@ -748,7 +747,7 @@ namespace ASSIST_Plus.Utils
                     Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
                     {
                         Globals.Instance.Notify(ControlExtensions.GetLocalizedString("Download_SavingComplete", null, null), TimeSpan.FromSeconds(5));
-                        Globals.Instance.CurrentConfig.OverrideCurrentStatus(Logic.Enums.ChangeStatus.UploadedToPipette);
+                        Globals.Instance.CurrentConfig.OverrideCurrentStatus(Logic.Enums.ChangeStatus.Sync);
                     }));
                     // The program list is requested again after a write, so the overwrite check
                     // and the UUID match see the newly stored file.
@@ -758,12 +757,12 @@ namespace ASSIST_Plus.Utils
                     }, $"{nameof(SerialDevice)}.{nameof(SerialDevice.RequestProgramList)}");
                     break;
                 case Command_Fileaccess_Read _:
-                    // A read answer has two meanings. While the device is in SynchronizingFile it
+                    // A read answer has two meanings. While the device is in Synchronizing it
                     // is the read asked for by SynchronizePipette and its data is applied to the
                     // open program. Otherwise it only decides whether synchronizing is offered.
                     if (this.SerialDevice != null)
                     {
-                        if (this.SerialDevice.ConnectionState == ConnectionState.SynchronizingFile)
+                        if (this.SerialDevice.ConnectionState == ConnectionState.Synchronizing)
                         {
                             var programs = this.SerialDevice.StoredPrograms;
                             if ((programs?.Count ?? 0) <= 0)
@@ -786,7 +785,7 @@ namespace ASSIST_Plus.Utils
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 this.SynchronizeProgramFile(synchronizedProgram.ProgramData, Globals.Instance.CurrentConfig);
-                                Globals.Instance.CurrentConfig.OverrideCurrentStatus(Logic.Enums.ChangeStatus.UploadedToPipette);
+                                Globals.Instance.CurrentConfig.OverrideCurrentStatus(Logic.Enums.ChangeStatus.Sync);
                                 Globals.Instance.Notify(ControlExtensions.GetLocalizedString("Download_SynchronizedSuccessfully", null, null), new TimeSpan(0, 0, 5));
                             });
                             break;
@@ -886,7 +885,7 @@ namespace ASSIST_Plus.Utils
         /// <summary>
         /// The order of checks sets precedence: NotConnected first, then incompatibility, then the
         /// busy flag, then the device's own state. A busy wrapper shows Synchronizing unless the
-        /// device is Downloading, so a running write keeps its own state.
+        /// device is Writing, so a running write keeps its own state.
         /// </summary>
         private ConnectionState DetermineStatus()
         {
@@ -908,7 +907,7 @@ namespace ASSIST_Plus.Utils
                     return this.SerialDevice.ConnectionState;
                 }
             }
-            if (IsDeviceBusy && this.SerialDevice.ConnectionState != ConnectionState.Downloading)
+            if (IsDeviceBusy && this.SerialDevice.ConnectionState != ConnectionState.Writing)
             {
                 return ConnectionState.Synchronizing;
             }

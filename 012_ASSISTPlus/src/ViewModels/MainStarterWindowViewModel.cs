@@ -1,9 +1,9 @@
 using ASSIST_Plus.Extensions;
-using ASSIST_Plus.Helpers;
 using ASSIST_Plus.Library;
 using ASSIST_Plus.Library.Config.FileManagement;
 using ASSIST_Plus.Views;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
@@ -101,9 +101,16 @@ namespace ASSIST_Plus.ViewModels
 
         public bool ShowLogo => true;
 
+        /// <summary>
+        /// Templates of the New view: an empty application, then one for each deck of the library
+        /// </summary>
+        public IEnumerable<AssistConfigTemplate> Templates =>
+            new[] { new AssistConfigTemplate() }.Concat(Globals.Instance.Library.Decks.Select(d => new AssistConfigTemplate { Deck = d })).ToList();
+
         public MainStarterWindowViewModel()
         {
             ConfigOpendCommand = new RelayCommand(new Action<object>(OpenAssistConfig));
+            ShowTemplateOptionsCommand = new RelayCommand(CreateNewAssistConfig);
 
             InitImages();
         }

@@ -51,7 +51,7 @@ namespace ASSIST_Plus.ViewModels
         /// <summary>
         /// Index des FileItems im Bakcstage
         /// </summary>
-        private FileBackstageItemIndex _fileSelectedBackstageItem = FileBackstageItemIndex.CloseConfig;
+        private FileBackstageItemIndex _fileSelectedBackstageItem = FileBackstageItemIndex.File_Close;
         /// <summary>
         /// Index des SettingsItems im Bakcstage
         /// </summary>
@@ -452,9 +452,6 @@ namespace ASSIST_Plus.ViewModels
                 {
                     if (_mainView == value) return;
                     _mainView = value;
-                    // SelectedBackstageItem reads the library index through MainView.DataContext,
-                    // so a view change can change its value.
-                    OnPropertyChanged("SelectedBackstageItem");
                     OnPropertyChanged();
                 }
             }
@@ -506,8 +503,7 @@ namespace ASSIST_Plus.ViewModels
         #region OpenBackstageItem
 
             /// <summary>
-            /// There is no setter and no change notification. Only the Open...Backstage methods set
-            /// the field.
+            /// There is no setter. Only the Open...Backstage methods set the field and raise the change.
             /// </summary>
             public BackstageType OpenBackstageItem
             {
@@ -527,9 +523,7 @@ namespace ASSIST_Plus.ViewModels
                         case BackstageType.File:
                             return (int)_fileSelectedBackstageItem;
                         case BackstageType.Library:
-                            // Falls back to 1 when the shown view's DataContext is not a
-                            // LibraryViewModel.
-                            return (MainView.DataContext as LibraryViewModel)?.LibrarySelectedBackstageIndex ?? 1;
+                            return LibraryViewModel.LibrarySelectedBackstageIndex;
                         case BackstageType.Settings:
                             return (int) _settingsSelectedBackstageItem;
                         default:
@@ -550,16 +544,11 @@ namespace ASSIST_Plus.ViewModels
                             _fileSelectedBackstageItem = (FileBackstageItemIndex)value;
                             break;
                         case BackstageType.Library:
-                            // Without a LibraryViewModel in the shown view, the value is dropped,
-                            // but a change is still signalled.
-                            if ((MainView.DataContext as LibraryViewModel) != null)
+                            if (LibraryViewModel.LibrarySelectedBackstageIndex != value)
                             {
-                                if ((MainView.DataContext as LibraryViewModel).LibrarySelectedBackstageIndex != value)
-                                {
-                                    OnScreenKeyboard.Hide();
-                                }
-                                (MainView.DataContext as LibraryViewModel).LibrarySelectedBackstageIndex = value;
+                                OnScreenKeyboard.Hide();
                             }
+                            LibraryViewModel.LibrarySelectedBackstageIndex = value;
                             break;
                         case BackstageType.Settings:
                             if ((int) _settingsSelectedBackstageItem != value)
@@ -574,6 +563,25 @@ namespace ASSIST_Plus.ViewModels
             }
 
         #endregion SelectedBackstageItem
+
+        #region LibraryViewModel
+
+            /// <summary>
+            /// View model of the library backstage
+            /// </summary>
+            public LibraryViewModel LibraryViewModel { get; } = new LibraryViewModel();
+
+        #endregion LibraryViewModel
+
+        #region Templates
+
+            /// <summary>
+            /// Templates of the New view: an empty application, then one for each deck of the library
+            /// </summary>
+            public IEnumerable<AssistConfigTemplate> Templates =>
+                new[] { new AssistConfigTemplate() }.Concat(Globals.Instance.Library.Decks.Select(d => new AssistConfigTemplate { Deck = d })).ToList();
+
+        #endregion Templates
 
         #region SettingsBackstageItemsVisible
 
@@ -732,11 +740,11 @@ namespace ASSIST_Plus.ViewModels
                 SettingsBackstageItemsVisible = Visibility.Collapsed;
             }
             /// <summary>
-            /// Passes no file item, unlike OpenAssistConfigFile.
+            /// Without a file item, the file is chosen in the file dialog.
             /// </summary>
             public async void OpenAssistConfig(object obj)
             {
-                if (await Globals.Instance.OpenAssistConfig(null, false))
+                if (await Globals.Instance.OpenAssistConfig(obj as ConfigFileItem, false))
                 {
                     AfterSetAssistConfig();
                 }
@@ -768,6 +776,8 @@ namespace ASSIST_Plus.ViewModels
                 SettingsBackstageItemsVisible = Visibility.Collapsed;
                 ApplicationSettings.UpdateContent();
                 OnScreenKeyboard.Hide();
+                OnPropertyChanged(nameof(OpenBackstageItem));
+                OnPropertyChanged(nameof(SelectedBackstageItem));
             }
             /// <summary>
             /// Zeigt das Backstage-Element Bibliothek an
@@ -780,6 +790,8 @@ namespace ASSIST_Plus.ViewModels
                 LibraryBackstageItemsVisible = Visibility.Visible;
                 SettingsBackstageItemsVisible = Visibility.Collapsed;
                 OnScreenKeyboard.Hide();
+                OnPropertyChanged(nameof(OpenBackstageItem));
+                OnPropertyChanged(nameof(SelectedBackstageItem));
             }
             /// <summary>
             /// Zeigt das Backstage-Element Einstellungen an
@@ -793,6 +805,8 @@ namespace ASSIST_Plus.ViewModels
                 SettingsBackstageItemsVisible = Visibility.Visible;
                 SettingsView.UpdateCOMPorts();
                 OnScreenKeyboard.Hide();
+                OnPropertyChanged(nameof(OpenBackstageItem));
+                OnPropertyChanged(nameof(SelectedBackstageItem));
             }
             /// <summary>
             /// Lädt die zur Programmversion passende Anleitung herunter und öffnet sie
@@ -1056,7 +1070,7 @@ namespace ASSIST_Plus.ViewModels
             private string AccountUserName(string wholeName)
             {
                 var strArray = Convert.ToString(wholeName).Split('\\');
-                return strArray[1];
+                return strArray[strArray.Length - 1];
             }
             /// <summary>
             /// MVVM-Methode, um Download/Transfer-View anzuzeigen

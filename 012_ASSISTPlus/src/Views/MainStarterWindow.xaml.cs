@@ -1,5 +1,4 @@
 using ASSIST_Plus.Controls;
-using ASSIST_Plus.Controls.Primitive;
 using ASSIST_Plus.Extensions;
 using ASSIST_Plus.ViewModels;
 using Telerik.Windows.Controls;
@@ -26,6 +25,8 @@ namespace ASSIST_Plus.Views {
                 var parent = window.ParentOfType<Window>();
                 if(parent != null) {
                     parent.ShowInTaskbar = true;
+                    // Dialogs are owned by the application's main window: from now on this host.
+                    Application.Current.MainWindow = parent;
 
                     //Check if the window is inside the dimensions of the monitor
                     if(this.Left < 0)

@@ -83,6 +83,7 @@ namespace ASSIST_Plus.ViewModels.MainContent
 
         public void Dispose()
         {
+            Globals.Instance.CommunicationManager.OnConnectionRefresh -= RefreshPortList;
             if (!_avaliablePorts.IsNullOrEmpty())
             {
                 _avaliablePorts.Clear();
@@ -157,11 +158,11 @@ namespace ASSIST_Plus.ViewModels.MainContent
                 lock (_avaliablePorts)
                     ports = _avaliablePorts?.ToList() ?? new List<SerialDeviceWrapper>();
                 ports.ForEach(p => p.UpdateConnectionState());
-                // Candidates must have a port name and must not be in the Error, Uninitialized or
-                // Updating state.
+                // Candidates must have a port name and must not be in the Error, NotConnected or
+                // Connecting state.
                 List<SerialDeviceWrapper> filteredPorts = ports
                     .Where(d => !string.IsNullOrWhiteSpace(d.SerialDevice.Portname) && d.ConnectionState != ConnectionState.Error &&
-                                d.ConnectionState != ConnectionState.Uninitialized && d.ConnectionState != ConnectionState.Updating).ToList();
+                                d.ConnectionState != ConnectionState.NotConnected && d.ConnectionState != ConnectionState.Connecting).ToList();
                 
                 if (filteredPorts.Any())
                 {

@@ -17,6 +17,7 @@ using ASSIST_Plus.Library.Labware.Deck;
 using ASSIST_Plus.Library.Labware.Pipette;
 using ASSIST_Plus.Library.Labware.Tips;
 using ASSIST_Plus.Library.PipettingHeights;
+using ASSIST_Plus.Library.Steps.Enums;
 using ASSIST_Plus.Utility;
 using ASSIST_Plus.Utils;
 using Telerik.Windows.Controls;
@@ -394,6 +395,12 @@ namespace ASSIST_Plus.ViewModels.MainContent
 						Globals.Instance.CurrentConfig.Steps.ForEach(s => s.ValidateStepTabs());
 					}
 				}
+				else if (selectVm.SelectedElement is Deck)
+				{
+					// A deck is only added while none is set, so there is no content or step to
+					// adjust.
+					Globals.Instance.CurrentConfig.InsertLabwareItem((ILabwareComponent)selectVm.SelectedElement);
+				}
 			}
 			// The dialog closes whatever the result. Its Closed handler resets DialogOpen and
 			// moves the selection to the next missing component.
@@ -474,13 +481,13 @@ namespace ASSIST_Plus.ViewModels.MainContent
 								MethodsTabContentConverter.ClearControlCache();
 								foreach (SectionGroup invalidSectionGroup in invalidSectionGroups)
 								{
-									invalidSectionGroup.SetContent(null, orientation: null);
+									invalidSectionGroup.SetContent(null, section: null);
 								}
 
 							}
 							else
 							{
-								ContentChangeHelper.ModifySteps(new List<ContentChangeAction>() {ContentChangeAction.TipGPipette}, Globals.Instance.CurrentConfig, selectedPipette);
+								ContentChangeHelper.ModifySteps(new List<ContentChangeAction>() {ContentChangeAction.PipetteVolumeChanged}, Globals.Instance.CurrentConfig, selectedPipette);
 							}
 						}
 						else
@@ -528,7 +535,7 @@ namespace ASSIST_Plus.ViewModels.MainContent
 					if (Globals.Instance.CurrentConfig.Tip != null)
 					{
 						HeightCalculationHelper.UpdateSafetyBottomDistance(step, Globals.Instance.CurrentConfig);
-						HeightCalculationHelper.CalculateStepHeights(step, Globals.Instance.CurrentConfig);
+						HeightCalculationHelper.CalculateStepHeights(step, Globals.Instance.CurrentConfig, StepAttributeValueTypes.Heights);
 					}
 				}
 			}

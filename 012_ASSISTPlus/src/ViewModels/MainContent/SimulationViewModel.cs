@@ -336,7 +336,7 @@ namespace ASSIST_Plus.ViewModels.MainContent
                     // input and rendering. Awaiting the operation waits until it has run.
                     await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        Simulation.SetStepAsStart(Configuration.Steps?.FirstOrDefault());
+                        Simulation?.SetStepAsStart(Configuration.Steps?.FirstOrDefault());
                     }), DispatcherPriority.Background);
                 }
 

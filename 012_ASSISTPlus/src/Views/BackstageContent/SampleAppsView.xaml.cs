@@ -87,12 +87,12 @@ namespace ASSIST_Plus.Views.BackstageContent
                     // If the DataContext is neither view model, nothing opens, but the selection
                     // is still reset.
                     if (mainWindow != null)
-                        mainWindow.OpenAssistConfigFile(selectedConfigItem, sampleFile: true);
+                        mainWindow.OpenAssistConfigFile(selectedConfigItem, clone: true);
                     else
                     {
                         var starterWindow = this.DataContext as MainStarterWindowViewModel;
                         if (starterWindow != null)
-                            starterWindow.OpenAssistConfig(selectedConfigItem, sampleFile: true);
+                            starterWindow.OpenAssistConfig(selectedConfigItem, clone: true);
                     }
 
                     // after a short delay reset the grid selection, so it is hard to create difference selection states when the user clicks quickly on different items

@@ -41,8 +41,8 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
         /// </summary>
         public void Dispose()
         {
-            Extensions.DisposeIfNotNull(TipTouchActive);
-            Extensions.DisposeIfNotNull(TipTouchHeights);
+            TipTouchActive.DisposeIfNotNull();
+            TipTouchHeights.DisposeIfNotNull();
         }
 
         #endregion

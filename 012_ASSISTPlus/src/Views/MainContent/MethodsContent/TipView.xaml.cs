@@ -36,7 +36,7 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
 
         public void Dispose()
         {
-            Extensions.DisposeIfNotNull(TipChangeTile);
+            TipChangeTile.DisposeIfNotNull();
         }
 
         #endregion

@@ -46,8 +46,8 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
 
         public void Dispose()
         {
-            Extensions.DisposeIfNotNull(OffsetSource);
-            Extensions.DisposeIfNotNull(OffsetTarget);
+            OffsetSource.DisposeIfNotNull();
+            OffsetTarget.DisposeIfNotNull();
         }
 
         /// <summary>
@@ -57,11 +57,11 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
         /// </summary>
         private void CheckForValidSelection()
         {
-            var sourceWells = (this.DataContext as Library.Steps.Step)?.GetValueGroup(StepAttributeGroupTypes.SourceWells)?.
-                                                                        GetValue<Utility.BuisnessObjects.Complex.SelectionElement>() ?? new Utility.BuisnessObjects.Complex.SelectionElement();
+            var sourceWells = (this.DataContext as Library.Steps.Step)?.GetValueGroup(StepAttributeGroupTypes.Source)?.
+                                                                        GetValue<Utility.BuisnessObjects.Complex.SelectionElement>(StepAttributeValueTypes.Selection) ?? new Utility.BuisnessObjects.Complex.SelectionElement();
 
-            var targetWells = (this.DataContext as Library.Steps.Step)?.GetValueGroup(StepAttributeGroupTypes.TargetWells)?.
-                                                                        GetValue<Utility.BuisnessObjects.Complex.SelectionElement>() ?? new Utility.BuisnessObjects.Complex.SelectionElement();
+            var targetWells = (this.DataContext as Library.Steps.Step)?.GetValueGroup(StepAttributeGroupTypes.Target)?.
+                                                                        GetValue<Utility.BuisnessObjects.Complex.SelectionElement>(StepAttributeValueTypes.Selection) ?? new Utility.BuisnessObjects.Complex.SelectionElement();
 
             // Non-short-circuit OR on two plain bools, so it acts like ||. Example: 0 source wells
             // and 3 target wells is still valid.

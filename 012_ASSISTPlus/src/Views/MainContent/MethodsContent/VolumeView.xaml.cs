@@ -39,7 +39,7 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
         /// </summary>
         public void Dispose()
         {
-            Extensions.DisposeIfNotNull(StepVolumeControl);
+            StepVolumeControl.DisposeIfNotNull();
         }
         #endregion
     }
