@@ -6,6 +6,7 @@ using System.IO.Pipes;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading.Tasks;
+using ASSIST_Plus.Converter.Writer;
 using ASSIST_Plus.Library;
 using ASSIST_Plus.Library.Enums;
 using ASSIST_Plus.Logging;
@@ -50,12 +51,17 @@ namespace ASSISTPlus.Tests
                 pipes.Client.MessageReceived += (sender, data) => received.Add(data);
                 pipes.Client.StartListening();
 
-                // far more than the pipe holds, so it arrives in parts
+                // far more than the pipe holds, so it arrives in parts. The frame is written as
+                // SendMessage writes it, but in writes of at most PIPE_BUF (4096) bytes: Mono
+                // writes a larger one again from its start when a signal (the GC's) cuts it short.
                 var payload = Enumerable.Range(0, 300000).Select(i => (byte)(i * 7 + 1)).ToArray();
+                var frame = new byte[] { 10, (byte)IPCCommand.SendConfig }.Concat(EndianBitConverter.Big.GetBytes(payload.Length))
+                    .Concat(payload).Concat(new byte[] { 11 }).ToArray();
                 var sending = Task.Run(() =>
                 {
                     pipes.Server.SendMessage(IPCCommand.Startup_Ping);
-                    pipes.Server.SendMessage(new DataPacket(IPCCommand.SendConfig, payload));
+                    for (int offset = 0; offset < frame.Length; offset += 4096)
+                        pipes.Server.PipeOut.Write(frame, offset, Math.Min(4096, frame.Length - offset));
                 });
 
                 var packets = new[] { received.Take(), received.Take() };

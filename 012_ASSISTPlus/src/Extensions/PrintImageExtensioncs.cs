@@ -1,6 +1,4 @@
-using ASSIST_Plus.Attribute.Report;
 using ASSIST_Plus.Controls;
-using ASSIST_Plus.Controls.Labware;
 using ASSIST_Plus.Interface;
 using ASSIST_Plus.Library.Enums;
 using ASSIST_Plus.Library.Labware;
@@ -11,8 +9,6 @@ using ASSIST_Plus.Library.Steps;
 using ASSIST_Plus.Library.Steps.Enums;
 using ASSIST_Plus.Logging;
 using ASSIST_Plus.ReportInterface.IPC;
-using ASSIST_Plus.Simulation.Methods;
-using ASSIST_Plus.Styles;
 using ASSIST_Plus.Utility;
 using ASSIST_Plus.Utility.EventArgs;
 using System;
@@ -72,7 +68,7 @@ namespace ASSIST_Plus.Extensions
                         int pixelWidth = (int)(width * CM_TO_INCH_FACTOR * BASE_DPI);
                         int pixelHeight = (int)(height * CM_TO_INCH_FACTOR * BASE_DPI);
                         (pixelWidth, pixelHeight) = DPIUtility.ClampToResolution(pixelWidth, pixelHeight, screenResolution);
-                        if (PipeClient.DEBUG_MODE == ReportDebugMode.Dimension || PipeClient.DEBUG_MODE == ReportDebugMode.Dimension_Full)
+                        if (PipeClient.DEBUG_MODE == ReportDebugMode.Advanced || PipeClient.DEBUG_MODE == ReportDebugMode.Advanced_Set)
                             Logger.Write(PipeClient.DEBUG_LOGLEVEL, LogMessage.DEBUG_Complete, nameof(CreateImage), $"{nameof(CreateImage)}.cs", 103, $"ScaleFactor: {scaleFactor} Operating System: {DPIUtility.GetOSVersion()} Screen resolution: {screenResolution.Item1},{screenResolution.Item2}");
                         switch (item)
                         {
@@ -84,7 +80,7 @@ namespace ASSIST_Plus.Extensions
                                 break;
 
                             case Deck deck when step != null:
-                                if (step.Type == StepTypes.VOLUME_UNKNOWN || step.Type == StepTypes.VOLUME_KNOWN)
+                                if (step.Type == StepTypes.ManualFilling || step.Type == StepTypes.ManualFilling_First)
                                 {
                                     bitmap = new RenderTargetBitmap(pixelWidth, pixelHeight, (int)(BASE_DPI * scaleFactor), (int)(BASE_DPI * scaleFactor), PixelFormats.Default);
                                     // CurrentDeck is set only when the control is first created.
@@ -139,7 +135,7 @@ namespace ASSIST_Plus.Extensions
                                         Deck = deck,
                                         ShowEmptySections = false,
                                         GroupAreaVisibility = Visibility.Visible,
-                                        DeckControlType = DeckControlType.Create,
+                                        DeckControlType = DeckControlType.Print,
                                         WellSelectionMode = ASSIST_Plus.Controls.SelectionMode.None,
                                         Width = 1112,
                                         HorizontalAlignment = HorizontalAlignment.Left,
@@ -152,6 +148,7 @@ namespace ASSIST_Plus.Extensions
                                 break;
 
                             case Tip tip:
+                                bitmap = new RenderTargetBitmap(pixelWidth, pixelHeight, BASE_DPI, BASE_DPI, PixelFormats.Default);
                                 userControl = new TipControl()
                                 {
                                     Tip = tip
@@ -164,7 +161,7 @@ namespace ASSIST_Plus.Extensions
                         height = bitmap.PixelHeight;
                         window.Width = width;
                         window.Height = height;
-                        if (PipeClient.DEBUG_MODE == ReportDebugMode.Dimension || PipeClient.DEBUG_MODE == ReportDebugMode.Dimension_Full)
+                        if (PipeClient.DEBUG_MODE == ReportDebugMode.Advanced || PipeClient.DEBUG_MODE == ReportDebugMode.Advanced_Set)
                             window.DPICheck().Log(PipeClient.DEBUG_LOGLEVEL, $"Control-Size {width},{height} Bitmap-Size {bitmap.Width},{bitmap.Height} Windows-Size {window.Width},{window.Height}", nameof(CreateImage));
                         window.WindowStyle = WindowStyle.None;
                         // The window must be shown for its content to load and lay out. Outside
@@ -181,7 +178,7 @@ namespace ASSIST_Plus.Extensions
                         window.Content = userControl;
 
                         window.Show();
-                        if (PipeClient.DEBUG_MODE == ReportDebugMode.Dimension || PipeClient.DEBUG_MODE == ReportDebugMode.Dimension_Full)
+                        if (PipeClient.DEBUG_MODE == ReportDebugMode.Advanced || PipeClient.DEBUG_MODE == ReportDebugMode.Advanced_Set)
                             window.DPICheck().Log(PipeClient.DEBUG_LOGLEVEL, $"DPICheck for {item.GetType()}", nameof(CreateImage));
 
                         bool loadComplete = false;
@@ -223,7 +220,7 @@ namespace ASSIST_Plus.Extensions
                         }
                         if (bitmap != null)
                         {
-                            if (PipeClient.DEBUG_MODE == ReportDebugMode.Dimension || PipeClient.DEBUG_MODE == ReportDebugMode.Dimension_Full)
+                            if (PipeClient.DEBUG_MODE == ReportDebugMode.Advanced || PipeClient.DEBUG_MODE == ReportDebugMode.Advanced_Set)
                                 window.DPICheck().Log(PipeClient.DEBUG_LOGLEVEL, $"PreRender DPICheck", nameof(CreateImage));
                             bitmap.Render(userControl);
                             image.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bitmap));
@@ -233,7 +230,7 @@ namespace ASSIST_Plus.Extensions
                     catch (Exception ex)
                     {
                         Logger.Exception(ex, LogMessage.RENDERCONTROL_RenderingFailed, $"{item}");
-                        Globals.Instance.ShowError(null, new ErrorKeyEventArgs("RenderControl_RenderingFailed"));
+                        Globals.Instance.ShowError(null, new ErrorKeyEventArgs("RenderControl_RenderingFailed", true));
                     }
                     // Runs even after a rendering failure. The PNG stream is loaded into a
                     // System.Drawing bitmap and converted to a byte array through ImageConverter.
@@ -250,7 +247,7 @@ namespace ASSIST_Plus.Extensions
                     catch (Exception ex)
                     {
                         Logger.Exception(ex, LogMessage.RENDERCONTROL_RenderingFailed, $"{item}");
-                        Globals.Instance.ShowError(null, new ErrorKeyEventArgs("RenderControl_RenderingFailed"));
+                        Globals.Instance.ShowError(null, new ErrorKeyEventArgs("RenderControl_RenderingFailed", true));
                     }
                     finally
                     {
@@ -285,7 +282,7 @@ namespace ASSIST_Plus.Extensions
                             }
                         }
                     }
-                    if (PipeClient.DEBUG_MODE == ReportDebugMode.Dimension || PipeClient.DEBUG_MODE == ReportDebugMode.Dimension_Full)
+                    if (PipeClient.DEBUG_MODE == ReportDebugMode.Advanced || PipeClient.DEBUG_MODE == ReportDebugMode.Advanced_Set)
                         _window.DPICheck().Log(PipeClient.DEBUG_LOGLEVEL, $"Pre-WindowClose DPICheck", nameof(ClearCache));
                     _window.Close();
                     _window = null;

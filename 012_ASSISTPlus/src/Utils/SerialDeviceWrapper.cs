@@ -1,5 +1,6 @@
 using ASSIST_Plus.Converter;
 using ASSIST_Plus.Data.Communication;
+using ASSIST_Plus.Data.Communication.CustomCommands;
 using ASSIST_Plus.Data.Communication.Events;
 using ASSIST_Plus.Data.Communication.ProgramData;
 using ASSIST_Plus.Extensions;
@@ -646,17 +647,17 @@ namespace ASSIST_Plus.Utils
                                     && (mixTarget.GetValue<bool>(StepAttributeValueTypes.MixActive) is true))
                                 {
                                     var vals = programData.Step_Mix_TargetStartHeight[stepIndex];
-                                    Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: $"{stepIndex} {pipettingSource.TypeText} " +
+                                    Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: $"{stepIndex} {mixTarget.TypeText} " +
                                                                     $"- {StepAttributeValueTypes.Heights} " +
                                                                     $"TargetMixValues From Pipette " +
                                                                     $"Anzahl: {vals.Length} " +
                                                                     $"Values: {vals.ToList().ToListString()}");
                                     var heightElements = HeightCalculationHelper.GetAndInitHeightValues(step, mixTarget, config);
-                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{pipettingSource.TypeText} - {StepAttributeValueTypes.Heights}", $"{heightElements.ToListString()}");
+                                    Logger.Write(LogLevel.Trace, LogMessage.COMMUNICATION_SynchronizingValue, nameof(SynchronizeProgramFile), "", 480, $"{stepIndex}", $"{mixTarget.TypeText} - {StepAttributeValueTypes.Heights}", $"{heightElements.ToListString()}");
 
                                     var (minHeight, maxHeight) = HeightCalculationHelper.GetElementRange(step, mixTarget, config);
                                     Logger.Write(LogLevel.Trace, LogMessage.DEBUG_Complete, formatParameter: string.Format("{0} {1} - {2} " +
-                                                    "Grenzwerte Min {3} Max {4}", stepIndex.ToString(), pipettingSource.TypeText,
+                                                    "Grenzwerte Min {3} Max {4}", stepIndex.ToString(), mixTarget.TypeText,
                                                     StepAttributeValueTypes.Heights.ToString(), minHeight, maxHeight));
                                     if (vals.Any())
                                     {
@@ -756,7 +757,7 @@ namespace ASSIST_Plus.Utils
                         this.SerialDevice.RequestProgramList();
                     }, $"{nameof(SerialDevice)}.{nameof(SerialDevice.RequestProgramList)}");
                     break;
-                case Command_Fileaccess_Read _:
+                case Command_Readfile _:
                     // A read answer has two meanings. While the device is in Synchronizing it
                     // is the read asked for by SynchronizePipette and its data is applied to the
                     // open program. Otherwise it only decides whether synchronizing is offered.

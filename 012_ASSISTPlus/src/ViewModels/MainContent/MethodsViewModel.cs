@@ -9,6 +9,7 @@ using ASSIST_Plus.Extensions;
 using ASSIST_Plus.Library;
 using ASSIST_Plus.Library.Steps;
 using ASSIST_Plus.Library.Steps.Enums;
+using ASSIST_Plus.Utility;
 using ASSIST_Plus.ViewModels.Dialogs;
 using ASSIST_Plus.Views.Dialogs;
 
