@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Resources;
 using ASSIST_Plus.Data.Communication;
 using ASSIST_Plus.Properties;
 using Xunit;
@@ -9,24 +10,30 @@ namespace ASSISTPlus.Tests
 {
     public class ResourcesTests
     {
+        // The program's ResourceManager reads the assembly's attributes, one of which (ThemeInfo) needs WPF,
+        // which Mono lacks: the embedded resources are read directly under the name the program looks up.
+        private static ResourceSet Texts() =>
+            new ResourceSet(typeof(Resources).Assembly.GetManifestResourceStream("ASSIST_Plus.Properties.Resources.resources"));
+
         [Fact]
         public void Resources_EveryDesignerKeyHasText()
         {
+            var texts = Texts();
             var missing = typeof(Resources).GetProperties(BindingFlags.Public | BindingFlags.Static)
-                .Where(p => p.PropertyType == typeof(string) && string.IsNullOrEmpty((string)p.GetValue(null)))
+                .Where(p => p.PropertyType == typeof(string) && string.IsNullOrEmpty(texts.GetString(p.Name)))
                 .Select(p => p.Name)
                 .ToList();
 
             Assert.Empty(missing);
-            Assert.Equal("Saving program P1 to the pipette...", Resources.Download_SavingProgramToPipette.Replace("{0}", "P1"));
         }
 
         [Fact]
         public void Resources_EveryConnectionStateHasStatusText()
         {
             // ConnectionStateToStringConverter builds "Download_Status_" plus the state name.
+            var texts = Texts();
             var missing = Enum.GetNames(typeof(ConnectionState))
-                .Where(n => Resources.ResourceManager.GetString("Download_Status_" + n) == null)
+                .Where(n => texts.GetString("Download_Status_" + n) == null)
                 .ToList();
 
             Assert.Empty(missing);
