@@ -178,8 +178,6 @@ namespace ASSIST_Plus
         /// </summary>
         public void Initialize()
         {
-            AssistLibrary.GetLocalizedString = GetLocalizedString;
-
             SystemConfig systemConfig;
             SystemConfig = FileHelper.ReadConfig(SYSTEMCONFIG_FILE, out systemConfig) ? systemConfig : new SystemConfig();
 

@@ -140,6 +140,11 @@ namespace ASSIST_Plus.ReportInterface.IPC
                     AssistIOBridge.WriteConsoleLog(PipeClient.DEBUG_LOGLEVEL, $"\t\tSize: {bytes.Length}");
                     Pipe.SendMessage(new DataPacket(IPCCommand.SendConfig, bytes));
                 }
+                else
+                {
+                    // Handled like the client's SendConfig_Error, which ends the report process.
+                    MessageReceived?.Invoke(this, new DataPacket(IPCCommand.SendConfig_Error));
+                }
             }
         }
 

@@ -383,6 +383,8 @@ namespace ASSIST_Plus.Utils
                 // Closing the dialog gives a null result, which counts as No and aborts the send.
                 if (!(overwriteDialog.DialogResult ?? false))
                 {
+                    this.IsDeviceBusy = false;
+                    this.UpdateConnectionState();
                     return;
                 }
             }

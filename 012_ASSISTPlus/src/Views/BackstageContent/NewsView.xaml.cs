@@ -58,6 +58,11 @@ namespace ASSIST_Plus.Views.BackstageContent
         private void NewsView_Loaded(object sender, RoutedEventArgs e)
         {
             (DataContext as MainStarterWindowViewModel).Images.CollectionChanged += Images_CollectionChanged;
+            // Images read before the view was loaded raise no further change.
+            if (_timer == null)
+            {
+                Images_CollectionChanged(this, null);
+            }
         }
 
         /// <summary>
