@@ -343,6 +343,12 @@ namespace ASSIST_Plus.Data.Communication
                 case Command_GetInfoExtended info:
                     ModelNumber = info.ModelNr;
                     LoadedInfo = true;
+                    // connected before the events: the refresh they start lists only connected devices
+                    lock (_lock)
+                    {
+                        if (!_sleepRequested)
+                            ConnectionState = IdleState;
+                    }
                     break;
                 case Command_Fileaccess_ListCustomAssistPlus list:
                     UpdateStoredPrograms(list);

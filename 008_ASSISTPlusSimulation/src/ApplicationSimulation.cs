@@ -175,8 +175,9 @@ namespace ASSIST_Plus.Simulation
             _instructionIndex = 0;
 
             CurrentStep = step;
-            CurrentInstruction = Instructions[index].First();
+            // Set before the instruction, so a view drawing the instruction sees the start volume.
             TipVolume = Instructions.Take(index).SelectMany(c => c).Aggregate(0, GetTipVolume);
+            CurrentInstruction = Instructions[index].First();
             OnPropertyChanged(nameof(IsCompleted));
         }
 

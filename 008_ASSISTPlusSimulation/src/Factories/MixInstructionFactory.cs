@@ -87,9 +87,11 @@ namespace ASSIST_Plus.Simulation.Factories
                 instructions.Add(new MoveToInstruction(target, pipettePosition));
 
                 // Leveling is matched to the well by column and row; when no entry matches,
-                // FirstOrDefault passes null to the mix instruction.
+                // FirstOrDefault passes null to the mix instruction. With mixing off there is no
+                // mix configuration and so no mix instruction.
                 var leveling = mixLeveling.FirstOrDefault(l => l.Well.Item1 == target.Column && l.Well.Item2 == target.Row);
-                instructions.Add(new MixInstruction(target, pipettePosition, leveling, mix, true));
+                if (mix != null)
+                    instructions.Add(new MixInstruction(target, pipettePosition, leveling, mix, true));
 
                 // In ModeA the tip is ejected after every target, so the next target loads a fresh
                 // one.
