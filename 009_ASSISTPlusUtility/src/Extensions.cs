@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
-using Newtonsoft.Json;
+using System.Xml.Serialization;
 
 namespace ASSIST_Plus.Utility
 {
@@ -93,7 +94,7 @@ namespace ASSIST_Plus.Utility
         #region Copy
 
         /// <summary>
-        /// Deep copy through a JSON round trip of the object's own type.
+        /// Deep copy of the object's own type.
         /// </summary>
         public static T Clone<T>(this T source)
         {
@@ -101,12 +102,20 @@ namespace ASSIST_Plus.Utility
         }
 
         /// <summary>
-        /// Deep copy of the object's own type, returned as T.
+        /// Deep copy of the object's own type, returned as T: an XmlSerializer round trip in the
+        /// form the configuration files are written and read in, so [XmlIgnore] members start
+        /// empty and are rebuilt as after loading a file.
         /// </summary>
         public static T Clone<T>(this object source)
         {
             if (source == null) return default(T);
-            return (T)JsonConvert.DeserializeObject(JsonConvert.SerializeObject(source), source.GetType());
+            var serializer = new XmlSerializer(source.GetType());
+            using (var stream = new MemoryStream())
+            {
+                serializer.Serialize(stream, source);
+                stream.Position = 0;
+                return (T)serializer.Deserialize(stream);
+            }
         }
 
         #endregion

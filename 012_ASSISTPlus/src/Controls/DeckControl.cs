@@ -856,7 +856,8 @@ namespace ASSIST_Plus.Controls
                         {
                             // Single-selection and section-monitor modes handle one section per
                             // call: a shortfall adds a control for the last deck section, and a
-                            // surplus disposes the last control.
+                            // surplus disposes the control of the deleted section, else the last
+                            // control.
                             var section = new DeckSectionControl()
                             {
                                 Section = Deck.Sections.Last()
@@ -868,7 +869,7 @@ namespace ASSIST_Plus.Controls
                         }
                         else if (existingSections.Count > Deck.Sections.Count(i => i.Content != null || ShowEmptySections))
                         {
-                            DeckSectionControl section = existingSections.Last();
+                            DeckSectionControl section = existingSections.FirstOrDefault(c => !Deck.Sections.Any(s => ReferenceEquals(s, c.Section))) ?? existingSections.Last();
                             section.SectionSelected -= SectionControl_SectionSelected;
                             section.Dispose();
                         }
@@ -1421,6 +1422,14 @@ namespace ASSIST_Plus.Controls
                 // the current placement if it still fits, otherwise the first one.
                 sectionGroup.PossibleSections = sectionGroup.CalculatePossibleSections(viewModel.SelectedElement as IDeckContent, Globals.Instance.CurrentConfig.Pipette);
 
+                // With no placement for the new item, the content stays as it was and a warning is
+                // shown.
+                if (sectionGroup.PossibleSections.Count == 0 && viewModel.SelectedElement != null)
+                {
+                    new RadConfirmExtended("Common_Warning", "Warning_NoPossibleSectionAvailable", DialogButtons.Ok, true).ShowDialogExtended();
+                    return;
+                }
+
                 if (currentSelected != null)
                 {
                     if (Globals.Instance.CurrentConfig?.Steps?.IsNullOrEmpty() == false)
@@ -1434,14 +1443,6 @@ namespace ASSIST_Plus.Controls
                             return;
                         }
                     }
-                }
-
-                // With no placement for the new item, the content stays as it was and a warning is
-                // shown.
-                if (sectionGroup.PossibleSections.Count == 0 && viewModel.SelectedElement != null)
-                {
-                    new RadConfirmExtended("Common_Warning", "Warning_NoPossibleSectionAvailable", DialogButtons.Ok, true).ShowDialogExtended();
-                    return;
                 }
 
                 sectionGroup.SetContent(viewModel.SelectedElement as IDeckContent, currentSelected);

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -263,6 +264,12 @@ namespace ASSIST_Plus.Controls
 				{
 					oldDrawing.RedrawNeeded -= container.LabwareComponent_Changed;
 				}
+				if (oldLabware is Deck oldDeck)
+				{
+					oldDeck.Sections.CollectionChanged -= container.DeckSections_CollectionChanged;
+					foreach (Section section in oldDeck.Sections)
+						section.PropertyChanged -= container.LabwareComponent_Changed;
+				}
 			}
 
 			labware.PropertyChanged += container.LabwareComponent_Changed;
@@ -270,12 +277,26 @@ namespace ASSIST_Plus.Controls
 			{
 				drawing.RedrawNeeded += container.LabwareComponent_Changed;
 			}
+			// A deck is also checked when its sections are added, deleted or changed.
+			if (labware is Deck deck)
+			{
+				deck.Sections.CollectionChanged += container.DeckSections_CollectionChanged;
+				foreach (Section section in deck.Sections)
+					section.PropertyChanged += container.LabwareComponent_Changed;
+			}
 
 			container.CheckLabwareComponent();
 		}
 
 		private void LabwareComponent_Changed(object sender, EventArgs e)
 		{
+			CheckLabwareComponent();
+		}
+
+		private void DeckSections_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+		{
+			foreach (Section section in e.NewItems ?? new Section[0])
+				section.PropertyChanged += LabwareComponent_Changed;
 			CheckLabwareComponent();
 		}
 

@@ -37,7 +37,9 @@ namespace ASSIST_Plus.ViewModels.Dialogs
                 component.Parent = this;
             }
 
-            SelectedElement = selected;
+            // The equal element of the lists, not the placed object itself, which is disposed
+            // when the choice is placed.
+            SelectedElement = Components.SelectMany(c => c.Items).FirstOrDefault(i => i.Equals(selected));
 
             SelectCommand = new RelayCommand(obj => DoClose?.Invoke(this, true), obj => SelectedElement != null);
             CancelCommand = new RelayCommand(obj => CloseBackstages());
