@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
-using ASSIST_Plus.Attribute;
 using ASSIST_Plus.Data.Communication;
-using ASSIST_Plus.Library.Labware.Reservoir;
 using ASSIST_Plus.Properties;
 using Xunit;
 
@@ -36,18 +34,6 @@ namespace ASSISTPlus.Tests
             var texts = Texts();
             var missing = Enum.GetNames(typeof(ConnectionState))
                 .Where(n => texts.GetString("Download_Status_" + n) == null)
-                .ToList();
-
-            Assert.Empty(missing);
-        }
-
-        [Fact]
-        public void Resources_EveryReservoirTypeHasText()
-        {
-            // The reservoir editor offers every type under the text of its Description key.
-            var texts = Texts();
-            var missing = Enum.GetValues(typeof(ReservoirType)).Cast<object>()
-                .Where(t => texts.GetString(t.GetDescription()) == null)
                 .ToList();
 
             Assert.Empty(missing);

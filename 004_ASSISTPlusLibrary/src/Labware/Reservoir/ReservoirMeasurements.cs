@@ -307,6 +307,16 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
 
                     #endregion
                     break;
+
+                case ReservoirType.CUSTOM:
+
+                    #region Custom
+
+                    // The custom type stops here under a debugger. Without a debugger it throws.
+                    if (Debugger.IsAttached) { Debugger.Break(); } else { throw new NotImplementedException(); }
+
+                    #endregion
+                    break;
             }
 
 
@@ -412,6 +422,18 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
                                 : lineLength;
 
                             figure.Segments.Add(new LineSegment(new Point(lineLength, 0), true));
+                        }
+                        break;
+
+                    case ReservoirType.CUSTOM:
+                        {
+                            #region Custom
+
+                            // Unlike the full side view, the custom type here never throws. The
+                            // well part is simply left out.
+                            if (Debugger.IsAttached) { Debugger.Break(); }
+
+                            #endregion
                         }
                         break;
                 }
@@ -539,6 +561,10 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
 
                     }
 
+                    break;
+
+                case ReservoirType.CUSTOM:
+                    if (Debugger.IsAttached) { Debugger.Break(); } else { throw new NotImplementedException(); }
                     break;
             }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using ASSIST_Plus.Library.Labware.Reservoir;
 
 namespace ASSIST_Plus.ViewModels.Dialogs
@@ -12,6 +13,9 @@ namespace ASSIST_Plus.ViewModels.Dialogs
         {
         }
 
-        public List<KeyValuePair<ReservoirType, string>> ReservoirTypes { get; } = GetEnumEntries<ReservoirType>();
+        /// <summary>
+        /// The types the editor offers; the custom layout has no side views to draw.
+        /// </summary>
+        public List<KeyValuePair<ReservoirType, string>> ReservoirTypes { get; } = GetEnumEntries<ReservoirType>().Where(t => t.Key != ReservoirType.CUSTOM).ToList();
     }
 }
