@@ -168,14 +168,16 @@ namespace ASSIST_Plus.Converter
             // Deck
             Logger.Write(LogLevel.Info, LogMessage.CONVERTER_StartDeck);
 
-            // Without a deck nothing is written, not even a zero count. The debugger stops only
-            // when one is attached.
+            // Without a deck (as without reservoirs and plates below) a zero count is written, so
+            // the step table stays where readers look for it. The debugger stops only when one is
+            // attached.
             if (_config.Deck == null)
             {
                 if (Debugger.IsAttached)
                 {
                     Debugger.Break();
                 }
+                WriteUShort(0, "u16 Anzahl");
                 return;
             }
 
@@ -218,6 +220,7 @@ namespace ASSIST_Plus.Converter
                 {
                     Debugger.Break();
                 }
+                WriteUShort(0, "u16 Anzahl Reservoir");
                 return;
             }
 
@@ -326,6 +329,7 @@ namespace ASSIST_Plus.Converter
                 {
                     Debugger.Break();
                 }
+                WriteUShort(0, "u16 Anzahl Platten");
                 return;
             }
             // 1. Wieviele sind vorhanden
@@ -574,9 +578,9 @@ namespace ASSIST_Plus.Converter
             // 1. Sampelanzahl
             WriteUShort(sampleCount, "u16 Number of Samples");
 
-            // A Transfer and a MultiAspirate take their volumes per source well, and every other
-            // type per target well.
-            List<Pair<int, int>> transferWells = stepType == StepTypes.Transfer || stepType == StepTypes.MultiAspirate ? sourceSelectionElement.Wells : targetSelectionElement.Wells;
+            // A MultiAspirate takes its volumes per source well, and every other type per target
+            // well, as CopyContentContainer.InsertValues stores them.
+            List<Pair<int, int>> transferWells = stepType == StepTypes.MultiAspirate ? sourceSelectionElement.Wells : targetSelectionElement.Wells;
 
             // A Mix step has no Pipetting, Aspiration or Dispense group: their fields are written
             // as 0 (and the heights as variable).
@@ -1012,7 +1016,8 @@ namespace ASSIST_Plus.Converter
                 WriteUInt(0, "u32 Exact Mix Speed");
 
                 //3. Pause
-                WriteByte(0, "u8\tMix Pause");
+                var mixPause = mixGroup.GetValue<int>(StepAttributeValueTypes.MixPause);
+                WriteByte(mixPause, "u8\tMix Pause");
 
                 //4. Zyklen
                 var zyclelCount = mixGroup.GetValue<int>(StepAttributeValueTypes.MixCycles);
@@ -1162,7 +1167,10 @@ namespace ASSIST_Plus.Converter
             var messageGroup = step.GetValueGroup(StepAttributeGroupTypes.Message);
 
             // 1. Message Typ
-            WriteByte(0, "u8 Typ");
+            var messageTypeString = messageGroup.GetValue<string>(StepAttributeValueTypes.MessageType);
+            var messageTypeIndex = StepAttributeValueTypes.MessageType.GetAttribute<DropDownValueAttribute>()?.Values.IndexOf(messageTypeString) ?? 0;
+
+            WriteByte(messageTypeIndex, "u8 Typ");
 
             // 2. Zeile#1
             var row1 = messageGroup.GetValue<string>(StepAttributeValueTypes.Message1) ?? string.Empty;

@@ -418,6 +418,7 @@ namespace ASSIST_Plus
 
         private void HookStep(Step step)
         {
+            step.InitChangeEvents();
             step.ValidationNeeded -= Step_ValidationNeeded;
             step.ValidationNeeded += Step_ValidationNeeded;
         }

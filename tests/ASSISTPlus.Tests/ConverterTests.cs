@@ -5,6 +5,9 @@ using System.Text;
 using ASSIST_Plus.Converter;
 using ASSIST_Plus.Converter.Writer;
 using ASSIST_Plus.Data.Communication;
+using ASSIST_Plus.Library;
+using ASSIST_Plus.Library.Steps;
+using ASSIST_Plus.Library.Steps.Enums;
 using Xunit;
 using MetaData = SerialInterface.Commands.Command_Fileaccess_ListCustomAssistPlus.MetaData;
 
@@ -149,6 +152,32 @@ namespace ASSISTPlus.Tests
             Assert.Equal(90, ext.Steps[3].Delay_Time);
             Assert.Equal(1, ext.Steps[3].Delay_ContinueOnRun);
             Assert.Equal(new[] { "Add buffer", "then", "press Run" }, new[] { ext.Steps[4].Message_Line1, ext.Steps[4].Message_Line2, ext.Steps[4].Message_Line3 });
+        }
+
+        [Fact]
+        public void BinaryConverter_ProgramWithoutDeck_ReadsBackWithDelayAndMessageType()
+        {
+            // Steps with volumes need a pipette (PresentationCore), so no mix pause is written here.
+            var config = new AssistConfig();
+            config.Steps.Add(Step.CreateStep(StepTypes.Delay));
+            config.Steps.Add(Step.CreateStep(StepTypes.Message));
+            config.Steps[0].GetValueGroup(StepAttributeGroupTypes.Delay).SetValue(StepAttributeValueTypes.DelayTime, 90);
+            var message = config.Steps[1].GetValueGroup(StepAttributeGroupTypes.Message);
+            message.SetValue(StepAttributeValueTypes.Message1, "Add buffer");
+            message.SetValue(StepAttributeValueTypes.MessageType, "MessageType_Confirm");
+            var stream = new MemoryStream();
+            using (var converter = new BinaryConverter(config, stream))
+                converter.WriteBinaryFile();
+
+            var file = Load(stream.ToArray());
+            ProgramFileConverter.ReadProgramFile(file);
+            Assert.Equal(new ushort[] { 6, 7 }, file.ProgramData.Step_Types);
+            var extended = Load(stream.ToArray());
+            ProgramFileConverterExtended.ReadProgramFile(extended);
+            var steps = extended.ProgramDataExtended.Steps;
+            Assert.Equal(90, steps[0].Delay_Time);
+            Assert.Equal("Add buffer", steps[1].Message_Line1);
+            Assert.Equal(1, steps[1].Message_Type);
         }
 
         [Fact]

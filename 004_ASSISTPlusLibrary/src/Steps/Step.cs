@@ -10,6 +10,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Diagnostics;
 using System.Linq;
 using System.Xml.Serialization;
@@ -408,10 +409,11 @@ namespace ASSIST_Plus.Library.Steps
         public void ApplyFormat(Step other)
         {
             // The target's own groups are replaced by clones of the other step's groups, so the
-            // two steps share no group objects afterwards. The cloned values are not wired to
-            // StepValueChanged here.
+            // two steps share no group objects afterwards; the cloned values are wired to
+            // StepValueChanged.
             ValueGroups.Clear();
             ValueGroups.AddRange(other.ValueGroups.Select(x => x.Clone()));
+            InitChangeEvents();
             FormatApplied?.Invoke(this, new EventArgs());
         }
         /// <summary>
@@ -434,6 +436,7 @@ namespace ASSIST_Plus.Library.Steps
                     result = StepAttributeGroup.CreateStepValueGroup(groupType, _changeTrackerActive);
                     this.ValueGroups.Add(result);
                     this.SetUnsavedChanges();
+                    InitChangeEvents();
                 }
             }
 
@@ -461,6 +464,9 @@ namespace ASSIST_Plus.Library.Steps
         {
             foreach (var g in ValueGroups)
             {
+                // Values a group adds later (GetValueItem, SetValue) are wired as well.
+                g.Values.CollectionChanged -= Values_CollectionChanged;
+                g.Values.CollectionChanged += Values_CollectionChanged;
                 foreach (var v in g.Values)
                 {
                     // Removing the handler before adding it keeps it attached only once, so
@@ -470,6 +476,8 @@ namespace ASSIST_Plus.Library.Steps
                 }
             }
         }
+
+        private void Values_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => InitChangeEvents();
 
         /// <summary>
         /// RAises the Event if a Value changed in one of the Value Groups.

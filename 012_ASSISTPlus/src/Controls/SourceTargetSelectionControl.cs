@@ -2,8 +2,10 @@ using ASSIST_Plus.Attribute;
 using ASSIST_Plus.Extensions;
 using ASSIST_Plus.Interface;
 using ASSIST_Plus.Library.Enums;
+using ASSIST_Plus.Library.Helper;
 using ASSIST_Plus.Library.Labware.BaseObjects;
 using ASSIST_Plus.Library.Labware.Deck;
+using ASSIST_Plus.Library.Labware.Pipette;
 using ASSIST_Plus.Library.Labware.Reservoir;
 using ASSIST_Plus.Library.Steps;
 using ASSIST_Plus.Library.Steps.Enums;
@@ -394,8 +396,9 @@ namespace ASSIST_Plus.Controls
         }
 
         /// <summary>
-        /// Writes the current selection's groups on the given section back to the step.
-        /// Deselecting every well of the selection on the section it is stored for clears it.
+        /// Writes the current selection's groups on the given section back to the step, with a
+        /// volume and heights per selected well. Deselecting every well of the selection on the
+        /// section it is stored for clears it.
         /// </summary>
         private void WriteSelection(Section section)
         {
@@ -416,6 +419,9 @@ namespace ASSIST_Plus.Controls
             {
                 group.SetValue(StepAttributeValueTypes.Selection,
                     new SelectionElement(sectionIndex, wells, section.SectionContent.SelectedSpacing?.Spacing ?? -1, stored.WorkingDirection));
+                // New wells get the pipette's default volume, or 0 without pipette defaults.
+                Pipette pipette = Globals.Instance.CurrentConfig?.Pipette;
+                CopyContentContainer.InsertValues(null, wells, CurrentSelection, Step, pipette?.PipetteDefaults != null ? pipette : null);
             }
             else if (stored.DeckSection == sectionIndex)
             {

@@ -195,7 +195,10 @@ namespace ASSIST_Plus.Utils
                 // validate additional tabs?
                 if (x.ValidationTabs.Any())
                 {
-                    specialTabCalls.AddRange(x.ValidationTabs);
+                    // A selection is validated under the tab the step shows for it (Dilute: Waste,
+                    // Mix: Source), so its messages land where they are shown.
+                    var selectionTab = step.GetStepTabs().FirstOrDefault(t => t == Enums.StepAttributeGroupTypes.Source || t == Enums.StepAttributeGroupTypes.Waste);
+                    specialTabCalls.AddRange(x.ValidationTabs.Select(t => t == Enums.StepAttributeGroupTypes.Target && selectionTab != Enums.StepAttributeGroupTypes.Unknown ? selectionTab : t));
                 }
 
                 // validate steps volumes?

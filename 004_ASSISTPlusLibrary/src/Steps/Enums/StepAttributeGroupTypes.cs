@@ -56,12 +56,12 @@ namespace ASSIST_Plus.Library.Steps.Enums
 
         [StepAttributeGroupTypes(nameof(SourceMix), StepAttributeValueTypes.MixActive, StepAttributeValueTypes.MixVolume,
             StepAttributeValueTypes.MixCycles, StepAttributeValueTypes.MixSpeed, StepAttributeValueTypes.Heights,
-            StepAttributeValueTypes.TipTravel, StepAttributeValueTypes.BlowOut)]
+            StepAttributeValueTypes.TipTravel, StepAttributeValueTypes.BlowOut, StepAttributeValueTypes.MixPause)]
         SourceMix,
 
         [StepAttributeGroupTypes(nameof(TargetMix), StepAttributeValueTypes.MixActive, StepAttributeValueTypes.MixVolume,
             StepAttributeValueTypes.MixCycles, StepAttributeValueTypes.MixSpeed, StepAttributeValueTypes.Heights,
-            StepAttributeValueTypes.TipTravel, StepAttributeValueTypes.BlowOut)]
+            StepAttributeValueTypes.TipTravel, StepAttributeValueTypes.BlowOut, StepAttributeValueTypes.MixPause)]
         TargetMix,
 
         [StepAttributeGroupTypes(nameof(TipTouchTarget), StepAttributeValueTypes.TipTouchActive, StepAttributeValueTypes.TipTouchType,
@@ -74,7 +74,8 @@ namespace ASSIST_Plus.Library.Steps.Enums
         [StepAttributeGroupTypes(nameof(ManualVolume), StepAttributeValueTypes.ManualVolume, StepAttributeValueTypes.ManualSpacing)]
         ManualVolume,
 
-        [StepAttributeGroupTypes(nameof(Message), StepAttributeValueTypes.Message1, StepAttributeValueTypes.Message2, StepAttributeValueTypes.Message3)]
+        [StepAttributeGroupTypes(nameof(Message), StepAttributeValueTypes.Message1, StepAttributeValueTypes.Message2, StepAttributeValueTypes.Message3,
+            StepAttributeValueTypes.MessageType)]
         Message,
 
         [StepAttributeGroupTypes(nameof(Delay), StepAttributeValueTypes.DelayTime, StepAttributeValueTypes.ContinueOnRun)]

@@ -143,9 +143,14 @@ namespace ASSIST_Plus.Library.Steps.Enums
         [RangeValue(5, 1, 10, 1)]
         MixSpeed,
 
-        [StepAttributeValueTypes(nameof(BlowOut), false, typeof(bool))]
+        /// <summary> Shows or hides Dilute's TipTouchTarget tab (<see cref="Step.GetStepTabs"/>). </summary>
+        [StepAttributeValueTypes(nameof(BlowOut), false, typeof(bool), StepAttributeGroupTypes.TargetMix)]
         [CheckBoxValue]
         BlowOut,
+
+        [StepAttributeValueTypes(nameof(MixPause), 0, typeof(int))]
+        [RangeValue(0, 0, 10, 1)]
+        MixPause,
 
         #endregion
 
@@ -222,6 +227,11 @@ namespace ASSIST_Plus.Library.Steps.Enums
         [StepAttributeValueTypes(nameof(Message3), "", typeof(string))]
         [TextValue("", 12, false)]
         Message3,
+
+        /// <summary> The index of the choice is written to the device. </summary>
+        [StepAttributeValueTypes(nameof(MessageType), "MessageType_Info", typeof(string))]
+        [DropDownValue("MessageType_Info", "MessageType_Info", "MessageType_Confirm")]
+        MessageType,
 
         /// <summary> Seconds. </summary>
         [StepAttributeValueTypes(nameof(DelayTime), 10, typeof(int))]

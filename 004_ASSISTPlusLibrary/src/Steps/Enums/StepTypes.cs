@@ -49,6 +49,7 @@ namespace ASSIST_Plus.Library.Steps.Enums
         Mix = 4,
 
         /// <summary> A device step without data. </summary>
+        [StepTypes(nameof(Marker))]
         Marker = 5,
 
         [StepTypes(nameof(Delay), StepAttributeGroupTypes.Delay)]
@@ -75,6 +76,7 @@ namespace ASSIST_Plus.Library.Steps.Enums
         Dispense = 103,
 
         /// <summary> Marker of older method files, written to the device as <see cref="Marker"/>. </summary>
+        [StepTypes(nameof(LegacyMarker))]
         LegacyMarker = 104,
 
         Unknown = 1000,

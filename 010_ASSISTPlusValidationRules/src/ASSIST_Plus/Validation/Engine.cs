@@ -56,9 +56,10 @@ namespace ASSIST_Plus.Validation
             IEnumerable<Rule<Library.Steps.Step>> rules = new List<Rule<Library.Steps.Step>>();
             switch (tab)
             {
-                // Source and target share one rule set.
+                // Source, target and waste (the selection tabs a step shows) share one rule set.
                 case StepAttributeGroupTypes.Source:
                 case StepAttributeGroupTypes.Target:
+                case StepAttributeGroupTypes.Waste:
                     rules = new StepSourceTabRules(config).GetRules();
                     break;
                 case StepAttributeGroupTypes.Volume:

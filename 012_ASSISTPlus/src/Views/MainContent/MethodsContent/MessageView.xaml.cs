@@ -6,7 +6,7 @@ using ASSIST_Plus.Utility;
 namespace ASSIST_Plus.Views.MainContent.MethodsContent
 {
     /// <summary>
-    /// Interaction logic for MessageView.xaml: the message lines of the step (DataContext).
+    /// Interaction logic for MessageView.xaml: the message lines and type of the step (DataContext).
     /// </summary>
     public partial class MessageView : UserControl, IDisposable, IExtendedLifecycle
     {
@@ -25,6 +25,7 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
             ((IExtendedLifecycle)Message1).Loaded();
             ((IExtendedLifecycle)Message2).Loaded();
             ((IExtendedLifecycle)Message3).Loaded();
+            ((IExtendedLifecycle)MessageType).Loaded();
         }
 
         void IExtendedLifecycle.Unloaded()
@@ -32,6 +33,7 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
             ((IExtendedLifecycle)Message1).Unloaded();
             ((IExtendedLifecycle)Message2).Unloaded();
             ((IExtendedLifecycle)Message3).Unloaded();
+            ((IExtendedLifecycle)MessageType).Unloaded();
         }
 
         public void Dispose()
@@ -39,6 +41,7 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
             Message1.DisposeIfNotNull();
             Message2.DisposeIfNotNull();
             Message3.DisposeIfNotNull();
+            MessageType.DisposeIfNotNull();
         }
 
         #endregion

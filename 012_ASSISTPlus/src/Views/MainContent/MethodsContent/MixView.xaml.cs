@@ -36,6 +36,7 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
             ((IExtendedLifecycle)MixVolume).Loaded();
             ((IExtendedLifecycle)MixCycles).Loaded();
             ((IExtendedLifecycle)MixSpeed).Loaded();
+            ((IExtendedLifecycle)MixPause).Loaded();
             ((IExtendedLifecycle)BlowOut).Loaded();
             ((IExtendedLifecycle)MixHeights).Loaded();
         }
@@ -46,6 +47,7 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
             ((IExtendedLifecycle)MixVolume).Unloaded();
             ((IExtendedLifecycle)MixCycles).Unloaded();
             ((IExtendedLifecycle)MixSpeed).Unloaded();
+            ((IExtendedLifecycle)MixPause).Unloaded();
             ((IExtendedLifecycle)BlowOut).Unloaded();
             ((IExtendedLifecycle)MixHeights).Unloaded();
         }
@@ -56,6 +58,7 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
             MixVolume.DisposeIfNotNull();
             MixCycles.DisposeIfNotNull();
             MixSpeed.DisposeIfNotNull();
+            MixPause.DisposeIfNotNull();
             BlowOut.DisposeIfNotNull();
             MixHeights.DisposeIfNotNull();
             Step = null;

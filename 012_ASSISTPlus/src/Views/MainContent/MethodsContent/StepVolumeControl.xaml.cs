@@ -17,7 +17,7 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
     /// <summary>
     /// Volumes of the Pipetting group of the step (DataContext): one volume per well, or with a
     /// fixed volume configuration one volume for all wells; the first and last dispense volume and
-    /// the dispense type of a repeat dispense.
+    /// type and the dispense type of a repeat dispense; where the last aspiration of a dilution goes.
     /// </summary>
     public partial class StepVolumeControl : UserControl, IDisposable, IExtendedLifecycle
     {
@@ -57,6 +57,8 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
             DispenseType.Visibility = repeatDispense || step?.Type == StepTypes.MultiAspirate ? Visibility.Visible : Visibility.Collapsed;
             FirstDispenseVolume.Visibility = repeatDispense ? Visibility.Visible : Visibility.Collapsed;
             LastDispenseVolume.Visibility = repeatDispense ? Visibility.Visible : Visibility.Collapsed;
+            LastDispenseType.Visibility = repeatDispense ? Visibility.Visible : Visibility.Collapsed;
+            LastAspirationBackTo.Visibility = step?.Type == StepTypes.Dilute ? Visibility.Visible : Visibility.Collapsed;
 
             List<VolumeElement> volumes = _pipetting?.GetValue<List<VolumeElement>>(StepAttributeValueTypes.DispenseVolume) ?? new List<VolumeElement>();
             // A fixed volume is the same for every well, so only the first well is offered.
@@ -112,6 +114,8 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
             ((IExtendedLifecycle)VolumeConfigType).Loaded();
             ((IExtendedLifecycle)FirstDispenseVolume).Loaded();
             ((IExtendedLifecycle)LastDispenseVolume).Loaded();
+            ((IExtendedLifecycle)LastDispenseType).Loaded();
+            ((IExtendedLifecycle)LastAspirationBackTo).Loaded();
             ShowVolumes();
         }
 
@@ -121,6 +125,8 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
             ((IExtendedLifecycle)VolumeConfigType).Unloaded();
             ((IExtendedLifecycle)FirstDispenseVolume).Unloaded();
             ((IExtendedLifecycle)LastDispenseVolume).Unloaded();
+            ((IExtendedLifecycle)LastDispenseType).Unloaded();
+            ((IExtendedLifecycle)LastAspirationBackTo).Unloaded();
         }
 
         #endregion
@@ -135,6 +141,8 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
             VolumeConfigType.DisposeIfNotNull();
             FirstDispenseVolume.DisposeIfNotNull();
             LastDispenseVolume.DisposeIfNotNull();
+            LastDispenseType.DisposeIfNotNull();
+            LastAspirationBackTo.DisposeIfNotNull();
             VolumeList.ItemsSource = null;
         }
 

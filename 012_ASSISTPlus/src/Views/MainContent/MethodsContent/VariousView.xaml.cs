@@ -34,6 +34,7 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
         {
             ((IExtendedLifecycle)OffsetSource).Loaded();
             ((IExtendedLifecycle)OffsetTarget).Loaded();
+            ((IExtendedLifecycle)WasteHeight).Loaded();
 
             CheckForValidSelection();
         }
@@ -42,12 +43,14 @@ namespace ASSIST_Plus.Views.MainContent.MethodsContent
         {
             ((IExtendedLifecycle)OffsetSource).Unloaded();
             ((IExtendedLifecycle)OffsetTarget).Unloaded();
+            ((IExtendedLifecycle)WasteHeight).Unloaded();
         }
 
         public void Dispose()
         {
             OffsetSource.DisposeIfNotNull();
             OffsetTarget.DisposeIfNotNull();
+            WasteHeight.DisposeIfNotNull();
         }
 
         /// <summary>
