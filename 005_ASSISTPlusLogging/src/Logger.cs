@@ -135,7 +135,7 @@ namespace ASSIST_Plus.Logging
             }
 
             // Reached for any enum value without a case here, e.g. a cast integer such as
-            // (LogLevel)6; a new LogLevel member needs a case added above.
+            // (LogLevel)7; a new LogLevel member needs a case added above.
             throw new Exception("Übersetzung muss noch nachgetragen werden!");
         }
 

@@ -544,9 +544,17 @@ namespace ASSIST_Plus
         /// </summary>
         public void Notify(string text, TimeSpan duration)
         {
+            Dispatch(() => Notify(new TextNotification(text), duration));
+        }
+
+        /// <summary>
+        /// Zeigt eine Benachrichtigung für die angegebene Dauer in der Statusleiste.
+        /// </summary>
+        public void Notify(INotificationItem notification, TimeSpan duration)
+        {
             Dispatch(() =>
             {
-                var item = new StatusbarItemControl(new TextNotification(text));
+                var item = new StatusbarItemControl(notification);
                 item.DoClose += (s, e) => Notifications.Remove(item);
                 Notifications.Add(item);
 

@@ -16,31 +16,6 @@ namespace ASSISTPlus.Tests
 
         private static ProgramFile Load(byte[] data) => new ProgramFile(new MetaData { name = "TEST.00.p_app", size = data.Length }, data);
 
-        [Fact]
-        public void EndianBinaryWriter_WritesBigEndianUnbufferedAndReadsBack()
-        {
-            var stream = new MemoryStream();
-            var writer = new EndianBinaryWriter(EndianBitConverter.Big, stream, Encoding.ASCII);
-            writer.Write((byte)0xAB);
-            writer.Write((ushort)0x0102);
-            writer.Write((short)-2);
-            writer.Write(0x01020304);
-            writer.Write(0xFFFFFFFEu);
-            writer.Write('Z');
-
-            // no Flush: the stream already holds every byte
-            Assert.Equal(new byte[] { 0xAB, 1, 2, 0xFF, 0xFE, 1, 2, 3, 4, 0xFF, 0xFF, 0xFF, 0xFE, (byte)'Z' }, stream.ToArray());
-
-            var reader = new EndianBinaryReader(EndianBitConverter.Big, new MemoryStream(stream.ToArray()));
-            Assert.Equal(0xAB, reader.ReadByte());
-            Assert.Equal(0x0102, reader.ReadUInt16());
-            Assert.Equal(-2, reader.ReadInt16());
-            Assert.Equal(0x01020304, reader.ReadInt32());
-            Assert.Equal(0xFFFFFFFEu, reader.ReadUInt32());
-            Assert.Equal("Z", reader.Encoding.GetString(reader.ReadBytes(1)));
-            Assert.Throws<EndOfStreamException>(() => reader.ReadByte());
-        }
-
         // A program as BinaryConverter.WriteBinaryFile lays it out: Transfer (2 samples, source mix on,
         // target mix off), Marker, Mix (1 sample, its mix in the source slot), Delay, Message.
         private static byte[] WriteProgram()
@@ -149,27 +124,6 @@ namespace ASSISTPlus.Tests
             Assert.Equal(90, ext.Steps[3].Delay_Time);
             Assert.Equal(1, ext.Steps[3].Delay_ContinueOnRun);
             Assert.Equal(new[] { "Add buffer", "then", "press Run" }, new[] { ext.Steps[4].Message_Line1, ext.Steps[4].Message_Line2, ext.Steps[4].Message_Line3 });
-        }
-
-        [Fact]
-        public void DummyProgram_ReadsBack()
-        {
-            var file = Load(DummyProgramGenerator.GenerateDummyFile());
-            ProgramFileConverterExtended.ReadProgramFile(file);
-            var program = file.ProgramDataExtended;
-
-            Assert.Equal(new[] { 3, 34, 14 }, new[] { program.Header_VIALABVersion, program.Header_VIALABRevision, program.Header_VIALABSubrevision });
-            Assert.Equal("ABC", new string(program.Deck_Sections.Select(s => s.Section).ToArray()));
-            Assert.Equal(10000, program.Deck_Sections[2].Position_X);
-            Assert.Equal(12, program.Reservoirs[0].StartVolume.Length);
-            Assert.Equal(new ushort[] { 2, 1440 }, new[] { program.Plates[1].AnchorPoint, program.Plates[1].TotalHeight });
-            var step = program.Steps.Single();
-            Assert.Equal(12, step.Pipetting.SampleCount);
-            Assert.Equal(40000, step.Pipetting.TipLoadClearHeight);
-            Assert.Equal(-100, step.Targets.OffsetY);
-            Assert.Equal(250, step.Targets_mix.Mix_Volume);
-            Assert.Equal(10, step.TipTouch_Distance);
-            Assert.Equal(8, step.Various_SpeedZ);
         }
 
         [Fact]

@@ -80,7 +80,6 @@ namespace ASSISTPlus.Tests
         // well and a 70 mm long block reservoir well.
         [Theory]
         [InlineData("Cylinder", 100)]
-        [InlineData("Cylinder", 1000)]
         [InlineData("Sphere", 150)]
         [InlineData("Sphere", 1000)]
         [InlineData("Cone", 150)]

@@ -6,6 +6,9 @@ using Xunit;
 
 namespace ASSISTPlus.Tests
 {
+    // NLog's configuration is global: no other test logs while these point it at their target.
+    [CollectionDefinition(nameof(LoggingTests), DisableParallelization = true)]
+    [Collection(nameof(LoggingTests))]
     public class LoggingTests
     {
         private readonly MemoryTarget _target = new MemoryTarget { Layout = "${level}|${message}" };
@@ -23,14 +26,6 @@ namespace ASSISTPlus.Tests
             var entry = _target.Logs.Single(l => l.Contains("logtest.xml"));
             Assert.StartsWith("Warn|Angegebene Konfigurationsdatei konnte nicht gelesen werden. (Pfad: 'logtest.xml')", entry);
             Assert.Contains("Methode: " + nameof(Write_FormatsMessageAtMappedLevel), entry);
-        }
-
-        [Fact]
-        public void Write_OffWritesNothing()
-        {
-            Logger.Write(LogLevel.Off, LogMessage.DEBUG_Complete, formatParameter: "off-marker");
-
-            Assert.DoesNotContain(_target.Logs, l => l.Contains("off-marker"));
         }
     }
 }

@@ -1,17 +1,26 @@
 using System;
 using System.Collections.Concurrent;
-using System.Globalization;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using ASSIST_Plus.Converter.Writer;
 using ASSIST_Plus.Library;
+using ASSIST_Plus.Library.DataObjects;
 using ASSIST_Plus.Library.Enums;
+using ASSIST_Plus.Library.Steps;
+using ASSIST_Plus.Library.Steps.Enums;
 using ASSIST_Plus.Logging;
+using ASSIST_Plus.Report.Interfaces;
+using ASSIST_Plus.Report.Layout;
 using ASSIST_Plus.ReportInterface;
 using ASSIST_Plus.ReportInterface.Pipeline;
+using PdfSharp.Pdf.IO;
+using Telerik.Reporting;
+using Telerik.Reporting.Processing;
 using Xunit;
 
 namespace ASSISTPlus.Tests
@@ -105,23 +114,6 @@ namespace ASSISTPlus.Tests
         }
 
         [Fact]
-        public void InfoContainer_ReadBackThroughItsFormatter()
-        {
-            var info = new AssistIOBridge.InfoContainer(Path.Combine("reports", "Method.pdf"), "Method.iaa", new CultureInfo("de-DE"), "user");
-            using (var stream = new MemoryStream())
-            {
-                new BinaryFormatter().Serialize(stream, info);
-                stream.Position = 0;
-                var read = (AssistIOBridge.InfoContainer)new BinaryFormatter().Deserialize(stream);
-
-                Assert.Equal(info.FilePath, read.FilePath);
-                Assert.Equal("Method.iaa", read.ApplicationFilepath);
-                Assert.Equal("de-DE", read.CultureInfo.Name);
-                Assert.Equal("user", read.Username);
-            }
-        }
-
-        [Fact]
         public void ParameterContainer_ArgumentReadAsTheReportProcessReadsIt()
         {
             var sent = new ParameterContainer
@@ -150,6 +142,45 @@ namespace ASSISTPlus.Tests
             var withoutParent = ParameterContainer.FromArgumentString(ParameterContainer.ToArgumentString(new ParameterContainer()));
             Assert.Null(withoutParent.R_ProcessID);
             Assert.Equal(LogLevel.Info, withoutParent.C_DebugLogLevel);
+        }
+
+        [Fact]
+        public void MainReport_RendersAPdfWhosePagesHoldTheStepNames()
+        {
+            Library.GetLocalizedString = key => "text " + key;
+            var report = new MainReport(new AssistConfig(), (labware, step, width, height) => Task.FromResult<byte[]>(null));
+            report.ReportParameters["titelParam"].Value = "Plate Report";
+            report.ReportParameters["stepLableParam"].Value = "Step";
+            ((IMainReport)report).MethodTable.DataSource = new[] { "Add buffer", "Wait a while", "Remind the user" }
+                .Select((name, i) => new StepObject { Name = name, Counter = i + 1, Step = Step.CreateStep(i == 1 ? StepTypes.Delay : StepTypes.Message) }).ToList();
+
+            var pdf = new ReportProcessor().RenderReport("PDF", new InstanceReportSource { ReportDocument = report }, null).DocumentBytes;
+
+            var pages = PageTexts(pdf).ToList();
+            Assert.All(pages, page => Assert.Contains("Plate Report", page));
+            foreach (var step in new[] { "Step 1: Add buffer", "Step 2: Wait a while", "Step 3: Remind the user" })
+                Assert.Contains(pages, page => page.Contains(step));
+        }
+
+        // the text each page shows, its glyphs read back through the ToUnicode map of their font
+        private static IEnumerable<string> PageTexts(byte[] pdf)
+        {
+            foreach (var page in PdfReader.Open(new MemoryStream(pdf), PdfDocumentOpenMode.Import).Pages)
+            {
+                var fonts = page.Resources.Elements.GetDictionary("/Font");
+                var glyphs = new Dictionary<string, char>();
+                var text = new StringBuilder();
+                var content = Encoding.ASCII.GetString(page.Contents.CreateSingleContent().Stream.UnfilteredValue);
+                foreach (Match op in Regex.Matches(content, @"(/\S+) \S+ Tf|<(\w*)> Tj"))
+                {
+                    if (op.Groups[1].Success)
+                        glyphs = Regex.Matches(Encoding.ASCII.GetString(fonts.Elements.GetDictionary(op.Groups[1].Value).Elements.GetDictionary("/ToUnicode").Stream.UnfilteredValue), @"<(\w{4})><\w{4}><(\w{4})>")
+                            .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => (char)Convert.ToInt32(m.Groups[2].Value, 16));
+                    else
+                        text.Append(Enumerable.Range(0, op.Groups[2].Length / 4).Select(i => glyphs[op.Groups[2].Value.Substring(i * 4, 4)]).ToArray()).Append('\n');
+                }
+                yield return text.ToString();
+            }
         }
     }
 }

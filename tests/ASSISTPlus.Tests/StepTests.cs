@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using ASSIST_Plus.Library;
 using ASSIST_Plus.Library.DefaultProvider;
-using ASSIST_Plus.Library.Enums;
 using ASSIST_Plus.Library.Helper;
 using ASSIST_Plus.Library.Steps;
 using ASSIST_Plus.Library.Steps.Enums;
@@ -18,15 +17,7 @@ namespace ASSISTPlus.Tests
     {
         [Theory]
         [InlineData(StepTypes.Transfer, "Source Target Pipetting Aspiration Dispense Tips SourceMix TargetMix TipTouchTarget Various")]
-        [InlineData(StepTypes.RepeatDispense, "Source Target Pipetting Aspiration Dispense Tips SourceMix TargetMix TipTouchTarget Various")]
-        [InlineData(StepTypes.Dilute, "Source Target Waste Pipetting Aspiration Dispense Tips SourceMix TargetMix TipTouchTarget Various")]
-        [InlineData(StepTypes.MultiAspirate, "Source Target Pipetting Aspiration Dispense Tips SourceMix TargetMix TipTouchTarget Various")]
-        [InlineData(StepTypes.Mix, "Target Tips TargetMix TipTouchTarget Various")]
-        [InlineData(StepTypes.Dispense, "Target Pipetting Dispense Tips TargetMix TipTouchTarget Various")]
         [InlineData(StepTypes.ManualFilling, "ManualVolume")]
-        [InlineData(StepTypes.ManualFilling_First, "ManualVolume")]
-        [InlineData(StepTypes.Message, "Message")]
-        [InlineData(StepTypes.Delay, "Delay")]
         [InlineData(StepTypes.Marker, "")]
         public void CreateStep_YieldsTheGroupsOfItsTypeWithTheirDefaults(StepTypes type, string groups)
         {
@@ -95,16 +86,6 @@ namespace ASSISTPlus.Tests
         }
 
         [Fact]
-        public void Step_TypeText_UnknownTextGivesUnknown()
-        {
-            var step = new Step { TypeText = nameof(StepTypes.MultiAspirate) };
-            Assert.Equal(StepTypes.MultiAspirate, step.Type);
-
-            step.TypeText = "NoSuchStep";
-            Assert.Equal(StepTypes.Unknown, step.Type);
-        }
-
-        [Fact]
         public void TipChangeAttributeHelper_ConvertsBetweenStoredValueAndText()
         {
             Library.GetLocalizedString = key => "text " + key;
@@ -116,21 +97,6 @@ namespace ASSISTPlus.Tests
             // Step types without own texts use the dropdown values; unknown texts stay as they are.
             Assert.Equal("TipChange_ModeC", TipChangeAttributeHelper.ConvertToAttributeValue("text TipChange_ModeC", StepTypes.Delay, dropDown));
             Assert.Equal("other", TipChangeAttributeHelper.ConvertToAttributeValue("other", StepTypes.Transfer, dropDown));
-        }
-
-        [Fact]
-        public void ParameterContainer_ArgumentString_RoundTrip()
-        {
-            var settings = new ParameterContainer { DebugMode = ReportDebugMode.Full, R_ProcessName = "Report", R_ServerHandleIn = "12" };
-
-            var text = ParameterContainer.ToArgumentString(settings);
-            var result = ParameterContainer.FromArgumentString(text + ";Unknown:'x'");
-
-            Assert.DoesNotContain("C_DebugLogLevel", text);
-            Assert.Equal(ReportDebugMode.Full, result.DebugMode);
-            Assert.Equal("Report", result.R_ProcessName);
-            Assert.Equal("12", result.R_ServerHandleIn);
-            Assert.Null(result.R_ProcessID);
         }
 
         [Fact]

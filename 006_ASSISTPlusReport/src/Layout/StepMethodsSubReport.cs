@@ -7,8 +7,10 @@ namespace ASSIST_Plus.Report.Layout
     using ASSIST_Plus.Library.Steps.Enums;
     using ASSIST_Plus.Report.Interfaces;
     using System;
+    using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
+    using System.Text.RegularExpressions;
     using System.Threading.Tasks;
     using Telerik.Reporting;
     using Telerik.Reporting.Drawing;
@@ -99,7 +101,7 @@ namespace ASSIST_Plus.Report.Layout
             // decides which tables are shown.
             var isManualFilling = stepObject.Step.Type == StepTypes.ManualFilling || stepObject.Step.Type == StepTypes.ManualFilling_First;
             var summery = isManualFilling ? null : stepObject.PipettingList;
-            var settings = isManualFilling ? null : stepObject.SettingsList?.Where(s => !s.RowVisibilityFlag).ToList();
+            var settings = isManualFilling ? null : stepObject.SettingsList?.Where(s => !s.RowVisibilityFlag).SelectMany(SplitIntoLines).ToList();
             var manualFilling = isManualFilling ? stepObject.ManualFillingList : null;
 
             this.summeryTable.DataSource = summery;
@@ -158,20 +160,14 @@ namespace ASSIST_Plus.Report.Layout
             this.settingsLabel = ReportTables.CreateTextBox("settingsLabel", Library.GetLocalizedString("Reporting_pipSettingsLable"), 0D, 1.9D, 11.4D, 0.5D);
             this.settingsLabel.Style.Font.Bold = true;
 
-            // settingsTable: a tab shows either one function/value pair or one for source and one for target
+            // settingsTable: one row for each line of a tab (see SplitIntoLines)
             var settingsWidths = new[] { 2.2D, 2.6D, 2.1D, 2.4D, 2.1D };
             var settingsHeaders = new[] { "Reporting_SectionLable", "Reporting_FunctionLable", "Reporting_SetValueLable", "Steps_TabHeader_Target", "Reporting_SetValueLable" };
+            var settingsFields = new[] { "TabHeader", "FunctionHeader", "SetValue", "FunctionTarget", "SetValueTarget" };
             this.settingsTable.Name = "settingsTable";
-            ReportTables.Build(this.settingsTable, settingsWidths, 0.5D,
+            ReportTables.Build(this.settingsTable, settingsWidths, 0.4D,
                 settingsHeaders.Select((key, i) => (ReportItem)ReportTables.CreateHeaderCell("settingsHeader" + i, Library.GetLocalizedString(key), settingsWidths[i], 0.5D)).ToArray(),
-                new ReportItem[]
-                {
-                    ReportTables.CreateFieldCell("settingsTabHeader", "TabHeader", settingsWidths[0], 0.5D),
-                    CreateSettingsCell("settingsFunction", "FunctionHeader", "FunctionSource", settingsWidths[1]),
-                    CreateSettingsCell("settingsValue", "SetValue", "SetValueSource", settingsWidths[2]),
-                    CreateSettingsCell("settingsFunctionTarget", null, "FunctionTarget", settingsWidths[3]),
-                    CreateSettingsCell("settingsValueTarget", null, "SetValueTarget", settingsWidths[4]),
-                });
+                settingsFields.Select((field, i) => (ReportItem)ReportTables.CreateFieldCell("settings" + field, field, settingsWidths[i], 0.4D)).ToArray());
             this.settingsTable.Location = new PointU(Unit.Cm(0D), Unit.Cm(2.4D));
             this.settingsTable.Size = new SizeU(Unit.Cm(11.4D), Unit.Cm(1D));
 
@@ -202,26 +198,23 @@ namespace ASSIST_Plus.Report.Layout
         }
 
         /// <summary>
-        /// A settings cell: the single-column text (line breaks) and the source or target text
-        /// (HTML breaks) in the same place; a tab fills only one of them.
+        /// One row for each line of a settings tab: the lines of its single function/value column
+        /// (line breaks) or of its source and target columns (HTML breaks), so each label stays in
+        /// the row of its value when one of them wraps. The tab header stands in the first row.
         /// </summary>
-        private static Telerik.Reporting.Panel CreateSettingsCell(string name, string textField, string htmlField, double width)
+        private static IEnumerable<PipettingSettings> SplitIntoLines(PipettingSettings tab)
         {
-            var panel = new Telerik.Reporting.Panel();
-            panel.Name = name;
-            panel.Size = new SizeU(Unit.Cm(width), Unit.Cm(0.5D));
-            panel.Style.BorderStyle.Default = BorderType.Solid;
-            panel.Style.BorderColor.Default = System.Drawing.Color.Silver;
-            if (textField != null)
+            var columns = new[] { tab.FunctionHeader + tab.FunctionSource, tab.SetValue + tab.SetValueSource, tab.FunctionTarget, tab.SetValueTarget }
+                .Select(text => string.IsNullOrEmpty(text) ? new string[0] : Regex.Split(text, "<br/>|\r?\n"))
+                .ToArray();
+            return Enumerable.Range(0, Math.Max(1, columns.Max(c => c.Length))).Select(i => new PipettingSettings
             {
-                panel.Items.Add(ReportTables.CreateTextBox(name + "Text", "= Fields." + textField, 0D, 0D, width, 0.5D));
-            }
-            var htmlTextBox = new Telerik.Reporting.HtmlTextBox();
-            htmlTextBox.Name = name + "Html";
-            htmlTextBox.Value = "= Fields." + htmlField;
-            htmlTextBox.Size = new SizeU(Unit.Cm(width), Unit.Cm(0.5D));
-            panel.Items.Add(htmlTextBox);
-            return panel;
+                TabHeader = i == 0 ? tab.TabHeader : null,
+                FunctionHeader = columns[0].ElementAtOrDefault(i),
+                SetValue = columns[1].ElementAtOrDefault(i),
+                FunctionTarget = columns[2].ElementAtOrDefault(i),
+                SetValueTarget = columns[3].ElementAtOrDefault(i),
+            });
         }
 
         #endregion Methods

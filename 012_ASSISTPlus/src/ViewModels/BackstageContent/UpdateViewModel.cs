@@ -9,6 +9,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Input;
 using ASSIST_Plus.Extensions;
 using ASSIST_Plus.Logging;
+using ASSIST_Plus.Notification;
 using ASSIST_Plus.Updater;
 
 namespace ASSIST_Plus.ViewModels.BackstageContent
@@ -116,7 +117,7 @@ namespace ASSIST_Plus.ViewModels.BackstageContent
                 if (latest > Assembly.GetExecutingAssembly().GetName().Version)
                 {
                     Logger.Write(LogLevel.Info, LogMessage.UPDATE_UpdateAvailable);
-                    Globals.Instance.Notify("Notification_UpdateAvailable".GetLocalizedString(), TimeSpan.FromSeconds(10));
+                    Globals.Instance.Notify(new UpdateAvailableNotification(), TimeSpan.FromSeconds(10));
                 }
             }
             catch (Exception e)
