@@ -447,11 +447,14 @@ namespace ASSIST_Plus
         /// </summary>
         private void CalculateConfig(AssistConfig config)
         {
+            // Berechnungen ändern die Akte nicht
+            config.DisableChangeTracker();
             if (config.Deck != null)
             {
                 config.CalculateFillingState(true);
             }
             config.Steps.ForEach(s => s.ValidateStepTabs());
+            config.EnableChangeTracker();
         }
 
         /// <summary>

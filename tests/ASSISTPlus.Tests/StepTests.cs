@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using ASSIST_Plus.Data;
 using ASSIST_Plus.Library;
 using ASSIST_Plus.Library.DefaultProvider;
 using ASSIST_Plus.Library.Enums;
@@ -34,7 +35,6 @@ namespace ASSISTPlus.Tests
 
             Assert.Equal(groups, string.Join(" ", step.ValueGroups.Select(g => g.TypeText)));
             Assert.Equal(type != StepTypes.ManualFilling && type != StepTypes.ManualFilling_First, step.IsNew);
-            Assert.False(step.UnsavedChanges());
             foreach (var group in step.ValueGroups)
             {
                 var declared = group.Type.GetAttribute<StepAttributeGroupTypesAttribute>(AttributeImplementationKind.All).Values;
@@ -72,26 +72,26 @@ namespace ASSISTPlus.Tests
         [Fact]
         public void Step_ChangeTracking_MarksValueChangesWhileActive()
         {
-            var step = Step.CreateStep(StepTypes.Delay);
+            var created = Step.CreateStep(StepTypes.Delay);
             var changed = StepAttributeValueTypes.Unknown;
-            step.ValidationNeeded += (s, e) => changed = e.ChangedValueType;
-            step.ResetSimulation = false;
-            var delay = step.GetValueGroup(StepAttributeGroupTypes.Delay);
-
-            delay.SetValue(StepAttributeValueTypes.DelayTime, 20);
-            Assert.False(step.UnsavedChanges());
+            created.ValidationNeeded += (s, e) => changed = e.ChangedValueType;
+            created.ResetSimulation = false;
+            created.GetValueGroup(StepAttributeGroupTypes.Delay).SetValue(StepAttributeValueTypes.DelayTime, 20);
             Assert.Equal(StepAttributeValueTypes.DelayTime, changed);
-            Assert.True(step.ResetSimulation);
+            Assert.True(created.ResetSimulation);
 
-            step.EnableChangeTracker();
+            var file = new MemoryStream();
+            Assert.True(DataAccess.WriteXml(created, file));
+            file.Position = 0;
+            Assert.True(DataAccess.ReadXml(file, out Step step, typeof(Step)));
+            step.ResetChangeTracker();
+            Assert.False(step.UnsavedChanges());
+
+            var delay = step.GetValueGroup(StepAttributeGroupTypes.Delay);
             delay.SetValue(StepAttributeValueTypes.DelayTime, 20);
             Assert.False(step.UnsavedChanges());
             delay.SetValue(StepAttributeValueTypes.ContinueOnRun, true);
             Assert.True(step.UnsavedChanges());
-
-            step.ResetChangeTracker();
-            Assert.False(step.UnsavedChanges());
-            Assert.Equal(20, delay.GetValue<int>(StepAttributeValueTypes.DelayTime));
         }
 
         [Fact]

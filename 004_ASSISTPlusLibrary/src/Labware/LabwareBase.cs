@@ -233,6 +233,9 @@ namespace ASSIST_Plus.Library.Labware
             // must check the result before using it.
             if (DataAccess.ReadXml(filePath, out config))
             {
+                // As read from the file, the item counts as saved.
+                (config as LabwareBase)?.ResetChangeTracker();
+
                 // Check version of file
                 if (config.ConfigVersion > LabwareBase.CURRENT_VERSION)
                 {

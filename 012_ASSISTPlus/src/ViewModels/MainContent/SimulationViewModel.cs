@@ -326,9 +326,11 @@ namespace ASSIST_Plus.ViewModels.MainContent
                     }
 
                     // The reset flags are cleared after the rebuild, so applying the same
-                    // configuration again only rewinds.
+                    // configuration again only rewinds. Clearing them is no change of the program.
+                    Configuration.DisableChangeTracker();
                     Configuration.ResetSimulation = false;
                     Configuration.Steps.ForEach(s => s.ResetSimulation = false);
+                    Configuration.EnableChangeTracker();
                 }
                 else
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using ASSIST_Plus.Logic.Enums;
 using Newtonsoft.Json;
@@ -9,15 +10,18 @@ namespace ASSIST_Plus.Logic.BuisnessObjects
 {
     /// <summary>
     /// Base of every configuration object: property change notification, change tracking and a
-    /// switch for the validation. A change reported through OnPropertyChanged marks the object as
-    /// unsaved while the change tracker is active; InvokePropertyChanged only notifies.
+    /// switch for the validation. The change tracker is active unless paused (DisableChangeTracker
+    /// until EnableChangeTracker, or while a copy is filled from JSON). A change reported through
+    /// OnPropertyChanged marks the object as unsaved and a saved object as changed while the tracker
+    /// is active; InvokePropertyChanged only notifies. ResetChangeTracker, after a load or save,
+    /// makes the current state the saved one.
     /// </summary>
     public class ConfigBase : INotifyPropertyChanged, IDisposable
     {
         #region Fields
 
         protected bool _unsavedChanges;
-        protected bool _changeTrackerActive;
+        protected bool _changeTrackerActive = true;
         private ChangeStatus _currentStatus;
 
         #endregion
@@ -62,6 +66,7 @@ namespace ASSIST_Plus.Logic.BuisnessObjects
         public virtual void ResetChangeTracker()
         {
             _unsavedChanges = false;
+            CurrentStatus = ChangeStatus.Saved;
         }
 
         public virtual void EnableChangeTracker()
@@ -90,7 +95,23 @@ namespace ASSIST_Plus.Logic.BuisnessObjects
         protected void SetUnsavedChanges()
         {
             if (_changeTrackerActive)
+            {
                 _unsavedChanges = true;
+                if (CurrentStatus == ChangeStatus.Saved)
+                    CurrentStatus = ChangeStatus.Changed;
+            }
+        }
+
+        [OnDeserializing]
+        private void PauseChangeTracker(StreamingContext context)
+        {
+            _changeTrackerActive = false;
+        }
+
+        [OnDeserialized]
+        private void ResumeChangeTracker(StreamingContext context)
+        {
+            _changeTrackerActive = true;
         }
 
         #endregion
