@@ -11,7 +11,7 @@ namespace ASSIST_Plus.Logic.BuisnessObjects
     /// <summary>
     /// Base of every configuration object: property change notification, change tracking and a
     /// switch for the validation. The change tracker is active unless paused (DisableChangeTracker
-    /// until EnableChangeTracker, or while a copy is filled from JSON). A change reported through
+    /// until EnableChangeTracker, or while a step value is filled from JSON). A change reported through
     /// OnPropertyChanged marks the object as unsaved and a saved object as changed while the tracker
     /// is active; InvokePropertyChanged only notifies. ResetChangeTracker, after a load or save,
     /// makes the current state the saved one.
