@@ -600,6 +600,14 @@ namespace ASSIST_Plus.Library
             }
         }
 
+        /// <summary>
+        /// Marks the program changed after labware on the deck was placed, replaced, switched or removed.
+        /// </summary>
+        public void SetDeckContentChanged()
+        {
+            SetUnsavedChanges();
+        }
+
         public void AddStep(Step step)
         {
             Steps.Add(step);

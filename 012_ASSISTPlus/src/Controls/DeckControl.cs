@@ -782,6 +782,7 @@ namespace ASSIST_Plus.Controls
                 // Emptying PossibleSections along with the content disables the delete and switch
                 // commands for this group.
                 section.PossibleSections.Clear();
+                Globals.Instance.CurrentConfig?.SetDeckContentChanged();
                 section.InvokePropertyChanged("IsActive");
                 section.InvokePropertyChanged("ContentName");
                 section.InvokePropertyChanged("ExtendedContentName");
@@ -1446,6 +1447,7 @@ namespace ASSIST_Plus.Controls
                 }
 
                 sectionGroup.SetContent(viewModel.SelectedElement as IDeckContent, currentSelected);
+                Globals.Instance.CurrentConfig.SetDeckContentChanged();
 
                 Pair<Section, Orientation> newSelectedOrientation = sectionGroup.PossibleSections
                                                                                 .Where(s => s.Item1.Content != null)
@@ -1559,6 +1561,7 @@ namespace ASSIST_Plus.Controls
                 // content afterwards.
                 section.PossibleSections.ForEach(i => i.Item1.LabwareContent = null);
                 section.SetContent(currentSectionContent, nextSection);
+                Globals.Instance.CurrentConfig?.SetDeckContentChanged();
 
                 // Both caches are refreshed because the old section lost its content and the new
                 // one gained it.
