@@ -178,8 +178,7 @@ namespace ASSIST_Plus.Simulation {
                 return null;
             }
 
-            // A step has no mix pause.
-            return new MixConfiguration(group.GetValue<int>(StepAttributeValueTypes.MixCycles), 0, group.GetValue<int>(StepAttributeValueTypes.MixVolume));
+            return new MixConfiguration(group.GetValue<int>(StepAttributeValueTypes.MixCycles), group.GetValue<int>(StepAttributeValueTypes.MixPause), group.GetValue<int>(StepAttributeValueTypes.MixVolume));
         }
 
         /// <summary>

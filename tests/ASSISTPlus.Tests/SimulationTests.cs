@@ -64,6 +64,17 @@ namespace ASSISTPlus.Tests
         }
 
         [Fact]
+        public void GetTargetMixConfiguration_TakesThePauseOfTheMixGroup()
+        {
+            var step = Step.CreateStep(StepTypes.Mix);
+            var mix = step.GetValueGroup(StepAttributeGroupTypes.TargetMix);
+            mix.SetValue(StepAttributeValueTypes.MixActive, true);
+            mix.SetValue(StepAttributeValueTypes.MixPause, 3);
+
+            Assert.Equal(3, step.GetTargetMixConfiguration().Pause);
+        }
+
+        [Fact]
         public void Factory_RejectsAStepOfAnotherTypeOrNotInTheConfiguration()
         {
             var config = new AssistConfig();

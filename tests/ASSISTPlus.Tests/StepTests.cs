@@ -86,6 +86,19 @@ namespace ASSISTPlus.Tests
         }
 
         [Fact]
+        public void Step_TipChange_AsksForTheVolumeTabToo()
+        {
+            var step = Step.CreateStep(StepTypes.RepeatDispense);
+            StepAttributeGroupTypes[] tabs = null;
+            step.ValidationNeeded += (s, e) => tabs = e.ChangedValueType.GetAttribute<StepAttributeValueTypesAttribute>(AttributeImplementationKind.All).ValidationTabs;
+
+            step.GetValueGroup(StepAttributeGroupTypes.Tips).SetValue(StepAttributeValueTypes.TipChange, "TipChange_ModeB");
+
+            Assert.Contains(StepAttributeGroupTypes.Volume, tabs);
+            Assert.Contains(StepAttributeGroupTypes.Tips, tabs);
+        }
+
+        [Fact]
         public void TipChangeAttributeHelper_ConvertsBetweenStoredValueAndText()
         {
             Library.GetLocalizedString = key => "text " + key;

@@ -65,11 +65,11 @@ namespace ASSIST_Plus.Library.Steps.Enums
         [StepAttributeValueTypes(nameof(LastDispenseVolume), 0, typeof(int), true, true, false, StepAttributeGroupTypes.Volume)]
         LastDispenseVolume,
 
-        [StepAttributeValueTypes(nameof(LastDispenseType), "Source", typeof(string), StepAttributeGroupTypes.Volume)]
+        [StepAttributeValueTypes(nameof(LastDispenseType), "Source", typeof(string), StepAttributeGroupTypes.Volume, StepAttributeGroupTypes.Tips)]
         [DropDownValue("Source", "Source", "Tip")]
         LastDispenseType,
 
-        [StepAttributeValueTypes(nameof(LastAspirationBackTo), "Tip", typeof(string), StepAttributeGroupTypes.Volume)]
+        [StepAttributeValueTypes(nameof(LastAspirationBackTo), "Tip", typeof(string), StepAttributeGroupTypes.Volume, StepAttributeGroupTypes.Tips)]
         [DropDownValue("Tip", "Tip", "Waste")]
         LastAspirationBackTo,
 
@@ -182,7 +182,7 @@ namespace ASSIST_Plus.Library.Steps.Enums
         PreWetting,
 
         /// <summary> The index of the choice is written to the device. </summary>
-        [StepAttributeValueTypes(nameof(TipChange), "TipChange_AfterStep", typeof(string), StepAttributeGroupTypes.Tips)]
+        [StepAttributeValueTypes(nameof(TipChange), "TipChange_AfterStep", typeof(string), StepAttributeGroupTypes.Volume, StepAttributeGroupTypes.Tips)]
         [DropDownValue("TipChange_AfterStep", "TipChange_Never", "TipChange_AfterStep", "TipChange_ModeA", "TipChange_ModeB", "TipChange_ModeC")]
         TipChange,
 
