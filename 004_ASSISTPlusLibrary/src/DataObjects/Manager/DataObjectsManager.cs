@@ -1303,7 +1303,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
 
             var targetPos = targetSelection.DeckSection;
             _targetPosition = GetSection(targetPos, _deck);
-            var targetHeightList = step.GetValueGroup(StepAttributeGroupTypes.Dispense)?.GetValue<List<HeightElement>>(StepAttributeValueTypes.Heights);
+            var targetHeightList = (step.GetValueGroup(StepAttributeGroupTypes.Dispense) ?? step.GetValueGroup(StepAttributeGroupTypes.TargetMix))?.GetValue<List<HeightElement>>(StepAttributeValueTypes.Heights);
             _targetHeightsList = targetHeightList != null ? targetHeightList.Select(i => i.StartHeight).ToList() : null;
         }
 

@@ -544,12 +544,12 @@ namespace ASSIST_Plus.Library.Labware.BaseObjects
 
             switch (orientation)
             {
-                case DeckOrientation.Portrait:
-                    // Portrait keeps the column as x. Example: (3, 'B') gives (2, 1).
+                case DeckOrientation.Landscape:
+                    // Landscape keeps the column as x. Example: (3, 'B') gives (2, 1).
                     return new Pair<int, int>(collumn, row);
 
                 default:
-                    // Landscape rotates the plate: the row becomes x and columns are counted from
+                    // Portrait rotates the plate: the row becomes x and columns are counted from
                     // the other end. Example with 12 columns: (3, 'B') gives (1, 12 - 2 - 1 = 9).
                     int yOut = wellConfiguration.CollumnCount - collumn - 1;
                     return new Pair<int, int>(row, yOut);
@@ -563,13 +563,13 @@ namespace ASSIST_Plus.Library.Labware.BaseObjects
         {
             switch (orientation)
             {
-                case DeckOrientation.Portrait:
-                    // Inverse of the portrait case in ConvertToCalc. Example: (2, 1) gives (3,
+                case DeckOrientation.Landscape:
+                    // Inverse of the landscape case in ConvertToCalc. Example: (2, 1) gives (3,
                     // 'B').
                     return new Pair<int, char>(coordinatesCalc.Item1 + 1, (char)(65 + coordinatesCalc.Item2));
 
                 default:
-                    // Inverse of the landscape case; the +1 and -1 cancel. Example with 12
+                    // Inverse of the portrait case; the +1 and -1 cancel. Example with 12
                     // columns: (1, 9) gives (12 - 9 = 3, 'B').
                     int x = wellConfiguration.CollumnCount - coordinatesCalc.Item2;
                     char y = (char)(65 + coordinatesCalc.Item1);
