@@ -1305,6 +1305,8 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
             _targetPosition = GetSection(targetPos, _deck);
             var targetHeightList = (step.GetValueGroup(StepAttributeGroupTypes.Dispense) ?? step.GetValueGroup(StepAttributeGroupTypes.TargetMix))?.GetValue<List<HeightElement>>(StepAttributeValueTypes.Heights);
             _targetHeightsList = targetHeightList != null ? targetHeightList.Select(i => i.StartHeight).ToList() : null;
+            // Mix rows take this as their volume. The settings, which also set it, are read after the summary.
+            _mixStepTargetVolume = step.GetValueGroup(StepAttributeGroupTypes.TargetMix)?.GetValue<int>(StepAttributeValueTypes.MixVolume) ?? 0;
         }
 
         /// <summary>
@@ -1439,8 +1441,6 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
                         if (targetMixActive)
                         {
                             _targetMixActive = true;
-                            // Also stored in a field, because SetMixPipettingSummaryData uses it
-                            // as the per-well volume.
                             _mixStepTargetVolume = targetMixGroup?.GetValue<int>(StepAttributeValueTypes.MixVolume) ?? 0;
                             var targetMixCycles = targetMixGroup?.GetValue<int>(StepAttributeValueTypes.MixCycles) ?? 0;
                             var targetMixSpeed = targetMixGroup?.GetValue<int>(StepAttributeValueTypes.MixSpeed) ?? 0;
