@@ -40,7 +40,7 @@ namespace ASSIST_Plus.Data.Communication.ProgramData
                     return false;
                 if (cont.BottomAirGapVolume != this.BottomAirGapVolume)
                     return false;
-                if (cont.Volume != this.Volume)
+                if (!System.Collections.StructuralComparisons.StructuralEqualityComparer.Equals(cont.Volume, this.Volume))
                     return false;
                 if (cont.FirstDispense != this.FirstDispense)
                     return false;
