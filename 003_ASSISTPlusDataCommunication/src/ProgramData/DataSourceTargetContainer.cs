@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ASSIST_Plus.Data.Communication.ProgramData
 {
@@ -38,7 +39,9 @@ namespace ASSIST_Plus.Data.Communication.ProgramData
                     return false;
                 if (cont.MinHeight != this.MinHeight)
                     return false;
-                if (cont.WellPosContainer != this.WellPosContainer)
+                if (!ReferenceEquals(cont.WellPosContainer, this.WellPosContainer) &&
+                    (cont.WellPosContainer == null || this.WellPosContainer == null ||
+                     !cont.WellPosContainer.Select(w => (w.WellPosX, w.WellPosY)).SequenceEqual(this.WellPosContainer.Select(w => (w.WellPosX, w.WellPosY)))))
                     return false;
                 if (cont.MaxHeight != this.MaxHeight)
                     return false;
