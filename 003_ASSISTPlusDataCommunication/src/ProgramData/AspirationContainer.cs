@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ASSIST_Plus.Data.Communication.ProgramData
 {
@@ -16,7 +17,7 @@ namespace ASSIST_Plus.Data.Communication.ProgramData
         public List<DispAspStartEndHeightContainer> AspStartEnd { get; set; }
 
         /// <summary>
-        /// Compares every field; the height list by reference, as DispenseContainer does. Null or
+        /// Compares every field; the height list by its heights, as DispenseContainer does. Null or
         /// another type gives false.
         /// </summary>
         public override bool Equals(object obj)
@@ -34,7 +35,8 @@ namespace ASSIST_Plus.Data.Communication.ProgramData
                     return false;
                 if (cont.AspVariableHeights != this.AspVariableHeights)
                     return false;
-                if (cont.AspStartEnd != this.AspStartEnd)
+                if (!ReferenceEquals(cont.AspStartEnd, this.AspStartEnd) &&
+                    (cont.AspStartEnd == null || this.AspStartEnd == null || !cont.AspStartEnd.Select(h => (h.StartHeight, h.EndHeight)).SequenceEqual(this.AspStartEnd.Select(h => (h.StartHeight, h.EndHeight)))))
                     return false;
 
                 return true;

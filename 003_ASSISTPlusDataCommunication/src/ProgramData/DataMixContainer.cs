@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ASSIST_Plus.Data.Communication.ProgramData
 {
@@ -21,7 +22,7 @@ namespace ASSIST_Plus.Data.Communication.ProgramData
         public Int16 Mix_SubmergeDepth { get; set; }
 
         /// <summary>
-        /// Compares every field; the height list by reference. Null or another type gives false.
+        /// Compares every field; the height list by its heights. Null or another type gives false.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -40,7 +41,8 @@ namespace ASSIST_Plus.Data.Communication.ProgramData
                     return false;
                 if (cont.Mix_Cycles != this.Mix_Cycles)
                     return false;
-                if (cont.MixHeightContainer != this.MixHeightContainer)
+                if (!ReferenceEquals(cont.MixHeightContainer, this.MixHeightContainer) &&
+                    (cont.MixHeightContainer == null || this.MixHeightContainer == null || !cont.MixHeightContainer.Select(h => (h.StartHeight, h.EndHeight)).SequenceEqual(this.MixHeightContainer.Select(h => (h.StartHeight, h.EndHeight)))))
                     return false;
                 if (cont.Mix_AutomaticHeight != this.Mix_AutomaticHeight)
                     return false;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ASSIST_Plus.Data.Communication.ProgramData
 {
@@ -49,7 +50,8 @@ namespace ASSIST_Plus.Data.Communication.ProgramData
                     return false;
                 if (cont.DispenseType != this.DispenseType)
                     return false;
-                if (cont.DispStartEnd != this.DispStartEnd)
+                if (!ReferenceEquals(cont.DispStartEnd, this.DispStartEnd) &&
+                    (cont.DispStartEnd == null || this.DispStartEnd == null || !cont.DispStartEnd.Select(h => (h.StartHeight, h.EndHeight)).SequenceEqual(this.DispStartEnd.Select(h => (h.StartHeight, h.EndHeight)))))
                     return false;
                 if (cont.LastDispenseVolume != this.LastDispenseVolume)
                     return false;
