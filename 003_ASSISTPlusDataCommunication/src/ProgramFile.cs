@@ -88,12 +88,14 @@ namespace ASSIST_Plus.Data.Communication
         }
 
         /// <summary>
-        /// Uses reference identity, so two files that Equals calls equal can still have different
-        /// hash codes, and hash-based collections can treat them as distinct.
+        /// Combines name and size, matching the fields that Equals compares.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                return ((MetaData.name?.GetHashCode() ?? 0) * 397) ^ MetaData.size.GetHashCode();
+            }
         }
 
         #region Overrides
