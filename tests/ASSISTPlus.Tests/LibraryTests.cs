@@ -145,5 +145,18 @@ namespace ASSISTPlus.Tests
             Assert.True(volume > 0);
             Assert.InRange(heightOf(volume), height - 1, height + 1);
         }
+
+        // The 25 ml V-shape reservoir's height runs on where its segments meet, at 1.7 ml and
+        // 11.3 ml (volumes in 0.01 µL, heights in 0.01 mm).
+        [Fact]
+        public void FillingStateHeightHelper_VShape25HeightIsContinuousAtSegmentBorders()
+        {
+            foreach (int border in new[] { 170000, 1130000 })
+            {
+                int below = FillingStateHeightHelper.CalculateIxverenReservoirFillingHeight(ReservoirType.V_Shape_25, border - 1);
+                int at = FillingStateHeightHelper.CalculateIxverenReservoirFillingHeight(ReservoirType.V_Shape_25, border);
+                Assert.InRange(at - below, 0, 10);
+            }
+        }
     }
 }

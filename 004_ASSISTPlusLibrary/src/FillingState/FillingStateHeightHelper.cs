@@ -163,7 +163,7 @@ namespace ASSIST_Plus.Library.FillingState
                     if (vol >= 11.3)
                         h = 12.5 - (10.41 - 0.417 * vol);
                     else if (vol >= 1.7)
-                        h = 12.5 - (13.35 - 0.588 * vol);
+                        h = 12.5 - (12.35 - 0.588 * vol);
                     else if (vol > 0)
                         h = 12.5 - (14.8 - 2 * vol);
                     else h = 0;

@@ -164,8 +164,8 @@ namespace ASSIST_Plus.Library.FillingState
                 case ReservoirType.V_Shape_25:
                     if (h >= 12.5 - (10.41 - 0.417 * 11.3))
                         vol = (10.41 - (12.5 - h)) / 0.417;
-                    else if (h >= 12.5 - (13.35 - 0.588 * 1.7))
-                        vol = (13.35 - (12.5 - h)) / 0.588;
+                    else if (h >= 12.5 - (12.35 - 0.588 * 1.7))
+                        vol = (12.35 - (12.5 - h)) / 0.588;
                     else
                         vol = (14.8 - (12.5 - h)) / 2;
                     break;
