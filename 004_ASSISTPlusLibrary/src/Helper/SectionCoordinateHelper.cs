@@ -106,10 +106,10 @@ namespace ASSIST_Plus.Library.Helper
             Point calc = new();
             if (wellConfig is ReservoirWellConfiguration)
             {
-                // For reservoirs the gap terms are swapped (height gap on X, width gap on Y). This
-                // is consistent with the rotated-container handling elsewhere.
-                calc.X = position.X - wellConfig.FirstHolePosition_X - gapHeight;
-                calc.Y = position.Y - wellConfig.FirstHolePosition_Y - gapWidth;
+                // For reservoirs the width gap applies on X and the height gap on Y, matching
+                // GetWellBounds.
+                calc.X = position.X - wellConfig.FirstHolePosition_X - gapWidth;
+                calc.Y = position.Y - wellConfig.FirstHolePosition_Y - gapHeight;
             }
             else
             {
