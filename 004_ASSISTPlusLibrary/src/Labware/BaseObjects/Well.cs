@@ -152,6 +152,10 @@ namespace ASSIST_Plus.Library.Labware.BaseObjects
                 }
 
                 this._orientation = value;
+                if (this._coordinatesReal != null)
+                {
+                    this._coordinatesCalc = null;
+                }
                 // Notifications for both coordinate pairs go out before Orientation itself, since
                 // both depend on it.
                 this.OnPropertyChanged(nameof(CoordinatesReal));
@@ -610,7 +614,9 @@ namespace ASSIST_Plus.Library.Labware.BaseObjects
 
                 //Prüfung von Grundlegenden Eigenschaften 
                 if (objToCompare.Orientation != this.Orientation ||
-                    !Equals(objToCompare._coordinatesReal, this._coordinatesReal))
+                    (this.Orientation.HasValue
+                        ? !Equals(objToCompare.CoordinatesReal, this.CoordinatesReal)
+                        : !Equals(objToCompare._coordinatesReal, this._coordinatesReal) || !Equals(objToCompare._coordinatesCalc, this._coordinatesCalc)))
                 {
                     return false;
                 }
@@ -630,7 +636,7 @@ namespace ASSIST_Plus.Library.Labware.BaseObjects
         {
             // Reading the property here computes and caches the real coordinates, and needs
             // Orientation for wells built from grid coordinates.
-            return this.CoordinatesReal.GetHashCode();
+            return this._coordinatesReal is null && !this.Orientation.HasValue ? 0 : this.CoordinatesReal.GetHashCode();
 
         }
 
