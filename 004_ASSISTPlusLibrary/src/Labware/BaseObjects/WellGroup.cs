@@ -227,11 +227,11 @@ namespace ASSIST_Plus.Library.Labware.BaseObjects
             if (obj is WellGroup other)
             {
                 if (IdentifierWell == null && other.IdentifierWell != null) return false;
-                if (!IdentifierWell.Equals(other.IdentifierWell)) return false;
+                if (!Equals(IdentifierWell, other.IdentifierWell)) return false;
                 if (!Spacing?.Equals(other.Spacing) ?? other.Spacing != null) return false;
                 // Wells are compared in order, so the same wells in a different order do not count
                 // as equal.
-                if (!Wells.SequenceEqual(other.Wells)) return false;
+                if (Wells == null || other.Wells == null ? Wells != other.Wells : !Wells.SequenceEqual(other.Wells)) return false;
 
                 return true;
             }
@@ -452,7 +452,7 @@ namespace ASSIST_Plus.Library.Labware.BaseObjects
             // Unlike CreateWells, this also writes false values, so wells are brought fully in
             // line with the group. While the group holds Prev, the wells receive None as their
             // selection.
-            this.Wells.ForEach(well =>
+            this.Wells?.ForEach(well =>
             {
                 // With onlyPrevious set, only the IsPrevious hint is repainted.
                 if (!onlyPrevious)
