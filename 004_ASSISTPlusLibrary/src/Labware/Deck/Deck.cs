@@ -142,6 +142,7 @@ namespace ASSIST_Plus.Library.Labware.Deck
 				}
 				this._length = value;
 				OnPropertyChanged("Path");
+				OnPropertyChanged("SideViewPath");
 				OnPropertyChanged("Length");
 			}
 		}
@@ -160,6 +161,7 @@ namespace ASSIST_Plus.Library.Labware.Deck
 				}
 				this._depth = value;
 				OnPropertyChanged("Path");
+				OnPropertyChanged("SideViewPath");
 				OnPropertyChanged("Depth");
 			}
 		}
