@@ -586,6 +586,9 @@ namespace ASSIST_Plus.Library.Labware.Deck
                 
                 section.Item1.LabwareContent = dropElement as LabwareBase;
                 this.InvokePropertyChanged("CurrentSection");
+                this.InvokePropertyChanged("IsActive");
+                this.InvokePropertyChanged("ContentName");
+                this.InvokePropertyChanged("ExtendedContentName");
             }
             else
             {
@@ -595,6 +598,9 @@ namespace ASSIST_Plus.Library.Labware.Deck
                     i.LabwareContent.DisposeIfNotNull();
                     i.LabwareContent = null;
                 });
+                this.InvokePropertyChanged("IsActive");
+                this.InvokePropertyChanged("ContentName");
+                this.InvokePropertyChanged("ExtendedContentName");
             }
         }
 
