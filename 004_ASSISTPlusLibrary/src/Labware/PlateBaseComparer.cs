@@ -66,8 +66,10 @@ namespace ASSIST_Plus.Library.Labware
 			Pipette.Pipette pipette2;
 			if ((pipette1 = x as Pipette.Pipette) != null && (pipette2 = y as Pipette.Pipette) != null)
 			{
-				// Pipettes sort by channel count, then by default volume; they never reach a name
-				// comparison, so two equal pipettes give 1 and not 0.
+				// Pipettes sort by channel count, then by default volume, and then by the name
+				// when both are equal.
+				if (pipette1.Channels == pipette2.Channels && pipette1.PipetteDefaultVolume == pipette2.PipetteDefaultVolume)
+					return x.Name.CompareTo(y.Name);
 				if (pipette1.Channels == pipette2.Channels)
 					return pipette1.PipetteDefaultVolume >= pipette2.PipetteDefaultVolume ? 1 : -1;
 				return pipette1.Channels >= pipette2.Channels ? 1 : -1;
