@@ -719,7 +719,7 @@ namespace ASSIST_Plus.Library.PipettingHeights
 
             // Upper limit: top of the labware in the section, plus MAX_FROM_TOP. Example: labware
             // 15 and section depth 5 give 520.
-            int maxValue = section.Content.Measurements.HeightMM + section.Depth + MAX_FROM_TOP;
+            int maxValue = (sectionContent?.Measurements.HeightMM ?? 0) + section.Depth + MAX_FROM_TOP;
 
             return (minValue, maxValue);
         }
