@@ -17,7 +17,7 @@ namespace ASSIST_Plus.Library.PipettingHeights
 		private int _startHeight;
 		private int _endHeight;
 
-		[System.Xml.Serialization.XmlAttribute]
+		[System.Xml.Serialization.XmlElement]
 		public Pair<int, int> Well
 		{
 			get { return _well; }
