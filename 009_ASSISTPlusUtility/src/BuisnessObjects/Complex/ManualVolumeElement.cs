@@ -11,7 +11,7 @@ namespace ASSIST_Plus.Utility.BuisnessObjects.Complex
     {
         private List<Pair<int, int>> _wellCoordinates;
 
-        [XmlAttribute]
+        [XmlArray]
         public List<Pair<int, int>> WellCoordinates
         {
             get { return _wellCoordinates; }
@@ -75,6 +75,10 @@ namespace ASSIST_Plus.Utility.BuisnessObjects.Complex
                 _colorIndex = value;
                 OnPropertyChanged("ColorIndex");
             }
+        }
+
+        public ManualVolumeElement()
+        {
         }
 
         /// <summary>

@@ -4,14 +4,14 @@ using ASSIST_Plus.Logic.BuisnessObjects;
 namespace ASSIST_Plus.Utility.BuisnessObjects.Complex
 {
     /// <summary>
-    /// Volume assigned to a single well, compared by value. It has no parameterless constructor.
+    /// Volume assigned to a single well, compared by value.
     /// </summary>
     public class VolumeElement : ConfigBase
     {
         private Pair<int, int> _well;
         private int _volume;
 
-        [XmlAttribute]
+        [XmlElement]
         public Pair<int, int> Well
         {
             get { return _well; }
@@ -29,6 +29,10 @@ namespace ASSIST_Plus.Utility.BuisnessObjects.Complex
             {
                 if (_volume == value) return; _volume = value; OnPropertyChanged("Volume");
             }
+        }
+
+        public VolumeElement()
+        {
         }
 
         public VolumeElement(Pair<int, int> coordinate, int volume = 0)
