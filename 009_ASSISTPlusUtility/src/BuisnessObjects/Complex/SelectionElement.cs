@@ -27,7 +27,7 @@ namespace ASSIST_Plus.Utility.BuisnessObjects.Complex
             }
         }
 
-        [XmlAttribute]
+        [XmlArray]
         public List<Pair<int, int>> Wells
         {
             get { return _wells; }
