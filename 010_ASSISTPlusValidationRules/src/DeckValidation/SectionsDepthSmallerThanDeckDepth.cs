@@ -11,9 +11,9 @@ namespace ASSIST_Plus.Validation.Rules.DeckValidation
     {
         public override IRuleResult Invoke()
         {
-            // Strictly greater: a section as deep as the deck fails. Max throws on an empty
-            // section list.
-            return new RuleResult(this.Model.Depth > this.Model.Sections.Max(s => s.Depth),
+            // Strictly greater: a section as deep as the deck fails. An empty
+            // section list passes.
+            return new RuleResult(!this.Model.Sections.Any() || this.Model.Depth > this.Model.Sections.Max(s => s.Depth),
                 "Validation_Deck_DepthMustBeGreaterThanSectionDepth");
         }
     }
