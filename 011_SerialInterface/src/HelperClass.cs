@@ -40,8 +40,8 @@ namespace SerialInterface
                 }
 
                 // One file per day and postfix; the date text follows the current culture's short
-                // date format.
-                string date = DateTime.Today.ToShortDateString();
+                // date format, with path separators replaced by dashes.
+                string date = DateTime.Today.ToShortDateString().Replace('/', '-').Replace('\\', '-');
 
                 using (FileStream stream = File.Open(@"Logs\EVBEDOR - " + date + "_" + postfix + ".txt", FileMode.Append))
                 {
