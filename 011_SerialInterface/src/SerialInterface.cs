@@ -125,11 +125,14 @@ namespace SerialInterface
             {
                 if (InWork == null)//ask if the device is idle
                 {
-                    if (CommandBuffer.Count > 0)
+                    lock (CommandBuffer)
                     {
-                        //Get the oldess command out of the buffer
-                        //and sends it to the device
-                        InWork = CommandBuffer.Dequeue();
+                        if (CommandBuffer.Count > 0)
+                        {
+                            //Get the oldess command out of the buffer
+                            //and sends it to the device
+                            InWork = CommandBuffer.Dequeue();
+                        }
                     }
                 }
 
@@ -191,12 +194,15 @@ namespace SerialInterface
         /// <param name="sender"></param>
         private void OnTimeout(object sender)
         {
-            TimeoutTimer.Stop();
-            // A timeout drops every queued command as well as the current one, and the error is
-            // reported with the command that timed out.
-            ClearSendBuffer();
-            DetectedError?.Invoke("SerialInterface", InWork, ErrorCode.Timeout);
-            InWork = null;
+            lock (m_lock)
+            {
+                TimeoutTimer.Stop();
+                // A timeout drops every queued command as well as the current one, and the error is
+                // reported with the command that timed out.
+                ClearSendBuffer();
+                DetectedError?.Invoke("SerialInterface", InWork, ErrorCode.Timeout);
+                InWork = null;
+            }
         }
 
         /// <summary>
@@ -208,51 +214,53 @@ namespace SerialInterface
         {
             StdProtocol.ResponseMessage resp = null;
 
-            // Drains every available byte through the parser; only the result for the last byte is
-            // kept, so a completed response followed by more bytes in the same event is lost if
-            // the parser then returns null.
+            // Drains every available byte through the parser; the last completed response is
+            // kept, even if more bytes follow it in the same event.
             while (SerialPort.IsOpen && SerialPort.BytesToRead > 0)
             {
                 char ch = (char)SerialPort.ReadByte();
-                resp = ProtocolObject.GetResponse(ch);
+                resp = ProtocolObject.GetResponse(ch) ?? resp;
             }
 
             if (resp != null)
             {
                 // Any complete response stops the timeout, even if no command is in work.
                 TimeoutTimer.Stop();
-                if (InWork != null)
+                lock (m_lock)
                 {
-                    // The 5000 passed here is only the response's timeout field; it is not used to
-                    // restart the timer.
-                    var response = new RequestResponsedata(resp.messageTyp, resp.data, 5000)
+                    if (InWork != null)
                     {
-                        errorcode = resp.errorCode
-                    };
+                        // The 5000 passed here is only the response's timeout field; it is not used to
+                        // restart the timer.
+                        var response = new RequestResponsedata(resp.messageTyp, resp.data, 5000)
+                        {
+                            errorcode = resp.errorCode
+                        };
 
-                    lock (m_lock)
-                    {
-                        InWork.DeserializeData(response);
-                        // States other than Response, ErrorMessageData and ErrorUnknownDevice
-                        // leave InWork set, so the next Work call may resend it if its state is
-                        // Request.
-                        if (InWork.State == Commands.CommandState.Response)
+                        lock (m_lock)
                         {
-                            ReceivedAnswer?.Invoke("SerialInterface", InWork);
-                            InWork = null;
-                        }
-                        else
-                        {
-                            if (InWork.State == Commands.CommandState.ErrorMessageData)
+                            InWork.DeserializeData(response);
+                            // States other than Response, ErrorMessageData and ErrorUnknownDevice
+                            // leave InWork set, so the next Work call may resend it if its state is
+                            // Request.
+                            if (InWork.State == Commands.CommandState.Response)
                             {
-                                DetectedError?.Invoke("SerialInterface", InWork, ErrorCode.Messageerror);
+                                ReceivedAnswer?.Invoke("SerialInterface", InWork);
                                 InWork = null;
                             }
-                            else if (InWork.State == CommandState.ErrorUnknownDevice)
+                            else
                             {
-                                // An unknown device is reported to callers as a timeout.
-                                DetectedError?.Invoke("SerialInterface", InWork, ErrorCode.Timeout);
-                                InWork = null;
+                                if (InWork.State == Commands.CommandState.ErrorMessageData)
+                                {
+                                    DetectedError?.Invoke("SerialInterface", InWork, ErrorCode.Messageerror);
+                                    InWork = null;
+                                }
+                                else if (InWork.State == CommandState.ErrorUnknownDevice)
+                                {
+                                    // An unknown device is reported to callers as a timeout.
+                                    DetectedError?.Invoke("SerialInterface", InWork, ErrorCode.Timeout);
+                                    InWork = null;
+                                }
                             }
                         }
                     }
@@ -370,7 +378,10 @@ namespace SerialInterface
         {
             // Commands may be queued while the port is closed; Work leaves them waiting until
             // OpenPort starts it again.
-            CommandBuffer.Enqueue(request);
+            lock (CommandBuffer)
+            {
+                CommandBuffer.Enqueue(request);
+            }
             StartWork();
         }
 
@@ -379,7 +390,10 @@ namespace SerialInterface
         /// </summary>
         public void ClearSendBuffer()
         {
-            CommandBuffer.Clear();
+            lock (CommandBuffer)
+            {
+                CommandBuffer.Clear();
+            }
         }
 
         #region -- IDisposable Implementation --
