@@ -257,13 +257,17 @@ namespace SerialInterface
                     // Only Bluetooth ports that are not ignored and whose long name is not on the
                     // caller's ignore list are probed for range.
                     var btPorts = PortDictionary.Values.Where(p => p.Type == Port.PortType.Bluetooth && !p.Ignored && !ignoredPorts.Contains(p.LongPortName)).Select(p => p.PortName).ToList();
+                    foreach (var probed in PortDictionary.Values.Where(p => btPorts.Contains(p.PortName)))
+                    {
+                        probed.IsInRange = false;
+                    }
                     foreach (var port in GetPortsWhereBtDeviceIsNearby(btPorts))
                     {
                         var serialPort = PortDictionary.Values.Where(p => GetShortPortName(port) == p.PortName).FirstOrDefault();
                         if (serialPort != null)
                         {
-                            // IsInRange is only ever set to true here, never reset, so a port
-                            // stays listed once it has been found in range.
+                            // IsInRange is cleared for every probed port before the scan and set
+                            // to true here only for ports found in range.
                             serialPort.IsInRange = true;
                         }
                     }
@@ -309,12 +313,8 @@ namespace SerialInterface
             btDeviceList.Clear();
             foreach (var port in btPorts)
             {
-                if (CreateAndOpenSerialInterface(port))
-                {
-                    // Probing stops at the first port that opens, so at most one Bluetooth port is
-                    // marked in range per scan.
-                    break;
-                }
+                // Every eligible port is probed, so each nearby Bluetooth port is marked in range.
+                CreateAndOpenSerialInterface(port);
             }
             return btDeviceList;
         }
