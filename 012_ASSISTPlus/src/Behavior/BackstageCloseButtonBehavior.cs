@@ -22,9 +22,9 @@ namespace ASSIST_Plus.Behavior
 
         public BackstageCloseButtonBehavior() : base()
         {
-            // This subscribes to the global singleton and never unsubscribes, so the singleton
-            // keeps this behavior alive.
-            Globals.Instance.PropertyChanged += Instance_PropertyChanged;
+            // This subscribes to the global singleton weakly, so the singleton does not keep this
+            // behavior alive.
+            System.ComponentModel.PropertyChangedEventManager.AddHandler(Globals.Instance, Instance_PropertyChanged, string.Empty);
         }
 
         protected override void OnAttached()
