@@ -156,6 +156,10 @@ namespace ASSIST_Plus.Behavior
                 else
                 {
                     // Insert at position
+                    if (container.Source != null && !container.Source.Equals(sender))
+                    {
+                        step = Step.CreateStep(step.Type);
+                    }
                     Globals.Instance.CurrentConfig.InsertStep(step, dropIndex);
 
                     // Focus and select added item
