@@ -315,7 +315,11 @@ namespace ASSIST_Plus.Controls
             if (SelectedSection != null && CanSelectSection)
             {
                 DeckControl_Footprint.Children.OfType<DeckSectionControl>().ForEach(i => i.IsSelected = false);
-                DeckControl_Footprint.Children.OfType<DeckSectionControl>().FirstOrDefault(i => i.Section == SelectedSection).IsSelected = true;
+                DeckSectionControl selectedControl = DeckControl_Footprint.Children.OfType<DeckSectionControl>().FirstOrDefault(i => i.Section == SelectedSection);
+                if (selectedControl != null)
+                {
+                    selectedControl.IsSelected = true;
+                }
             }
 
             Loaded += DeckControl_Loaded;
@@ -589,10 +593,11 @@ namespace ASSIST_Plus.Controls
                                                                        new Size(c.Section.Length, c.Section.Width));
                                         // Rect.Intersect returns Rect.Empty only when the
                                         // rectangles are apart. Sections that merely share an edge
-                                        // give a zero-size rectangle and still count as
+                                        // give a zero-size rectangle and do not count as
                                         // overlapping, e.g. one at X 0 with Length 100 and another
                                         // at X 100.
-                                        return Rect.Intersect(currentSection, compareSection) != Rect.Empty;
+                                        Rect overlap = Rect.Intersect(currentSection, compareSection);
+                                        return overlap.Width > 0 && overlap.Height > 0;
                                     }
 
                                     return false;
@@ -1533,6 +1538,10 @@ namespace ASSIST_Plus.Controls
             if (obj is SectionGroup section)
             {
                 int currentOrientation = section.PossibleSections.FindIndex(s => s.Item1.Content != null && s.Item1.ContentOrientation == s.Item2);
+                if (currentOrientation < 0)
+                {
+                    return;
+                }
                 var currentSection = section.PossibleSections[currentOrientation];
 
                 IDeckContent currentSectionContent = section.PossibleSections[currentOrientation].Item1.Content;
