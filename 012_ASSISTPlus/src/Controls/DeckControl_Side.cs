@@ -102,6 +102,14 @@ namespace ASSIST_Plus.Controls
 
         private void DeckSections_CollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
         {
+            if (args.NewItems != null)
+            {
+                foreach (Section section in args.NewItems)
+                {
+                    section.PropertyChanged -= Section_PropertyChanged;
+                    section.PropertyChanged += Section_PropertyChanged;
+                }
+            }
             CreateSections();
         }
 
@@ -145,7 +153,7 @@ namespace ASSIST_Plus.Controls
                 // Both queries are lazy and are evaluated again when enumerated below;
                 // removeControls reads the existingSections snapshot, not the live Children
                 // collection, so removing while iterating is allowed.
-                IEnumerable<DeckSectionSideViewControl> removeControls = existingSections.Where(c => c.Section.Content == null);
+                IEnumerable<DeckSectionSideViewControl> removeControls = existingSections.Where(c => c.Section.Content == null || !Deck.Sections.Any(s => s.Equals(c.Section)));
                 // A section already shown is matched by Equals, so a section whose content was
                 // swapped for other labware keeps its existing control and is not re-placed.
                 IEnumerable<Section> addSections = Deck.Sections.Where(s => s.Content != null && !existingSections.Any(c => c.Section.Equals(s)));
