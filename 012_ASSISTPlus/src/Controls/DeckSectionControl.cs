@@ -200,9 +200,9 @@ namespace ASSIST_Plus.Controls
             {
                 if (e.NewValue is bool isSelected)
                 {
-                    // DeckControl is dereferenced without a null check, so selection must only
-                    // change while the control is in the deck's tree.
-                    if (control.DeckControl.ShowPreviewMode)
+                    // DeckControl is null while the control is outside the deck's tree, and then
+                    // no border is updated.
+                    if (control.DeckControl?.ShowPreviewMode == true)
                     {
                         if (control._deckCanvas != null)
                         {
