@@ -66,15 +66,14 @@ namespace ASSIST_Plus.Controls.Simulation
 				nextAnimationStart = nextAnimationStart.Add(leftDuration > bottomDuration ? leftDuration : bottomDuration).Add(FluidExchange.TurnaroundDelay);
 				return Tuple.Create(leftAnimation, bottomAnimation);
 			}).ToList();
-			// The return move starts after the last horizontal move ends plus one turnaround
-			// delay; with no touch positions lastAnimation is null and this throws.
-			var lastAnimation = pairs.LastOrDefault()?.Item1;
+			// The return move starts after the longer of the last two axis moves ends plus one
+			// turnaround delay; with no touch positions the last position is null and this throws.
 			var returnAnimation = new DoubleAnimation
 			{
 				From = this.TipTouchPositions.LastOrDefault()?.Item2,
 				To = this.ReturnPosition.Item2,
 				Duration = TimeSpan.FromSeconds(Math.Abs(this.TipTouchPositions.LastOrDefault().Item2 - this.ReturnPosition.Item2) / FluidExchange.Speed),
-				BeginTime = lastAnimation.BeginTime + lastAnimation.Duration.TimeSpan + FluidExchange.TurnaroundDelay,
+				BeginTime = nextAnimationStart,
 				AccelerationRatio = 0.2,
 				DecelerationRatio = 0.2
 			};
