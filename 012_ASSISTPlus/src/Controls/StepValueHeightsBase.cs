@@ -871,6 +871,10 @@ namespace ASSIST_Plus.Controls
             {
                 _elementRangeValues = HeightCalculationHelper.GetElementRange(CurrentStep, ValueStepGroup, Globals.Instance.CurrentConfig);
                 _bottomDistanceRangeValues = HeightCalculationHelper.GetBottomDistanceRange(Globals.Instance.CurrentConfig, CurrentSection.Content);
+                OnPropertyChanged(nameof(ElementBottom));
+                OnPropertyChanged(nameof(ElementHeight));
+                OnPropertyChanged(nameof(BottomDistanceMin));
+                OnPropertyChanged(nameof(BottomDistanceMax));
             }
         }
 
@@ -971,6 +975,8 @@ namespace ASSIST_Plus.Controls
             CurrentStep = null;
 
             DeckSectionStepGroup = null;
+
+            ValueStepGroup = null;
 
             ResizedCommand = null;
 
