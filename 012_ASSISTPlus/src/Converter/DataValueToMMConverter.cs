@@ -30,7 +30,7 @@ namespace ASSIST_Plus.Converter
             if (!double.TryParse(value.ToString(), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, NumberFormatInfo.CurrentInfo, out result))
                 double.TryParse(value.ToString(), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out result);
             // The cast truncates toward zero. For example, 1.239 becomes 123, not 124.
-            return (int)(result * 100);
+            return (int)((decimal)result * 100);
         }
     }
 }
