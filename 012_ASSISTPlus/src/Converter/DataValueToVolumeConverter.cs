@@ -83,7 +83,7 @@ namespace ASSIST_Plus.Converter
                     | System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture.NumberFormat, out nr);
 
             // The cast truncates, e.g. 1.239 becomes 123. A null value throws.
-            retVal = (int)(nr * 100);
+            retVal = (int)((decimal)nr * 100);
 
 
             if (parameter != null && parameter is string && parameter.ToString().Equals("ml"))
