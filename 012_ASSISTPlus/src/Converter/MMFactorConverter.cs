@@ -14,9 +14,9 @@ namespace ASSIST_Plus.Converter
         public object Convert(object value, Type targetType, object parameter,
            CultureInfo culture)
         {
-            // The parameter is parsed with the current culture.
+            // The parameter is parsed with the invariant culture.
             if ((parameter as string) is string pStr && !string.IsNullOrWhiteSpace(pStr)
-                && double.TryParse(pStr, out double mult))
+                && double.TryParse(pStr, NumberStyles.Float, CultureInfo.InvariantCulture, out double mult))
                 return Measurements.CalcPixel((int)value, mult);
 
             return ((int)value) * 0.05;
