@@ -45,9 +45,8 @@ namespace ASSIST_Plus.Converter
                     else
                     {
 
-                        // A null group here throws NullReferenceException, which the catch below
-                        // does not handle.
-                        if (attributeGroups.Any(v => v.Value.Count > 0))
+                        // A null group here counts as empty, as in the other branches.
+                        if (attributeGroups.Any(v => v.Value?.Count > 0))
                         {
                             fixit = true;
                         }
