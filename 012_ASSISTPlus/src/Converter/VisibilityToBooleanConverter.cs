@@ -26,11 +26,11 @@ namespace ASSIST_Plus.Converter
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // ConvertBack returns a bool, not a Visibility. It throws if value is not a
-            // Visibility.
+            // ConvertBack returns a Visibility. It throws if value is not a
+            // bool.
             return parameter?.ToString().ToLower() == "inverse" 
-                ? (Visibility)value != Visibility.Visible 
-                : (Visibility)value == Visibility.Visible;
+                ? ((bool)value ? Visibility.Collapsed : Visibility.Visible) 
+                : ((bool)value ? Visibility.Visible : Visibility.Collapsed);
         }
     }
 }
