@@ -86,6 +86,8 @@ namespace ASSIST_Plus.Utils
                         Logger.Exception(e, LogMessage.VALIDATION_ErrorOccured);
 
                         _ = Globals.Instance.ShowError(null, new ErrorKeyEventArgs("Validation_ErrorOccured", false, true, false, null));
+
+                        await Task.Delay(_delay);
                     }
                 }
                 // ReSharper disable once FunctionNeverReturns
