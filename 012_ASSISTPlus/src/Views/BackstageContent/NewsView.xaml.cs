@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
@@ -152,8 +153,8 @@ namespace ASSIST_Plus.Views.BackstageContent
         }
 
         /// <summary>
-        /// Attaches load handlers to the first slide's container, then unsubscribes. So this runs
-        /// only on the first change that leaves at least one item.
+        /// Attaches load handlers to the first slide's container, then unsubscribes. If that container
+        /// is not generated yet, it waits for the generator and tries again.
         /// </summary>
         private void Images_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
@@ -166,9 +167,28 @@ namespace ASSIST_Plus.Views.BackstageContent
                     var img = FindVisualChild<Image>(container);
                     container.Loaded += Container_Loaded;
                     container.Unloaded += Container_Unloaded;
+                    if (container.IsLoaded)
+                    {
+                        Container_Loaded(container, null);
+                    }
+                }
+                else
+                {
+                    SlideShowItemsControl.ItemContainerGenerator.StatusChanged -= ItemContainerGenerator_StatusChanged;
+                    SlideShowItemsControl.ItemContainerGenerator.StatusChanged += ItemContainerGenerator_StatusChanged;
+                    return;
                 }
 
                 (DataContext as MainStarterWindowViewModel).Images.CollectionChanged -= Images_CollectionChanged;
+            }
+        }
+
+        private void ItemContainerGenerator_StatusChanged(object sender, EventArgs e)
+        {
+            if (SlideShowItemsControl.ItemContainerGenerator.Status == GeneratorStatus.ContainersGenerated)
+            {
+                SlideShowItemsControl.ItemContainerGenerator.StatusChanged -= ItemContainerGenerator_StatusChanged;
+                Images_CollectionChanged(this, null);
             }
         }
 
