@@ -47,21 +47,17 @@ namespace ASSIST_Plus.Controls
             Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_StepValueChanged_Start, "OnStepValueChanged");
 
             var control = d as StepValueToggleControl;
-            #region Bug 18: Check Box lebel Issue in Step Edit Screen fix
-
-            var item = control;
-            if (control != null && item.StepValue != null)
+            if (control != null && control.StepValue != null)
             {
                 // Texts and Value are taken only when the value's type carries
                 // CheckBoxValueAttribute. Otherwise, or when StepValue is null, the previous
                 // attribute and Value stay as they were.
-                var attribute = item.StepValue.Type.GetAttribute<CheckBoxValueAttribute>();
+                var attribute = control.StepValue.Type.GetAttribute<CheckBoxValueAttribute>();
                 if (attribute != null)
                 {
-                    item.CheckBoxValueAttribute = attribute;
-                    item.Value = item.StepValue.GetValue<bool>();
+                    control.CheckBoxValueAttribute = attribute;
+                    control.Value = control.StepValue.GetValue<bool>();
                 }
-                #endregion
             }
             Logger.Write(LogLevel.Debug, LogMessage.CONTROLS_StepValueChanged_End, "OnStepValueChanged");
         }

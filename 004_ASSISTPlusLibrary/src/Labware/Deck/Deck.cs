@@ -95,7 +95,7 @@ namespace ASSIST_Plus.Library.Labware.Deck
 		public  int MinLength { get; } = MIN_LENGTH;
 
 		[XmlIgnore]
-		public int InnerMaxWidth { get; } = 50;
+		public int InnerMaxWidth { get; } = INNER_WIDTH_MAX;
 
 		public Deck()
 		{
@@ -189,7 +189,7 @@ namespace ASSIST_Plus.Library.Labware.Deck
 		}
 
 		[XmlIgnore]
-		public int InnerMinWidth { get; } = 0;
+		public int InnerMinWidth { get; } = INNER_WIDTH_MIN;
 
 		public int InnerWidth
 		{
