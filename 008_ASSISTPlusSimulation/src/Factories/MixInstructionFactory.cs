@@ -65,7 +65,7 @@ namespace ASSIST_Plus.Simulation.Factories
             if (targets == null)
                 return Tuple.Create(Enumerable.Empty<IInstruction>(), hasTip);
 
-            var pipettePosition = Config.GetTargetChannels(Step);
+            var targetChannels = Config.GetTargetChannels(Step);
             var mix = Step.GetTargetMixConfiguration();
             var mixLeveling = Step.GetTargetMixLeveling();
             var tipTouch = Step.GetTipTouch();
@@ -84,14 +84,14 @@ namespace ASSIST_Plus.Simulation.Factories
                     hasTip = true;
                 }
 
-                instructions.Add(new MoveToInstruction(target, pipettePosition));
+                instructions.Add(new MoveToInstruction(target, targetChannels));
 
                 // Leveling is matched to the well by column and row; when no entry matches,
                 // FirstOrDefault passes null to the mix instruction. With mixing off there is no
                 // mix configuration and so no mix instruction.
                 var leveling = mixLeveling.FirstOrDefault(l => l.Well.Item1 == target.Column && l.Well.Item2 == target.Row);
                 if (mix != null)
-                    instructions.Add(new MixInstruction(target, pipettePosition, leveling, mix, true));
+                    instructions.Add(new MixInstruction(target, targetChannels, leveling, mix, true));
 
                 // In ModeA the tip is ejected after every target, so the next target loads a fresh
                 // one.

@@ -66,8 +66,8 @@ namespace ASSIST_Plus.Simulation.Factories
             if (sources == null || target == null)
                 return Tuple.Create(Enumerable.Empty<IInstruction>(), hasTip);
 
-            var pipettePositionSource = Config.GetSourceChannels(Step);
-            var pipettePositionTarget = Config.GetTargetChannels(Step);
+            var sourceChannels = Config.GetSourceChannels(Step);
+            var targetChannels = Config.GetTargetChannels(Step);
 
             var levelingAspirate = Step.GetAspirationLeveling();
             var levelingDispense = Step.GetDispenseLeveling();
@@ -141,19 +141,19 @@ namespace ASSIST_Plus.Simulation.Factories
 
                 foreach (var source in currentSources)
                 {
-                    instructions.Add(new MoveToInstruction(source.Item1, pipettePositionSource));
+                    instructions.Add(new MoveToInstruction(source.Item1, sourceChannels));
 
                     if (sourceMix != null)
                     {
                         var leveling = sourceMixLeveling.FirstOrDefault(l => l.Well.Item1 == source.Item1.Column && l.Well.Item2 == source.Item1.Row);
-                        instructions.Add(new MixInstruction(source.Item1, pipettePositionSource, leveling, sourceMix, false));
+                        instructions.Add(new MixInstruction(source.Item1, sourceChannels, leveling, sourceMix, false));
                     }
 
                     var levelingAspiration = levelingAspirate.FirstOrDefault(l => l.Well.Item1 == source.Item1.Column && l.Well.Item2 == source.Item1.Row);
-                    instructions.Add(new AspirateInstruction(source.Item1, pipettePositionSource, source.Item2, levelingAspiration, true));
+                    instructions.Add(new AspirateInstruction(source.Item1, sourceChannels, source.Item2, levelingAspiration, true));
                 }
 
-                instructions.Add(new MoveToInstruction(target, pipettePositionTarget));
+                instructions.Add(new MoveToInstruction(target, targetChannels));
 
                 // The batch's positions in the original list select the dispense leveling: the
                 // start height comes from the first source, the end height from the last, and a
@@ -164,11 +164,11 @@ namespace ASSIST_Plus.Simulation.Factories
                     levelingDispense.ElementAtOrDefault(firstIndex)?.StartHeight ?? 0,
                     levelingDispense.ElementAtOrDefault(lastIndex)?.EndHeight ?? 0);
 
-                instructions.Add(new DispenseInstruction(target, pipettePositionTarget, volume, dispenseLeveling, tipTouch.Type == TipTouchType.None));
+                instructions.Add(new DispenseInstruction(target, targetChannels, volume, dispenseLeveling, tipTouch.Type == TipTouchType.None));
 
                 if (tipTouch.Type != TipTouchType.None)
                 {
-                    instructions.Add(new TipTouchInstruction(target, pipettePositionTarget, tipTouch));
+                    instructions.Add(new TipTouchInstruction(target, targetChannels, tipTouch));
                 }
 
                 // In ModeA the tip is ejected after each batch, not after each source.

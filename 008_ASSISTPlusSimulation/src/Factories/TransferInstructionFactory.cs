@@ -67,8 +67,8 @@ namespace ASSIST_Plus.Simulation.Factories
             if (sources == null || targets == null)
                 return Tuple.Create(Enumerable.Empty<IInstruction>(), hasTip);
 
-            var pipettePositionSource = Config.GetSourceChannels(Step);
-            var pipettePositionTarget = Config.GetTargetChannels(Step);
+            var sourceChannels = Config.GetSourceChannels(Step);
+            var targetChannels = Config.GetTargetChannels(Step);
 
             var levelingsAspirate = Step.GetAspirationLeveling();
             var levelingDispense = Step.GetDispenseLeveling();
@@ -99,37 +99,37 @@ namespace ASSIST_Plus.Simulation.Factories
                     hasTip = true;
                 }
 
-                instructions.Add(new MoveToInstruction(source, pipettePositionSource));
+                instructions.Add(new MoveToInstruction(source, sourceChannels));
 
                 // Source mixing before aspiration happens only when a source mix configuration
                 // exists.
                 if (sourceMix != null)
                 {
                     var leveling = sourceMixLeveling.FirstOrDefault(l => l.Well.Item1 == source.Column && l.Well.Item2 == source.Row);
-                    instructions.Add(new MixInstruction(source, pipettePositionSource, leveling, sourceMix, false));
+                    instructions.Add(new MixInstruction(source, sourceChannels, leveling, sourceMix, false));
                 }
 
                 var levelingAspirate = levelingsAspirate.FirstOrDefault(l => l.Well.Item1 == source.Column && l.Well.Item2 == source.Row);
-                instructions.Add(new AspirateInstruction(source, pipettePositionSource, volume, levelingAspirate, true));
+                instructions.Add(new AspirateInstruction(source, sourceChannels, volume, levelingAspirate, true));
 
-                instructions.Add(new MoveToInstruction(target, pipettePositionTarget));
+                instructions.Add(new MoveToInstruction(target, targetChannels));
 
                 var levelingDispens = levelingDispense.FirstOrDefault(l => l.Well.Item1 == target.Column && l.Well.Item2 == target.Row);
                 // The last flag is true only when neither a target mix nor a tip touch follows the
                 // dispense, so that it is set on the final liquid action at the target.
-                instructions.Add(new DispenseInstruction(target, pipettePositionTarget, volume, levelingDispens, tipTouch.Type == TipTouchType.None && targetMix == null));
+                instructions.Add(new DispenseInstruction(target, targetChannels, volume, levelingDispens, tipTouch.Type == TipTouchType.None && targetMix == null));
 
                 if (targetMix != null)
                 {
                     var leveling = targetMixLeveling.FirstOrDefault(l => l.Well.Item1 == target.Column && l.Well.Item2 == target.Row);
                     // After a target mix the flag is set only when no tip touch follows, which
                     // keeps it on whichever action comes last.
-                    instructions.Add(new MixInstruction(target, pipettePositionTarget, leveling, targetMix, tipTouch.Type == TipTouchType.None));
+                    instructions.Add(new MixInstruction(target, targetChannels, leveling, targetMix, tipTouch.Type == TipTouchType.None));
                 }
 
                 if (tipTouch.Type != TipTouchType.None)
                 {
-                    instructions.Add(new TipTouchInstruction(target, pipettePositionTarget, tipTouch));
+                    instructions.Add(new TipTouchInstruction(target, targetChannels, tipTouch));
                 }
 
                 // In ModeA each source/target pair gets its own tip, which prevents carry-over
