@@ -39,13 +39,13 @@ namespace ASSIST_Plus.Validation.Rules.Steps.MixingValidation
                 var selectionElement = paramGroup.GetValue<SelectionElement>(StepAttributeValueTypes.Selection) ?? new SelectionElement();
                 // The mix group stores no switch to ignore the volume check: the volume is checked
                 // whenever the mix is active.
-                var volumeCheckEnabled = mixGroup.GetValue<bool>(StepAttributeValueTypes.MixActive);
-                if (volumeCheckEnabled)
+                var mixActive = mixGroup.GetValue<bool>(StepAttributeValueTypes.MixActive);
+                if (mixActive)
                 {
                     var section = _config.Deck.GetConfigDeckSection(selectionElement);
                     // When no filling state exists for the section, the volume cannot be known and
                     // the rule passes.
-                    if (section != null && !_config.FillingStateInformation.IsNullOrEmpty() && _config.FillingStateInformation.TryGetValue(section, out Well[,] fileStates))
+                    if (section != null && !_config.FillingStateInformation.IsNullOrEmpty() && _config.FillingStateInformation.TryGetValue(section, out Well[,] fillingStates))
                     {
                         foreach (var w in selectionElement.Wells)
                         {
@@ -58,9 +58,9 @@ namespace ASSIST_Plus.Validation.Rules.Steps.MixingValidation
                                     var coords = well.CoordinatesCalc;
                                     // Wells outside the bounds of the filling-state array are
                                     // skipped, not failed.
-                                    if (fileStates.GetLength(0) > coords.Item1 && fileStates.GetLength(1) > coords.Item2)
+                                    if (fillingStates.GetLength(0) > coords.Item1 && fillingStates.GetLength(1) > coords.Item2)
                                     {
-                                        var fillingWell = fileStates[coords.Item1, coords.Item2];
+                                        var fillingWell = fillingStates[coords.Item1, coords.Item2];
                                         if (fillingWell != null && !fillingWell.FillingStateList.IsNullOrEmpty())
                                         {
                                             // The filling state is looked up by step ID, so each

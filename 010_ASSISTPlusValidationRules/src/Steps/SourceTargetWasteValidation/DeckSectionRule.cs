@@ -26,11 +26,11 @@ namespace ASSIST_Plus.Validation.Rules.Steps.SourceTargetWasteValidation
             if (containsGroup)
             {
                 var selectionElement = (Model.GetValueGroup(_group).GetValue<SelectionElement>(StepAttributeValueTypes.Selection)) ?? new SelectionElement();
-                var sectionCount = selectionElement.DeckSection;
+                var deckSection = selectionElement.DeckSection;
                 var wells = selectionElement.Wells;
                 // A negative DeckSection, or no wells, fails the rule; zero is a valid section
                 // index.
-                return new RuleResult(sectionCount >= 0 && wells.Any(), $"Validation_Step_{_group}_DeckSection");
+                return new RuleResult(deckSection >= 0 && wells.Any(), $"Validation_Step_{_group}_DeckSection");
             }
 
             return new RuleResult(true);

@@ -42,33 +42,33 @@ namespace ASSIST_Plus.Validation.Rules.Steps.SourceTargetWasteValidation
 
                 var selectionElement = selectionGroup.GetValue<Utility.BuisnessObjects.Complex.SelectionElement>(StepAttributeValueTypes.Selection) ?? new Utility.BuisnessObjects.Complex.SelectionElement();
 
-                var value = selectionElement.Wells;
+                var wells = selectionElement.Wells;
 
-                if (section != null && value.Any())
+                if (section != null && wells.Any())
                 {
                     var list = new List<WellGroup>();
 
-                    foreach (var v in value)
+                    foreach (var v in wells)
                     {
                         var spacingInformation = new SpacingInformation(selectionElement.Spacing, section.Content.Wells, section.ContentOrientation);
 
-                        var source = new WellGroup(v, section.Content.Wells, this._config.Pipette.Channels, spacingInformation);
+                        var wellGroup = new WellGroup(v, section.Content.Wells, this._config.Pipette.Channels, spacingInformation);
 
-                        if (source.IdentifierWell != null)
+                        if (wellGroup.IdentifierWell != null)
                         {
                             // The overlap check is only against groups already accepted, so the
                             // first selection to claim a well wins and any later one sharing it
                             // fails.
-                            if (!source.Wells.IsNullOrEmpty() && (source.Wells.Count == this._config.Pipette.Channels) && !list.Any(g => source.Wells.Any(w => g.Wells.Contains(w))))
+                            if (!wellGroup.Wells.IsNullOrEmpty() && (wellGroup.Wells.Count == this._config.Pipette.Channels) && !list.Any(g => wellGroup.Wells.Any(w => g.Wells.Contains(w))))
                             {
-                                list.Add(source);
+                                list.Add(wellGroup);
                                 continue;
                             }
 
                             // A reservoir well reached as one well is accepted, because one well
                             // serves all channels there. Such groups are not added to the overlap
                             // list.
-                            if (section.Content is Reservoir && ((section.ContentOrientation == DeckOrientation.Landscape && source.Wells.Count == 1) || (section.ContentOrientation == DeckOrientation.Portrait && section.Content.Wells.CollumnCount == 1 && source.Wells.Count == 1)))
+                            if (section.Content is Reservoir && ((section.ContentOrientation == DeckOrientation.Landscape && wellGroup.Wells.Count == 1) || (section.ContentOrientation == DeckOrientation.Portrait && section.Content.Wells.CollumnCount == 1 && wellGroup.Wells.Count == 1)))
                             {
                                 continue;
                             }

@@ -22,9 +22,9 @@ namespace ASSIST_Plus.Validation.Rules.Steps.VolumeValidation
         {
             if (this.Model.Type == StepTypes.Dilute)
             {
-                var unit = this.Model.GetValueGroup(StepAttributeGroupTypes.Pipetting)?.GetValue<string>(StepAttributeValueTypes.LastAspirationBackTo);
+                var lastAspirationBackTo = this.Model.GetValueGroup(StepAttributeGroupTypes.Pipetting)?.GetValue<string>(StepAttributeValueTypes.LastAspirationBackTo);
 
-                if (!string.IsNullOrWhiteSpace(unit) && (unit == "Tip"))
+                if (!string.IsNullOrWhiteSpace(lastAspirationBackTo) && (lastAspirationBackTo == "Tip"))
                 {
                     var tipSourceChange = this.Model.GetValueGroup(StepAttributeGroupTypes.Tips)?.GetValue<string>(StepAttributeValueTypes.TipChange);
 

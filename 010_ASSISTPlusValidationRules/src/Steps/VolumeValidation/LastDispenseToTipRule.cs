@@ -26,12 +26,12 @@ namespace ASSIST_Plus.Validation.Rules.Steps.VolumeValidation
         {
             if (this.Model.Type ==  StepTypes.RepeatDispense)
             {
-                var tr = this.Model.GetValueGroup(StepAttributeGroupTypes.Pipetting);
+                var pipettingGroup = this.Model.GetValueGroup(StepAttributeGroupTypes.Pipetting);
 
-                var isTip = tr?.GetValue<string>(StepAttributeValueTypes.LastDispenseType) == "Tip";
-                var max = tr?.GetValue<int>(StepAttributeValueTypes.LastDispenseVolume) ?? 0;
+                var isTip = pipettingGroup?.GetValue<string>(StepAttributeValueTypes.LastDispenseType) == "Tip";
+                var lastDispenseVolume = pipettingGroup?.GetValue<int>(StepAttributeValueTypes.LastDispenseVolume) ?? 0;
 
-                if (isTip && max > 0)
+                if (isTip && lastDispenseVolume > 0)
                 {
                     var tipSourceChange = this.Model.GetValueGroup(StepAttributeGroupTypes.Tips)?.GetValue<string>(StepAttributeValueTypes.TipChange);
 

@@ -74,12 +74,12 @@ namespace ASSIST_Plus.Validation.Rules.Steps.VolumeValidation
 
                                                 if (volumeParameter != null)
                                                 {
-                                                    var maxVolume = volumeParameter.GetValue<int>(StepAttributeValueTypes.FirstDispenseVolume);
+                                                    var firstDispenseVolume = volumeParameter.GetValue<int>(StepAttributeValueTypes.FirstDispenseVolume);
                                                     // The last dispense volume is counted only when it
                                                     // goes back to the source. Otherwise it adds 0.
-                                                    var maxSumVolume = volumeParameter.GetValue<string>(StepAttributeValueTypes.LastDispenseType) == "Source" ? volumeParameter.GetValue<int>(StepAttributeValueTypes.LastDispenseVolume) : 0;
+                                                    var lastDispenseVolume = volumeParameter.GetValue<string>(StepAttributeValueTypes.LastDispenseType) == "Source" ? volumeParameter.GetValue<int>(StepAttributeValueTypes.LastDispenseVolume) : 0;
 
-                                                    var requiredVolume = maxVolume + maxSumVolume;
+                                                    var requiredVolume = firstDispenseVolume + lastDispenseVolume;
 
                                                     // In these reservoir layouts, one well feeds every
                                                     // channel at once. Example: 100 needed per channel

@@ -45,11 +45,11 @@ namespace ASSIST_Plus.Validation.Rules.Steps.VolumeValidation
 
                         // The group spans the wells the pipette's channels reach from this
                         // identifier well, with the selection's spacing applied.
-                        var source = new WellGroup(identifierCoords, section.Content.Wells, this._config.Pipette.Channels, spacingInformation);
+                        var wellGroup = new WellGroup(identifierCoords, section.Content.Wells, this._config.Pipette.Channels, spacingInformation);
 
-                        if (source.IdentifierWell != null && !source.Wells.IsNullOrEmpty())
+                        if (wellGroup.IdentifierWell != null && !wellGroup.Wells.IsNullOrEmpty())
                         {
-                            foreach (var w in source.Wells)
+                            foreach (var w in wellGroup.Wells)
                             {
                                 var coords = w.CoordinatesCalc;
 
@@ -95,7 +95,7 @@ namespace ASSIST_Plus.Validation.Rules.Steps.VolumeValidation
                                                     // Finds the volume entry whose well matches the
                                                     // identifier well's coordinates. No match adds 0.
                                                     var volumeElement = (plungerParameter.GetValue<List<Utility.BuisnessObjects.Complex.VolumeElement>>(StepAttributeValueTypes.DispenseVolume) ?? new List<Utility.BuisnessObjects.Complex.VolumeElement>())
-                                                       .FirstOrDefault(v => v.Well?.Item1 == source.IdentifierWell.CoordinatesCalc.Item1 && v.Well?.Item2 == source.IdentifierWell.CoordinatesCalc.Item2);
+                                                       .FirstOrDefault(v => v.Well?.Item1 == wellGroup.IdentifierWell.CoordinatesCalc.Item1 && v.Well?.Item2 == wellGroup.IdentifierWell.CoordinatesCalc.Item2);
 
                                                     if (maxWellVolume < es.EndVolume + (volumeElement?.Volume ?? 0))
                                                     {
