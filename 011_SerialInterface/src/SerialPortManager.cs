@@ -177,8 +177,7 @@ namespace SerialInterface
                 // attached to an interface that already exists.
                 if (port.Interface == null)
                 {
-                    var serialInterface = new SerialInterface(portname, new StdProtocol(), OnAnswerReceived, OnError);
-                    port.Interface = serialInterface;
+                    port.Interface = new SerialInterface(portname, new StdProtocol(), OnAnswerReceived, OnError);
                 }
 
                 return port.Interface;

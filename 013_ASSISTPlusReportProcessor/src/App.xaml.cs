@@ -135,12 +135,8 @@ namespace ASSIST_Plus.ReportProcessor
 
             if (StartupArguments.ContainsKey("out") && StartupArguments.ContainsKey("in"))
             {
-                var handleIn = StartupArguments["in"];
-                var handleOut = StartupArguments["out"];
-
-              
-                ParameterContainer.R_ServerHandleIn = handleIn;
-                ParameterContainer.R_ServerHandleOut = handleOut;
+                ParameterContainer.R_ServerHandleIn = StartupArguments["in"];
+                ParameterContainer.R_ServerHandleOut = StartupArguments["out"];
             }
             
         }

@@ -162,8 +162,7 @@ namespace ASSIST_Plus.ReportProcessor
 					{
 						Application.Current.Dispatcher.Invoke(() =>
 						{
-							SolidColorBrush brush = null;
-							brush = WellColorConverter.CreateColorBrush(WellSelection.ManualFilling, stepObject.ColorIndex);
+							SolidColorBrush brush = WellColorConverter.CreateColorBrush(WellSelection.ManualFilling, stepObject.ColorIndex);
 							System.Drawing.Color color = System.Drawing.Color.FromArgb(
 								brush.Color.A,
 								brush.Color.R,

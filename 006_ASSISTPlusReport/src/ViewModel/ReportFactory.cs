@@ -113,8 +113,8 @@ namespace ASSIST_Plus.Report.ViewModel
                     // Change date format: day, then the month name abbreviated in the passed
                     // culture, then the year, separated by ". ". Only the month name follows the
                     // culture; the order and the dots are fixed.
-                    var formattedChangedTime = currentCulture.DateTimeFormat.GetAbbreviatedMonthName(config.ChangedDate.Month);
-                    _ixverenReport.ReportParameters["dateParam"].Value = string.Format("{0}. {1}. {2}", config.ChangedDate.Day, formattedChangedTime, config.ChangedDate.Year);
+                    var changedMonthName = currentCulture.DateTimeFormat.GetAbbreviatedMonthName(config.ChangedDate.Month);
+                    _ixverenReport.ReportParameters["dateParam"].Value = string.Format("{0}. {1}. {2}", config.ChangedDate.Day, changedMonthName, config.ChangedDate.Year);
                     _ixverenReport.ReportParameters["methodLabelParam"].Value = Library.Library.GetLocalizedString("Reporting_MethodLabel");
                     _ixverenReport.ReportParameters["pipetteStepsNameParam"].Value = config.Pipette.DisplayText;
                     // Newlines become <br> so they show as line breaks in the report text. A null

@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Pipes;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using ASSIST_Plus.Library;
 using ASSIST_Plus.Logging;
@@ -118,7 +117,7 @@ namespace ASSIST_Plus.ReportInterface.IPC
             {
                 // InfoContainer is [Serializable] so BinaryFormatter can write it. The client must
                 // deserialize it with matching types.
-                var formatter = (IFormatter)new BinaryFormatter();
+                var formatter = new BinaryFormatter();
                 formatter.Serialize(info, Info);
                 var bytes = info.ToArray();
                 AssistIOBridge.WriteConsoleLog(PipeClient.DEBUG_LOGLEVEL, $"\t\tSize: {bytes.Length}");
