@@ -196,17 +196,17 @@ namespace ASSIST_Plus.Converter
             {
                 switch (_programFile.Step_Types[i])
                 {
-                    case 0: //NORMAL
-                    case 1: //NESTED2
-                    case 2: //NESTED3
-                    case 3: //REVERSE
-                    case 4: //MIXONLY
+                    case (ushort)StepType.NORMAL:
+                    case (ushort)StepType.NESTED2:
+                    case (ushort)StepType.NESTED3:
+                    case (ushort)StepType.REVERSE:
+                    case (ushort)StepType.MIX_ONLY:
                         ReadTransferStepData(i);
                         break;
-                    case 6: /*DELAY*/
+                    case (ushort)StepType.DELAY:
                         ReadDelayData(i);
                         break;
-                    case 7: /*MESSAGE*/
+                    case (ushort)StepType.MESSAGE:
                         ReadMessageData(i);
                         break;
                 }

@@ -159,15 +159,15 @@ namespace ASSIST_Plus.Library.MovementCalculation
 					// A reservoir's first hole is taken at the middle of its trough, not at its
 					// edge.
 					if (rightSection.Content is Labware.Reservoir.Reservoir)
-						firstHoleXPosition = firstHoleXPosition + ((int)rightSection.ContentOrientation == 0 ? rightSection.Content.Wells?.Size ?? 0 : (rightSection.Content.Wells as ReservoirWellConfiguration)?.Length ?? 0) / 2;
+						firstHoleXPosition = firstHoleXPosition + (rightSection.ContentOrientation == Orientation.Landscape ? rightSection.Content.Wells?.Size ?? 0 : (rightSection.Content.Wells as ReservoirWellConfiguration)?.Length ?? 0) / 2;
 
-					var rows = (int)rightSection.ContentOrientation == 0 ? rightSection.Content.Wells.CollumnCount : rightSection.Content.Wells.RowCount;
+					var rows = rightSection.ContentOrientation == Orientation.Landscape ? rightSection.Content.Wells.CollumnCount : rightSection.Content.Wells.RowCount;
 
-					var cw = (int)rightSection.ContentOrientation == 0 ? rightSection.Content.Wells.CollumnGap : rightSection.Content.Wells.RowGap;
+					var cw = rightSection.ContentOrientation == Orientation.Landscape ? rightSection.Content.Wells.CollumnGap : rightSection.Content.Wells.RowGap;
 					// A single-column reservoir has no gap, so the trough size is used as the step
 					// to avoid a zero step.
 					if (cw == 0 && rightSection.Content is Labware.Reservoir.Reservoir && rightSection.Content.Wells?.CollumnCount == 1)
-						cw = ((int)rightSection.ContentOrientation == 0 ? rightSection.Content.Wells?.Size ?? 0 : (rightSection.Content.Wells as ReservoirWellConfiguration)?.Length ?? 0);
+						cw = (rightSection.ContentOrientation == Orientation.Landscape ? rightSection.Content.Wells?.Size ?? 0 : (rightSection.Content.Wells as ReservoirWellConfiguration)?.Length ?? 0);
 
 					var railPosition = (int)rightSection.Content.GetFirstHolePositionByOrientation(rightSection.ContentOrientation).X - (cw / 2);
 					if (rightSection.Content is Labware.Reservoir.Reservoir)
@@ -189,8 +189,8 @@ namespace ASSIST_Plus.Library.MovementCalculation
 
 					if (blockedWellList.Any ()) {
 						BlockedArea newBlockedarea = null;
-						var ph = (int)rightSection.ContentOrientation == 0 ? rightSection.Content.Measurements.FootprintWidthMM : rightSection.Content.Measurements.FootprintLengthMM;
-						if ((int)rightSection.ContentOrientation == 0) {
+						var ph = rightSection.ContentOrientation == Orientation.Landscape ? rightSection.Content.Measurements.FootprintWidthMM : rightSection.Content.Measurements.FootprintLengthMM;
+						if (rightSection.ContentOrientation == Orientation.Landscape) {
 							newBlockedarea = new BlockedArea (0, 0, railPosition, ph, blockedWellList);
 						}
 						else {
@@ -222,8 +222,8 @@ namespace ASSIST_Plus.Library.MovementCalculation
 
 			var startSectionY = section.Location_Y;
 			var endSectionY = section.Location_Y + (section.ContentOrientation == ASSIST_Plus.Library.Labware.Deck.Orientation.Portrait ? section.Content.Measurements.FootprintLengthMM : section.Content.Measurements.FootprintWidthMM);
-			var rowCount = (int)section.ContentOrientation == 0 ? section.Content.Wells.RowCount : section.Content.Wells.CollumnCount;
-			var rw = (int)section.ContentOrientation == 0 ? section.Content.Wells.RowGap : section.Content.Wells.CollumnGap;
+			var rowCount = section.ContentOrientation == Orientation.Landscape ? section.Content.Wells.RowCount : section.Content.Wells.CollumnCount;
+			var rw = section.ContentOrientation == Orientation.Landscape ? section.Content.Wells.RowGap : section.Content.Wells.CollumnGap;
 
 			// Find the blocked holes on the left (from the pipetting side), which means on the top (for non rotated sections)
 			if (startSectionY < firstChannelMin)
@@ -244,7 +244,7 @@ namespace ASSIST_Plus.Library.MovementCalculation
 				{
 					BlockedArea newBlockedArea = null;
 
-					if ((int)section.ContentOrientation == 0)
+					if (section.ContentOrientation == Orientation.Landscape)
 						newBlockedArea = new BlockedArea(0, 0, section.Length, railPosition, blockedWellList);
 					else
 						newBlockedArea = new BlockedArea(section.Content.Measurements.FootprintLengthMM - railPosition, 0, railPosition, section.Length, blockedWellList);
@@ -279,10 +279,10 @@ namespace ASSIST_Plus.Library.MovementCalculation
 				{
 					BlockedArea newBlockedArea = null;
 
-					if ((int)section.ContentOrientation == 0)
-						newBlockedArea = new BlockedArea(0, lastChannelMax - startSectionY, section.Length, (int) railPosition, blockedWellList);
+					if (section.ContentOrientation == Orientation.Landscape)
+						newBlockedArea = new BlockedArea(0, lastChannelMax - startSectionY, section.Length, railPosition, blockedWellList);
 					else
-						newBlockedArea = new BlockedArea(0, 0, (int) railPosition, section.Length, blockedWellList);
+						newBlockedArea = new BlockedArea(0, 0, railPosition, section.Length, blockedWellList);
 
 					section.SectionContent.MovementArea.BlockedAreas.Add(newBlockedArea);
 

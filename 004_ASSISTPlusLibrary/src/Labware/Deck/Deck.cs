@@ -74,9 +74,9 @@ namespace ASSIST_Plus.Library.Labware.Deck
 
 		private bool _showHatchet;
 
-		[XmlIgnore] public int MaxDepth { get; } = 300;
+		[XmlIgnore] public int MaxDepth { get; } = MAX_DEPTH;
 
-		[XmlIgnore] public  int MinDepth { get; } = 100;
+		[XmlIgnore] public  int MinDepth { get; } = MIN_DEPTH;
 
 		[XmlIgnore] public int MinSectionDepth { get; } = MIN_SECTION_DEPTH;
 
@@ -467,9 +467,9 @@ namespace ASSIST_Plus.Library.Labware.Deck
 			// should follow Dispose.
 			base.Dispose();
 			this.SectionGroups.DisposeList<SectionGroup>();
-			this.SectionGroups = (ObservableCollection<SectionGroup>)null;
+			this.SectionGroups = null;
 			this.Sections.DisposeList<Section>();
-			this.Sections = (ObservableStack<Section>)null;
+			this.Sections = null;
 		}
 	}
 }

@@ -210,12 +210,12 @@ namespace ASSIST_Plus.Library.Labware.Plate
 						thirdFigure.Segments.Add(new ArcSegment(thirdBodyStart, new Size(sideLength, sideLength), 0.0, false, SweepDirection.Clockwise, true));
 
 						Point fourthBody = new Point(firstX, secondY);
-						Point fourthAcrTop = new Point(firstX, secondY + doubleSL);
+						Point fourthAcrBottom = new Point(firstX, secondY + doubleSL);
 						PathFigure fourFigure = new PathFigure();
 						fourFigure.StartPoint = fourthBody;
 						fourFigure.IsClosed = true;
 						geometry.Figures.Add(fourFigure);
-						fourFigure.Segments.Add(new ArcSegment(fourthAcrTop, new Size(sideLength, sideLength), 0.0, false, SweepDirection.Clockwise, true));
+						fourFigure.Segments.Add(new ArcSegment(fourthAcrBottom, new Size(sideLength, sideLength), 0.0, false, SweepDirection.Clockwise, true));
 						fourFigure.Segments.Add(new ArcSegment(fourthBody, new Size(sideLength, sideLength), 0.0, false, SweepDirection.Clockwise, true));
 						break;
 
@@ -292,22 +292,21 @@ namespace ASSIST_Plus.Library.Labware.Plate
 		/// <summary>
 		/// Draws one well in cross-section as an open polyline. It runs from a short rim on the
 		/// left, down the left wall, around the bottom and up the right wall, then to a short rim
-		/// on the right. yValFive always equals yVal.
+		/// on the right.
 		/// </summary>
 		private void CreateIconBottomShapeGeometry(PlateWellConfiguration wellConfig, Double width, Double height)
 		{
 			Double yVal = height / 7;
-			Double yValFive = height / 7;
 			Double rd = (width - height) / 2;
 
 			// LVar2 and LVar2_2 mirror each other around width / 2. The gap between the walls is
 			// width - 2*(2*yVal + rd) = height - 4*yVal = 3*yVal. Example: walls at x 14 and 26,
 			// which gives a gap of 12.
-			Double LVar2 = 2 * yValFive + rd;
+			Double LVar2 = 2 * yVal + rd;
 			Double LVar2_2 = width - LVar2; //Wert am anderen Ende des Seitenaufriss'
 
-			Point startPoint = new Point(yValFive + rd, yVal);/*P1 - PolyLine Start*/
-			Point bottomWellPoint2 = new Point(width - (yValFive + rd), yVal);/*P2 - Acr Start*/
+			Point startPoint = new Point(yVal + rd, yVal);/*P1 - PolyLine Start*/
+			Point bottomWellPoint2 = new Point(width - (yVal + rd), yVal);/*P2 - Acr Start*/
 			Point firstWellPoint = new Point(LVar2, yVal);
 			Point lastWellPoint = new Point(LVar2_2, yVal);
 
@@ -327,7 +326,7 @@ namespace ASSIST_Plus.Library.Labware.Plate
 				// the walls end at y 18 and the arc reaches y 24.
 				case WellBottomShape.Circle:
 					//P3
-					Double wellLength_ = 1.5 * yValFive;
+					Double wellLength_ = 1.5 * yVal;
 					Double highestPoint = height - yVal;
 
 					//P3
@@ -404,8 +403,9 @@ namespace ASSIST_Plus.Library.Labware.Plate
 		/// <summary>
 		/// Outline of the whole plate seen from the side along one axis. It runs from the lower
 		/// left corner up the left skirt and along the top, with a notch for each well. Then it
-		/// goes down the right skirt and back to the start. The skirt step uses CalcPixel(241) for
-		/// height and CalcPixel(127) for width, the same on both ends.
+		/// goes down the right skirt and back to the start. The skirt step uses
+		/// CalcPixel(FLANGE_HEIGHT) for height and CalcPixel(FLANGE_WIDTH) for width, the same on
+		/// both ends.
 		/// </summary>
 		protected override PathGeometry CreateSideViewGeometry(PlateWellConfiguration wellConfig, Orientation orientation)
 		{
@@ -415,15 +415,15 @@ namespace ASSIST_Plus.Library.Labware.Plate
 
 			//A
 			Point start = new Point(0, Height);
-			Point preCap = new Point(0, Height - CalcPixel(241));
+			Point preCap = new Point(0, Height - CalcPixel(FLANGE_HEIGHT));
 			pathSegments.Add(new LineSegment(preCap, true));
 
 			//B
-			Point preCap2 = new Point(CalcPixel(127), Height - CalcPixel(241));
+			Point preCap2 = new Point(CalcPixel(FLANGE_WIDTH), Height - CalcPixel(FLANGE_HEIGHT));
 			pathSegments.Add(new LineSegment(preCap2, true));
 
 			//C
-			Point preCapStart = new Point(CalcPixel(127), 0);
+			Point preCapStart = new Point(CalcPixel(FLANGE_WIDTH), 0);
 			pathSegments.Add(new LineSegment(preCapStart, true));
 
 			//E
@@ -530,15 +530,15 @@ namespace ASSIST_Plus.Library.Labware.Plate
 			}
 
 			//F
-			Point postPlateStart = new Point(footprintLength - CalcPixel(127), 0);
+			Point postPlateStart = new Point(footprintLength - CalcPixel(FLANGE_WIDTH), 0);
 			pathSegments.Add(new LineSegment(postPlateStart, true));
 
 			//G
-			Point postPlateStart2 = new Point(footprintLength - CalcPixel(127), Height - CalcPixel(241));
+			Point postPlateStart2 = new Point(footprintLength - CalcPixel(FLANGE_WIDTH), Height - CalcPixel(FLANGE_HEIGHT));
 			pathSegments.Add(new LineSegment(postPlateStart2, true));
 
 			//H
-			Point postPlateCap2 = new Point(footprintLength, Height - CalcPixel(241));
+			Point postPlateCap2 = new Point(footprintLength, Height - CalcPixel(FLANGE_HEIGHT));
 			pathSegments.Add(new LineSegment(postPlateCap2, true));
 
 			//I
@@ -617,21 +617,20 @@ namespace ASSIST_Plus.Library.Labware.Plate
 						pathSegments.Add(new LineSegment(bottomWellVShapeNodeThree, true));
 						break;
 					case WellBottomShape.CShape:
-						// A fixed corner radius of 5 pixels, the same value as
-						// C_BOTTOM_SHAPE_RADIUS.
-						Double cShapeHeight = CalcPixel(wellConfig.Depth) - 5;
+						// A fixed corner radius of 5 pixels.
+						Double cShapeHeight = CalcPixel(wellConfig.Depth) - C_BOTTOM_SHAPE_RADIUS;
 
 						Point bottomWellCShapeNodeOne = new Point(xVal, cShapeHeight);
 						pathSegments.Add(new LineSegment(bottomWellCShapeNodeOne, true));
 
-						Point bottomWellCShapeNodeTwo = new Point(xVal + 5.0, CalcPixel(wellConfig.Depth));
-						pathSegments.Add(new ArcSegment(bottomWellCShapeNodeTwo, new Size(5.0, 5.0), 0, false, SweepDirection.Counterclockwise, true));
+						Point bottomWellCShapeNodeTwo = new Point(xVal + C_BOTTOM_SHAPE_RADIUS, CalcPixel(wellConfig.Depth));
+						pathSegments.Add(new ArcSegment(bottomWellCShapeNodeTwo, new Size(C_BOTTOM_SHAPE_RADIUS, C_BOTTOM_SHAPE_RADIUS), 0, false, SweepDirection.Counterclockwise, true));
 
-						Point bottomWellCShapeNodeThree = new Point(xValTwo - 5.0, CalcPixel(wellConfig.Depth));
+						Point bottomWellCShapeNodeThree = new Point(xValTwo - C_BOTTOM_SHAPE_RADIUS, CalcPixel(wellConfig.Depth));
 						pathSegments.Add(new LineSegment(bottomWellCShapeNodeThree, true));
 
 						Point bottomWellCShapeNodeFour = new Point(xValTwo, cShapeHeight);
-						pathSegments.Add(new ArcSegment(bottomWellCShapeNodeFour, new Size(5.0, 5.0), 0, false, SweepDirection.Counterclockwise, true));
+						pathSegments.Add(new ArcSegment(bottomWellCShapeNodeFour, new Size(C_BOTTOM_SHAPE_RADIUS, C_BOTTOM_SHAPE_RADIUS), 0, false, SweepDirection.Counterclockwise, true));
 						break;
 				}
 				Point bottomWellPointFour = new Point(xValTwo, 0);

@@ -178,9 +178,9 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
 
             // 127 and 241 are fixed unscaled offsets, in well-configuration units, for the left
             // inset and the foot step.
-            var wellStartX = Measurements.CalcPixel(127.0, 1);
+            var wellStartX = Measurements.CalcPixel(FLANGE_WIDTH, 1);
 
-            var rightSideTextX = Measurements.CalcPixel(241.0, 1);
+            var flangeHeight = Measurements.CalcPixel(FLANGE_HEIGHT, 1);
 
             var footprintHeight = Measurements.CalcPixel(HeightMM, 1);
 
@@ -324,10 +324,10 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
             figure.Segments.Add(new LineSegment(new Point(footprintLenght - wellStartX, 0), true));
 
             // Rechte obere Ecke
-            figure.Segments.Add(new LineSegment(new Point(footprintLenght - wellStartX, footprintHeight - rightSideTextX), true));
+            figure.Segments.Add(new LineSegment(new Point(footprintLenght - wellStartX, footprintHeight - flangeHeight), true));
 
             // Rechte Unter Ecke
-            figure.Segments.Add(new LineSegment(new Point(footprintLenght, footprintHeight - rightSideTextX), true));
+            figure.Segments.Add(new LineSegment(new Point(footprintLenght, footprintHeight - flangeHeight), true));
 
             // Rechte Unter Ecke
             figure.Segments.Add(new LineSegment(new Point(footprintLenght, footprintHeight), true));
@@ -336,10 +336,10 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
             figure.Segments.Add(new LineSegment(new Point(0, footprintHeight), true));
 
             // Linke obere Ecke
-            figure.Segments.Add(new LineSegment(new Point(0, footprintHeight - rightSideTextX), true));
+            figure.Segments.Add(new LineSegment(new Point(0, footprintHeight - flangeHeight), true));
 
             // Rechte obere Ecke
-            figure.Segments.Add(new LineSegment(new Point(wellStartX, footprintHeight - rightSideTextX), true));
+            figure.Segments.Add(new LineSegment(new Point(wellStartX, footprintHeight - flangeHeight), true));
 
             // Schließen
             figure.Segments.Add(new LineSegment(new Point(wellStartX, 0), true));
@@ -372,10 +372,9 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
                 var offsetX = Math.Max(Measurements.CalcPixel(config.CollumnGap - config.Size, 1), 4);
                 var footprintHeight = SingleHeight = Height;
                 var fillingHeight = Measurements.CalcPixel(config.Depth, 1);
-                var wellStartY = offsetX;
                 var wellSize = Measurements.CalcPixel(orientation == Orientation.Landscape ? config.Size : config.Length, 1);
                 // Total width is margin + well + margin. For example, 4 + 20 + 4 = 28.
-                var footprintWidth = SingleFootprintLength = wellStartY + wellSize + wellStartY;
+                var footprintWidth = SingleFootprintLength = offsetX + wellSize + offsetX;
 
                 #endregion
 
@@ -385,17 +384,17 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
                 path.Figures.Add(figure);
 
                 // Linie bis zum ersten Wells
-                figure.Segments.Add(new LineSegment(new Point(wellStartY, 0), true));
+                figure.Segments.Add(new LineSegment(new Point(offsetX, 0), true));
 
                 switch (config.Type)
                 {
                     case ReservoirType.V_Shape_10: case ReservoirType.V_Shape_25: case ReservoirType.V_Shape_100:
 
                         figure.Segments.Add(
-                            new LineSegment(new Point(wellStartY + wellSize / 2, fillingHeight), true));
+                            new LineSegment(new Point(offsetX + wellSize / 2, fillingHeight), true));
 
                         figure.Segments.Add(
-                            new LineSegment(new Point(wellStartY + wellSize, 0), true));
+                            new LineSegment(new Point(offsetX + wellSize, 0), true));
 
                         break;
 
@@ -405,17 +404,17 @@ namespace ASSIST_Plus.Library.Labware.Reservoir
                             var wellGap = Measurements.CalcPixel(config.CollumnGap, 1);
 
                             // Linie zum ersten Loch hoch
-                            figure.Segments.Add(new LineSegment(new Point(wellStartY, fillingHeight), true));
+                            figure.Segments.Add(new LineSegment(new Point(offsetX, fillingHeight), true));
 
                             // Linie über die untere Oberfläche
-                            figure.Segments.Add(new LineSegment(new Point(wellStartY + wellSize, fillingHeight),
+                            figure.Segments.Add(new LineSegment(new Point(offsetX + wellSize, fillingHeight),
                                 true));
 
                             // Loch
-                            figure.Segments.Add(new LineSegment(new Point(wellStartY + wellSize, 0), true));
+                            figure.Segments.Add(new LineSegment(new Point(offsetX + wellSize, 0), true));
 
                             // Linie bis zum Beginn der 2. Säule
-                            var lineLength = wellStartY + wellGap;
+                            var lineLength = offsetX + wellGap;
 
                             lineLength = lineLength > footprintWidth
                                 ? footprintWidth

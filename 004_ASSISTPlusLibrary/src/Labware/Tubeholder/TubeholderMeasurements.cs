@@ -49,8 +49,8 @@ namespace ASSIST_Plus.Library.Labware.Tubeholder
         {
             // Fixed overhang and rail widths are converted into pixels; the rail is the inset for
             // the inner walls on both sides.
-            double overhang = Measurements.CalcPixel(241, 1);
-            double rail = Measurements.CalcPixel(127, 1);
+            double overhang = Measurements.CalcPixel(FLANGE_HEIGHT, 1);
+            double rail = Measurements.CalcPixel(FLANGE_WIDTH, 1);
             double wellDepth = Measurements.CalcPixel(wellConfig.Depth, 1);
             double wellDiameter = Measurements.CalcPixel(wellConfig.Size, 1);
             // The tubes stand above the holder top at a quarter of the height, e.g. a height of
@@ -169,7 +169,7 @@ namespace ASSIST_Plus.Library.Labware.Tubeholder
 
                         // Fixed 5 px corner radius, so the rounded corners keep their size
                         // whatever the well width.
-                        double radi = 5;
+                        double radi = C_BOTTOM_SHAPE_RADIUS;
                         double arcYc = wellDepth - radi;
 
                         Point pWellArcLeftc = new Point(leftPosition, arcYc); //first point befor the C
@@ -246,25 +246,25 @@ namespace ASSIST_Plus.Library.Labware.Tubeholder
             Point p2 = new Point(0, wellOverTeaboardFaktor);
             shapeSegments.Add(new LineSegment(p2, true));
 
-            // Despite the name, this is the pixel width of the gap between two wells, CollumnGap -
-            // Size, and it is used as the left edge of the well.
-            double wellRadius = Measurements.CalcPixel(wellConfig.CollumnGap - wellConfig.Size, 1);
-            double overWellPosition = wellRadius + Measurements.CalcPixel(wellConfig.Size, 1);
+            // The pixel width of the gap between two wells, CollumnGap - Size, used as the left
+            // edge of the well.
+            double wellLeftX = Measurements.CalcPixel(wellConfig.CollumnGap - wellConfig.Size, 1);
+            double overWellPosition = wellLeftX + Measurements.CalcPixel(wellConfig.Size, 1);
             // The walls on each side are drawn 2 px thick.
-            Point pWellLeft = new Point(wellRadius - 2, wellOverTeaboardFaktor);
+            Point pWellLeft = new Point(wellLeftX - 2, wellOverTeaboardFaktor);
             shapeSegments.Add(new LineSegment(pWellLeft, true));
 
-            Point pWellTopLeft = new Point(wellRadius -2, 0);
+            Point pWellTopLeft = new Point(wellLeftX -2, 0);
             shapeSegments.Add(new LineSegment(pWellTopLeft, true));
-            Point pWellTopRight = new Point(wellRadius, 0);
+            Point pWellTopRight = new Point(wellLeftX, 0);
             shapeSegments.Add(new LineSegment(pWellTopRight, true));
-            Point pWellRight = new Point(wellRadius, wellOverTeaboardFaktor);
+            Point pWellRight = new Point(wellLeftX, wellOverTeaboardFaktor);
             shapeSegments.Add(new LineSegment(pWellRight, true));
 
             switch (wellConfig.BottomShape)
             {
                 case WellBottomShape.Square:
-                    Point pWellBottomLeft = new Point(wellRadius, wellOverhang);
+                    Point pWellBottomLeft = new Point(wellLeftX, wellOverhang);
                     shapeSegments.Add(new LineSegment(pWellBottomLeft, true));
 
                     Point pWellBottomRight = new Point(overWellPosition, wellOverhang);
@@ -273,7 +273,7 @@ namespace ASSIST_Plus.Library.Labware.Tubeholder
 
                 case WellBottomShape.Circle:
                     double arcY = wellOverhang - wellDiameter/2;
-                    Point pWellArcLeft = new Point(wellRadius, arcY);
+                    Point pWellArcLeft = new Point(wellLeftX, arcY);
                     shapeSegments.Add(new LineSegment(pWellArcLeft, true));
 
                     Point pWellArcBottom = new Point(overWellPosition, arcY);
@@ -284,12 +284,12 @@ namespace ASSIST_Plus.Library.Labware.Tubeholder
 
                 case WellBottomShape.VShape:
                     double Deph = wellOverhang - Measurements.CalcPixel(wellConfig.VShapeDepth, 1);
-                    Point pWellPVLeft = new Point(wellRadius, Deph);
+                    Point pWellPVLeft = new Point(wellLeftX, Deph);
                     shapeSegments.Add(new LineSegment(pWellPVLeft, true));
 
                     // The tip of the V lies at the middle of the well, half a diameter in from the
                     // left wall.
-                    Point pWellBottom = new Point(wellRadius + wellDiameter / 2, wellOverhang);
+                    Point pWellBottom = new Point(wellLeftX + wellDiameter / 2, wellOverhang);
                     shapeSegments.Add(new LineSegment(pWellBottom, true));
 
                     Point pWellPVRight = new Point(overWellPosition, Deph);
@@ -298,13 +298,13 @@ namespace ASSIST_Plus.Library.Labware.Tubeholder
                     break;
 
                 case WellBottomShape.CShape:
-                    double radi = 5;
+                    double radi = C_BOTTOM_SHAPE_RADIUS;
                     double arcYc = wellOverhang - radi;
 
-                    Point pWellArcLeftc = new Point(wellRadius, arcYc);
+                    Point pWellArcLeftc = new Point(wellLeftX, arcYc);
                     shapeSegments.Add(new LineSegment(pWellArcLeftc, true));
 
-                    Point pWellArcBottomC1 = new Point(wellRadius + (radi), wellOverhang);
+                    Point pWellArcBottomC1 = new Point(wellLeftX + (radi), wellOverhang);
                     shapeSegments.Add(new ArcSegment(pWellArcBottomC1, new Size(radi, radi), 0, false, SweepDirection.Counterclockwise, true));
 
                     Point pWellArcBottomMerge = new Point(overWellPosition - radi, (wellOverhang));
@@ -330,7 +330,7 @@ namespace ASSIST_Plus.Library.Labware.Tubeholder
 
             // The total length is gap + well + gap, e.g. a gap of 90 and a size of 60 give 30 + 60
             // + 30 in units before conversion; it is also stored as the single footprint length.
-            double length = this.SingleFootprintLength = wellRadius + Measurements.CalcPixel(wellConfig.Size, 1) + wellRadius;
+            double length = this.SingleFootprintLength = wellLeftX + Measurements.CalcPixel(wellConfig.Size, 1) + wellLeftX;
             
             Point pNEXTAbove = new Point(length, wellOverTeaboardFaktor);
             shapeSegments.Add(new LineSegment(pNEXTAbove, true));
