@@ -730,10 +730,10 @@ namespace ASSIST_Plus.Converter
             }
 
             // 18. Variable HeightsrbasteWidth
-            var aspVarHeighPerWell = aspGroup?.GetValue<bool>(StepAttributeValueTypes.HeightConfigType) ?? false;
+            var aspFixedHeight = aspGroup?.GetValue<bool>(StepAttributeValueTypes.HeightConfigType) ?? false;
             // The byte is set when the heights are variable (following the filling level), the
             // inverse of HeightConfigType (fixed heights).
-            WriteBool(!aspVarHeighPerWell, "u8 Asp. Variable Height");
+            WriteBool(!aspFixedHeight, "u8 Asp. Variable Height");
 
             WriteShortLength(0, "i16 Eintauchtiefe Aspirate", 1);
 
@@ -765,8 +765,8 @@ namespace ASSIST_Plus.Converter
             }
 
             // 21 Disp Variable Heights
-            var dispVarHeightPerWell = dispGroup?.GetValue<bool>(StepAttributeValueTypes.HeightConfigType) ?? false;
-            WriteBool(!dispVarHeightPerWell, "u8 Disp. Variable Height");
+            var dispFixedHeight = dispGroup?.GetValue<bool>(StepAttributeValueTypes.HeightConfigType) ?? false;
+            WriteBool(!dispFixedHeight, "u8 Disp. Variable Height");
 
             WriteShortLength(0, "i16 Eintauchtiefe Dispense", 1);
 
@@ -998,12 +998,12 @@ namespace ASSIST_Plus.Converter
         {
             // The MixActive value alone decides whether the full mix data or the padding
             // follows. A null group counts as false.
-            bool isTargetMix = mixGroup?.GetValue<bool>(StepAttributeValueTypes.MixActive) ?? false;
+            bool isMixActive = mixGroup?.GetValue<bool>(StepAttributeValueTypes.MixActive) ?? false;
 
             //0. Target / Source -> Target true, false = Source
-            WriteBool(isTargetMix, "u8  Source/Target Mix");
+            WriteBool(isMixActive, "u8  Source/Target Mix");
 
-            if (isTargetMix)
+            if (isMixActive)
             {
                 //1. Volumen
                 var volume = mixGroup.GetValue<int>(StepAttributeValueTypes.MixVolume);

@@ -82,10 +82,9 @@ namespace ASSIST_Plus.Library.Helper
                     var heights = sourceMix.GetValue<List<HeightElement>>(StepAttributeValueTypes.Heights);
                     if (!heights.IsNullOrEmpty())
                         SourceMixStartHeight = heights.FirstOrDefault().StartHeight;
-                    var mixVolume = sourceMix.GetValue<int>(StepAttributeValueTypes.MixVolume);
                     // Same as the bottom distance: the mix volume is set whenever the group
                     // exists, even if mixing is inactive.
-                    SourceMixVolume = mixVolume;
+                    SourceMixVolume = sourceMix.GetValue<int>(StepAttributeValueTypes.MixVolume);
                 }
 
                 var targetMix = step.GetValueGroup(StepAttributeGroupTypes.TargetMix);
@@ -94,8 +93,7 @@ namespace ASSIST_Plus.Library.Helper
                     var heights = targetMix.GetValue<List<HeightElement>>(StepAttributeValueTypes.Heights);
                     if (!heights.IsNullOrEmpty())
                         TargetMixStartHeight = heights.FirstOrDefault().StartHeight;
-                    var mixVolume = targetMix.GetValue<int>(StepAttributeValueTypes.MixVolume);
-                    TargetMixVolume = mixVolume;
+                    TargetMixVolume = targetMix.GetValue<int>(StepAttributeValueTypes.MixVolume);
                 }
             }
         }

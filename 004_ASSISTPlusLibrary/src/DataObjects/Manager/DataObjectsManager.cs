@@ -1219,7 +1219,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
             foreach (var item in manualVolume)
             {
                 // An unknown section index falls back to the first deck section.
-                var section = GetSection((int?)item.Section, _deck) ?? GetSection(0, _deck);
+                var section = GetSection(item.Section, _deck) ?? GetSection(0, _deck);
                 var manualFillingVolume = string.Empty;
 
                 // The volume text is only computed for the first entry with a given ColorIndex.
@@ -1283,8 +1283,7 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
 
                 _sourceSpacingInformation = new SpacingInformation(sourceGroup, section.Content?.Wells, section.ContentOrientation);
 
-                var sourcePos = sourceSelection.DeckSection;
-                _sourcePosition = GetSection(sourcePos, _deck);
+                _sourcePosition = GetSection(sourceSelection.DeckSection, _deck);
                 var sourceHeightsList = step.GetValueGroup(StepAttributeGroupTypes.Aspiration)?.GetValue<List<HeightElement>>(StepAttributeValueTypes.Heights);
                 // The height lists become null when no height group is present. The summary loop
                 // reads their Count, so these lists must be set for pipetting steps.
@@ -1294,15 +1293,13 @@ namespace ASSIST_Plus.Library.DataObjects.Manager
             var targetGroup = step.GetValueGroup(StepAttributeGroupTypes.Target);
             var targetSelection = targetGroup?.GetValue<SelectionElement>(StepAttributeValueTypes.Selection) ?? new SelectionElement();
             _stepTarget = targetSelection.Wells.ToList();
-            var tarSection = targetSelection.DeckSection;
-            var tSection = GetSection(tarSection, _deck);
+            var tSection = GetSection(targetSelection.DeckSection, _deck);
 
             // Reads tSection.Content without a null guard, so the target selection must point to
             // an existing section that has content.
             _targetSpacingInformation = new SpacingInformation(targetGroup, tSection.Content.Wells, tSection.ContentOrientation);
 
-            var targetPos = targetSelection.DeckSection;
-            _targetPosition = GetSection(targetPos, _deck);
+            _targetPosition = GetSection(targetSelection.DeckSection, _deck);
             var targetHeightList = (step.GetValueGroup(StepAttributeGroupTypes.Dispense) ?? step.GetValueGroup(StepAttributeGroupTypes.TargetMix))?.GetValue<List<HeightElement>>(StepAttributeValueTypes.Heights);
             _targetHeightsList = targetHeightList != null ? targetHeightList.Select(i => i.StartHeight).ToList() : null;
             // Mix rows take this as their volume. The settings, which also set it, are read after the summary.

@@ -228,13 +228,13 @@ namespace ASSIST_Plus.Library.Labware.Pipette
 			get
 			{
 				if (this.PipetteDefaultVolume % 10 > 0)
-					return this.Name + Environment.NewLine + ((double)this.PipetteDefaultVolume / 100.0).ToString("N2") + "µl" +
-						   Environment.NewLine + string.Format("{0}CH", (object)this.Channels);
+					return this.Name + Environment.NewLine + (this.PipetteDefaultVolume / 100.0).ToString("N2") + "µl" +
+						   Environment.NewLine + string.Format("{0}CH", this.Channels);
 				if (this.PipetteDefaultVolume % 100 > 0)
-					return this.Name + Environment.NewLine + ((double)this.PipetteDefaultVolume / 100.0).ToString("N1") + "µl" +
-						   Environment.NewLine + string.Format("{0}CH", (object)this.Channels);
-				return this.Name + Environment.NewLine + ((double)this.PipetteDefaultVolume / 100.0).ToString("N0") + "µl" + Environment.NewLine +
-					   string.Format("{0}CH", (object)this.Channels);
+					return this.Name + Environment.NewLine + (this.PipetteDefaultVolume / 100.0).ToString("N1") + "µl" +
+						   Environment.NewLine + string.Format("{0}CH", this.Channels);
+				return this.Name + Environment.NewLine + (this.PipetteDefaultVolume / 100.0).ToString("N0") + "µl" + Environment.NewLine +
+					   string.Format("{0}CH", this.Channels);
 			}
 		}
 
@@ -244,13 +244,13 @@ namespace ASSIST_Plus.Library.Labware.Pipette
 			get
 			{
 				if (this.PipetteDefaultVolume % 10 > 0)
-					return string.Format("{0} - {1}µl - {2}CH", (object)this.Name, (object)((double)this.PipetteDefaultVolume / 100.0).ToString("N2"),
-										 (object)this.Channels);
+					return string.Format("{0} - {1}µl - {2}CH", this.Name, (this.PipetteDefaultVolume / 100.0).ToString("N2"),
+										 this.Channels);
 				if (this.PipetteDefaultVolume % 100 > 0)
-					return string.Format("{0} - {1}µl - {2}CH", (object)this.Name, (object)((double)this.PipetteDefaultVolume / 100.0).ToString("N1"),
-										 (object)this.Channels);
-				return string.Format("{0} - {1}µl - {2}CH", (object)this.Name, (object)((double)this.PipetteDefaultVolume / 100.0).ToString("N0"),
-									 (object)this.Channels);
+					return string.Format("{0} - {1}µl - {2}CH", this.Name, (this.PipetteDefaultVolume / 100.0).ToString("N1"),
+										 this.Channels);
+				return string.Format("{0} - {1}µl - {2}CH", this.Name, (this.PipetteDefaultVolume / 100.0).ToString("N0"),
+									 this.Channels);
 			}
 		}
 
@@ -336,11 +336,11 @@ namespace ASSIST_Plus.Library.Labware.Pipette
 				// microlitres, so 1250 gives "12.5 µl" and 30000 gives "300 µl".
 				if (this.PipetteDefaultVolume <= 1250)
 				{
-					volumeText = string.Format("{0} µl", (object)Math.Round((double)this.PipetteDefaultVolume / 100, 1));
+					volumeText = string.Format("{0} µl", Math.Round((double)this.PipetteDefaultVolume / 100, 1));
 				}
 				else
 				{
-					volumeText = string.Format("{0} µl", (object)Math.Round((double)this.PipetteDefaultVolume / 100, 0));
+					volumeText = string.Format("{0} µl", Math.Round((double)this.PipetteDefaultVolume / 100, 0));
 				}
 				return this.Name + " " + channelsText + " " + volumeText;
 			}

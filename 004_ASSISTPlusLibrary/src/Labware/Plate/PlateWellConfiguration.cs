@@ -31,9 +31,7 @@ namespace ASSIST_Plus.Library.Labware.Plate
 			{
 				return false;
 			}
-			// Gaps and sizes are compared exactly after widening to double, so any tiny difference
-			// makes layouts unequal.
-			if ((double)this.RowGap != (double)plateWellConfiguration.RowGap)
+			if (this.RowGap != plateWellConfiguration.RowGap)
 			{
 				return false;
 			}
@@ -41,7 +39,7 @@ namespace ASSIST_Plus.Library.Labware.Plate
 			{
 				return false;
 			}
-			if ((double)this.CollumnGap != (double)plateWellConfiguration.CollumnGap)
+			if (this.CollumnGap != plateWellConfiguration.CollumnGap)
 			{
 				return false;
 			}
@@ -49,11 +47,11 @@ namespace ASSIST_Plus.Library.Labware.Plate
 			{
 				return false;
 			}
-			if ((double)this.Size != (double)plateWellConfiguration.Size)
+			if (this.Size != plateWellConfiguration.Size)
 			{
 				return false;
 			}
-			if ((double)this.Depth != (double)plateWellConfiguration.Depth)
+			if (this.Depth != plateWellConfiguration.Depth)
 			{
 				return false;
 			}
