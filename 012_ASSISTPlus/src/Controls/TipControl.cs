@@ -64,23 +64,23 @@ namespace ASSIST_Plus.Controls
             {
                 var pathSegments = new List<PathSegment>();
 
-                double r1Y = Width * 0.1;
-                double r1X = Width * 0.1;
+                double topY = Width * 0.1;
+                double topLeftX = Width * 0.1;
 
-                double r2X = Width * 0.3;
+                double topRightX = Width * 0.3;
 
-                double r3Y = Width * 0.11;
+                double seamLeftX = Width * 0.11;
 
-                double r4X = Width * 0.4;
-                double r4Y = Width * 0.29;
+                double seamY = Width * 0.4;
+                double seamRightX = Width * 0.29;
 
-                pathSegments.Add(new LineSegment(new Point(r3Y, r4X), true));
+                pathSegments.Add(new LineSegment(new Point(seamLeftX, seamY), true));
                 // Not stroked, so the seam shared with the bottom part is not outlined here.
-                pathSegments.Add(new LineSegment(new Point(r4Y, r4X), false));
-                pathSegments.Add(new LineSegment(new Point(r2X, r1Y), true));
+                pathSegments.Add(new LineSegment(new Point(seamRightX, seamY), false));
+                pathSegments.Add(new LineSegment(new Point(topRightX, topY), true));
 
                 // Closed, so the last point joins back to the start.
-                PathFigure figure = new PathFigure(new Point(r1X, r1Y), pathSegments, true);
+                PathFigure figure = new PathFigure(new Point(topLeftX, topY), pathSegments, true);
 
                 PathGeometry geometry = new PathGeometry();
                 geometry.Figures.Add(figure);
@@ -98,25 +98,25 @@ namespace ASSIST_Plus.Controls
             {
                 var pathSegments = new List<PathSegment>();
 
-                double r1Y = Width * 0.11;
-                double r1x = Width * 0.4;
+                double seamLeftX = Width * 0.11;
+                double seamY = Width * 0.4;
 
-                double r2Y = Width * 0.29;
+                double seamRightX = Width * 0.29;
 
                 // Tip end is centered at 0.2 * Width and 0.05 * Width wide, e.g. 17.5 to 22.5 at
                 // Width 100.
-                double r3x = Width * 0.2 - Width * 0.025;
-                double r3X = Width * 0.2 + Width * 0.025;
+                double tipLeftX = Width * 0.2 - Width * 0.025;
+                double tipRightX = Width * 0.2 + Width * 0.025;
 
-                double r4Y = Width * 0.9;
+                double tipY = Width * 0.9;
 
-                pathSegments.Add(new LineSegment(new Point(r3x, r4Y), true));
-                pathSegments.Add(new LineSegment(new Point(r3X, r4Y), true));
-                pathSegments.Add(new LineSegment(new Point(r2Y, r1x), true));
+                pathSegments.Add(new LineSegment(new Point(tipLeftX, tipY), true));
+                pathSegments.Add(new LineSegment(new Point(tipRightX, tipY), true));
+                pathSegments.Add(new LineSegment(new Point(seamRightX, seamY), true));
 
                 // Open figure starting at (11,40) for Width 100, meeting the top part's lower
                 // corners.
-                PathFigure figure = new PathFigure(new Point(r1Y, r1x), pathSegments, false);
+                PathFigure figure = new PathFigure(new Point(seamLeftX, seamY), pathSegments, false);
 
                 PathGeometry geometry = new PathGeometry();
                 geometry.Figures.Add(figure);

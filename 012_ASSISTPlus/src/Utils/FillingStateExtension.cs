@@ -232,13 +232,13 @@ namespace ASSIST_Plus.Utils
                                             if (config.FillingStateInformation.TryGetValue(pipettePositions[i].Section, out var wells) &&
                                                 wells.GetLength(0) > position.Item1 && wells.GetLength(1) > well)
                                             {
-                                                var bla = wells[position.Item1, well];
-                                                if (bla != null)
+                                                var targetWell = wells[position.Item1, well];
+                                                if (targetWell != null)
                                                 {
                                                     // Every well in the matrix has an entry for each
                                                     // step ID from its creation, so fill is found for
                                                     // steps that existed then.
-                                                    var fill = bla.FillingStateList.FirstOrDefault(f => f.StepID.Equals(step.ID));
+                                                    var fill = targetWell.FillingStateList.FirstOrDefault(f => f.StepID.Equals(step.ID));
 
                                                     if (step.Type == StepTypes.ManualFilling || step.Type == StepTypes.ManualFilling_First)
                                                     {

@@ -71,8 +71,8 @@ namespace ASSIST_Plus.Utils
             var topWindow1 = Native.FindWindowEx(IntPtr.Zero, IntPtr.Zero, Native.WindowClass1709, Native.WindowCaption1709);
             // A top-level CoreWindow with this caption is treated as the keyboard not being shown;
             // only one hosted in an ApplicationFrameWindow counts as open.
-            var isOpen = topWindow1 != default;
-            if (isOpen)
+            var isTopLevelCoreWindow = topWindow1 != default;
+            if (isTopLevelCoreWindow)
             {
                 return false;
             }

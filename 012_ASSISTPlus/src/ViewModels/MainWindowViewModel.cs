@@ -1255,11 +1255,11 @@ namespace ASSIST_Plus.ViewModels
                 // pass.
                 Task.Run(() =>
                 {
-                    var stopRun = true;
+                    var wellsIncomplete = true;
                     do
                     {
                         Task.Delay(50).Wait();
-                        stopRun = false;
+                        wellsIncomplete = false;
                         foreach (var ss in Globals.Instance.CurrentConfig.Deck?.Sections.Where(s => s.Content != null) ?? new List<Section>())
                         {
                             var content = ss.Content;
@@ -1267,11 +1267,11 @@ namespace ASSIST_Plus.ViewModels
                                 content.Wells.WellInformations.Count <
                                 content.Wells.RowCount * content.Wells.CollumnCount)
                             {
-                                stopRun = true;
+                                wellsIncomplete = true;
                                 break;
                             }
                         }
-                    } while (stopRun);
+                    } while (wellsIncomplete);
                     // The methods view model and view are built on the UI thread. If the view
                     // model already exists, it is kept and the current configuration is applied to
                     // it again.

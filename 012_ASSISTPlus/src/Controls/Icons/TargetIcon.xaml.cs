@@ -12,10 +12,10 @@ namespace ASSIST_Plus.Controls.Icons
         {
             InitializeComponent();
             // The parent lookup waits for Loaded, when the icon already sits in the visual tree.
-            Loaded += SourceIcon_Loaded;
+            Loaded += TargetIcon_Loaded;
         }
 
-        private void SourceIcon_Loaded(object sender, RoutedEventArgs e)
+        private void TargetIcon_Loaded(object sender, RoutedEventArgs e)
         {
             if(this.FindParent<CustomButtonControl>("TargetButton") != null)
             {
