@@ -33,7 +33,7 @@ namespace ASSIST_Plus.Behavior
 
             // The button's own DataContext is tried first. Otherwise the first open window holding
             // a RadWindow whose DataContext is MainWindowViewModel is used.
-            _viewModel = (object)(AssociatedObject?.DataContext as MainWindowViewModel) ?? AssociatedObject?.DataContext as SelectLabwareComponentViewModel ?? null;
+            _viewModel = (object)(AssociatedObject?.DataContext as MainWindowViewModel) ?? AssociatedObject?.DataContext as SelectLabwareComponentViewModel;
             if (_viewModel == null)
             {
                 foreach (Window w in App.Current.Windows)

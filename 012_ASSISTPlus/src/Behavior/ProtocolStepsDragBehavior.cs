@@ -202,7 +202,7 @@ namespace ASSIST_Plus.Behavior
                         if (targetStep.Type != StepTypes.Unknown)
                         {
 
-                            Point pos = e.GetPosition(element as IInputElement);
+                            Point pos = e.GetPosition(element);
 
                             // Process or default placeholder
                             Step placeholder = targetSource.FirstOrDefault(i => i.Type == StepTypes.Unknown) 

@@ -31,7 +31,7 @@ namespace ASSIST_Plus.Behavior
                 for (var i = 0; i < AssociatedObject.Items.Count; i++)
                 {
                     // Assumes containers come back in item order, so items[i] belongs to item i.
-                    ListBoxItem listBoxItem = (items[i] as ListBoxItem);
+                    ListBoxItem listBoxItem = items[i];
                     if (listBoxItem != null)
                     {
                         TextBlock block = listBoxItem.ChildrenOfType<TextBlock>().FirstOrDefault((x => x.Name == "IndexTextBlock"));

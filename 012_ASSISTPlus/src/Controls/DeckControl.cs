@@ -389,7 +389,7 @@ namespace ASSIST_Plus.Controls
         private static void OnCanSelectSectionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             DeckControl deckControl = d as DeckControl;
-            Canvas footPrintControl = (d as DeckControl).DeckControl_Footprint;
+            Canvas footPrintControl = deckControl.DeckControl_Footprint;
             if (footPrintControl != null)
             {
                 footPrintControl.Children.OfType<DeckSectionControl>().ForEach(i => i.IsSelected = false);
@@ -441,8 +441,7 @@ namespace ASSIST_Plus.Controls
             if (e.OriginalSource != null)
             {
                 DependencyObject hitObject = e.OriginalSource as DependencyObject;
-                var hitObject2 = hitObject;
-                if (hitObject != null && hitObject2.FindParent<DeckSectionControl>() == null)
+                if (hitObject != null && hitObject.FindParent<DeckSectionControl>() == null)
                 {
                     e.Handled = true;
                 }

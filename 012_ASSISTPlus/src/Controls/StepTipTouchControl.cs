@@ -576,10 +576,10 @@ namespace ASSIST_Plus.Controls
 				case HandleDragState.TipTouchHeight:
 					// This is the inverse of SetDragValue: a stored 1250 is handed to the drag
 					// logic as 12.5.
-					return (double)(TipTouchHeight / 100d);
+					return TipTouchHeight / 100d;
 
 				case HandleDragState.TipTouchSide:
-					return (double)(TipTouchDistance / 100d);
+					return TipTouchDistance / 100d;
 
 				default: return null;
 			}

@@ -592,31 +592,31 @@ namespace ASSIST_Plus.Controls
                 txt.Text = text;
                 txt.Foreground = Brushes.Black;
                 txt.FontSize = Telerik.Windows.Controls.Windows8TouchPalette.Palette.FontSize;
-                Panel.SetZIndex(txt as TextBlock, ZINDEX_INFOTEXT);
+                Panel.SetZIndex(txt, ZINDEX_INFOTEXT);
                 if (isTop)
                 {
                     // Top-aligned text sits a font height plus 2 above y. Bottom-aligned text sits
                     // 2 above y, measured from the bottom.
-                    Canvas.SetTop(txt as TextBlock, y - txt.FontSize - 2);
+                    Canvas.SetTop(txt, y - txt.FontSize - 2);
                 }
                 else
                 {
-                    Canvas.SetBottom(txt as TextBlock, y + 2);
+                    Canvas.SetBottom(txt, y + 2);
                 }
 
                 if (isRight)
                 {
-                    Canvas.SetRight(txt as TextBlock, x);
+                    Canvas.SetRight(txt, x);
                 }
                 else
                 {
-                    Canvas.SetLeft(txt as TextBlock, x);
+                    Canvas.SetLeft(txt, x);
                 }
-                canvas.Children.Add(txt as TextBlock);
+                canvas.Children.Add(txt);
             }
             else
             {
-                Panel.SetZIndex(ctr as FrameworkElement, ZINDEX_INFOTEXT);
+                Panel.SetZIndex(ctr, ZINDEX_INFOTEXT);
                 if (isTop)
                 {
                     Canvas.SetTop(ctr, y - txt.FontSize);
@@ -686,9 +686,9 @@ namespace ASSIST_Plus.Controls
                         }
                     }
 
-                    Panel.SetZIndex(line as UIElement, ZINDEX_LINE);
+                    Panel.SetZIndex(line, ZINDEX_LINE);
 
-                    canvas.Children.Add(line as UIElement);
+                    canvas.Children.Add(line);
                 }
                 else
                 {
@@ -740,7 +740,7 @@ namespace ASSIST_Plus.Controls
                 // Practically invisible; it serves only as the hit area for dragging.
                 rectangle = new Rectangle()
                 {
-                    Fill = new SolidColorBrush(Color.FromRgb((byte)(255), (byte)(0), (byte)(0))),
+                    Fill = new SolidColorBrush(Color.FromRgb(255, 0, 0)),
                     Cursor = Cursors.Hand,
                     VerticalAlignment = VerticalAlignment.Top,
                     Opacity = 0.0001,
@@ -749,7 +749,7 @@ namespace ASSIST_Plus.Controls
                 if (createLine)
                     rectangle.Name = handleNmae;
 
-                canvas.Children.Add(rectangle as UIElement);
+                canvas.Children.Add(rectangle);
             }
             else
             {

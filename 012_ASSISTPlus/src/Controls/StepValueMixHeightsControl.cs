@@ -172,25 +172,21 @@ namespace ASSIST_Plus.Controls
             if (this.GetTemplateChild("TipTravel") is System.IDisposable tipTravelControl)
             {
                 tipTravelControl.Dispose();
-                tipTravelControl = null;
             }
 
             if (this.GetTemplateChild("DeckPreviewControl") is System.IDisposable deckControl)
             {
                 deckControl.Dispose();
-                deckControl = null;
             }
 
             if (this.GetTemplateChild("StartHeightControl") is System.IDisposable startHeightControl)
             {
                 startHeightControl.Dispose();
-                startHeightControl = null;
             }
 
             if (this.GetTemplateChild("WellAboveBottomControl") is System.IDisposable wellAboveBottomControl)
             {
                 wellAboveBottomControl.Dispose();
-                wellAboveBottomControl = null;
             }
         }
     }

@@ -15,9 +15,8 @@ namespace ASSIST_Plus.Converter
         public object Convert(object value, Type targetType, object parameter,
             CultureInfo culture)
         {
-            object incomingVal = value;
-            if (incomingVal != null)
-                switch (incomingVal)
+            if (value != null)
+                switch (value)
                 {
                     case short shortV:
                         // short * -1 is computed as int, so a boxed int comes back here, not a
@@ -43,9 +42,8 @@ namespace ASSIST_Plus.Converter
         public object ConvertBack(object value, Type targetType,
             object parameter, CultureInfo culture)
         {
-            object incomingVal = value;
-            if (incomingVal != null)
-                switch (incomingVal)
+            if (value != null)
+                switch (value)
                 {
                     case short shortV:
                         return shortV * -1;

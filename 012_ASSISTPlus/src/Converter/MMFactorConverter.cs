@@ -15,7 +15,7 @@ namespace ASSIST_Plus.Converter
            CultureInfo culture)
         {
             // The parameter is parsed with the invariant culture.
-            if ((parameter as string) is string pStr && !string.IsNullOrWhiteSpace(pStr)
+            if (parameter is string pStr && !string.IsNullOrWhiteSpace(pStr)
                 && double.TryParse(pStr, NumberStyles.Float, CultureInfo.InvariantCulture, out double mult))
                 return Measurements.CalcPixel((int)value, mult);
 

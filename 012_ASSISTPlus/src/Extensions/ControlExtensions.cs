@@ -98,7 +98,7 @@ namespace ASSIST_Plus.Extensions
                     var frameworkElement = childType as FrameworkElement;
                     if (frameworkElement != null && frameworkElement.Name == childName)
                     {
-                        return (T)childType;
+                        return childType;
                     }
                     foundChild = FindChild<T>(childType, childName);
                     if (foundChild != null)
@@ -108,7 +108,7 @@ namespace ASSIST_Plus.Extensions
                 }
                 else
                 {
-                    return (T)childType;
+                    return childType;
                 }
             }
             return foundChild;

@@ -297,7 +297,6 @@ namespace ASSIST_Plus.Utils
             await Task.Run(() =>
             {
                 System.Threading.Thread.Sleep(50);
-                string command = actionCommand;
                 // The check and the claim of the slot are two separate steps. Only the first
                 // caller to see an empty slot stores its action; later callers fall through to the
                 // log below.
@@ -305,7 +304,7 @@ namespace ASSIST_Plus.Utils
                 {
                     this.IsDeviceBusy = true;
                     _waitingAction = action;
-                    _waitingCommand = command;
+                    _waitingCommand = actionCommand;
                     if (this.SerialDevice.IsBusy is false)
                     {
                         // The action runs synchronously on this pool thread, so a blocking action
@@ -323,7 +322,7 @@ namespace ASSIST_Plus.Utils
                         }
                         Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_CommandOnHold, nameof(InvokeCommand),
                                      $"{nameof(SerialDeviceWrapper)}.cs", 286,
-                                     SerialDevice.Portname ?? "", command ?? "");
+                                     SerialDevice.Portname ?? "", actionCommand ?? "");
                     }
 
                     this.ConnectionState = this.DetermineStatus();
@@ -331,7 +330,7 @@ namespace ASSIST_Plus.Utils
                 }
                 Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_IsBusy, nameof(InvokeCommand),
                              $"{nameof(SerialDeviceWrapper)}.cs", 294,
-                             SerialDevice.Portname??"", command ?? "");
+                             SerialDevice.Portname??"", actionCommand ?? "");
                 return;
             });
         }

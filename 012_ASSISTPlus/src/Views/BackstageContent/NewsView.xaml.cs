@@ -164,7 +164,6 @@ namespace ASSIST_Plus.Views.BackstageContent
                 var container = SlideShowItemsControl.ItemContainerGenerator.ContainerFromItem(item) as ContentPresenter;
                 if (container != null)
                 {
-                    var img = FindVisualChild<Image>(container);
                     container.Loaded += Container_Loaded;
                     container.Unloaded += Container_Unloaded;
                     if (container.IsLoaded)
