@@ -237,30 +237,27 @@ namespace SerialInterface
                             errorcode = resp.errorCode
                         };
 
-                        lock (m_lock)
+                        InWork.DeserializeData(response);
+                        // States other than Response, ErrorMessageData and ErrorUnknownDevice
+                        // leave InWork set, so the next Work call may resend it if its state is
+                        // Request.
+                        if (InWork.State == Commands.CommandState.Response)
                         {
-                            InWork.DeserializeData(response);
-                            // States other than Response, ErrorMessageData and ErrorUnknownDevice
-                            // leave InWork set, so the next Work call may resend it if its state is
-                            // Request.
-                            if (InWork.State == Commands.CommandState.Response)
+                            ReceivedAnswer?.Invoke("SerialInterface", InWork);
+                            InWork = null;
+                        }
+                        else
+                        {
+                            if (InWork.State == Commands.CommandState.ErrorMessageData)
                             {
-                                ReceivedAnswer?.Invoke("SerialInterface", InWork);
+                                DetectedError?.Invoke("SerialInterface", InWork, ErrorCode.Messageerror);
                                 InWork = null;
                             }
-                            else
+                            else if (InWork.State == CommandState.ErrorUnknownDevice)
                             {
-                                if (InWork.State == Commands.CommandState.ErrorMessageData)
-                                {
-                                    DetectedError?.Invoke("SerialInterface", InWork, ErrorCode.Messageerror);
-                                    InWork = null;
-                                }
-                                else if (InWork.State == CommandState.ErrorUnknownDevice)
-                                {
-                                    // An unknown device is reported to callers as a timeout.
-                                    DetectedError?.Invoke("SerialInterface", InWork, ErrorCode.Timeout);
-                                    InWork = null;
-                                }
+                                // An unknown device is reported to callers as a timeout.
+                                DetectedError?.Invoke("SerialInterface", InWork, ErrorCode.Timeout);
+                                InWork = null;
                             }
                         }
                     }
