@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace ASSIST_Plus.Data.Communication.ProgramData
 {
@@ -35,8 +34,7 @@ namespace ASSIST_Plus.Data.Communication.ProgramData
                     return false;
                 if (cont.AspVariableHeights != this.AspVariableHeights)
                     return false;
-                if (!ReferenceEquals(cont.AspStartEnd, this.AspStartEnd) &&
-                    (cont.AspStartEnd == null || this.AspStartEnd == null || !cont.AspStartEnd.Select(h => (h.StartHeight, h.EndHeight)).SequenceEqual(this.AspStartEnd.Select(h => (h.StartHeight, h.EndHeight)))))
+                if (!ContainerListComparer.AreEqual(cont.AspStartEnd, this.AspStartEnd, h => (h.StartHeight, h.EndHeight)))
                     return false;
 
                 return true;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace ASSIST_Plus.Data.Communication.ProgramData
 {
@@ -41,8 +40,7 @@ namespace ASSIST_Plus.Data.Communication.ProgramData
                     return false;
                 if (cont.Mix_Cycles != this.Mix_Cycles)
                     return false;
-                if (!ReferenceEquals(cont.MixHeightContainer, this.MixHeightContainer) &&
-                    (cont.MixHeightContainer == null || this.MixHeightContainer == null || !cont.MixHeightContainer.Select(h => (h.StartHeight, h.EndHeight)).SequenceEqual(this.MixHeightContainer.Select(h => (h.StartHeight, h.EndHeight)))))
+                if (!ContainerListComparer.AreEqual(cont.MixHeightContainer, this.MixHeightContainer, h => (h.StartHeight, h.EndHeight)))
                     return false;
                 if (cont.Mix_AutomaticHeight != this.Mix_AutomaticHeight)
                     return false;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace ASSIST_Plus.Data.Communication.ProgramData
 {
@@ -39,9 +38,7 @@ namespace ASSIST_Plus.Data.Communication.ProgramData
                     return false;
                 if (cont.MinHeight != this.MinHeight)
                     return false;
-                if (!ReferenceEquals(cont.WellPosContainer, this.WellPosContainer) &&
-                    (cont.WellPosContainer == null || this.WellPosContainer == null ||
-                     !cont.WellPosContainer.Select(w => (w.WellPosX, w.WellPosY)).SequenceEqual(this.WellPosContainer.Select(w => (w.WellPosX, w.WellPosY)))))
+                if (!ContainerListComparer.AreEqual(cont.WellPosContainer, this.WellPosContainer, w => (w.WellPosX, w.WellPosY)))
                     return false;
                 if (cont.MaxHeight != this.MaxHeight)
                     return false;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace ASSIST_Plus.Data.Communication.ProgramData
 {
@@ -50,8 +49,7 @@ namespace ASSIST_Plus.Data.Communication.ProgramData
                     return false;
                 if (cont.DispenseType != this.DispenseType)
                     return false;
-                if (!ReferenceEquals(cont.DispStartEnd, this.DispStartEnd) &&
-                    (cont.DispStartEnd == null || this.DispStartEnd == null || !cont.DispStartEnd.Select(h => (h.StartHeight, h.EndHeight)).SequenceEqual(this.DispStartEnd.Select(h => (h.StartHeight, h.EndHeight)))))
+                if (!ContainerListComparer.AreEqual(cont.DispStartEnd, this.DispStartEnd, h => (h.StartHeight, h.EndHeight)))
                     return false;
                 if (cont.LastDispenseVolume != this.LastDispenseVolume)
                     return false;
