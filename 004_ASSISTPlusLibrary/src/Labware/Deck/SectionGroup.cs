@@ -586,9 +586,6 @@ namespace ASSIST_Plus.Library.Labware.Deck
                 
                 section.Item1.LabwareContent = dropElement as LabwareBase;
                 this.InvokePropertyChanged("CurrentSection");
-                this.InvokePropertyChanged("IsActive");
-                this.InvokePropertyChanged("ContentName");
-                this.InvokePropertyChanged("ExtendedContentName");
             }
             else
             {
@@ -598,10 +595,10 @@ namespace ASSIST_Plus.Library.Labware.Deck
                     i.LabwareContent.DisposeIfNotNull();
                     i.LabwareContent = null;
                 });
-                this.InvokePropertyChanged("IsActive");
-                this.InvokePropertyChanged("ContentName");
-                this.InvokePropertyChanged("ExtendedContentName");
             }
+            this.InvokePropertyChanged("IsActive");
+            this.InvokePropertyChanged("ContentName");
+            this.InvokePropertyChanged("ExtendedContentName");
         }
 
         /// <summary>
