@@ -238,7 +238,7 @@ namespace ASSIST_Plus.Converter
                 WriteUShort(_config.Deck.Sections.Where(i => i.Content != null).ToList().IndexOf(reservoirSection), "u16 Ankerpunkt#");
 
                 //4 Nominalvolumen
-                WriteUShort(reservoir.Wells.NominalWellVolume / 1000 / 10, "u16 Nominalvolumen"); // µl -> ml -> 1/100ml
+                WriteUShort(reservoir.Wells.NominalWellVolume / 1000, "u16 Nominalvolumen"); // 1/100µl -> 1/100ml
 
                 // 5. Verdunstungsvolumen
                 int evaporation = 0;
@@ -259,7 +259,7 @@ namespace ASSIST_Plus.Converter
 
                 for (int i = 0; i < evaporation; i++)
                 {
-                    WriteUShort(reservoir.Wells.NominalWellVolume / 1000 / 10, $"u16 Startvolumen {i + 1}"); // µl -> ml -> 1/100ml
+                    WriteUShort(reservoir.Wells.NominalWellVolume / 1000, $"u16 Startvolumen {i + 1}"); // 1/100µl -> 1/100ml
                 }
                 //6. Pickup Position
                 Point pickup = reservoir.GetPickup(reservoirSection.ContentOrientation);

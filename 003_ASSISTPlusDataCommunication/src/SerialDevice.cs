@@ -95,10 +95,8 @@ namespace ASSIST_Plus.Data.Communication
                 return false;
 
             Logger.Write(LogLevel.Debug, LogMessage.COMMUNICATION_OpeningConnection, formatParameter: Portname);
-            // The manager keeps one interface per port and hands it out without attaching new
-            // callbacks, so they are attached here (a second time is ignored).
+            // The manager keeps one interface per port and attaches the callbacks to it.
             var serialInterface = SerialPortManager.GetInstance().GetSerialInterface(Port.PortName, SerialInterface_ReceivedAnswer, SerialInterface_DetectedError);
-            serialInterface?.SetCallbacks(SerialInterface_ReceivedAnswer, SerialInterface_DetectedError);
             bool isOpen = serialInterface != null && serialInterface.OpenPort();
 
             // The interface is called outside the lock: it calls back into this device while

@@ -443,14 +443,14 @@ namespace ASSIST_Plus.Library
 
         public static AssistConfig Clone(AssistConfig config)
         {
-            // This clears FilePath and the tracker on the passed config itself, not only on the
-            // copy, so the caller's config loses its path too.
+            // FilePath and the tracker are cleared on the copy; the passed config keeps both.
+            config = config.Clone();
             config.FilePath = null;
             config.ResetChangeTracker();
             //Set current status so that when previewing a step of a cloned config behaves exactly the same as before
             config.CurrentStatus = Logic.Enums.ChangeStatus.New;
 
-            return config.Clone();
+            return config;
         }
 
         /// <summary>

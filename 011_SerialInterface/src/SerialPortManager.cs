@@ -173,11 +173,15 @@ namespace SerialInterface
             if (actualAvailablePorts.Contains(portname) && PortDictionary.ContainsKey(portname))
             {
                 var port = PortDictionary[portname];
-                // One interface per port is reused; callbacks passed on later calls are not
-                // attached to an interface that already exists.
+                // One interface per port is reused; callbacks passed on later calls are attached
+                // to an interface that already exists (a second time is ignored).
                 if (port.Interface == null)
                 {
                     port.Interface = new SerialInterface(portname, new StdProtocol(), OnAnswerReceived, OnError);
+                }
+                else
+                {
+                    port.Interface.SetCallbacks(OnAnswerReceived, OnError);
                 }
 
                 return port.Interface;
@@ -326,8 +330,8 @@ namespace SerialInterface
                 if (PortDictionary[portName].Interface == null)
                 {
                     // Probe interfaces are created without callbacks and stay stored on the port,
-                    // so a later GetSerialInterface returns this same interface and does not
-                    // attach its callbacks.
+                    // so a later GetSerialInterface returns this same interface and attaches its
+                    // callbacks to it.
                     PortDictionary[portName].Interface = new SerialInterface(portName, new StdProtocol(), null, null);
                 }
                 serialInterface = PortDictionary[portName].Interface;

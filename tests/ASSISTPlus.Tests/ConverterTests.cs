@@ -127,6 +127,11 @@ namespace ASSISTPlus.Tests
             Assert.Equal(90, ext.Steps[3].Delay_Time);
             Assert.Equal(1, ext.Steps[3].Delay_ContinueOnRun);
             Assert.Equal(new[] { "Add buffer", "then", "press Run" }, new[] { ext.Steps[4].Message_Line1, ext.Steps[4].Message_Line2, ext.Steps[4].Message_Line3 });
+
+            // read a second time, each step equals the one read before
+            var again = Load(data);
+            ProgramFileConverterExtended.ReadProgramFile(again);
+            Assert.Equal(ext.Steps, again.ProgramDataExtended.Steps);
         }
 
         [Fact]

@@ -106,10 +106,13 @@ namespace ASSISTPlus.Tests
                 Assert.Equal(IPCCommand.SendInfo_Success, packet.Command);
                 Assert.Empty(packet.Data);
 
-                // nothing arrives in time: the worker's "nothing received"
+                // nothing but a stray byte arrives in time: the worker's "nothing received"
                 pipes.Server.Timeout = 100;
+                pipes.Client.PipeOut.WriteByte(0x42);
                 pipes.Client.Close();
-                Assert.Equal(DataPacket.Empty.Command, pipes.Server.ReceiveReply().Command);
+                var reply = Task.Run(() => pipes.Server.ReceiveReply());
+                Assert.True(reply.Wait(5000));
+                Assert.Equal(DataPacket.Empty.Command, reply.Result.Command);
             }
         }
 

@@ -8,11 +8,6 @@ namespace ASSIST_Plus.Data.Communication.ProgramData
     /// </summary>
     public class StepContainer
     {
-        /// <summary>
-        /// Assigned once per instance and compared in Equals, so two separately constructed steps
-        /// are never equal even when every other setting matches.
-        /// </summary>
-        private Guid _id = Guid.NewGuid();
         public UInt16 Step_Type { get; set; }
         public DataPipettingContainer Pipetting { get; set; }
         public DataSourceTargetContainer Sources { get; set; }
@@ -115,10 +110,6 @@ namespace ASSIST_Plus.Data.Communication.ProgramData
                 if (sc.Message_Line2 != this.Message_Line2)
                     return false;
                 if (sc.Message_Line3 != this.Message_Line3)
-                    return false;
-                // Checked last, after all settings have matched. Differing ids make otherwise
-                // identical steps unequal.
-                if (sc._id != this._id)
                     return false;
 
                 return true;

@@ -308,9 +308,6 @@ namespace ASSIST_Plus.Library.Helper
                 }
                 else
                 {
-                    // With an empty selection and no container, nothing is cleared and the step
-                    // keeps its previous per-well lists.
-                    if (container == null) return;
                     if ((step.Type == StepTypes.RepeatDispense && wellSelection == WellSelection.Target) ||
                         (step.Type == StepTypes.Dilute && wellSelection == WellSelection.Target) ||
                         (step.Type == StepTypes.Transfer && wellSelection == WellSelection.Target) ||

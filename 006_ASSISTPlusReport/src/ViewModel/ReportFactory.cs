@@ -116,7 +116,7 @@ namespace ASSIST_Plus.Report.ViewModel
                     var changedMonthName = currentCulture.DateTimeFormat.GetAbbreviatedMonthName(config.ChangedDate.Month);
                     _ixverenReport.ReportParameters["dateParam"].Value = string.Format("{0}. {1}. {2}", config.ChangedDate.Day, changedMonthName, config.ChangedDate.Year);
                     _ixverenReport.ReportParameters["methodLabelParam"].Value = Library.Library.GetLocalizedString("Reporting_MethodLabel");
-                    _ixverenReport.ReportParameters["pipetteStepsNameParam"].Value = config.Pipette.DisplayText;
+                    _ixverenReport.ReportParameters["pipetteStepsNameParam"].Value = config.Pipette?.DisplayText;
                     // Newlines become <br> so they show as line breaks in the report text. A null
                     // description becomes an empty string.
                     _ixverenReport.ReportParameters["methodDescriptionParam"].Value = config.Description?.Replace("\n", "<br>") ?? string.Empty;

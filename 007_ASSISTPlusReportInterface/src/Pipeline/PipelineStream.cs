@@ -217,7 +217,7 @@ namespace ASSIST_Plus.ReportInterface.Pipeline
                             read = 0;
                             if (retryAttempts < maxAttempts)
                             {
-                                _stopwatch.Reset();
+                                _stopwatch.Restart();
                                 retryAttempts++;
                             }
                         }

@@ -253,7 +253,7 @@ namespace ASSIST_Plus.Controls
 			var labware = (LabwareBase)args.NewValue;
 			// Captured only when the component is assigned, not re-read at close. Components with
 			// status New are skipped by the revert in Window_Closed.
-			container._isNewConfig = labware.CurrentStatus == Logic.Enums.ChangeStatus.New;
+			container._isNewConfig = labware?.CurrentStatus == Logic.Enums.ChangeStatus.New;
 
 			// Every change of the component is checked against its rules, so Save stays disabled
 			// while the component is invalid.
@@ -272,7 +272,8 @@ namespace ASSIST_Plus.Controls
 				}
 			}
 
-			labware.PropertyChanged += container.LabwareComponent_Changed;
+			if (labware != null)
+				labware.PropertyChanged += container.LabwareComponent_Changed;
 			if (labware is DrawingBaseObject drawing)
 			{
 				drawing.RedrawNeeded += container.LabwareComponent_Changed;

@@ -292,6 +292,7 @@ namespace ASSIST_Plus.Extensions
                     _sourceTargetControl.Dispose();
                     _sourceTargetControl = null;
                 }
+                _manualVolumeControl = null;
             }));
         }
     }

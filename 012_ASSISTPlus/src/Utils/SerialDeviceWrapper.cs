@@ -297,22 +297,23 @@ namespace ASSIST_Plus.Utils
             await Task.Run(() =>
             {
                 System.Threading.Thread.Sleep(50);
-                // The check and the claim of the slot are two separate steps. Only the first
-                // caller to see an empty slot stores its action; later callers fall through to the
-                // log below.
-                if (_waitingCommand == null)
+                // The slot is checked and claimed in one atomic step. Only the first caller to
+                // see an empty slot stores its action; later callers fall through to the log below.
+                if (System.Threading.Interlocked.CompareExchange(ref _waitingCommand, actionCommand, null) == null)
                 {
                     this.IsDeviceBusy = true;
                     _waitingAction = action;
-                    _waitingCommand = actionCommand;
                     if (this.SerialDevice.IsBusy is false)
                     {
                         // The action runs synchronously on this pool thread, so a blocking action
                         // such as the file write holds the thread until it finishes. The slot is
-                        // freed only after the action returns.
-                        _waitingAction.Invoke();
-                        _waitingAction = null;
-                        _waitingCommand = null;
+                        // freed only after the action returns, by whoever took the action to run.
+                        var waitingAction = System.Threading.Interlocked.Exchange(ref _waitingAction, null);
+                        if (waitingAction != null)
+                        {
+                            waitingAction.Invoke();
+                            _waitingCommand = null;
+                        }
                     }
                     else
                     {
@@ -737,7 +738,7 @@ namespace ASSIST_Plus.Utils
                         // checked against the open config's pipette and this assembly's version.
                         this.Pipette = PipetteConverter.ConvertPipette(this.SerialDevice.ModelNumber, Globals.Instance.Library.Pipettes);
                         this.SerialDevice.CheckCompatibility(
-                                      PipetteConverter.ConvertPipette(Globals.Instance.CurrentConfig.Pipette),
+                                      PipetteConverter.ConvertPipette(Globals.Instance.CurrentConfig?.Pipette),
                                       Assembly.GetExecutingAssembly().GetName().Version);
                     }
                     else
@@ -828,7 +829,7 @@ namespace ASSIST_Plus.Utils
                         // InvokeCommand.
                         for (int i = 0; i < (this.SerialDevice.StoredPrograms?.Count ?? 0); i++)
                         {
-                            if (this.SerialDevice.StoredPrograms[i].ProgramName == Globals.Instance.CurrentConfig.DisplayNameOnPipette)
+                            if (this.SerialDevice.StoredPrograms[i].ProgramName == Globals.Instance.CurrentConfig?.DisplayNameOnPipette)
                             {
                                 // Copies the loop variable, because the lambda runs later and a
                                 // captured for-loop variable would hold its final value by then.
@@ -867,9 +868,13 @@ namespace ASSIST_Plus.Utils
                 {
                     if (!SerialDevice.IsBusy)
                     {
-                        _waitingAction.Invoke();
-                        _waitingAction = null;
-                        _waitingCommand = null;
+                        // Taken out of the slot before it runs, so it runs only once.
+                        var waitingAction = System.Threading.Interlocked.Exchange(ref _waitingAction, null);
+                        if (waitingAction != null)
+                        {
+                            waitingAction.Invoke();
+                            _waitingCommand = null;
+                        }
                     }
                 }
                 else 
@@ -901,7 +906,7 @@ namespace ASSIST_Plus.Utils
                 // Compatibility is checked again before giving up, so a change of the open
                 // config's pipette can turn an incompatible device compatible on the next status
                 // update.
-                this.SerialDevice.CheckCompatibility(PipetteConverter.ConvertPipette(Globals.Instance.CurrentConfig.Pipette), 
+                this.SerialDevice.CheckCompatibility(PipetteConverter.ConvertPipette(Globals.Instance.CurrentConfig?.Pipette), 
                                                      Assembly.GetExecutingAssembly().GetName().Version);
 
                 if (!this.SerialDevice.DeviceIsCompatible)

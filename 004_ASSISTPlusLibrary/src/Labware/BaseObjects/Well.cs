@@ -646,8 +646,8 @@ namespace ASSIST_Plus.Library.Labware.BaseObjects
             this._coordinatesReal = null;
             this.Data = null;
 
-            // FillingStateList must be set before Dispose, because DisposeList is called on it
-            // directly; the list is emptied before the reference is dropped.
+            // DisposeList returns on a list that was never set; the list is emptied before the
+            // reference is dropped.
             this.FillingStateList.DisposeList();
             this.FillingStateList = null;
 

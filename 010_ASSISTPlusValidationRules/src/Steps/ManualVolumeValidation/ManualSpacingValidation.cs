@@ -37,7 +37,7 @@ namespace ASSIST_Plus.Validation.Rules.Steps.ManualVolumeValidation
             var paramGroup = Model.GetValueGroup(StepAttributeGroupTypes.ManualVolume);
             if (paramGroup != null)
             {
-                var manualVolumes = paramGroup.GetValue<List<ManualVolumeElement>>(StepAttributeValueTypes.ManualVolume);
+                var manualVolumes = paramGroup.GetValue<List<ManualVolumeElement>>(StepAttributeValueTypes.ManualVolume) ?? new List<ManualVolumeElement>();
                 var manualSpacings = paramGroup.GetValue<List<Pair<int, int>>>(StepAttributeValueTypes.ManualSpacing) ?? new List<Pair<int, int>>();
 
                 // Each spacing entry is a pair: Item1 is the spacing and Item2 is the deck section
