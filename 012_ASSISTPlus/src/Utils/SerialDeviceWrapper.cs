@@ -306,14 +306,8 @@ namespace ASSIST_Plus.Utils
                     if (this.SerialDevice.IsBusy is false)
                     {
                         // The action runs synchronously on this pool thread, so a blocking action
-                        // such as the file write holds the thread until it finishes. The slot is
-                        // freed only after the action returns, by whoever took the action to run.
-                        var waitingAction = System.Threading.Interlocked.Exchange(ref _waitingAction, null);
-                        if (waitingAction != null)
-                        {
-                            waitingAction.Invoke();
-                            _waitingCommand = null;
-                        }
+                        // such as the file write holds the thread until it finishes.
+                        RunWaitingAction();
                     }
                     else
                     {
@@ -334,6 +328,21 @@ namespace ASSIST_Plus.Utils
                              SerialDevice.Portname??"", actionCommand ?? "");
                 return;
             });
+        }
+
+        /// <summary>
+        /// Takes the parked action out of the slot before it runs, so it runs only once, and frees
+        /// the slot after it returns. Without a parked action (another caller took it), nothing
+        /// happens.
+        /// </summary>
+        private void RunWaitingAction()
+        {
+            var waitingAction = System.Threading.Interlocked.Exchange(ref _waitingAction, null);
+            if (waitingAction != null)
+            {
+                waitingAction.Invoke();
+                _waitingCommand = null;
+            }
         }
 
         public async void SendToPipette(object obj)
@@ -868,13 +877,7 @@ namespace ASSIST_Plus.Utils
                 {
                     if (!SerialDevice.IsBusy)
                     {
-                        // Taken out of the slot before it runs, so it runs only once.
-                        var waitingAction = System.Threading.Interlocked.Exchange(ref _waitingAction, null);
-                        if (waitingAction != null)
-                        {
-                            waitingAction.Invoke();
-                            _waitingCommand = null;
-                        }
+                        RunWaitingAction();
                     }
                 }
                 else 
